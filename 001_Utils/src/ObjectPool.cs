@@ -1,0 +1,358 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+internal class NightLight : MonoBehaviour
+{
+    public Color FadeColor = Color.gray;
+}
+
+public static class ObjectPool
+{
+    public static readonly bool UsePool = true;
+    public static readonly bool Prewarming = true;
+    public static readonly bool KeepBetweenLevels = false;
+
+    private const int LimitPrefabs = 15;
+    private const int Limit = 50;
+    private static bool purged = false;
+    private static int instatiateCount = 0;
+
+    private static Dictionary<UnityEngine.Transform, List<UnityEngine.Transform>> Pool =
+        new Dictionary<UnityEngine.Transform, List<UnityEngine.Transform>>();
+    private static Dictionary<UnityEngine.Transform, UnityEngine.Transform> LiveObjects = new Dictionary<UnityEngine.Transform, Transform>();
+    private static Dictionary<UnityEngine.Transform, UnityEngine.Transform> Prefabs = new Dictionary<UnityEngine.Transform, UnityEngine.Transform>();
+
+    private static Dictionary<UnityEngine.Transform, Dictionary<Renderer, bool>> VisibleRenderers =
+        new Dictionary<UnityEngine.Transform, Dictionary<Renderer, bool>>();
+    private static Dictionary<UnityEngine.Transform, Dictionary<ParticleEmitter, bool>> ParticleEmmiters =
+        new Dictionary<UnityEngine.Transform, Dictionary<ParticleEmitter, bool>>();
+    private static Dictionary<UnityEngine.Transform, Dictionary<ParticleSystem, bool>> ParticleSystems =
+        new Dictionary<UnityEngine.Transform, Dictionary<ParticleSystem, bool>>();
+    private static Dictionary<UnityEngine.Transform, float> LastUsage = new Dictionary<UnityEngine.Transform, float>();
+
+    private static bool AlreadyPrewarmed = false;
+
+    #region prewarming
+
+    public static void ManualStart()
+    {
+        // garbage collection
+        var pool = new Dictionary<UnityEngine.Transform, List<UnityEngine.Transform>>(Pool);
+
+        foreach (var combination in pool)
+        {
+            List<UnityEngine.Transform> list = combination.Value;
+            for (int i = 0; i < list.Count; i++)
+            {
+                if (list[i] == null)
+                {
+                    list[i] = list[list.Count - 1];
+                    list.RemoveAt(list.Count - 1);
+                    instatiateCount--;
+                    i--;
+                }
+            }
+            if (list.Count == 0)
+                Pool.Remove(combination.Key);
+        }
+
+        if (!UsePool || !Prewarming || KeepBetweenLevels && AlreadyPrewarmed || The.Players == null)
+            return;
+
+        AlreadyPrewarmed = true;
+        purged = false;
+
+        Prewarm();
+    }
+
+    private static void Prewarm()
+    {
+        foreach (MonsterKind kind in Enum.GetValues(typeof(MonsterKind)))
+        {
+            if (kind == MonsterKind.None || kind == MonsterKind.MonsterCount)
+                continue;
+            if (The.Players.Human != null && !The.Players.Human.IsUnlocked(kind) && The.Players.Human.Enemy != null && !The.Players.Human.Enemy.IsUnlocked(kind))
+                continue;
+            MonsterConfig config = MonstersSetup.GetMonsterConfig(kind, false);
+            if (config != null && config.InitialPollSize > 0)
+            {
+                UnitPrefabConfig prefabConfig = PrefabLibrary.GetMonsterPrefabConfig(kind, false);
+                if (prefabConfig != null)
+                {
+                    while (!Pool.ContainsKey(prefabConfig.transform) || Pool[prefabConfig.transform].Count < config.InitialPollSize)
+                    {
+                        Transform result = InstantiateInternal(prefabConfig.transform, Vector3.zero, Quaternion.identity, false, true);
+                        if (result == null || purged) break;
+                        result.GetComponent<Animator>().enabled = false;
+                        NetworkDestroy(result.gameObject);
+                    }
+                }
+            }
+        }
+    }
+
+    public static void HideAll()
+    {
+
+        var objects = new List<Transform>(LiveObjects.Keys);
+        foreach (var obj in objects)
+        {
+            HideObject(obj);
+            NetworkDestroy(obj.gameObject);
+        }
+    }
+
+    #endregion
+
+    #region instantiate
+
+    public static Transform Instantiate(Transform prefab)
+    {
+        return InstantiateInternal(prefab, Vector3.zero, Quaternion.identity, false);
+    }
+
+    public static Transform Instantiate(Transform prefab, Vector3 position, Quaternion rotation)
+    {
+        return InstantiateInternal(prefab, position, rotation, false);
+    }
+
+    public static Transform NetworkInstantiate(Transform prefab, Vector3 position, Quaternion rotation)
+    {
+        return InstantiateInternal(prefab, position, rotation, NetworkLogic.IsNetworkGame());
+    }
+
+    public static Transform NetworkInstantiate(Transform prefab)
+    {
+        return InstantiateInternal(prefab, Vector3.zero, Quaternion.identity, NetworkLogic.IsNetworkGame());
+    }
+
+    private static Transform InstantiateInternal(Transform prefab, Vector3 position, Quaternion rotation, bool network, bool instantPool = false)
+    {
+        Transform result = null;
+        if (UsePool && !network)
+        {
+            List<Transform> list;
+            if (!Pool.TryGetValue(prefab, out list))
+            {
+                list = new List<Transform>();
+                Pool.Add(prefab, list);
+            }
+
+            if (!instantPool && list.Count > 0)
+            {
+                int index = list.Count - 1;
+                result = list[index];
+                list.RemoveAt(index);
+                result.transform.position = position;
+                result.transform.rotation = rotation;
+
+                PrepareForLive(result, prefab, false);
+                return result;
+            }
+        }
+
+        if (network)
+        {
+            result = NetworkLogic.NetworkInstantiate(
+                prefab,
+                position, rotation);
+        }
+        else
+        {
+            result = (Transform)UnityEngine.Object.Instantiate(prefab, position, rotation);
+        }
+
+        if (UsePool && !network)
+        {
+            if (KeepBetweenLevels)
+                UnityEngine.Object.DontDestroyOnLoad(result.gameObject);
+            Prefabs[result] = prefab;
+
+            var renderers = new Dictionary<Renderer, bool>();
+            VisibleRenderers.Add(result, renderers);
+            foreach (var renderer in result.GetComponentsInChildren<Renderer>(true))
+            {
+                renderers.Add(renderer, renderer.enabled);
+            }
+
+            var emmiters = new Dictionary<ParticleEmitter, bool>();
+            ParticleEmmiters.Add(result, emmiters);
+            foreach (var emitter in result.GetComponentsInChildren<ParticleEmitter>(true))
+            {
+                emmiters.Add(emitter, emitter.enabled);
+            }
+
+            var systems = new Dictionary<ParticleSystem, bool>();
+            ParticleSystems.Add(result, systems);
+            foreach (var emitter in result.GetComponentsInChildren<ParticleSystem>(true))
+            {
+                systems.Add(emitter, emitter.isPlaying);
+            }
+
+            instatiateCount++;
+            PrepareForLive(result, prefab, instantPool);
+
+            CheckAndPurge(prefab);
+        }
+        return result;
+    }
+
+    private static void CheckAndPurge(Transform prefab)
+    {
+        if (instatiateCount > Limit)
+            Purge(prefab, false);
+        while (Pool.Count > LimitPrefabs)
+        {
+            purged = false;
+            Purge(prefab, true);
+            if (!purged)
+                break;
+        }
+    }
+
+    private static void PrepareForLive(Transform result, Transform prefab, bool instantPool)
+    {
+        foreach (var renderer in VisibleRenderers[result])
+        {
+            if (renderer.Key != null)
+                renderer.Key.enabled = renderer.Value;
+        }
+        foreach (var emitter in ParticleEmmiters[result])
+        {
+            if (emitter.Key != null)
+                emitter.Key.emit = emitter.Value;
+        }
+        foreach (var emitter in ParticleSystems[result])
+        {
+            if (emitter.Key != null)
+                if (emitter.Value)
+                    emitter.Key.Play();
+                else
+                    emitter.Key.Stop();
+        }
+
+        LiveObjects.Add(result, prefab);
+        LastUsage[result] = instantPool ? -1000 : Time.realtimeSinceStartup;
+    }
+
+    private static void Purge(Transform forTheKing, bool allOfType)
+    {
+        List<Transform> allTransforms = new List<Transform>();
+        foreach (var item in Pool)
+            foreach (var list in item.Value)
+                allTransforms.Add(list);
+        if (allTransforms.Count > 0)
+        {
+            allTransforms.Sort((a, b) => { return (int)(LastUsage[a] - LastUsage[b]); });
+            
+            if (allOfType)
+            {
+                var prefab = Prefabs[allTransforms[0]];
+                var all = new List<Transform>(Pool[prefab]);
+                foreach (var item in all)
+                {
+                    RemoveFromPool(prefab, item);
+                    purged = true;
+                }
+            }
+            else
+            {
+                var forRemove = allTransforms[0];
+                RemoveFromPool(Prefabs[forRemove], forRemove);
+                purged = true;
+            }
+        }
+    }
+
+    private static void HideObject(Transform obj)
+    {
+        var monster = obj.GetComponent<Monster>();
+        if (monster != null)
+            monster.DestroyForPool();
+        var hb = obj.GetComponent<HealthBar>();
+        if (hb != null)
+        {
+            hb.SetVisible(false);
+        }
+        foreach (var renderer in VisibleRenderers[obj])
+        {
+            if (renderer.Key != null)
+                renderer.Key.enabled = false;
+        }
+        foreach (var emitter in ParticleEmmiters[obj])
+        {
+            if (emitter.Key != null)
+                emitter.Key.emit = false;
+        }
+        foreach (var emitter in ParticleSystems[obj])
+        {
+            if (emitter.Key != null)
+                emitter.Key.Stop();
+        }
+        obj.name = "Pool" + obj.name;
+    }
+
+    #endregion
+
+    #region destroy
+
+    public static void Destroy(GameObject go)
+    {
+        DestroyInternal(go, false);
+    }
+
+    public static void NetworkDestroy(GameObject go)
+    {
+        DestroyInternal(go, true);
+    }
+
+    private static void DestroyInternal(GameObject go, bool network)
+    {
+        if (LiveObjects.ContainsKey(go.transform))
+        {
+            var prefab = LiveObjects[go.transform];
+            List<Transform> list;
+            if (!Pool.TryGetValue(prefab, out list))
+            {
+                list = new List<Transform>();
+                Pool.Add(prefab, list);
+            }
+            list.Add(go.transform);
+            LiveObjects.Remove(go.transform);
+            HideObject(go.transform);
+        }
+        else if (network)
+        {
+            NetworkLogic.NetworkDestroy(go);
+        }
+        else
+        {
+            UnityEngine.Object.Destroy(go);
+        }
+    }
+
+    private static void RemoveFromPool(Transform prefab, Transform transform)
+    {
+        instatiateCount--;
+        List<Transform> list = Pool[prefab];
+        list.Remove(transform);
+        if (list.Count == 0)
+            Pool.Remove(prefab);
+        UnityEngine.Object.Destroy(transform.gameObject);
+    }
+
+    public static void Clear()
+    {
+        foreach (var item in Pool)
+        {
+            var tmp = new List<Transform>(item.Value);
+            foreach (var tr in tmp)
+            {
+                RemoveFromPool(item.Key, tr);
+            }
+        }
+    }
+
+    #endregion
+}
