@@ -127,7 +127,7 @@ public abstract class AbstractAI : Script
     /// Returns null when nothing qualifies. Friendly-fire spells scan every player's attackables;
     /// other spells scan only enemies.
     /// </summary>
-    public Attackable SearchTarget(Spell spell, bool assureAngle)
+    public Attackable SearchTarget(Spell spell, bool assureAngle = false)
     {
         Attackable target = null;
         if (spell.config.FriendlyFire)

@@ -91,6 +91,7 @@ public class Artifact
 	internal ArtifactItemSlot CurrentStandartItemSlot
 	{
 		get { return currentStandartItemSlot; }
+		set { currentStandartItemSlot = value; }
 	}
 
 	public ArtifactsConfig Config
@@ -112,9 +113,8 @@ public class Artifact
 
 	public bool IsExpired()
 	{
-		// An item without an expiry date counts as expired; a dated item counts only once the
-		// local time has passed the date.
-		return expireDate != null && expireDate < DateTime.Now || expireDate == null;
+		// A dated item counts as expired once the local time has passed the date.
+		return expireDate != null && expireDate < DateTime.Now;
 	}
 
 	public bool IsOwnedBy(SessionPlayer player)

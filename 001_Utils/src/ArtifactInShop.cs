@@ -87,7 +87,7 @@ public class ArtifactInShop
 		Artifact result = ConvertToArtifact(currentPlayer, onClose, onConvert);
 		if (result != null)
 		{
-			currentPlayer.MoveArtifactToSlotPos(result, desiredSlot, desiredSlotPos, processMerge: false, notify: true);
+			currentPlayer.MoveArtifactToSlotPos(result, desiredSlot, desiredSlotPos, false, true);
 		}
 		
 		return result;

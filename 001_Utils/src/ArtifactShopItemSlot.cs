@@ -29,12 +29,12 @@ public class ArtifactShopItemSlot : MonoBehaviour {
 
 	void Awake() {
 		currentPlayer = Session.GetPlayer();
-		// Registers with ArtifactItemSlots so shop hover can highlight matching slots; Destroy
+		// Registers with ArtifactItemSlots so shop hover can highlight matching slots; OnDestroy
 		// below removes it again.
 		ArtifactItemSlots.AddShopItemSlot(this);
 	}
 
-	void Destroy() {
+	void OnDestroy() {
 		ArtifactItemSlots.RemoveShopItemSlot(this);
 	}
 

@@ -336,6 +336,10 @@ public class Attackable : LivingCreature
 	private void ApplyHitRaw(float damage, DamageEffect hitEffects)
 	{
 		this.lastHitTime = Time.time;
+		if (damage > this.HP)
+		{
+			damage = this.HP;
+		}
 		this.HP = Mathf.Clamp(this.HP - damage, 0f, this.MaxHP);
 		if (this.HpPercent < 0.15f && this.AutoMedPackEnabled)
 		{
@@ -354,10 +358,6 @@ public class Attackable : LivingCreature
 				damageEffectPrefab = this.CreateDamageEffect(damageEffect);
 			}
 			damageEffectPrefab.Make(this.hitTarget.transform, damage);
-		}
-		if (damage > this.HP)
-		{
-			damage = this.HP;
 		}
 		this.player.OnHit(damage);
 		if (this.UnitPrefabConfig != null)
@@ -548,8 +548,8 @@ public class Attackable : LivingCreature
 			component = transform.gameObject.AddComponent<FollowTarget>();
 		}
 		component.target = base.transform;
-		base.transform.parent = base.transform;
-		this.AddRenderer(base.transform);
+		transform.parent = base.transform;
+		this.AddRenderer(transform);
 		UnityEngine.Object.Destroy(transform.gameObject, duration);
 		return transform;
 	}

@@ -16,6 +16,7 @@ internal class BririrelAndroidServiceChinaMobile : StandalonePaymentService
     public override void Init(PurchaseCallback anPurchaseCallback, IntegrationCallback aCallback, string userid)
     {
         base.Init(anPurchaseCallback, aCallback, userid);
+        activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
         Debug.LogWarning("Login");
         OnLogin(QihoLoader.loginData);
     }

@@ -145,7 +145,7 @@ public class EquipButton : MonoBehaviour
 		// backpack.
 		if (artifactForCheck != null && 
 		    (Session.sessionPlayer.IsEquipped(artifactForCheck) || 
-		 (artifactForCheck.CurrentStandartItemSlot != null && artifactForCheck.CurrentStandartItemSlot.artifactSlot != ArtifactSlot.StandartArtifactSlot.BackPack))) 
+		 (artifactForCheck.CurrentStandartItemSlot != null && artifactForCheck.CurrentStandartItemSlot.artifactSlot != ArtifactSlot.None))) 
 		{
 			equipLabel.text = Localization.Get("UnequipArtifact");
 			iconSprite.spriteName = "unequip-blue";
@@ -209,7 +209,7 @@ public class EquipButton : MonoBehaviour
 		
 		if (sessionPlayer.IsEquipped(baseArtifact) || 
 			(baseArtifact.CurrentStandartItemSlot != null && 
-		 baseArtifact.CurrentStandartItemSlot.artifactSlot != ArtifactSlot.StandartArtifactSlot.BackPack))
+		 baseArtifact.CurrentStandartItemSlot.artifactSlot != ArtifactSlot.None))
 		{
 			UnityEngine.Debug.Log("!Unequipping: " + baseArtifact);
 

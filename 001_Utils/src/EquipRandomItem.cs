@@ -44,7 +44,7 @@ public class EquipRandomItem : MonoBehaviour
 				continue;
 			}
 			
-			Artifact artifact = Session.sessionPlayer.CreateArtifact(pair.Key);
+			Artifact artifact = Session.sessionPlayer.CreateArtifact(pair.Key, 1);
 			
 			Session.sessionPlayer.CollectArtifactRaw(artifact, true);
 		}

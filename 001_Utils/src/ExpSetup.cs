@@ -59,10 +59,6 @@ public static class ExpSetup {
                new Curve(DifficultyLevel.Insane, 1, int.MaxValue, 0, 875),
            }
         },
-
-        {
-            Campaign.DemoCampaign, 1000000
-        },
     };
 
     /// <summary>

@@ -834,7 +834,7 @@ public class GameGUI : Script
     /// </summary>
     public void AnimatePrice(GameResources cost, int directionY, Vector3 position = default(Vector3))
     {
-        if (!QualityDetection.IsAtleast(Quality.MediumQuality))
+        if (!QualityDetection.IsAtleast(Quality.Medium))
         {
             return;
         }

@@ -372,7 +372,7 @@ public class GameStat : Request
         }
 
         // gold stays 0 outside a campaign.
-        if (Session.Save != null && Session.Save.CurrentCampaign != CampaignKind.None)
+        if (Session.Save != null && Session.Save.CurrentCampaign != Campaign.None)
         {
             gold = Session.Save.CurrentGold;
         }
@@ -387,7 +387,7 @@ public class GameStat : Request
 
         date = DateTime.Now.ToString("dd/MM/yyyy h:mm tt");
 
-        if (Session.Save != null && Session.Save.CurrentCampaign != CampaignKind.None)
+        if (Session.Save != null && Session.Save.CurrentCampaign != Campaign.None)
         {
             gold = Session.Save.CurrentGold;
         }

@@ -482,7 +482,7 @@ public class GuiBase
         IngamePopup popupPrefab = PrefabLibrary.GetPopup(typeof(MultiplayerMenuPopup));
         MultiplayerMenuPopup MultiplayerMenuPopup = NGUITools.AddChild(PopupPanel, popupPrefab.gameObject).GetComponent<MultiplayerMenuPopup>();
         MultiplayerMenuPopup.StartAnimation();
-        if(Multiplayer.ConnectionTestResult == Multiplayer.FacilitatorConnectionTestResult.BlockedOrConnectionError || Multiplayer.ConnectionTestResult == Multiplayer.FacilitatorConnectionTestResult.ConnectionErrorOrBlocked) {
+        if(Multiplayer.ConnectionTestResult == ConnectionTesterStatus.Error || Multiplayer.ConnectionTestResult == ConnectionTesterStatus.PublicIPPortBlocked) {
             Debug.Log(Multiplayer.ConnectionTestResult);
             ConfirmPopup(Localization.Get("PossibleNetworkProblems"), string.Empty);
         }
@@ -788,9 +788,9 @@ public class GuiBase
             // blocked offline.
             if(!Session.IntegrationService.Ready || Session.IntegrationService.IsLivesOk()) {
                 // Dereferences currentLevelConfig, so a null config that passed the campaign check
-                // throws here. Difficulty.None means the player must choose, so the selector is
+                // throws here. DifficultyLevel.None means the player must choose, so the selector is
                 // shown; any other value loads the level directly at that difficulty.
-                if (currentLevelConfig.DefaultDifficulty == Difficulty.None) {
+                if (currentLevelConfig.DefaultDifficulty == DifficultyLevel.None) {
                     // The selector is created once and reused; later calls only reset its player
                     // and level.
                     if (difficultySelector == null)

@@ -37,7 +37,7 @@ public class HumanFinishComixScript : Comix
 		yield return StartCoroutine(ShowFrame(6));
 		yield return StartCoroutine(ShowBubble(9));
 		// Finish is called only after the reader leaves the last page.
-		yield return StartCoroutine(WaitForPage());
+		yield return StartCoroutine(WaitForPage(float.MaxValue));
 		Finish();
 	}
 }

@@ -462,7 +462,7 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
         try
         {
             localProgress = Session.LoadSave(true);
-            localDescription = SessionPlayer.LoadDescription();
+            localDescription = SessionPlayer.LoadDescription(string.Empty);
             if (localProgress == null)
             {
                 Session.Log("SAVE: Clearing local save");
@@ -1326,7 +1326,7 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
                     }
                     SaveCurrentState();
                 },
-                (wwwRequest) => Debug.LogError("Request:" + wwwRequest + " error: [" + wwwRequest.www.exception + "]")
+                (wwwRequest) => Debug.LogError("Request:" + wwwRequest + " error: [" + (wwwRequest != null ? wwwRequest.www.exception : null) + "]")
                 ));
         }
     }
@@ -2365,7 +2365,7 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
                                        break;
                                    }
                                    SessionPlayer player = SessionPlayer.CreateDefaultSave(campaign.Campaign);
-                                   player.SaveProgress(save: true, doCopy: true, doForceSaveRemote: true, prnt:false);
+                                   player.SaveProgress(postOnServer: true, overwrite: true);
                                },
                            delegate
                            {
@@ -2696,6 +2696,9 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
                     return true;
                 }
                 return false;
+            case RewardType.LIFE:
+                Session.IntegrationService.AddLocally(WealthType.LIVES, bonus.amount, TransactionType.ReturnLife, DateTime.UtcNow);
+                return true;
             case RewardType.ITEM:
                 try
                 {
@@ -2803,7 +2806,7 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
         foreach (KeyValuePair<string, FriendInfo> info in ourFriends)
         {
             bool stillExists = false;
-            foreach (FriendInfo friend in friends)
+            foreach (FriendInfo friend in friends ?? new List<FriendInfo>())
             {
                 if (friend.uid == info.Key)
                 {
@@ -3068,7 +3071,7 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
                 SessionPlayer localProgress = Session.LoadSave(false);
                 // The current progress and its hash are handed to the new partner service so that
                 // it can handle them once the partner has signed in.
-                string description = SessionPlayer.LoadDescription();
+                string description = SessionPlayer.LoadDescription(string.Empty);
                 string saveHash;
                 localProgress.GetSaveTextAndHash(out saveHash);
                 paymentService = gameObject.AddComponent<OkAndroidPaymentService>();
@@ -3081,7 +3084,7 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
             case PartnerKind.Facebook:
                 IPaymentService defaultPaymentService2 = paymentService;
                 SessionPlayer localProgress2 = Session.LoadSave(false);
-                string description2 = SessionPlayer.LoadDescription();
+                string description2 = SessionPlayer.LoadDescription(string.Empty);
                 string saveHash2;
                 localProgress2.GetSaveTextAndHash(out saveHash2);
                 paymentService = gameObject.AddComponent<FacebookPlugin>();

@@ -94,7 +94,7 @@ internal class Level01Scenario:Tutorial
         // Assigns the local player's Vision to the ally, so the local player also sees what the
         // allied hero sees.
         The.Players.HumanAlly.Vision = The.Players.Local.Vision;  // Share vision with player
-        The.ui.CameraFollowHero(The.Players.HumanAlly.Hero, duration: 1f, destroyAfter: 2f);
+        The.ui.CameraFollowHero(The.Players.HumanAlly.Hero, FlySpeed: 1f, velocityPower: 2f);
         allyhero.graphTraveler.SetSpeed(3f);
         The.ui.CameraFollow(allyhero.transform, 0.15f, 1.3f);
 
@@ -122,10 +122,8 @@ internal class Level01Scenario:Tutorial
 
         // The trailing 10 is passed to this Spawn overload as an optional integer argument.
         this.Spawn(MonsterKind.SteamTankSmall, Player.Human, null, false, (int?)10);
-        // Waits on ComputerAlly, but the lookup below searches Computer, so Masta is whichever
-        // Mastadont that search returns.
         yield return StartCoroutine(WaitForUnitAppears(The.Players.ComputerAlly, MonsterKind.Mastadont));
-        Monster Masta = The.gameLogic.FindAnyMonster(Player.Computer, MonsterKind.Mastadont);
+        Monster Masta = The.gameLogic.FindAnyMonster(Player.ComputerAlly, MonsterKind.Mastadont);
 
         yield return StartCoroutine(WaitForUnitAppearsAt(Masta, ShootTraningPoint, 8f));
 
@@ -262,7 +260,7 @@ internal class Level01Scenario:Tutorial
     /// </summary>
     public IEnumerator PreludePart2()
     {
-        ShowDialog(new DialogConfig(allyhero, "hum_mis_01_prelud_01_garoff", 2.5f, preset:"prelude"));
+        ShowDialog(new DialogConfig(allyhero, "hum_mis_01_prelud_01_garoff", 2.5f, session:"prelude"));
         yield return StartCoroutine(WaitForNoUnits(Player.ComputerAlly));
 
         // Invulnerability must come before the loop below: units with the Invul category are
@@ -297,7 +295,7 @@ internal class Level01Scenario:Tutorial
         jetpackspell.Cast(allyhero.attackable);
         jetpackspell.AllowAction();
 
-        ShowDialog(new DialogConfig(allyhero, "hum_mis_01_prelud_02_garoff", 2.5f, preset:"prelude"));
+        ShowDialog(new DialogConfig(allyhero, "hum_mis_01_prelud_02_garoff", 2.5f, session:"prelude"));
         yield return new WaitForSeconds(1f);
 
         reloadhambasysy.Cast(allyhero.attackable);
@@ -311,7 +309,7 @@ internal class Level01Scenario:Tutorial
             yield return null;
         }
 
-        ShowDialog(new DialogConfig(allyhero, "hum_mis_01_prelud_03_garoff", 3f, preset:"prelude"));
+        ShowDialog(new DialogConfig(allyhero, "hum_mis_01_prelud_03_garoff", 3f, session:"prelude"));
         jetpackspell.Cast(allyhero.attackable);
         jetpackspell.AllowAction();
 

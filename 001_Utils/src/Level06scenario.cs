@@ -55,8 +55,8 @@ class Level06scenario : Tutorial
         yield return new WaitForSeconds(1.5f);
         
         yield return StartCoroutine(ShowDialogsList(0.5f, new DialogConfig[] {
-            new DialogConfig(hero, id: "hum_mis_06_in_01_vince", duration: 4.5f, startAction: "start"),
-            new DialogConfig(hero, id: "hum_mis_06_in_02_vince", duration: 3.0f, startAction: "start") })
+            new DialogConfig(hero, text: "hum_mis_06_in_01_vince", timeout: 4.5f, session: "start"),
+            new DialogConfig(hero, text: "hum_mis_06_in_02_vince", timeout: 3.0f, session: "start") })
         );
 
         The.ui.SetCinematicMode(false);
@@ -160,7 +160,7 @@ class Level06scenario : Tutorial
 
         yield return new WaitForSeconds(2.0f);
 
-        yield return ShowDialog(new DialogConfig(hero, id: "hum_mis_06_ou_01_vince", duration: 4.5f));
+        yield return ShowDialog(new DialogConfig(hero, text: "hum_mis_06_ou_01_vince", timeout: 4.5f));
         yield return new WaitForSeconds(0.5f);
 
         Win();

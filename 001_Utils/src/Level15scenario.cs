@@ -78,11 +78,11 @@ class Level15scenario : NativeScenario
 
 	private IEnumerator MainScenario()
 	{
-		The.ui.SetCinematicMode(enabled: true);
+		The.ui.SetCinematicMode(start: true);
 		yield return new WaitForSeconds(1.5f);
 		yield return StartCoroutine(ShowDialogsList(0.5f, new DialogConfig(hero, "hum_mis_15_in_01_vince", 3f, null, "start")));
 		yield return new WaitForSeconds(0.5f);
-		The.ui.SetCinematicMode(enabled: false);
+		The.ui.SetCinematicMode(start: false);
 		The.ui.SetGoal("tut_step_07R_goa_02");
 		// The wait at RobotSpot gates the robot and the ally Ent; they do not exist before this.
 		yield return StartCoroutine(WaitForHeroAppearsAt(RobotSpot, 15f));
@@ -113,7 +113,7 @@ class Level15scenario : NativeScenario
 		// finished.
 		yield return DefaultWinCondition();
 		PreWin();
-		The.ui.SetCinematicMode(enabled: true);
+		The.ui.SetCinematicMode(start: true);
 		MoveAllMonstersToRight();
 		// The girl is neutral, invulnerable and has her AI off, so she only walks to MeetingPoint
 		// for the outro dialogue and cannot be hit or fight.

@@ -59,11 +59,11 @@ class Level16scenario : NativeScenario
 
 	private IEnumerator MainScenario()
 	{
-		The.ui.SetCinematicMode(enabled: true);
+		The.ui.SetCinematicMode(start: true);
 		yield return new WaitForSeconds(1.5f);
 		yield return StartCoroutine(ShowDialogsList(0.5f, new DialogConfig(hero, "hum_mis_16_in_01_vince", 3.5f, null, "start")));
 		yield return new WaitForSeconds(0.5f);
-		The.ui.SetCinematicMode(enabled: false);
+		The.ui.SetCinematicMode(start: false);
 		The.ui.SetGoal("tut_step_07R_goa_02");
 		yield return StartCoroutine(WaitForHeroAppearsAt(MeetingPoint, 3f));
 		// The four waves and the Ent group only start once the hero reaches MeetingPoint.
@@ -187,7 +187,7 @@ class Level16scenario : NativeScenario
 	{
 		yield return DefaultWinCondition();
 		PreWin();
-		The.ui.SetCinematicMode(enabled: true);
+		The.ui.SetCinematicMode(start: true);
 		MoveAllMonstersToRight();
 		yield return new WaitForSeconds(1.5f);
 		yield return StartCoroutine(ShowDialogsList(0.5f, new DialogConfig(hero, "hum_mis_16_ou_01_vince", 2f, null, "end"), new DialogConfig(hero, "hum_mis_16_ou_02_vince", 2.5f, null, "end")));

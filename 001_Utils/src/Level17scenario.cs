@@ -31,11 +31,11 @@ class Level17scenario : NativeScenario
 
 	private IEnumerator MainScenario()
 	{
-		The.ui.SetCinematicMode(enabled: true);
+		The.ui.SetCinematicMode(start: true);
 		yield return new WaitForSeconds(1.5f);
 		yield return StartCoroutine(ShowDialogsList(0.5f, new DialogConfig(hero, "hum_mis_17_in_01_vince", 2f, null, "start"), new DialogConfig(hero, "hum_mis_17_in_02_vince", 1.5f, null, "start")));
 		yield return new WaitForSeconds(1.5f);
-		The.ui.SetCinematicMode(enabled: false);
+		The.ui.SetCinematicMode(start: false);
 		The.ui.SetGoal("tut_step_07R_goa_02");
 	}
 
@@ -56,7 +56,7 @@ class Level17scenario : NativeScenario
 		// Monsters are moved off before cinematic mode so the outro plays with nothing fighting on
 		// screen.
 		MoveAllMonstersToRight();
-		The.ui.SetCinematicMode(enabled: true);
+		The.ui.SetCinematicMode(start: true);
 		GameLogic.CollectAllResources();
 		yield return new WaitForSeconds(1.5f);
 		yield return StartCoroutine(ShowDialogsList(0.5f, new DialogConfig(hero, "hum_mis_17_ou_01_vince", 2.5f, null, "end")));

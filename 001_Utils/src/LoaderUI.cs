@@ -9,14 +9,9 @@ public class LoaderUI : LoadingCommon {
     private Comix comix;
     private List<string> startScenes = new List<string>();
 
-    /// <summary>
-    /// LoadMainMenu runs from Awake, and Start runs it again in the Loader scenes, so two loads can
-    /// run at once.
-    /// </summary>
     private void Awake()
     {
         this.StartLoading();
-        StartCoroutine(this.LoadMainMenu());
     }
 
     private void Start()
@@ -32,7 +27,14 @@ public class LoaderUI : LoadingCommon {
         this.startScenes.Add("Loading");
         base.LoadingCommonManualStart();
         StatisticCollector.GameStart();
-        if ((Application.loadedLevelName == "Loader") || (Application.loadedLevelName == "LoaderNoComix"))
+        // The intro comic, when the scene has one, plays first; the main menu loads after it.
+        this.comix = FindObjectOfType(typeof(Comix)) as Comix;
+        if (this.comix != null)
+        {
+            StartCoroutine(this.ShowSkipButtonCoroutine());
+            this.comix.StartComix(() => { this.comix = null; StartCoroutine(this.LoadMainMenu()); });
+        }
+        else if ((Application.loadedLevelName == "Loader") || (Application.loadedLevelName == "LoaderNoComix"))
         {
             NGUITools.SetActive(base.Loading.gameObject, true);
             StartCoroutine(this.LoadMainMenu());
@@ -47,8 +49,7 @@ public class LoaderUI : LoadingCommon {
     }
 
     /// <summary>
-    /// Waits until all start scenes are downloaded. If MainMenu still cannot be streamed it stops
-    /// without loading anything.
+    /// Waits until all start scenes are downloaded and MainMenu can be streamed, then loads it.
     /// </summary>
     private IEnumerator LoadMainMenu()
     {
@@ -56,7 +57,7 @@ public class LoaderUI : LoadingCommon {
         yield return StartCoroutine(this.WaitForLevel(this.startScenes));
         while (!Application.CanStreamedLevelBeLoaded("MainMenu"))
         {
-            yield break;
+            yield return null;
         }
         yield return StartCoroutine(this.LoadSceneWithProgress("MainMenu"));
     }

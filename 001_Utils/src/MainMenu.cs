@@ -667,7 +667,7 @@ public class MainMenu : Script, IntegrationCallback
                 }
                 else
                 {
-                    GUILayout.Label(string.Format(Localization.Get("GameVersionShort"), GlobalSetup.GameVersion, GlobalSetup.ProjectConfig.BuildDate), GlobalSetup.ProjectConfig.BuildConfig);
+                    GUILayout.Label(string.Format(Localization.Get("GameVersionShort"), GlobalSetup.GameVersion, GlobalSetup.ProjectConfig.BuildDate, GlobalSetup.ProjectConfig.BuildConfig));
                 }
 
                 break;

@@ -344,7 +344,7 @@ public static class ObjectPool
 
     public static void Clear()
     {
-        foreach (var item in Pool)
+        foreach (var item in new List<KeyValuePair<Transform, List<Transform>>>(Pool))
         {
             var tmp = new List<Transform>(item.Value);
             foreach (var tr in tmp)

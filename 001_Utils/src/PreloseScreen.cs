@@ -125,11 +125,10 @@ public class PreloseScreen : MonoBehaviour
 	
 	internal void StartAnimation()
 	{
-		// Close does not return early here, so the pause and tweens below still run on a destroyed
-		// object if resurrect is disallowed.
 		if (!The.gameLogic.AllowRessurect)
 		{
 			Close();
+			return;
 		}
 
 		The.gameLogic.PushPause(spam: false, forceSpam: true);

@@ -1716,6 +1716,7 @@ public class SessionPlayer
 			}
 		}
 		CampaignConfig campaignConfig = CampaignSetup.Campaigns[CurrentCampaign];
+		CurrentCampaignGroup = campaignConfig.CampaignGroup;
 		CheckGold();
 		if (campaignConfig.InitialHumanPlayer != null)
 		{
@@ -1979,7 +1980,7 @@ public class SessionPlayer
 		}
 	}
 
-	public void SaveProgress(bool postOnServer, bool overwrite = false, bool saveLocal = true, bool saveOnlyBackup = false, bool allowBackups = true)
+	public void SaveProgress(bool postOnServer = false, bool overwrite = false, bool saveLocal = true, bool saveOnlyBackup = false, bool allowBackups = true)
 	{
 		if (postOnServer)
 		{
@@ -2132,8 +2133,8 @@ public class SessionPlayer
 		// makes the first backup index 0.
 		int num = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1) + 1;
 		bool dangerToOverLoadPlayerPrefs = false;
-		// Old backups are trimmed before the new one is written, so the new one is not counted
-		// against the limit.
+		// Old backups are trimmed before the new one is written, leaving room for it within the
+		// limit.
 		PurgeBackups();
 		do
 		{
@@ -2176,9 +2177,9 @@ public class SessionPlayer
 	{
 		int num = PlayerPrefs.GetInt(BackupFirstIndex(RWMode.Read), 0);
 		int num2 = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1);
-		// Keeps the range first..last to at most 11 entries; for example, first 0 and last 15
-		// delete 0 to 4 and leave 5..15. The literal 10 is used here rather than BackupCountLimit.
-		while (num2 - num > 10)
+		// Keeps the range first..last to at most BackupCountLimit - 1 entries, so with the new one
+		// there are at most BackupCountLimit; for example, first 0 and last 15 delete 0 to 6.
+		while (num2 - num + 1 >= BackupCountLimit)
 		{
 			string suffix = GetSaveSuffix(num);
 			DeletePrefsRaw(suffix);
@@ -2399,7 +2400,7 @@ public class SessionPlayer
 			UpdateLevelStars(level.GetLevelName(), DifficultyLevel);
 			if (Session.IntegrationServiceExists())
 			{
-				Session.IntegrationService.UpdateLastLevel(level.Index, CurrentCampaign);
+				Session.IntegrationService.UpdateLastLevel(level.Index, CurrentCampaign, true);
 			}
 			if (AllLevelsCompleted())
 			{
@@ -2617,7 +2618,7 @@ public class SessionPlayer
 			}
 			flag = IsLevelCompleted(level.GetLevelName());
 		}
-		gameInfo.RewardStars = GetEarnedStarsForLevel(Session.CurrentLevel) - The.Players.Local.gameInfo.RewardStarsOld;
+		gameInfo.RewardStars = GetEarnedStarsForLevel(Session.CurrentLevel) - gameInfo.RewardStarsOld;
 	}
 
 	private int GetEarnedStarsForLevel(LevelConfig level)
@@ -2915,7 +2916,7 @@ public class SessionPlayer
 			for (;;)
 			{
 				int expForNextLevel = GetExpForNextLevel();
-				if (Experience[HeroMonster] < expForNextLevel || Experience[HeroMonster] < expForNextLevel)
+				if (Experience[HeroMonster] < expForNextLevel || IsHeroAtMaxLevel())
 				{
 					break;
 				}

@@ -39,6 +39,7 @@ public class SingletonScript : Script
         singletons[GetType()] = this;
         DontDestroyOnLoad(gameObject);
         transform.parent = null;
+        ManualInit();
         return true;
     }
 

@@ -1054,7 +1054,7 @@ class SkirmishHeroAI : AbstractAI
                 // turn.
                 foreach (var a in allowedCast)
 				{
-                    if (a.Value && a.Key != spell && spell.CanCast(false))
+                    if (a.Value && a.Key != spell && a.Key.CanCast(false))
 					{
                         allowed = false;
 						break;
@@ -1098,7 +1098,7 @@ class SkirmishHeroAI : AbstractAI
 				bool allowed = true;
 				foreach (var a in allowedCast)
 				{
-					if (a.Value && a.Key != spell && spell.CanCast(false))
+					if (a.Value && a.Key != spell && a.Key.CanCast(false))
 					{
 						allowed = false; // only one spell at a time
 						break;

@@ -104,9 +104,9 @@ public class SmallBuildingPopup : DefaultSmallPopup
                 // The level is read when clicked, not when bound, so a share after an in-popup
                 // upgrade reports the new level.
                 if (currentLevel > 1) {
-                    Session.IntegrationService.ShareUpgrade(buildingKind, currentLevel);
+                    Session.IntegrationService.ShareUpgrade(buildingKind, currentLevel, false);
                 } else {
-                    Session.IntegrationService.ShareUnlock(buildingKind);
+                    Session.IntegrationService.ShareUnlock(buildingKind, false);
                 }
                 return;
             };

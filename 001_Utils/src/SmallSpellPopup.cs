@@ -112,11 +112,11 @@ public class SmallSpellPopup : DefaultSmallPopup
                 // Level 1 or below is shared as an unlock, higher levels as an upgrade.
                 if (currentLevel > 1)
                 {
-                    Session.IntegrationService.ShareUpgrade(spellKind, currentLevel);
+                    Session.IntegrationService.ShareUpgrade(spellKind, currentLevel, false);
                 }
                 else
                 {
-                    Session.IntegrationService.ShareUnlock(spellKind);
+                    Session.IntegrationService.ShareUnlock(spellKind, false);
                 }
             };
         }

@@ -53,9 +53,8 @@ public class StatisticCollector
         catch (Exception e)
         {
             Debug.Log("Failed to init stat client:" + e.ToString());
-            // If the reporter constructor itself threw, client is still null here and this call
-            // throws from inside the catch.
-            client.Shutdown();
+            if (client != null)
+                client.Shutdown();
             client = null;
         }
     }

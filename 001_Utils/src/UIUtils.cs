@@ -63,7 +63,7 @@ public static class UIUtils
     /// Each button component found is updated independently. The Transform must have a collider,
     /// which is toggled last.
     /// </summary>
-    public static void SetEnabled(Transform button, bool enabled)
+    public static void SetEnabled(this Transform button, bool enabled)
     {
         var sliderThumb = button.GetComponent<UISlider>();
         if (sliderThumb != null)

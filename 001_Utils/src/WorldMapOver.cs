@@ -95,7 +95,7 @@ public class WorldMapOver : MonoBehaviour {
             Utils.Localize(missionName, levelName + "Name");
             Utils.Localize(missionDescr, levelName + "Descr");
         } else {
-            if (Session.CurrentCampaignConfig.IsEndlessEnabled()) {
+            if (Session.CurrentCampaignConfig != null && Session.CurrentCampaignConfig.IsEndlessEnabled()) {
                 // The localized text is a format string that takes the next endless level number.
                 missionName.text = string.Format(Localization.Get("EndlessLevelIndex")
                 , Session.sessionPlayer.GetNextEndlessLevel());

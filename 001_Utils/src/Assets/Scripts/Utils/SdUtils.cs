@@ -3,9 +3,7 @@ using UnityEngine;
 using Assets.Scripts.Be.Data;
 using Assets.Scripts.Be.Data.Common;
 using Assets.Scripts.Be.Data.GameObject;
-namespace Assets.Scripts.Utils
-{
-    internal class SdUtils
+    public static class SdUtils
     {
 
         private static RealTimer lastMemoryCleanTimer = new RealTimer();
@@ -17,7 +15,7 @@ namespace Assets.Scripts.Utils
         /// <param name="position">Screen position</param>
         /// <param name="z">world Z</param>
         /// <returns>world point of screen point</returns>
-        public static Vector3 ScreenToGame(Vector3 position, float z)
+        public static Vector3 ScreenToGame(Vector3 position, float z = 0)
         {
             // The screen position is divided by the UI camera scale before the ray is cast, and
             // the ray is then hit against a plane at depth z facing Vector3.back.
@@ -93,7 +91,7 @@ namespace Assets.Scripts.Utils
         /// Race.None maps to UnknownMonster. A race missing from HeroMonster maps to
         /// MonsterKind.None and logs a warning.
         /// </summary>
-        public static MonsterKind RaceMonster(Race currentRace)
+        public static MonsterKind RaceMonster(this Race currentRace)
         {
             if (currentRace == Race.None)
             {
@@ -290,7 +288,7 @@ namespace Assets.Scripts.Utils
             SetPosition(spriteTransform,new Vector2(x, y));
         }
 
-        public static void SetSpriteName(GameObject findChild, string spriteName)
+        public static void SetSpriteName(this GameObject findChild, string spriteName)
         {
             SetSpriteName(findChild.transform, spriteName);
         }
@@ -330,4 +328,3 @@ namespace Assets.Scripts.Utils
     }
 
     }
-}

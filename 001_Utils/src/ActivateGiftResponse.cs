@@ -1,0 +1,6 @@
+// What a redeemed gift card gives.
+public class ActivateGiftResponse
+{
+    public RewardType rewardType;
+    public int amount;
+}

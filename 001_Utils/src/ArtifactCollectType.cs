@@ -1,0 +1,8 @@
+// How an item came to the player.
+public enum ArtifactCollectType
+{
+    Found,
+    Bought,
+    GotAsGift,
+    CollectedFromEquipScreen,
+}

@@ -1,0 +1,6 @@
+// Kinds of timed effects on a unit.
+public enum BuffType
+{
+    Burning,
+    Smoke
+}

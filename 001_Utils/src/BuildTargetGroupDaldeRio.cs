@@ -1,0 +1,6 @@
+// The platform a build is made for.
+public enum BuildTargetGroupDaldeRio
+{
+    Unknown,
+    Android,
+}

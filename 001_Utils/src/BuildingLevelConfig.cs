@@ -1,0 +1,24 @@
+// A building kind at one level (made by BuildingConfig.MakeLevel).
+using System.Collections.Generic;
+
+public class BuildingLevelConfig
+{
+    public BuildingKind BuildingKind;
+    public int Level;
+    public UnitLevelConfig UnitLevelConfig;
+    public List<SpellConfig> SpellConfig;
+    public int ResearchUnlockCost;
+    public GameResources Income;
+    public float IncomePeriod;
+
+    public List<KeyValuePair<string, string>> ToPopup()
+    {
+        var list = new List<KeyValuePair<string, string>>();
+        list.Add(new KeyValuePair<string, string>(Localization.Get("Level"), Level.ToString()));
+        foreach (KeyValuePair<ResourceType, int> r in Income)
+        {
+            list.Add(new KeyValuePair<string, string>(Localization.Get(r.Key.ToString()), "+" + r.Value));
+        }
+        return list;
+    }
+}

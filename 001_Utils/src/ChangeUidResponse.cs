@@ -1,0 +1,6 @@
+// Whether the account now goes by the new id.
+public class ChangeUidResponse
+{
+    public bool success;
+    public string uid;
+}

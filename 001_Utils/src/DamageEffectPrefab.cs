@@ -1,0 +1,18 @@
+// The effect shown where a unit is hit (blood, sparks, fire): plays its particles at the hit point.
+using UnityEngine;
+
+public class DamageEffectPrefab : MonoBehaviour
+{
+    internal float lastDamage;
+
+    public void Make(Transform hitPoint, float damage)
+    {
+        transform.position = hitPoint.position;
+        lastDamage = damage;
+        ParticleSystem particles = GetComponent<ParticleSystem>();
+        if (particles != null)
+        {
+            particles.Play();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+// What the player chose after the hero fell.
+public enum DefeatMode
+{
+    None,
+    HeroDeath,
+    Resurrect,
+    Restart,
+}

@@ -1,0 +1,4 @@
+// Takes back the duel invitation the player sent.
+public class DuelCancel : Request
+{
+}

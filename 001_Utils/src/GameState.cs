@@ -1,0 +1,7 @@
+// Where an online game played through the lobby stands.
+public enum GameState
+{
+    Waiting,
+    Playing,
+    Stopping,
+}

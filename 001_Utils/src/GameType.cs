@@ -1,0 +1,10 @@
+// What kind of match is played.
+public enum GameType
+{
+    None,
+    Campaign,
+    Skirmish,
+    Network,
+    AfterNetwork,
+    Dev,
+}

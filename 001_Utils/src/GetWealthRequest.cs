@@ -1,0 +1,4 @@
+// Asks the lobby for the account's wealth (WealthInfo).
+public class GetWealthRequest : Request
+{
+}

@@ -1,0 +1,6 @@
+// What a gift to a friend holds.
+public enum GiftType
+{
+    LIFE,
+    GOLD,
+}

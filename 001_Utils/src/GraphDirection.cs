@@ -1,0 +1,6 @@
+// Direction along the lane: towards smaller or larger x.
+public enum GraphDirection
+{
+    Left,
+    Right,
+}

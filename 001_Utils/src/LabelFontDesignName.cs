@@ -1,0 +1,12 @@
+// Label looks.
+public enum LabelFontDesignName
+{
+    Normal,
+    Header,
+    SmallHeader,
+    Golden,
+    Gray,
+    TableCell,
+    TopBlue,
+    TopMenu,
+}

@@ -1,0 +1,8 @@
+// Fonts a label can use.
+public enum LabelFontName
+{
+    None,
+    StandartFont,
+    StandartBoldFont,
+    HeaderFont,
+}

@@ -1,0 +1,6 @@
+// Campaign mission or endless mission.
+public enum LevelKind
+{
+    Campaign,
+    Endless,
+}

@@ -1,0 +1,11 @@
+// A unit kind at one level (made by MonsterConfig.MakeLevel).
+using System.Collections.Generic;
+
+public class MonsterLevelConfig
+{
+    public MonsterKind MonsterKind;
+    public int Level;
+    public UnitLevelConfig UnitLevelConfig;
+    public List<SpellConfig> SpellConfig;
+    public GameResources BuyCost;
+}

@@ -1,0 +1,8 @@
+// What a unit is doing.
+public enum MonsterState
+{
+    Idle,
+    Walk,
+    Cast,
+    Dead,
+}

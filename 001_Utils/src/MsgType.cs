@@ -1,0 +1,7 @@
+// Kinds of chat message.
+public enum MsgType
+{
+    Msg,
+    Join,
+    MGame,
+}

@@ -1,0 +1,7 @@
+// Kinds of online game played through the lobby.
+public enum MultiplayerGameType
+{
+    None,
+    Ranked,
+    Duel,
+}

@@ -1,0 +1,9 @@
+// Kinds of multiplayer games.
+public enum MultiplayerKind
+{
+    Deathmatch,
+    Skirmish,
+    QuickPlay,
+    DuelHuman,
+    DuelNature,
+}

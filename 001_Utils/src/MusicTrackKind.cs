@@ -1,0 +1,11 @@
+// Music tracks the game plays.
+public enum MusicTrackKind
+{
+    None,
+    HumanSmallest,
+    Starring,
+    LevelUp,
+    Battle,
+    Victory,
+    Defeat,
+}

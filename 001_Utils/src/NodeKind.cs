@@ -1,0 +1,6 @@
+// What a graph node is for.
+public enum NodeKind
+{
+    Path,
+    Camera,
+}

@@ -1,0 +1,5 @@
+// Moments an offer may be shown; save keys.
+public enum OfferEvent
+{
+    None,
+}

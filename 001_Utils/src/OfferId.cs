@@ -1,0 +1,5 @@
+// Offers; each is a bit in SessionPlayer.ShowedOffers.
+public enum OfferId
+{
+    None,
+}

@@ -1,0 +1,4 @@
+// Asks the lobby for the player's own nick, photo and rating (PlayerInfoResponse).
+public class PlayerInfoRequest : Request
+{
+}

@@ -1,0 +1,8 @@
+// Match resources: costs, drops, production.
+public enum ResourceType
+{
+    Wood,
+    Crystal,
+    Gold,
+    Energy,
+}

@@ -1,0 +1,2 @@
+// Called with a request whose answer has come.
+public delegate void ResponseCallback(WWWRequest response);

@@ -1,0 +1,4 @@
+// Asks the lobby for the account's save: its hash, description and format (SaveLogInfo).
+public class SaveInfoRequest : Request
+{
+}

@@ -1,0 +1,463 @@
+// The game's state between scenes: the active profile and how it is loaded and saved, the level
+// being played and the scene flow around it, the language, and the message and error log.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Game.Tests")]
+
+public static class Session
+{
+    private const int LogLimit = 20;
+    private const float ResultSeconds = 3f;
+
+    private static SessionPlayer player;
+    private static IntegrationService integrationService;
+    private static SceneRunner runner;
+    private static bool sceneLoading;
+    private static readonly List<string> log = new List<string>();
+    private static readonly List<string> errors = new List<string>();
+
+    public static LevelConfig CurrentLevel;
+    public static GameType GameType;
+    public static MultiplayerKind MultiplayerKind;
+    public static LobbyStatus QuickPlayLobbyStatus;
+    public static DefeatMode RessurectMode;
+    public static DifficultyLevel SelectedDifficultyLevel;
+    public static bool UseLobby;
+    public static Campaign lastPlayedCampaign;
+    public static Language CurrentLanguage = Language.English;
+    public static readonly List<string> MessageBoxes = new List<string>();
+
+    // The one active profile: Save, sessionPlayer and GetPlayer() are the same.
+    public static SessionPlayer Save
+    {
+        get { return player; }
+        set { player = value; }
+    }
+
+    public static SessionPlayer sessionPlayer
+    {
+        get { return player; }
+        set { player = value; }
+    }
+
+    public static SessionPlayer GetPlayer()
+    {
+        return player;
+    }
+
+    // The service registers itself on Awake; before that (or once it is gone) it is looked up.
+    public static IntegrationService IntegrationService
+    {
+        get
+        {
+            if (integrationService == null)
+            {
+                integrationService = UnityEngine.Object.FindObjectOfType(typeof(IntegrationService)) as IntegrationService;
+            }
+            return integrationService;
+        }
+        set
+        {
+            integrationService = value;
+        }
+    }
+
+    public static bool IntegrationServiceExists()
+    {
+        return IntegrationService != null;
+    }
+
+    public static bool PaymentServiceExists()
+    {
+        return IntegrationServiceExists() && IntegrationService.PaymentService != null;
+    }
+
+    public static CampaignConfig CurrentCampaignConfig
+    {
+        get { return player != null ? player.CurrentCampaignConfig : null; }
+    }
+
+    // The profile in PlayerPrefs, loaded once and kept. A broken save throws when asked to, else it
+    // is logged and no profile is returned.
+    public static SessionPlayer LoadSave(bool throwIfBroken = false)
+    {
+        if (player != null)
+        {
+            return player;
+        }
+        try
+        {
+            player = SessionPlayer.LoadProgress();
+        }
+        catch (InvalidSaveException e)
+        {
+            LogError("SAVE: " + e.Message);
+            if (throwIfBroken)
+            {
+                throw;
+            }
+        }
+        return player;
+    }
+
+    // Saves the profile locally; the server copy follows at the next SaveProgressToServerIfNeeded.
+    public static void SoftSave()
+    {
+        if (player == null)
+        {
+            return;
+        }
+        player.SaveProgress(false);
+        if (IntegrationServiceExists())
+        {
+            IntegrationService.EnqueOnlineSave = true;
+        }
+    }
+
+    public static void SaveToServer(bool overwrite, bool saveLocal = true, bool allowBackups = true)
+    {
+        if (player != null)
+        {
+            player.SaveProgress(true, overwrite, saveLocal, false, allowBackups);
+        }
+    }
+
+    public static void SaveProgressToServerIfNeeded()
+    {
+        if (IntegrationServiceExists() && IntegrationService.EnqueOnlineSave)
+        {
+            SaveToServer(false);
+        }
+    }
+
+    public static void SetLanguage(Language language)
+    {
+        CurrentLanguage = language;
+        if (Localization.instance != null && Localization.language != language.ToString())
+        {
+            Localization.language = language.ToString();
+        }
+        PlayerPrefs.SetString("Language", language.ToString());
+    }
+
+    // Statistics start with the session (the loader reports the game's start). The intro comic
+    // plays in "Loader" on a first run (no profile yet) unless the build hides it.
+    public static void LoadNextSceneAfterPlatformLoader()
+    {
+        StatisticCollector.Init();
+        bool comix = GlobalSetup.ForceComix ||
+                     (!SessionPlayer.HasSave() && !(GlobalSetup.ProjectConfig != null && GlobalSetup.ProjectConfig.HasFlag(BuildFlags.HideComix)));
+        LoadScene(comix ? "Loader" : "LoaderNoComix", false);
+    }
+
+    // Loads a scene (through the "Loading" scene when asked and there is one) and calls onLoaded
+    // once it is in.
+    public static void LoadScene(string scene, bool showLoading = true, Action onLoaded = null)
+    {
+        Log("Loading scene " + scene);
+        SdUtils.ResetTimeScale();
+        sceneLoading = true;
+        Runner.StartCoroutine(LoadSceneCoroutine(scene, showLoading && Application.CanStreamedLevelBeLoaded("Loading"), onLoaded));
+    }
+
+    private static IEnumerator LoadSceneCoroutine(string scene, bool throughLoading, Action onLoaded)
+    {
+        if (throughLoading)
+        {
+            Application.LoadLevel("Loading");
+            yield return null;
+        }
+        AsyncOperation loading = Application.LoadLevelAsync(scene);
+        while (loading != null && !loading.isDone)
+        {
+            yield return null;
+        }
+        sceneLoading = false;
+        if (GlobalSetup.ProjectConfig != null)
+        {
+            QualityDetection.OnChangeScene();
+        }
+        if (onLoaded != null)
+        {
+            onLoaded();
+        }
+    }
+
+    public static bool IsSceneLoaded()
+    {
+        return !sceneLoading;
+    }
+
+    public static string GetCurrentScene()
+    {
+        return Application.loadedLevelName;
+    }
+
+    public static void LoadLevel(LevelConfig level)
+    {
+        CurrentLevel = level;
+        GameType = GameType.Campaign;
+        lastPlayedCampaign = level.Campaign;
+        LoadScene(level.Scene);
+    }
+
+    // A level's comic plays before it the first time it is played.
+    public static void LoadCurrentGameLevelOrComix()
+    {
+        LevelConfig level = CurrentLevel;
+        if (!string.IsNullOrEmpty(level.Comix) && player != null && !player.IsLevelCompleted(level.GetLevelName()) &&
+            Application.CanStreamedLevelBeLoaded(level.Comix))
+        {
+            LoadScene(level.Comix, false, () => PlayComix(() => LoadLevel(level)));
+            return;
+        }
+        LoadLevel(level);
+    }
+
+    // Plays the comic of the loaded scene, then goes on.
+    private static void PlayComix(Action then)
+    {
+        Comix comix = UnityEngine.Object.FindObjectOfType(typeof(Comix)) as Comix;
+        if (comix != null)
+        {
+            comix.StartComix(then);
+        }
+        else
+        {
+            then();
+        }
+    }
+
+    public static LevelConfig DetectNextUnlockedOrEndlessLevel()
+    {
+        LevelConfig level = player.DetectNextUnlockedLevel();
+        if (level == null && player.IsEndlessUnlocked() && CurrentCampaignConfig.IsEndlessEnabled())
+        {
+            level = CurrentCampaignConfig.GetEndlessLevel(player.GetNextEndlessLevel());
+        }
+        return level;
+    }
+
+    public static void LoadNextUnlockedLevel()
+    {
+        LevelConfig level = DetectNextUnlockedOrEndlessLevel();
+        if (level == null)
+        {
+            LoadScene("MainMenu", false);
+            return;
+        }
+        CurrentLevel = level;
+        LoadCurrentGameLevelOrComix();
+    }
+
+    // Ends the match once: statistics, the result kept in the profile, then the next scene (a
+    // campaign win first shows the victory screen).
+    public static void FinishLevel(FinishState state)
+    {
+        GameLogic logic = The.gameLogic;
+        if (logic != null)
+        {
+            if (logic.GameEnded)
+            {
+                return;
+            }
+            logic.GameEnded = true;
+        }
+        StatisticCollector.FinishLevel(state, Time.timeSinceLevelLoad);
+        bool win = state == FinishState.Win || state == FinishState.Victory;
+        if (GameType == GameType.Campaign && player != null)
+        {
+            if (win && logic != null)
+            {
+                player.WinLevel();
+            }
+            SaveToServer(false);
+            if (win && logic != null && logic.gui != null && logic.gui.WinScreenNewPrefab != null)
+            {
+                GameGUI.ShowCampaignVictory(AfterCampaignWin, logic.gui.WinScreenNewPrefab);
+                return;
+            }
+            if (win)
+            {
+                AfterCampaignWin();
+                return;
+            }
+            Runner.StartCoroutine(LoadAfterResult(player.CanShowUpgradeScreen() ? "UpgradeScreen" : "MainMenu"));
+            return;
+        }
+        string next = GameType == GameType.Network || GameType == GameType.AfterNetwork ? "Multiplayer" : "MainMenu";
+        if (GameType == GameType.Network)
+        {
+            GameType = GameType.AfterNetwork;
+        }
+        Runner.StartCoroutine(LoadAfterResult(next));
+    }
+
+    // After a won mission: the campaign's end (comic, final screen) once, else on to the upgrade
+    // screen or the next mission.
+    private static void AfterCampaignWin()
+    {
+        if (player.AllLevelsCompleted() && !player.WasFinalScreenShowed() && Application.CanStreamedLevelBeLoaded("FinalScreen"))
+        {
+            player.FinalScreenShowed[player.CurrentCampaign] = 1;
+            SoftSave();
+            string comix = CurrentCampaignConfig.FinishComix;
+            if (!string.IsNullOrEmpty(comix) && Application.CanStreamedLevelBeLoaded(comix))
+            {
+                LoadScene(comix, false, () => PlayComix(() => LoadScene("FinalScreen", false)));
+                return;
+            }
+            LoadScene("FinalScreen", false);
+            return;
+        }
+        if (!player.LoadUpgradeScreenOrNextLevel())
+        {
+            LoadScene("MainMenu", false);
+        }
+    }
+
+    private static IEnumerator LoadAfterResult(string scene)
+    {
+        float end = Time.realtimeSinceStartup + ResultSeconds;
+        while (Time.realtimeSinceStartup < end)
+        {
+            yield return null;
+        }
+        LoadScene(scene, false);
+    }
+
+    // What the player chose after the hero fell; Restart plays the level again.
+    public static void SetResurrectMode(DefeatMode mode)
+    {
+        RessurectMode = mode;
+        if (mode == DefeatMode.Restart && CurrentLevel != null && !string.IsNullOrEmpty(CurrentLevel.Scene))
+        {
+            if (The.gameLogic != null)
+            {
+                The.gameLogic.GameEnded = true;
+            }
+            LoadScene(CurrentLevel.Scene);
+        }
+    }
+
+    public static int ToStars(DifficultyLevel difficulty)
+    {
+        return (int)difficulty;
+    }
+
+    public static string GetCurrentLevelName()
+    {
+        return CurrentLevel.GetLevelName();
+    }
+
+    public static int GetCurrentLevelIndex()
+    {
+        return CurrentLevel.Index;
+    }
+
+    public static MonsterKind GetMyMonsterKind()
+    {
+        return player != null ? player.HeroMonster : MonsterKind.None;
+    }
+
+    public static MonsterKind GetEnemyMonster(LevelConfig level)
+    {
+        return level != null ? level.EnemyHero : MonsterKind.None;
+    }
+
+    // The enemy hero as the player knows it (an enemy copy of a hero is named as that hero).
+    public static MonsterKind GetEnemyMonsterConverted()
+    {
+        MonsterKind kind = GetEnemyMonster(CurrentLevel);
+        switch (kind)
+        {
+            case MonsterKind.SteamHeroEnemy:
+                return MonsterKind.SteamHero;
+            case MonsterKind.AlienHeroEnemy:
+                return MonsterKind.AlienHero;
+        }
+        return kind;
+    }
+
+    // The callback of the gift rubies: their description is shown when one is collected.
+    public static void CollectRubyCallback(Artifact artifact)
+    {
+        ShowMessageBox(artifact.GetDescription());
+    }
+
+    public static void ShowMessageBox(string message)
+    {
+        Log(message);
+        MessageBoxes.Add(message);
+    }
+
+    public static void Log(string message)
+    {
+        Debug.Log(message);
+        Keep(log, message);
+    }
+
+    public static void LogWarning(string message)
+    {
+        Debug.LogWarning(message);
+        Keep(log, message);
+    }
+
+    public static void LogError(string message)
+    {
+        Debug.LogError(message);
+        Keep(errors, message);
+    }
+
+    public static void LogFatal(string message)
+    {
+        LogError(message);
+        ShowMessageBox(message);
+    }
+
+    // Draws the errors (and, with GlobalSetup.ShowLog, the log) in the IMGUI of the calling OnGUI.
+    public static void PrintErrors()
+    {
+        if (GlobalSetup.ShowLog)
+        {
+            foreach (string message in log)
+            {
+                GUILayout.Label(message);
+            }
+        }
+        foreach (string message in errors)
+        {
+            GUILayout.Label(message);
+        }
+    }
+
+    private static void Keep(List<string> list, string message)
+    {
+        list.Add(message);
+        if (list.Count > LogLimit)
+        {
+            list.RemoveAt(0);
+        }
+    }
+
+    private static SceneRunner Runner
+    {
+        get
+        {
+            if (runner == null)
+            {
+                var go = new GameObject("_Session");
+                UnityEngine.Object.DontDestroyOnLoad(go);
+                runner = go.AddComponent<SceneRunner>();
+            }
+            return runner;
+        }
+    }
+
+    private class SceneRunner : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,5 @@
+// Picture sizes for shares.
+public enum ShareImageSize
+{
+    _120X120,
+}

@@ -1,0 +1,16 @@
+// Reports a shared unlock.
+public class ShareUnlockRequest : Request
+{
+    public string source;
+    public string message;
+
+    public ShareUnlockRequest()
+    {
+    }
+
+    public ShareUnlockRequest(string source, string message)
+    {
+        this.source = source;
+        this.message = message;
+    }
+}

@@ -1,0 +1,5 @@
+// Settings of a computer player's economy AI.
+public class SkirmishConfig
+{
+    public float InitialTier = 1;
+}

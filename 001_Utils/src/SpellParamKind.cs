@@ -1,0 +1,9 @@
+// Spell parameters an item can raise.
+public enum SpellParamKind
+{
+    AttackDamage,
+    AttackRange,
+    CooldownDelay,
+    Duration,
+    Special1,
+}

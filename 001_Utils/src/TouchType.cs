@@ -1,0 +1,7 @@
+// Where an InputManager touch comes from.
+public enum TouchType
+{
+    Touch,
+    MouseLeft,
+    MouseRight,
+}

@@ -1,0 +1,16 @@
+// Reports an achievement and its value.
+public class UnlockAchievementRequest : Request
+{
+    public string name;
+    public int value;
+
+    public UnlockAchievementRequest()
+    {
+    }
+
+    public UnlockAchievementRequest(string name, int value)
+    {
+        this.name = name;
+        this.value = value;
+    }
+}

@@ -1,0 +1,12 @@
+// States of an unlock or upgrade button.
+public enum UnlockButtonState
+{
+    None,
+    Unlock,
+    UnlockNoMoney,
+    Upgrade,
+    UpgradeNoMoney,
+    MaxLevel,
+    LockedReqs,
+    LockedReqsAll,
+}

@@ -1,0 +1,6 @@
+// Sizes of the race-versus picture.
+public enum VersusImageKind
+{
+    Small,
+    Big,
+}

@@ -1,0 +1,7 @@
+// What happens to an object on an edge when a unit walks over it.
+public enum WalkResult
+{
+    Pass,
+    Stop,
+    Destroyed,
+}

@@ -1,0 +1,6 @@
+// Visual states of a widget.
+public enum WidgetState
+{
+    Normal,
+    Active,
+}

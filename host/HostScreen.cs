@@ -1,0 +1,118 @@
+// The host's view of the interface: the screen print (NGUI panels, labels, buttons, open popups,
+// IMGUI texts, TextMesh texts) and the click and typing that find their target in it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+public static class HostScreen
+{
+    public static void Print(TextWriter o)
+    {
+        o.WriteLine("== screen (" + Application.loadedLevelName + ", " + Time.realtimeSinceStartup.ToString("0.0") + " s)");
+        foreach (UIPanel panel in Object.FindObjectsOfType<UIPanel>())
+            o.WriteLine("panel   " + Path(panel.gameObject));
+        foreach (IngamePopup popup in Object.FindObjectsOfType<IngamePopup>())
+            o.WriteLine("popup   " + popup.GetType().Name + " (" + Path(popup.gameObject) + ")");
+        foreach (GameObject button in Buttons())
+            o.WriteLine("button  " + button.name + " \"" + Caption(button) + "\"" + (Enabled(button) ? "" : " (disabled)"));
+        foreach (UILabel label in Object.FindObjectsOfType<UILabel>())
+            if (label.enabled && !string.IsNullOrEmpty(label.text) && label.alpha > 0f)
+                o.WriteLine("label   " + OneLine(label.text));
+        foreach (string line in GUI.HostDrawn)
+            o.WriteLine("imgui   " + OneLine(line));
+        foreach (string text in TextMesh.HostTexts())
+            o.WriteLine("text    " + OneLine(text));
+        o.WriteLine("==");
+    }
+
+    // An active object by name or path, else a button by its label's text, else an IMGUI control.
+    public static bool Click(string target)
+    {
+        GameObject go = GameObject.Find(target);
+        if (go == null)
+            foreach (GameObject button in Buttons())
+                if (Caption(button) == target)
+                {
+                    go = button;
+                    break;
+                }
+        if (go != null)
+            return UICamera.HostClick(go);
+        return GUI.HostClick(target);
+    }
+
+    // Into the selected NGUI input, else an IMGUI text field drawn last frame, else the keyboard.
+    public static void Type(string text)
+    {
+        if (UIInput.HostType(text))
+            return;
+        foreach (string line in GUI.HostDrawn)
+            if (line.StartsWith("TextField") || line.StartsWith("PasswordField") || line.StartsWith("TextArea"))
+            {
+                GUI.HostType(text);
+                return;
+            }
+        Input.HostType(text);
+    }
+
+    // Active objects that take a click: a component with OnClick (an event listener only with a delegate).
+    static List<GameObject> Buttons()
+    {
+        List<GameObject> list = new List<GameObject>();
+        foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                UIEventListener listener = c as UIEventListener;
+                if (listener != null ? listener.onClick != null : HasOnClick(c.GetType()))
+                {
+                    list.Add(go);
+                    break;
+                }
+            }
+        return list;
+    }
+
+    static readonly Dictionary<Type, bool> clickable = new Dictionary<Type, bool>();
+
+    static bool HasOnClick(Type type)
+    {
+        bool has;
+        if (!clickable.TryGetValue(type, out has))
+        {
+            for (Type t = type; t != null && !has; t = t.BaseType)
+                has = t.GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null;
+            clickable[type] = has;
+        }
+        return has;
+    }
+
+    static string Caption(GameObject button)
+    {
+        foreach (UILabel label in button.GetComponentsInChildren<UILabel>())
+            if (!string.IsNullOrEmpty(label.text))
+                return OneLine(label.text);
+        return "";
+    }
+
+    static bool Enabled(GameObject button)
+    {
+        UIButton b = button.GetComponent<UIButton>();
+        Collider c = button.GetComponent<Collider>();
+        return (b == null || b.isEnabled) && (c == null || c.enabled);
+    }
+
+    static string Path(GameObject go)
+    {
+        string path = go.name;
+        for (Transform t = go.transform.parent; t != null; t = t.parent)
+            path = t.name + "/" + path;
+        return path;
+    }
+
+    static string OneLine(string s)
+    {
+        return s.Replace("\r", "").Replace("\n", " | ");
+    }
+}
