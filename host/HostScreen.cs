@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 public static class HostScreen
 {
@@ -82,7 +83,7 @@ public static class HostScreen
         if (!clickable.TryGetValue(type, out has))
         {
             for (Type t = type; t != null && !has; t = t.BaseType)
-                has = t.GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null;
+                has = t.GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null;
             clickable[type] = has;
         }
         return has;

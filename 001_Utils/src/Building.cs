@@ -66,6 +66,7 @@ public class Building : MonoBehaviour
         graphTraveler.SetGraphPosition(graphTraveler.graph.GetNearestPosition(at.transform.position, player.DefaultDirection));
         transform.position = at.transform.position;
         attackable.ManualStart(true);
+        attackable.AutoHealEnabled = true;
         The.Cells.Add(attackable);
         if (buildingRole == BuildingRole.Main)
         {
@@ -238,17 +239,17 @@ public class Building : MonoBehaviour
             ai.Disable();
         SpellContainer.TryCancelSpells();
         PlayerClass owner = attackable.player;
+        attackable.Die();
+        if (spawn != null && spawn.building == this)
+            spawn.building = null;
+        Destroy(gameObject);
+        if (listener != null)
+            listener.OnDestroyBuilding(sold);
+        The.gameLogic.OnBuildingDestroyed(this, owner);
         if (!sold)
         {
             attackable.TryDropResources(config.ConstructionCost);
             The.gameLogic.OnUnitDied(attackable);
         }
-        attackable.Die();
-        if (listener != null)
-            listener.OnDestroyBuilding(sold);
-        if (spawn != null && spawn.building == this)
-            spawn.building = null;
-        The.gameLogic.OnBuildingDestroyed(this, owner);
-        Destroy(gameObject);
     }
 }

@@ -30,21 +30,21 @@ public class ConnectIpPopup : IngamePopup {
 
 	public void Play()
 	{
-		// The play button stays disabled until FailedToConnect runs StopLoading.
+		// The play button stays disabled until the attempt fails (FailedToConnect runs StopLoading).
 		this.StartLoading();
 		int port;
 		if (Int32.TryParse(this.serverPort.GetValue(), out port))
 		{
-			// When ConnectToIP returns false the loading state is left on, so the play button
-			// stays disabled.
 			if (!Multiplayer.ConnectToIP(this.serverIp.GetValue(), port, this.nameSelector.GetName(), this.myRace.GetRace(), this.FailedToConnect))
 			{
+				this.StopLoading();
 				Debug.LogError("Cannot connect");
 				GuiBase.ConfirmPopup("Cannot connect", string.Empty, null);
 			}
 		}
 		else
 		{
+			this.StopLoading();
 			Debug.LogError("Wrong port " + this.serverPort.GetValue());
 			GuiBase.ConfirmPopup("Wrong port " + this.serverPort.GetValue(), string.Empty, null);
 		}

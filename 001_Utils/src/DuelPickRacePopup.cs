@@ -28,22 +28,23 @@ public class DuelPickRacePopup : IngamePopup
 		gameId = newGameId;
 	}
 
-	/// <summary>
-	/// isHost defaults to false, so SetHost must run before the race is picked, or the host would
-	/// try to join as a client.
-	/// </summary>
 	public void StartGameHuman() {
-		if (isHost) {
-			Session.CurrentLevel.Scene = MultiplayerSetup.GetRandomScene(MultiplayerKind.DuelHuman);
-			Session.IntegrationService.RegisterMultiplayerGameServer (gameId);
-		} else {
-			Session.IntegrationService.RegisterConnectClientMode (gameId);
-		}
+		StartGame(Race.Human, MultiplayerKind.DuelHuman);
 	}
 
 	public void StartGameNature() {
+		StartGame(Race.Nature, MultiplayerKind.DuelNature);
+	}
+
+	/// <summary>
+	/// isHost defaults to false, so SetHost must run before the race is picked, or the host would
+	/// try to join as a client. The host's server picks its map from the duel's kind.
+	/// </summary>
+	void StartGame(Race race, MultiplayerKind kind) {
+		The.Multiplayer.quickPlayRace = race;
+		Session.MultiplayerKind = kind;
+		Session.IntegrationService.WaitDuel(The.Multiplayer);
 		if (isHost) {
-			Session.CurrentLevel.Scene = MultiplayerSetup.GetRandomScene(MultiplayerKind.DuelNature);
 			Session.IntegrationService.RegisterMultiplayerGameServer (gameId);
 		} else {
 			Session.IntegrationService.RegisterConnectClientMode (gameId);

@@ -181,6 +181,7 @@ public class GameLogic : Script
         if (gui != null)
             gui.ManualStart();
         ObjectPool.ManualStart();
+        QualityDetection.ManualStart();
         foreach (BuildingSpawn spawn in buildingSpawns)
         {
             PlayerClass owner = The.Players.GetPlayer(spawn.InitialPlayer);
@@ -233,6 +234,7 @@ public class GameLogic : Script
             return;
         if (ui != null)
             ui.ManualUpdate();
+        QualityDetection.ManualUpdate();
         if (Time.time >= nextRegroup)
         {
             nextRegroup = Time.time + 0.5f;
@@ -407,12 +409,12 @@ public class GameLogic : Script
             StartCoroutine(EndAfterMainFell(owner));
     }
 
-    // The level's script gets a few seconds to end the match its own way (its outro); then the side
-    // whose main building fell has lost.
+    // The level's script gets a few seconds to end the match its own way (longer once it has begun
+    // its win outro); then the side whose main building fell has lost.
     private IEnumerator EndAfterMainFell(PlayerClass loser)
     {
-        float until = Time.time + MainFallGrace;
-        while (Time.time < until || PreWinCalled)
+        float fell = Time.time;
+        while (Time.time < fell + (PreWinCalled ? OutroGrace : MainFallGrace))
         {
             if (GameEnded)
                 yield break;
@@ -422,6 +424,7 @@ public class GameLogic : Script
     }
 
     private const float MainFallGrace = 8f;
+    private const float OutroGrace = 30f;
 
     public Monster FindAnyMonster(Player side, MonsterKind kind)
     {

@@ -15,7 +15,6 @@ public class LevelButtonNew : MonoBehaviour
 	public UISprite background;
 	public UILabel numberLabel;
 	public List<UISprite> stars = new List<UISprite>();
-	public Transform friendsAnchor;
 
 	private static readonly List<KeyValuePair<string, FriendButton>> friendMarkers = new List<KeyValuePair<string, FriendButton>>();
 	private int markerCount;
@@ -93,7 +92,7 @@ public class LevelButtonNew : MonoBehaviour
 	/// </summary>
 	public void AddFriend(FriendButton markerPrefab, FriendInfo friendInfo, bool show, bool me)
 	{
-		FriendButton marker = NGUITools.AddChild(friendsAnchor.gameObject, markerPrefab.gameObject).GetComponent<FriendButton>();
+		FriendButton marker = NGUITools.AddChild(gameObject, markerPrefab.gameObject).GetComponent<FriendButton>();
 		marker.SetFriendInfo(friendInfo);
 		marker.transform.localPosition = new Vector3(markerCount * MarkerSpacing, me ? MarkerSpacing : 0f, 0f);
 		markerCount++;

@@ -1595,7 +1595,7 @@ public class MainMenu : Script, IntegrationCallback
     {
         // Both values persist in PlayerPrefs. The defaults are Normal difficulty and Race.None,
         // which means a random computer race.
-        this.selectedDifficulty = new PrefsInt("SelectedDifficulty", (int)DifficultyLevel.Normal);
+        this.selectedDifficulty = new PrefsInt("SelectedDifficulty", (int)DifficultyLevel.Normal - 1);
         this.selectedComputerRace = new PrefsInt("SelectedComputerRace", (int)Race.None);
     }
 

@@ -73,6 +73,9 @@ public class Monster : MonoBehaviour
 
         attackable.ManualAwake();
         attackable.enabled = true;
+        Animator look = GetComponent<Animator>();
+        if (look != null)
+            look.enabled = true;
         if (healthBar != null)
             healthBar.SetVisible(true);
 
@@ -101,6 +104,7 @@ public class Monster : MonoBehaviour
         graphTraveler.SetGraphPosition(at);
         transform.forward = player.DefaultDirection == GraphDirection.Left ? Vector3.left : Vector3.right;
         attackable.ManualStart(true);
+        attackable.AutoHealEnabled = true;
 
         AbstractAI oldAi = GetComponent<AbstractAI>();
         if (oldAi != null)
@@ -390,20 +394,20 @@ public class Monster : MonoBehaviour
         if (dying || deathLocked)
             return;
         dying = true;
+        attackable.Die();
+        The.DeadCells.Add(attackable);
         StopMove();
         if (ai != null)
             ai.Disable();
         SpellContainer.TryCancelSpells();
+        if (IsHero && attackable.player != null && attackable.player.Hero == this)
+            attackable.player.Hero = null;
+        if (animator != null)
+            animator.Death = true;
+        StartCoroutine(DieLater(delay));
         if (drop && config != null)
             attackable.TryDropResources(config.BuyCost);
         The.gameLogic.OnUnitDied(attackable);
-        attackable.Die();
-        The.DeadCells.Add(attackable);
-        if (animator != null)
-            animator.Death = true;
-        if (IsHero && attackable.player != null && attackable.player.Hero == this)
-            attackable.player.Hero = null;
-        StartCoroutine(DieLater(delay));
     }
 
     private IEnumerator DieLater(float delay)
@@ -444,8 +448,6 @@ public class Monster : MonoBehaviour
             The.DeadCells.Remove(attackable);
         if (attackable.player != null && attackable.player.Hero == this)
             attackable.player.Hero = null;
-        if (animator != null && animator.GetComponent<Animator>() != null)
-            animator.GetComponent<Animator>().enabled = true;
         graphTraveler.Detach();
         graphTraveler.enabled = false;
         attackable.enabled = false;

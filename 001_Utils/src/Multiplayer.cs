@@ -128,6 +128,7 @@ public class Multiplayer : MultiplayerCallback
 		swapCount = 0;
 
 		Session.UseLobby = true;
+		Session.MultiplayerKind = MultiplayerKind.QuickPlay;
 		Session.IntegrationService.PlayMultiplayerGame(
 			MultiplayerGameType.Ranked,
 			this);
@@ -199,7 +200,7 @@ public class Multiplayer : MultiplayerCallback
 		quickPlayProgress = true;
 		this.gameId = gameId;
 		Debug.Log("OnRegisterGameServerMode:" + gameId);
-		if (!StartServer(quickPlayRace, MultiplayerSetup.GetRandomScene(MultiplayerKind.QuickPlay), quickPlayName, "server", null,false)) {
+		if (!StartServer(quickPlayRace, MultiplayerSetup.GetRandomScene(Session.MultiplayerKind), quickPlayName, "server", null,false)) {
 			Debug.LogWarning("Starting server failed!");
 		}
 
@@ -491,7 +492,7 @@ public class Multiplayer : MultiplayerCallback
 	void OnPlayerConnected(NetworkPlayer player)
 	{
 		Log("Player connected from " + player.ipAddress + ":" + player.port);
-		if (lastServerName != string.Empty) {
+		if (!string.IsNullOrEmpty(lastServerName)) {
 			MasterServer.RegisterHost(GameVersion, lastServerName, string.Empty);
 		}
 		MasterServer.UnregisterHost();

@@ -21,9 +21,14 @@ public class NativeScenario : MonoBehaviour
         get { return null; }
     }
 
-    private IEnumerator Start()
+    private void Start()
     {
         hero = null;
+        StartCoroutine(Begin());
+    }
+
+    private IEnumerator Begin()
+    {
         while (The.gameLogic == null || !The.gameLogic.GameStarted)
         {
             yield return null;

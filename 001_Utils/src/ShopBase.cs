@@ -2,13 +2,12 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A shop row: one ArtifactShopItemSlot per artifact of the player's race that the shop sells
+/// A shop row: one ArtifactShopItemSlot (a child of this object) per artifact of the player's race that the shop sells
 /// (a config with shop levels), each at its shop level.
 /// </summary>
 public class ShopBase : MonoBehaviour
 {
 	public ArtifactShopItemSlot ShopItemSlotPrefab;
-	public Transform ItemsParent;
 
 	internal readonly List<ArtifactShopItemSlot> shopSlots = new List<ArtifactShopItemSlot>();
 
@@ -28,7 +27,7 @@ public class ShopBase : MonoBehaviour
 			{
 				continue;
 			}
-			ArtifactShopItemSlot slot = NGUITools.AddChild(ItemsParent.gameObject, ShopItemSlotPrefab.gameObject).GetComponent<ArtifactShopItemSlot>();
+			ArtifactShopItemSlot slot = NGUITools.AddChild(gameObject, ShopItemSlotPrefab.gameObject).GetComponent<ArtifactShopItemSlot>();
 			slot.SetShopBase(this);
 			slot.SetArtifactInShop(new ArtifactInShop { ArtifactKind = pair.Key, Config = config });
 			slot.SetPosition(i++);

@@ -22,7 +22,12 @@ public class SkirmishAI : MonoBehaviour
         startTime = Time.time;
     }
 
-    private IEnumerator Start()
+    private void Start()
+    {
+        StartCoroutine(Run());
+    }
+
+    private IEnumerator Run()
     {
         var delay = new WaitForSeconds(Tick);
         while (true)
@@ -40,11 +45,17 @@ public class SkirmishAI : MonoBehaviour
         }
     }
 
-    /// <summary>One decision round. A small army is trained for first; otherwise the economy grows.</summary>
+    /// <summary>
+    /// One decision round: a first wood producer, then a small army, then the economy grows;
+    /// what is left trains units.
+    /// </summary>
     internal void Think()
     {
-        int army = CountArmy();
-        if (army < SmallArmy && Train())
+        if (!HasBuilding(BuildingRole.WoodGenerator) && Build())
+        {
+            return;
+        }
+        if (CountArmy() < SmallArmy && Train())
         {
             return;
         }
@@ -53,6 +64,18 @@ public class SkirmishAI : MonoBehaviour
             return;
         }
         Train();
+    }
+
+    private bool HasBuilding(BuildingRole role)
+    {
+        foreach (BuildingSpawn spawn in The.gameLogic.buildingSpawns)
+        {
+            if (Building.IsAlive(spawn.building) && spawn.building.attackable.player == player && spawn.building.buildingRole == role)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     private int CountArmy()

@@ -82,9 +82,9 @@ public class UnitUnlockButton : DefaultUnlockButton
 		buttonName.text = Localization.Get(monsterKind.ToString());
 		icon.spriteName = SdUtils.GetSpriteName(monsterKind, "icon90");
 		level.text = currentLevel.ToString();
-		NGUITools.SetActive(levelObject, unlocked);
+		NGUITools.SetActive(level.gameObject, unlocked);
 		bool buyable = unlockButtonState != UnlockButtonState.MaxLevel && unlockButtonState != UnlockButtonState.LockedReqsAll;
-		NGUITools.SetActive(price.gameObject, buyable);
+		NGUITools.SetActive(labelGold.gameObject, buyable);
 		labelGold.text = upgradeCost + " [gold]";
 		reqsDescr.text = unlockButtonState == UnlockButtonState.LockedReqs || unlockButtonState == UnlockButtonState.LockedReqsAll ? reqs.Lacking(player) : string.Empty;
 		NGUITools.SetActive(upgradeArrow.gameObject, unlockButtonState == UnlockButtonState.Upgrade || unlockButtonState == UnlockButtonState.Unlock);

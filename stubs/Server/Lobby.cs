@@ -85,8 +85,16 @@ namespace GameServer
                     foreach (JsonNode f in json.AsArray())
                     {
                         Account friend = s.Find(Str(f, "uid"));
-                        if (friend != null && friend != me)
-                            MakeFriends(me, friend);
+                        if (friend == null || friend == me)
+                            continue;
+                        MakeFriends(me, friend);
+                        // A player who never told the lobby their name goes by the partner's.
+                        if (string.IsNullOrEmpty(friend.Name))
+                        {
+                            friend.Name = Str(f, "name") ?? string.Empty;
+                            friend.LastName = Str(f, "lastName") ?? string.Empty;
+                            friend.Photo = Str(f, "photo") ?? string.Empty;
+                        }
                     }
                     return Json(Friends(s, me, now));
                 case "SyncMyInfoRequest":
@@ -166,8 +174,12 @@ namespace GameServer
             else
             {
                 string uid = Str(json, "email");
-                if (string.IsNullOrEmpty(uid) || (kind == "AuthRequestWithData" && string.IsNullOrEmpty(Str(json, "data"))))
+                string data = Str(json, "data");
+                if (string.IsNullOrEmpty(uid) || (kind == "AuthRequestWithData" && string.IsNullOrEmpty(data)))
                     throw new LobbyError("NotAuthorized", 401);
+                // A client that does not know its user's id (UC) is known by its partner session.
+                if (kind == "AuthRequestWithData" && uid == "not_known")
+                    uid = Str(json, "type") + ":" + data;
                 a = s.Find(uid);
                 if (a == null)
                 {

@@ -1,5 +1,5 @@
 // Stand-ins for the game's servers, on loopback only and in memory: the lobby list and the lobby's
-// REST service (Lobby*.cs), the statistics and benchmark endpoints (Stats.cs).
+// REST service (Lobby*.cs), the statistics and benchmark endpoints (Stats.cs), the master server (Master.cs).
 // Usage: Server [port] [--gift-card CODE=REWARD:AMOUNT]...  (port 0 or none: a free port). The first
 // line printed is the address it listens on; the game's host names are pointed at it through the
 // engine's host-name setting (Engine.HostMap).
@@ -44,6 +44,7 @@ namespace GameServer
             WebApplication app = builder.Build();
             Lobby.Map(app, lobby ?? new LobbyState());
             Stats.Map(app);
+            Master.Map(app);
             app.Start();
             return app;
         }

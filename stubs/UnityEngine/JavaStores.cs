@@ -38,7 +38,9 @@ namespace UnityEngine
             return "order-" + (++orders);
         }
 
+#pragma warning disable CA2255 // registered as the engine assembly loads, before any Java class is asked for
         [ModuleInitializer]
+#pragma warning restore CA2255
         internal static void Register()
         {
             foreach (JavaSide side in new JavaSide[]

@@ -106,7 +106,9 @@ namespace UnityEngine
             if (m == null) return false;
             try
             {
-                m.Invoke(mb, Arguments(m, value));
+                // A message written as a coroutine (IEnumerator Start) runs as one, as in Unity.
+                IEnumerator routine = m.Invoke(mb, Arguments(m, value)) as IEnumerator;
+                if (routine != null) CoroutineRunner.Start(mb, routine, null);
             }
             catch (TargetInvocationException e)
             {

@@ -1,5 +1,5 @@
-// Stands in for Unity's legacy networking (Network, NetworkView, MasterServer and their types). This process's own part is real;
-// the wire to other processes is the Transport* partial methods, which a transport file of its own implements (none yet: nothing connects).
+// Stands in for Unity's legacy networking (Network, NetworkView, MasterServer and their types): this process's own part.
+// The wire to other processes (TCP between peers, HTTP to the master server) is the Transport* partial methods, in NetworkTransport.cs.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -54,7 +54,7 @@ namespace UnityEngine
     // Unique across peers: a number and the player who allocated it.
     public struct NetworkViewID
     {
-        private readonly int id;
+        internal readonly int id;
         private readonly NetworkPlayer allocator;
 
         internal NetworkViewID(int id, NetworkPlayer owner) { this.id = id; allocator = owner; }
@@ -143,9 +143,9 @@ namespace UnityEngine
         // `started`/`error` stay as they were: nothing is sent, nobody connects.
         static partial void TransportListen(int port, int connections, ref NetworkConnectionError error);
         static partial void TransportConnect(string host, int port, string guid, ref bool started);
-        static partial void TransportSend(NetworkPlayer? target, RPCMode mode, NetworkViewID view, int levelPrefix, string name, object[] args);
+        static partial void TransportSend(NetworkPlayer? target, RPCMode mode, NetworkView view, string name, object[] args);
         static partial void TransportClose(NetworkPlayer player, bool notify);
-        static partial void TransportDestroy(NetworkViewID view);
+        static partial void TransportDestroy(NetworkView view);
         static partial void TransportRemoveRPCs(NetworkPlayer player);
         static partial void TransportShutdown();
         static partial void TransportPoll();
@@ -159,20 +159,25 @@ namespace UnityEngine
 
         private static void Clear()
         {
+            TransportShutdown();
             posted.Clear();
             peers.Clear();
             peerType = NetworkPeerType.Disconnected;
             self = new NetworkPlayer(-1, null, 0);
             lastViewID = 0;
             levelPrefix = 0;
+            paceUntil = -1f;
+            tested = ConnectionTesterStatus.Undetermined;
             MasterServer.Clear();
         }
 
         // Network messages reach the game at the start of the next frame, as Unity's network pump does.
-        internal static void Post(string message, object value) { posted.Add(() => Engine.Broadcast(message, value)); }
+        internal static void Post(string message, object value) { Later(() => Engine.Broadcast(message, value)); }
+        internal static void Later(Action action) { posted.Add(action); }
 
         private static void Pump()
         {
+            WaitForWallClock();
             TransportPoll();
             Action[] due = posted.ToArray();
             posted.Clear();
@@ -264,7 +269,7 @@ namespace UnityEngine
         {
             NetworkView view = gameObject.GetComponent<NetworkView>();
             if (view != null && (isServer || isClient))
-                TransportDestroy(view.viewID);
+                TransportDestroy(view);
             Object.Destroy(gameObject);
         }
 
@@ -282,13 +287,11 @@ namespace UnityEngine
         // Buffered RPCs are kept by the transport, to replay to players who join later.
         public static void RemoveRPCs(NetworkPlayer playerID) { TransportRemoveRPCs(playerID); }
 
-        // Every peer is on this machine's loopback, so each reaches the others directly.
-        public static ConnectionTesterStatus TestConnection() { return ConnectionTesterStatus.PublicIPIsConnectable; }
         public static ConnectionTesterStatus TestConnectionNAT() { return TestConnection(); }
 
         internal static void Send(NetworkView view, string name, RPCMode mode, NetworkPlayer? target, object[] args)
         {
-            TransportSend(target, mode, view.viewID, levelPrefix, name, args);
+            TransportSend(target, mode, view, name, args);
         }
 
         // Calls the [RPC] method of that name on every script of the view's object, converting the arguments

@@ -14,7 +14,7 @@ public class ScreensTests : IDisposable
         Engine.Reset();
         Engine.PrefsFolder = Path.Combine(Path.GetTempPath(), "screens-tests-" + Guid.NewGuid().ToString("N"));
         Engine.RegisterScene("ScreensTest", BuildInterface);
-        foreach (Type popup in new[] { typeof(SellPopup), typeof(ArtifactBuyPopup), typeof(BuyGoldScreenNew), typeof(ArtifactPopup), typeof(CollectArtifactPopup), typeof(SmallUnitPopup), typeof(SmallPopup) })
+        foreach (Type popup in new[] { typeof(NewItemsPopup), typeof(SellPopup), typeof(ArtifactBuyPopup), typeof(BuyGoldScreenNew), typeof(ArtifactPopup), typeof(CollectArtifactPopup), typeof(SmallUnitPopup), typeof(SmallPopup) })
         {
             Type type = popup;
             Engine.RegisterPrefab("Popups/" + type.Name, () =>
@@ -31,6 +31,16 @@ public class ScreensTests : IDisposable
                     small.buttonUpgradeRuby = PopupButton(go, "buttonUpgradeRuby");
                     small.HeaderIconObject = new GameObject("HeaderIconObject");
                     small.HeaderIconObject.transform.parent = go.transform;
+                }
+                if (popup is NewItemsPopup)
+                {
+                    ((NewItemsPopup)popup).ButtonPanel = Child(go, "ButtonPanel");
+                    ((NewItemsPopup)popup).ButtonPanel.AddComponent<UISprite>();
+                    ((NewItemsPopup)popup).shareButton = Button(go, "Share");
+                    GameObject item = Child(go, "NewItem");
+                    item.AddComponent<UIPanel>();
+                    ((NewItemsPopup)popup).newItemPrefab = item.AddComponent<NewItemKind>();
+                    ((NewItemsPopup)popup).newItemPrefab.timeoutPanel = Child(item, "Timeout");
                 }
                 return go;
             });
@@ -51,6 +61,8 @@ public class ScreensTests : IDisposable
     public void Dispose()
     {
         Session.sessionPlayer = null;
+        Session.GameType = GameType.None;
+        Session.CurrentLevel = null;
         Engine.Reset();
     }
 
@@ -240,5 +252,179 @@ public class ScreensTests : IDisposable
         Engine.Run(0.5f);
         Assert.Equal(level + 1, player.GetMonsterLevel(unit));
         Assert.Equal(0, Gold);
+    }
+
+    private static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null)
+        {
+            go.transform.parent = parent.transform;
+        }
+        return go;
+    }
+
+    // A clickable button as the prefabs hold it: sprite, collider, caption.
+    private static GameObject Button(GameObject parent, string name)
+    {
+        GameObject button = Child(parent, name);
+        button.AddComponent<UISprite>();
+        button.AddComponent<BoxCollider>();
+        button.AddComponent<UIButton>();
+        Child(button, "Label").AddComponent<UILabel>();
+        return button;
+    }
+
+    private static void RegisterLevelScenes()
+    {
+        foreach (CampaignConfig config in CampaignSetup.Campaigns.Values)
+        {
+            foreach (LevelConfig level in config.Levels)
+            {
+                if (level.Scene != null)
+                {
+                    Engine.RegisterScene(level.Scene, () => Child(null, "Level"));
+                }
+            }
+        }
+    }
+
+    [Fact]
+    public void CampaignChoiceMakesTheProfileAndOpensTheFirstLevel()
+    {
+        Session.sessionPlayer = null;
+        Engine.RegisterPrefab("Popups/CampaignSelectionScreen", () =>
+        {
+            GameObject go = Child(null, "CampaignSelectionScreen");
+            go.AddComponent<UIPanel>();
+            go.AddComponent<CampaignSelectionScreen>().CampaignButtonPrefab = Button(go, "CampaignButton").GetComponent<UIButton>();
+            return go;
+        });
+        Engine.RegisterPrefab("Popups/DifficultySelector", () =>
+        {
+            GameObject go = Child(null, "DifficultySelector");
+            go.AddComponent<UIPanel>();
+            DifficultySelector selector = go.AddComponent<DifficultySelector>();
+            selector.buyStarsButton = Button(go, "BuyStars");
+            foreach (string name in new[] { "easyButton", "normalButton", "hardButton", "madButton" })
+            {
+                GameObject difficulty = Button(go, name);
+                foreach (string part in new[] { "Check", "RewardLabel" })
+                {
+                    Child(difficulty, part).AddComponent<UILabel>();
+                }
+                Child(Child(difficulty, "OneTimeButton"), "RewardLabel").AddComponent<UILabel>();
+                typeof(DifficultySelector).GetField(name).SetValue(selector, difficulty.transform);
+            }
+            return go;
+        });
+        RegisterLevelScenes();
+        Child(null, "IntegrationService").AddComponent<IntegrationService>();
+        Engine.Step();
+
+        CampaignSelectionScreen screen = NGUITools.AddChild(GuiBase.PopupPanel, Resources.Load("Popups/CampaignSelectionScreen") as GameObject).GetComponent<CampaignSelectionScreen>();
+        screen.StartAnimation();
+        screen.CreateProfileAndSelectCampaign();
+        Engine.Run(0.5f);
+        CampaignConfig first = null;
+        foreach (CampaignConfig config in CampaignSetup.GetUnlockedByDefaultCampaigns())
+        {
+            first = config;
+            break;
+        }
+        GameObject campaignButton = null;
+        foreach (UIButton button in screen.GetComponentsInChildren<UIButton>())
+        {
+            if (button.name == first.Campaign.ToString())
+            {
+                campaignButton = button.gameObject;
+            }
+        }
+        Assert.True(UICamera.HostClick(campaignButton));
+        Engine.Run(0.5f);
+
+        Assert.NotNull(Session.sessionPlayer);
+        Assert.Equal(first.Campaign, Session.sessionPlayer.CurrentCampaign);
+        Assert.Equal(GameType.Campaign, Session.GameType);
+        Assert.NotNull(Find<DifficultySelector>());
+    }
+
+    [Fact]
+    public void CampaignMapPlayButtonLoadsTheNextLevel()
+    {
+        Engine.RegisterPrefab("UI/HumanMap", () =>
+        {
+            GameObject map = Child(null, "HumanMap");
+            GameObject buttons = Child(map, "LevelButtons");
+            for (int i = 1; i <= 3; i++)
+            {
+                Button(buttons, "Level" + i).AddComponent<LevelButtonNew>().levelIndex = i;
+            }
+            Child(map, "Texture").AddComponent<UITexture>();
+            return map;
+        });
+        RegisterLevelScenes();
+        Engine.RegisterScene("UpgradeScreen", () =>
+        {
+            BuildInterface();
+            GameObject window = Child(null, "Window");
+            WindowPanelUnlock panels = window.AddComponent<WindowPanelUnlock>();
+            foreach (string name in new[] { "PanelContentsHeroScreen", "PanelContentsBuildScreen", "PanelContentsUnlocksScreen", "PanelContentsEquipmentScreen", "PanelContentsShopScreen", "PanelContentsSkillsScreen" })
+            {
+                typeof(WindowPanelUnlock).GetField(name).SetValue(panels, Child(window, name));
+            }
+            foreach (string name in new[] { "BuildScroll", "UnitScroll", "SpellScroll" })
+            {
+                GameObject scroll = Child(window, name);
+                scroll.AddComponent<UIPanel>();
+                UIScrollView view = scroll.AddComponent<UIScrollView>();
+                view.verticalScrollBar = Child(scroll, "Bar").AddComponent<UIScrollBar>();
+                typeof(WindowPanelUnlock).GetField(name).SetValue(panels, view);
+            }
+            panels.FooterPanel = Child(window, "Footer").transform;
+            panels.nextButton = Button(window, "Next").GetComponent<UIButton>();
+            panels.prevButton = Button(window, "Prev").GetComponent<UIButton>();
+            GameObject templates = Child(null, "Templates");
+            templates.SetActive(false);
+            panels.UnlockScreenMenuPrefab = Child(templates, "Menu").AddComponent<UnlockScreenMenu>();
+            panels.UnitUnlockButtonPrefab = Child(templates, "Unit").AddComponent<UnitUnlockButton>();
+            panels.SpellUnlockButtonPrefab = Child(templates, "Spell").AddComponent<SpellUnlockButton>();
+            panels.BuildingUnlockButtonPrefab = Child(templates, "Building").AddComponent<BuildingUnlockButton>();
+            Child(null, "UpgradeScreen").AddComponent<UpgradeScreen>().windowPanelUnlock = panels;
+
+            GameObject mapObject = Child(null, "WorldMap");
+            WorldMap map = mapObject.AddComponent<WorldMap>();
+            map.HumanMap = map.NatureMap = Resources.Load("UI/HumanMap") as GameObject;
+            GameObject drag = Child(mapObject, "DraggablePanel");
+            drag.AddComponent<UIPanel>();
+            map.draggablePanel = drag.AddComponent<UIScrollView>();
+            GameObject dragCollider = Child(mapObject, "DragCollider");
+            dragCollider.AddComponent<BoxCollider>();
+            map.draggableCollider = dragCollider.AddComponent<UIDragScrollView>();
+            map.TopAnchor = Child(mapObject, "TopAnchor").transform;
+
+            GameObject overObject = Child(null, "WorldMapOver");
+            WorldMapOver over = overObject.AddComponent<WorldMapOver>();
+            over.MapOver = Child(overObject, "MapOver").transform;
+            over.AnchorTopRight = Child(overObject, "TopRight").transform;
+            over.AnchorBottomLeft = Child(overObject, "BottomLeft").transform;
+            over.AnchorBottomRight = Child(overObject, "BottomRight").transform;
+            over.BackButton = Button(overObject, "Back").GetComponent<UIButton>();
+            over.PlayButton = Button(overObject, "Play").GetComponent<UIButton>();
+            over.LanguageSelectorPrefab = Child(templates, "Language").AddComponent<LanguageSelectorSmall>();
+        });
+        LevelConfig next = player.DetectNextUnlockedLevel();
+
+        Session.LoadScene("UpgradeScreen", false);
+        Engine.Run(1f);
+        Assert.Equal("UpgradeScreen", Application.loadedLevelName);
+        Assert.Equal(3, UnityEngine.Object.FindObjectsOfType(typeof(LevelButtonNew)).Length);
+
+        Assert.True(UICamera.HostClick(WorldMapOver.GetInstance().PlayButton.gameObject));
+        Engine.Run(1f);
+
+        Assert.Equal(next.Scene, Application.loadedLevelName);
+        Assert.Equal(GameType.Campaign, Session.GameType);
+        Assert.Same(next, Session.CurrentLevel);
     }
 }

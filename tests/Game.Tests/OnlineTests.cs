@@ -1,0 +1,144 @@
+// ONLINE: the game's online services against the lobby stand-in (stubs/Server, started here on a free
+// loopback port), through IntegrationService as the platform loader starts it with the default
+// build's store (Soomla): sign-in, a save uploaded and read back, a gift sent and received, a store
+// purchase refused as unpaid.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Microsoft.AspNetCore.Builder;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class OnlineTests : IDisposable
+{
+    private readonly WebApplication lobby;
+    private readonly IntegrationService service;
+    private readonly Loader loader = new Loader();
+
+    // The platform loader's side of the integration service.
+    private class Loader : IntegrationCallback
+    {
+        public int SaveReady;
+        public string Failed;
+        public void OnLoginFailed(string message) { Failed = message; }
+        public void OnConnectionFailed(string errorMessage) { Failed = errorMessage; }
+        public void OnAuthorizationSuccessSaveReady() { SaveReady++; }
+        public void OnRubiesChanged() { }
+        public void OnLoadFromBackup() { }
+        public void OnFriendsReceived() { }
+        public void OnPaymentSystemInit() { }
+    }
+
+    // Lets the next test's integration service be the master again after the engine's Reset.
+    private class Singletons : SingletonScript
+    {
+        public static void Forget(Type type) { singletons.Remove(type); }
+    }
+
+    public OnlineTests()
+    {
+        lobby = GameServer.Program.Start(0);
+        string address = "127.0.0.1:" + GameServer.Program.Port(lobby);
+        Engine.PrefsFolder = Path.Combine(Path.GetTempPath(), "online-tests-" + Guid.NewGuid().ToString("N"));
+        Engine.Reset();
+        Engine.HostMap.Clear();
+        foreach (string host in new[] { "dir.game.example", "lobby.game.example", "game.example" })
+        {
+            Engine.HostMap[host] = address;
+        }
+        Session.Save = null;
+        GlobalSetup.EncryptSave = false;
+        GlobalSetup.SetProjectConfig(new GameObject("ProjectConfig").AddComponent<ProjectConfig>());
+        Singletons.Forget(typeof(IntegrationService));
+        service = new GameObject("IntegrationService").AddComponent<IntegrationService>();
+        Engine.Step();
+        service.StartSystem(loader);
+        Assert.True(Engine.RunUntil(() => loader.SaveReady > 0 || loader.Failed != null, 30f), "no sign-in");
+    }
+
+    public void Dispose()
+    {
+        GlobalSetup.EncryptSave = true;
+        Session.Save = null;
+        Engine.Reset();
+        Engine.HostMap.Clear();
+        Singletons.Forget(typeof(IntegrationService));
+        lobby.StopAsync().Wait();
+    }
+
+    // Signs in again as another player of the store (as a new install of theirs would).
+    private void SignInAs(string uid)
+    {
+        int ready = loader.SaveReady;
+        service.ReInitPayments(uid);
+        Assert.True(Engine.RunUntil(() => loader.SaveReady > ready, 30f), "no sign-in as " + uid);
+        Assert.Equal(uid, service.LoginData.data);
+    }
+
+    [Fact]
+    public void DeviceSignsInToTheLobby()
+    {
+        Assert.Null(loader.Failed);
+        Assert.True(service.IsAuthorized());
+        Assert.Equal(GlobalSetup.DeviceID, service.LoginData.data);
+        Assert.Equal("SOOMLA", service.PaymentService.GetPartnerName());
+        Assert.Equal(5, service.Get(WealthType.LIVES));
+    }
+
+    [Fact]
+    public void SaveIsUploadedAndReadBackOnANewInstall()
+    {
+        SignInAs("saver");
+        SessionPlayer player = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
+        player.Gold[Campaign.HumanCampaign] = 777;
+        Session.Save = player;
+        player.SaveProgress(true);
+        Engine.Run(1f);
+
+        PlayerPrefs.DeleteAll();
+        Session.Save = null;
+        SignInAs("saver");
+        Assert.NotNull(Session.Save);
+        Assert.NotSame(player, Session.Save);
+        Assert.Equal(777, Session.Save.CurrentGold);
+    }
+
+    [Fact]
+    public void GiftIsSentToAFriendAndReceived()
+    {
+        SignInAs("receiver");
+        SignInAs("giver");
+        service.PaymentService.SyncFriends("[{\"uid\":\"receiver\",\"name\":\"Bea\"}]");
+        Assert.True(Engine.RunUntil(() => service.GetFriendsCount() == 1, 10f), "no friend");
+        service.GiveGiftRequest(service.GetFriends(), GiftType.LIFE);
+        Assert.False(service.LoginData.CanGiftsBeSentNow);
+
+        SignInAs("receiver");
+        GiftResponse gift = Assert.Single(service.CurrentGifts);
+        Assert.Equal("giver", gift.uid);
+        Assert.Equal(GiftType.LIFE, gift.giftType);
+    }
+
+    // Refused as the store answers; only once this test has the store take payment do rubies come,
+    // and the lobby's ledger keeps them.
+    [Fact]
+    public void StorePurchaseIsRefusedAsUnpaid()
+    {
+        int rubies = service.Get(WealthType.RUBIES);
+        service.PaymentService.Purchase(ItemType.purchase_25_rubies);
+        service.PaymentService.Purchase(ItemType.premium_account);
+        Engine.Run(2f);
+        Assert.Equal(rubies, service.Get(WealthType.RUBIES));
+        Assert.False(service.IsPremiumAccount());
+
+        JavaStores.PayPurchasesInThisTest();
+        service.PaymentService.Purchase(ItemType.purchase_25_rubies);
+        Engine.Run(2f);
+        int bought = rubies + IntegrationService.GetItemValue(ItemType.purchase_25_rubies);
+        Assert.True(bought > rubies);
+        Assert.Equal(bought, service.Get(WealthType.RUBIES));
+        SignInAs(GlobalSetup.DeviceID);
+        Assert.Equal(bought, service.Get(WealthType.RUBIES));
+    }
+}
