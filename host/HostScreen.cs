@@ -28,7 +28,7 @@ public static class HostScreen
         o.WriteLine("==");
     }
 
-    // An active object by name or path, else a button by its label's text, else an IMGUI control.
+    // An active object by name or path, else a button by its caption, else an IMGUI control.
     public static bool Click(string target)
     {
         GameObject go = GameObject.Find(target);
@@ -89,11 +89,18 @@ public static class HostScreen
         return has;
     }
 
+    // The button's label text; without one, the sprite name of its icon.
     static string Caption(GameObject button)
     {
         foreach (UILabel label in button.GetComponentsInChildren<UILabel>())
             if (!string.IsNullOrEmpty(label.text))
                 return OneLine(label.text);
+        foreach (XmlSprite sprite in button.GetComponentsInChildren<XmlSprite>())
+            if (!string.IsNullOrEmpty(sprite.spriteName))
+                return sprite.spriteName;
+        foreach (UISprite sprite in button.GetComponentsInChildren<UISprite>())
+            if (!string.IsNullOrEmpty(sprite.spriteName))
+                return sprite.spriteName;
         return "";
     }
 

@@ -2,7 +2,6 @@
 // scene and prefab in the engine's tables; a test can call it in-process.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -12,6 +11,7 @@ public static partial class HostTables
 
     public static void Register()
     {
+        registered.Clear();
         MenuScenes();
         LevelScenes();
         InterfacePrefabs();
@@ -50,17 +50,6 @@ public static partial class HostTables
         return c;
     }
 
-    // A component by its type (tables fed by data: a level's scenario).
-    static Action<GameObject> C(Type type, Action<Component> set = null)
-    {
-        return go =>
-        {
-            Component c = go.AddComponent(type);
-            if (set != null)
-                set(c);
-        };
-    }
-
     static Action<GameObject> At(float x, float y, float z = 0f)
     {
         return go => go.transform.localPosition = new Vector3(x, y, z);
@@ -85,19 +74,17 @@ public static partial class HostTables
         return Resources.Load(path, typeof(T)) as T;
     }
 
+    // The game's IMGUI skin: the styles the code asks for by name.
+    static GUISkin Skin()
+    {
+        return new GUISkin { name = "GameSkin", customStyles = new[] { new GUIStyle { name = "transparentbutton" } } };
+    }
+
     static readonly HashSet<string> registered = new HashSet<string>();
 
     static void Prefab(string path, Func<GameObject> build)
     {
         registered.Add(path);
         Engine.RegisterPrefab(path, build);
-    }
-
-    // Sets a field by name (the scenario fields of a level, filled from one table).
-    static void Set(object target, string field, object value)
-    {
-        FieldInfo f = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        if (f != null && f.FieldType.IsInstanceOfType(value))
-            f.SetValue(target, value);
     }
 }

@@ -2,32 +2,38 @@
 // prefab tables, loads the platform loader scene and runs the frame loop, acting on one input line
 // (standard input or --input FILE) between frames. The log goes to standard output as it comes.
 using System;
+using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 
 public static class Program
 {
+    static bool realtime;
+
     public static int Main(string[] args)
     {
         TextReader input = Console.In;
-        for (int i = 0; i + 1 < args.Length; i += 2)
+        for (int i = 0; i < args.Length; i++)
         {
-            string value = args[i + 1];
             switch (args[i])
             {
                 case "--hosts":
-                    foreach (string pair in value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                    foreach (string pair in args[++i].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                         Engine.HostMap[pair.Substring(0, pair.IndexOf('='))] = pair.Substring(pair.IndexOf('=') + 1);
                     break;
-                case "--prefs": Engine.PrefsFolder = value; break;
-                case "--seed": Engine.Seed = int.Parse(value); break;
+                case "--prefs": Engine.PrefsFolder = args[++i]; break;
+                case "--seed": Engine.Seed = int.Parse(args[++i]); break;
                 case "--screen":
-                    Engine.ScreenWidth = int.Parse(value.Split('x')[0]);
-                    Engine.ScreenHeight = int.Parse(value.Split('x')[1]);
+                    string[] size = args[++i].Split('x');
+                    Engine.ScreenWidth = int.Parse(size[0]);
+                    Engine.ScreenHeight = int.Parse(size[1]);
                     break;
-                case "--input": input = File.OpenText(value); break;
+                case "--input": input = File.OpenText(args[++i]); break;
+                case "--realtime": realtime = true; break;
                 default:
-                    Console.Error.WriteLine("usage: Host [--hosts name=127.0.0.1:port,...] [--prefs DIR] [--seed N] [--screen WxH] [--input FILE]");
+                    Console.Error.WriteLine("usage: Host [--hosts name=127.0.0.1:port,...] [--prefs DIR] [--seed N] [--screen WxH] [--input FILE] [--realtime]");
                     return 2;
             }
         }
@@ -48,6 +54,25 @@ public static class Program
         return 0;
     }
 
+    // Simulated seconds; with --realtime no faster than the wall clock (two hosts pairing in the lobby).
+    static void Wait(float seconds)
+    {
+        if (!realtime)
+        {
+            Engine.Run(seconds);
+            return;
+        }
+        Stopwatch clock = Stopwatch.StartNew();
+        float start = Time.realtimeSinceStartup;
+        while (Time.realtimeSinceStartup < start + seconds - Engine.FrameTime * 0.5f && !Engine.QuitRequested)
+        {
+            Engine.Step();
+            double ahead = Time.realtimeSinceStartup - start - clock.Elapsed.TotalSeconds;
+            if (ahead > 0)
+                Thread.Sleep(TimeSpan.FromSeconds(ahead));
+        }
+    }
+
     // One input line: wait S, click X, key K, type T, tap X Y, screen, quit.
     static bool Act(string line)
     {
@@ -57,7 +82,7 @@ public static class Program
         switch (command)
         {
             case "wait":
-                Engine.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+                Wait(float.Parse(arg, CultureInfo.InvariantCulture));
                 break;
             case "click":
                 if (!HostScreen.Click(arg))
@@ -71,7 +96,7 @@ public static class Program
                 break;
             case "tap":
                 string[] xy = arg.Split(' ');
-                Input.HostTap(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture));
+                Input.HostTap(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
                 break;
             case "screen":
                 HostScreen.Print(Console.Out);

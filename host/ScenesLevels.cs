@@ -10,8 +10,7 @@ using UnityEngine;
 
 public static partial class HostTables
 {
-    const int LaneNodes = 16;
-    const float NodeStep = 5f;
+    const float LaneLength = 75f;
 
     static void LevelScenes()
     {
@@ -21,53 +20,60 @@ public static partial class HostTables
                 MonsterConfig enemy = MonstersSetup.GetMonsterConfig(level.EnemyHero);
                 Race race = campaign.InitialHumanPlayer.Race;
                 Race enemyRace = enemy != null && enemy.UnitConfig.Race != race ? enemy.UnitConfig.Race : race == Race.Nature ? Race.Human : Race.Nature;
-                Type scenario = typeof(IngamePopup).Assembly.GetType(level.Scene + "scenario", false, true) ?? typeof(EmptyScenario);
+                Type scenario = Script(level.Scene + "scenario") ?? typeof(NativeScenario);
                 string scene = level.Scene;
-                Engine.RegisterScene(scene, () => Level(race, enemyRace, scenario, false));
+                Engine.RegisterScene(scene, () => Level(race, enemyRace, scenario, false, 16));
             }
         foreach (KeyValuePair<MultiplayerKind, string[]> set in MultiplayerSetup.ScenesSets)
             foreach (string scene in set.Value)
             {
                 bool network = set.Key != MultiplayerKind.Skirmish;
-                Engine.RegisterScene(scene, () => Level(Race.Human, Race.Nature, typeof(NetworkScenario), network));
+                Engine.RegisterScene(scene, () => Level(Race.Human, Race.Nature, Script("NetworkScenario"), network, 16));
             }
-        Test("Benchmark2", typeof(BenchmarkScenario));
-        Test("AllUnits", typeof(NewUnit_TestScenario));
-        Test("BotWars2", typeof(BotWars2Scenario));
-        Test("StabilityTest", typeof(StabilityTestScenario));
-        Test("RamTest", typeof(RamTestScenario));
+        Test("Benchmark2", Script("BenchmarkScenario"));
+        Test("AllUnits", Script("NewUnit_TestScenario"));
+        Test("BotWars2", Script("BotWars2Scenario"));
+        // The stability test lines its units up along the one edge between the lane's ends.
+        Engine.RegisterScene("StabilityTest", () => Level(Race.Human, Race.Nature, Script("StabilityTestScenario"), false, 2));
+        Test("RamTest", Script("RamTestScenario"));
+    }
+
+    // A scenario class by name (several are internal to the game).
+    static Type Script(string name)
+    {
+        return typeof(IngamePopup).Assembly.GetType(name, false, true);
     }
 
     static void Test(string scene, Type scenario)
     {
-        Engine.RegisterScene(scene, () => Level(Race.Human, Race.Nature, scenario, false));
+        Engine.RegisterScene(scene, () => Level(Race.Human, Race.Nature, scenario, false, 16));
     }
 
-    static void Level(Race race, Race enemyRace, Type scenario, bool network)
+    static void Level(Race race, Race enemyRace, Type scenario, bool network, int nodeCount)
     {
-        GameObject center = Interface();
-        Obj("Main Camera", (GameObject)null, C<Camera>(), C<AudioListener>(), Tagged("MainCamera"), At(LaneNodes * NodeStep / 2f, 5f, -20f));
+        Interface();
+        Obj("Main Camera", (GameObject)null, C<Camera>(), C<AudioListener>(), Tagged("MainCamera"), At(LaneLength / 2f, 5f, -20f));
 
-        // The lane: a chain of nodes, each linked to the next.
+        // The lane: a chain of nodes along x, each linked to the next.
         GameObject graph = Obj("Graph", (GameObject)null, C<Graph>());
         List<Node> nodes = new List<Node>();
-        for (int i = 0; i < LaneNodes; i++)
-            nodes.Add(Add<Node>(Obj("Node" + i.ToString("00"), graph, At(i * NodeStep, 0f))));
-        for (int i = 0; i + 1 < LaneNodes; i++)
+        for (int i = 0; i < nodeCount; i++)
+            nodes.Add(Add<Node>(Obj("Node" + i.ToString("00"), graph, At(i * LaneLength / (nodeCount - 1), 0f))));
+        for (int i = 0; i + 1 < nodeCount; i++)
             nodes[i].links = new List<Node> { nodes[i + 1] };
 
-        // Building places: the mains at the ends, three free ones on each half.
+        // Building places: the mains near the ends, three free ones on each half.
         List<BuildingSpawn> human = new List<BuildingSpawn>();
-        Spawn("HumanMain", Player.Human, BuildingsSetup.GetBuildingKind(race, BuildingRole.Main), 0.5f);
+        Spawn("HumanMain", Player.Human, BuildingsSetup.GetBuildingKind(race, BuildingRole.Main), 2.5f);
         for (int i = 0; i < 3; i++)
-            human.Add(Spawn("HumanSlot" + i, Player.Human, BuildingKind.None, 2.5f + 2f * i));
+            human.Add(Spawn("HumanSlot" + i, Player.Human, BuildingKind.None, 12.5f + 10f * i));
         for (int i = 0; i < 3; i++)
-            Spawn("ComputerSlot" + i, Player.Computer, BuildingKind.None, 8.5f + 2f * i);
-        BuildingSpawn enemyMain = Spawn("ComputerMain", Player.Computer, BuildingsSetup.GetBuildingKind(enemyRace, BuildingRole.Main), LaneNodes - 1.5f);
+            Spawn("ComputerSlot" + i, Player.Computer, BuildingKind.None, 42.5f + 10f * i);
+        BuildingSpawn enemyMain = Spawn("ComputerMain", Player.Computer, BuildingsSetup.GetBuildingKind(enemyRace, BuildingRole.Main), LaneLength - 2.5f);
 
         GameObject logic = Obj("GameLogic", (GameObject)null, C<GameLogic>(l =>
         {
-            l.DefaultSkin = new GUISkin();
+            l.DefaultSkin = Skin();
             l.style = new GUIStyle();
             l.prefabConfig = new List<PrefabConfig> { Add<PrefabConfig>(Obj("PrefabConfig", (GameObject)null), p => Prefabs(p, race, enemyRace)) };
         }));
@@ -76,17 +82,14 @@ public static partial class HostTables
         if (network)
             Obj("NetworkLogic", (GameObject)null, C<NetworkView>(), C<NetworkLogic>());
         for (int i = 1; i <= 6; i++)
-            Obj("AntSpawn" + i, (GameObject)null, At((LaneNodes - 2 - i) * NodeStep, 0f));
+            Obj("AntSpawn" + i, (GameObject)null, At(LaneLength * (0.9f - 0.05f * i), 0f));
 
-        Component script = Obj("Scenario", (GameObject)null).AddComponent(scenario);
-        if (script is Empty2Scenario)
-            ((Empty2Scenario)script).DefaultSkin = new GUISkin();
-        Place(script, nodes, human, enemyMain);
+        Place(Obj("Scenario", (GameObject)null).AddComponent(scenario), nodes, human, enemyMain);
     }
 
-    static BuildingSpawn Spawn(string name, Player side, BuildingKind kind, float node)
+    static BuildingSpawn Spawn(string name, Player side, BuildingKind kind, float x)
     {
-        return Add<BuildingSpawn>(Obj(name, (GameObject)null, At(node * NodeStep, 0f)), s =>
+        return Add<BuildingSpawn>(Obj(name, (GameObject)null, At(x, 0f)), s =>
         {
             s.InitialPlayer = side;
             s.InitialBuilding = kind;
@@ -109,6 +112,7 @@ public static partial class HostTables
     // building places take the human side's free ones, a Slot the enemy main's.
     static void Place(Component script, List<Node> nodes, List<BuildingSpawn> human, BuildingSpawn enemyMain)
     {
+        int last = nodes.Count - 1;
         List<FieldInfo> spread = new List<FieldInfo>();
         List<FieldInfo> right = new List<FieldInfo>();
         int free = 0;
@@ -119,20 +123,22 @@ public static partial class HostTables
                 f.SetValue(script, human[Math.Min(free++, human.Count - 1)]);
             else if (f.FieldType == typeof(Slot))
                 f.SetValue(script, enemyMain.slot = Add<Slot>(enemyMain.gameObject));
+            else if (f.FieldType == typeof(Monster))
+                f.SetValue(script, None<Monster>());
             else if (f.FieldType == typeof(List<Node>))
-                f.SetValue(script, new List<Node> { nodes[LaneNodes - 5], nodes[LaneNodes - 4], nodes[LaneNodes - 3] });
+                f.SetValue(script, new List<Node> { nodes[last * 2 / 3], nodes[last * 3 / 4], nodes[last * 4 / 5] });
             else if (f.FieldType != typeof(Node))
                 continue;
             else if (n.StartsWith("Hero") || n.StartsWith("Human") || n.Contains("Extraction"))
-                f.SetValue(script, nodes[1]);
+                f.SetValue(script, nodes[Math.Min(1, last)]);
             else if (n == "Main" || n == "lastSpot" || n.Contains("Computer") || n.Contains("Monster") || n.Contains("Spawn") && !n.Contains("Soldier") && !n.Contains("Girl") && !n.Contains("Charlie") && !n.Contains("ShootTraning"))
                 right.Add(f);
             else
                 spread.Add(f);
         }
         for (int i = 0; i < spread.Count; i++)
-            spread[i].SetValue(script, nodes[2 + i * (LaneNodes - 4) / Math.Max(1, spread.Count)]);
+            spread[i].SetValue(script, nodes[Math.Min(last, 2 + i * Math.Max(1, last - 3) / spread.Count)]);
         for (int i = 0; i < right.Count; i++)
-            right[i].SetValue(script, nodes[LaneNodes - 2 - i % (LaneNodes / 2 - 1)]);
+            right[i].SetValue(script, nodes[Math.Max(0, last - 1 - i % Math.Max(1, last / 2))]);
     }
 }

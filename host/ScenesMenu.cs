@@ -12,16 +12,30 @@ public static partial class HostTables
         {
             Localization();
             Obj("DefaultPlatformLoader", (GameObject)null, C<DefaultPlatformLoader>(l => l.ProjectConfig = Config));
-            Obj("IntegrationService", (GameObject)null, C<IntegrationService>());
+            Obj("IntegrationService", (GameObject)null, C<IntegrationService>(i => i.MergeDialog = Pf<GameObject>("Prefabs/MergeDialog")));
         });
-        Engine.RegisterScene("Loader", () => Loader(true));
-        Engine.RegisterScene("LoaderNoComix", () => Loader(false));
+        Engine.RegisterScene("Loader", () => Loader(typeof(InitialComixPaged), 1, 9));
+        Engine.RegisterScene("LoaderNoComix", () => Loader(null, 0, 0));
+        Engine.RegisterScene("StarringComixScene", () => Loader(typeof(StarringComix), 18, 18));
+        Engine.RegisterScene("Loading", () => Loading<LoadingCommon>(Interface()));
+        // The campaigns' comics: pages, frames, speech bubbles; Session plays them.
+        Engine.RegisterScene("Level01Comix", () => Comic(Interface(), typeof(Level01Comixx), 3, 10, 10));
+        Engine.RegisterScene("Level21Comix", () => Comic(Interface(), typeof(Level21ComixScript), 2, 9, 10));
+        Engine.RegisterScene("HumanFinishComix", () => Comic(Interface(), typeof(HumanFinishComixScript), 2, 7, 10));
+        Engine.RegisterScene("FinalScreen", () => Obj("FinalScreen", (GameObject)null, C<FinalScreen>(f => f.winScreenPrefab = Pf<GameObject>("Prefabs/WinScreen")), go => Interface()));
         for (int i = 1; i <= 8; i++)
         {
             int page = i;
             Engine.RegisterScene("InitialComix" + page, () => ComixPage(null, "Page" + page, Off));
         }
         Engine.RegisterScene("MainMenu", MainMenuScene);
+        Engine.RegisterScene("Multiplayer", MainMenuScene);
+        Engine.RegisterScene("UpgradeScreen", UpgradeScreenScene);
+        foreach (Campaign campaign in new[] { Campaign.HumanCampaign, Campaign.NatureCampaign })
+        {
+            int levels = CampaignSetup.Campaigns[campaign].Levels.Count;
+            Prefab("Prefabs/" + campaign + "Map", () => Map(levels));
+        }
         Engine.RegisterScene("MainMenuAdditive", () => Obj("MainMenuBackground", (GameObject)null, C<UITexture>()));
     }
 
@@ -69,59 +83,105 @@ public static partial class HostTables
         return center;
     }
 
-    // Loader: the loading screen; with the intro comic (page 0 here, pages 1-8 in InitialComix1-8).
-    static void Loader(bool comix)
+    // Loader: the loading screen, with the intro comic when given one (its pages here; the paged
+    // intro's pages 1-8 come from InitialComix1-8).
+    static void Loader(Type comix, int pages, int frames)
     {
         GameObject center = Interface();
-        InitialComixPaged intro = null;
-        if (comix)
-        {
-            GameObject page = ComixPage(center, "Page0");
-            intro = Add<InitialComixPaged>(Obj("Comix", center), c =>
-            {
-                c.comixPages = new List<GameObject> { page };
-                c.comixFrames = new UIWidget[9];
-                c.comixFramesPanels = new List<UIPanel> { page.GetComponent<UIPanel>() };
-                c.dialogBaloons = new List<GameObject> { page.GetComponent<ComixPage>().Baloon };
-            });
-            page.transform.parent = intro.transform;
-        }
-        Obj("LoaderUI", center, C<LoaderUI>(l =>
+        Comix comic = comix == null ? null : Comic(center, comix, pages, frames, comix == typeof(InitialComixPaged) ? 1 : 0);
+        Loading<LoaderUI>(center, l =>
         {
             l.ProjectConfig = Config;
+            l.SkipButton = Kid(l, "SkipButton", Button("Skip", comic, "Finish"));
+            l.SkipStepButton = Kid(l, "SkipStepButton", Button("Next", comic, "SkipComixStep"));
+        });
+    }
+
+    // The loading screen's spinner, captions, progress bar and background.
+    static T Loading<T>(GameObject parent, Action<T> set = null) where T : LoadingCommon
+    {
+        return Add<T>(Obj(typeof(T).Name, parent), l =>
+        {
             l.Background = Add<UISprite>(Kid(l, "Background"));
             l.Loading = Add<UISprite>(Kid(l, "Loading"));
             l.Progress = Add<UISlider>(Kid(l, "Progress"));
             l.DownloadingLabel = Kid(l, "DownloadingLabel", Label("Downloading"));
             l.LoadingLabel = Kid(l, "LoadingLabel", Label("Loading"));
-            l.SkipButton = Kid(l, "SkipButton", Button("Skip", intro, "Finish"));
-            l.SkipStepButton = Kid(l, "SkipStepButton", Button("Next", intro, "SkipComixStep"));
-        }));
+            if (set != null)
+                set(l);
+        });
     }
 
-    // A comic page: its panel, and its speech bubble with the "Label" the comic types into.
+    // A comic: its pages (panels), and its frames and speech bubbles (each with the "Label" it
+    // types into) kept beside the pages so their tweens run whatever page shows.
+    static Comix Comic(GameObject parent, Type type, int pages, int frames, int bubbles)
+    {
+        Comix comic = (Comix)Obj(type.Name, parent).AddComponent(type);
+        comic.comixPages = Many(pages, i => Obj("Page" + i, comic, C<UIPanel>()));
+        comic.comixFrames = Many(frames, i => (UIWidget)Add<UITexture>(Obj("Frame" + i, comic, go => Obj("Label", go, C<UILabel>())))).ToArray();
+        comic.comixFramesPanels = Many(Math.Max(pages, frames), i => i < pages ? comic.comixPages[i].GetComponent<UIPanel>() : null);
+        comic.dialogBaloons = Many(bubbles, i => Obj("Baloon" + i, comic, C<UIPanel>(), go => Obj("Label", go, C<UILabel>())));
+        if (comic is StarringComix)
+            ((StarringComix)comic).prefabConfig = new List<PrefabConfig>();
+        return comic;
+    }
+
+    // A page of the paged intro comic, found by name: its panel and its speech bubble.
     static GameObject ComixPage(GameObject parent, string name, params Action<GameObject>[] parts)
     {
-        GameObject page = Obj(name, parent, C<UIPanel>(), C<ComixPage>());
-        Add<ComixPage>(page).Baloon = Obj("Baloon", page, C<UIPanel>());
-        Obj("Label", page.GetComponent<ComixPage>().Baloon, C<UILabel>());
+        GameObject page = Obj(name, parent, C<UIPanel>());
+        Add<ComixPage>(page).Baloon = Obj("Baloon", page, C<UIPanel>(), go => Obj("Label", go, C<UILabel>()));
         foreach (Action<GameObject> part in parts)
             part(page);
         return page;
     }
 
+    // Between campaign levels: the unlock panels and the campaign map with its overlay.
+    static void UpgradeScreenScene()
+    {
+        Interface();
+        WindowPanelUnlock window = Add<WindowPanelUnlock>(Obj("WindowPanelUnlock", (GameObject)null));
+        Wire(window);
+        Obj("UpgradeScreen", (GameObject)null, C<UpgradeScreen>(u => u.windowPanelUnlock = window));
+        Wire(Add<WorldMap>(Obj("WorldMap", (GameObject)null), m =>
+        {
+            m.HumanMap = Pf<GameObject>("Prefabs/HumanCampaignMap");
+            m.NatureMap = Pf<GameObject>("Prefabs/NatureCampaignMap");
+        }));
+        Wire(Add<WorldMapOver>(Obj("WorldMapOver", (GameObject)null)));
+    }
+
+    // A campaign map: its picture and one button for each level.
+    static GameObject Map(int levels)
+    {
+        GameObject map = Obj("Map", (GameObject)null, go => Obj("Texture", go, C<UITexture>()));
+        GameObject buttons = Obj("LevelButtons", map);
+        for (int i = 1; i <= levels; i++)
+        {
+            int index = i;
+            Wire(Add<LevelButtonNew>(Obj("Level" + index, buttons, C<BoxCollider>(), At(0f, 40f * index)), b =>
+            {
+                b.levelIndex = index;
+                b.stars = Many(4, s => Add<UISprite>(Obj("Star" + s, b)));
+            }));
+        }
+        return map;
+    }
+
     static void MainMenuScene()
     {
-        GameObject center = Interface();
+        Interface();
         Obj("MainMenu", (GameObject)null, C<AudioSource>(), C<ScreenManager>(), C<MainMenu>(m =>
         {
             m.ProjectConfig = Config;
             m.StartLogo = Pf<GameObject>("Prefabs/StartLogo");
-            m.DefaultSkin = new GUISkin();
-            m.campaignSelectionScreenPrefab = Pf<GameObject>("Prefabs/CampaignSelectionScreen");
+            m.DefaultSkin = Skin();
             m.prefabConfig = new List<PrefabConfig>();
             m.AllowedRaces = new List<Race> { Race.Human, Race.Nature };
+            m.AllowedRacesString = new[] { "Human", "Nature" };
             Wire(m);
         }));
+        Obj("MultiplayerService", (GameObject)null, C<NetworkView>(), C<Multiplayer>());
+        Obj("Ping", (GameObject)null, C<NetworkView>(), C<Ping>());
     }
 }

@@ -32,11 +32,6 @@ public class Building : MonoBehaviour
     private float nextIncome;
     private bool falling;
 
-    public State GetState()
-    {
-        return state;
-    }
-
     public static bool IsAlive(Building building)
     {
         return building != null && building.IsAlive();
@@ -47,8 +42,9 @@ public class Building : MonoBehaviour
         return attackable != null && attackable.IsAlive() && state != State.Destroyed;
     }
 
-    // Made by its spawn; built over the construction time unless immediate.
-    internal void Init(BuildingKind kind, int buildingLevel, PlayerClass player, BuildingSpawn at, bool immediate)
+    // Made by its spawn; built over the construction time unless immediate (owner false: another
+    // peer's building, which that peer plays).
+    internal void Init(BuildingKind kind, int buildingLevel, PlayerClass player, BuildingSpawn at, bool immediate, bool owner = true)
     {
         buildingKind = kind;
         buildingRole = BuildingsSetup.GetBuildingRole(kind);
@@ -65,7 +61,7 @@ public class Building : MonoBehaviour
         graphTraveler.enabled = false;
         graphTraveler.SetGraphPosition(graphTraveler.graph.GetNearestPosition(at.transform.position, player.DefaultDirection));
         transform.position = at.transform.position;
-        attackable.ManualStart(true);
+        attackable.ManualStart(owner);
         attackable.AutoHealEnabled = true;
         The.Cells.Add(attackable);
         if (buildingRole == BuildingRole.Main)
@@ -114,7 +110,7 @@ public class Building : MonoBehaviour
             listener.OnBuildingStateChanged(newState);
         bool shoots = newState == State.Ready || newState == State.Upgrading;
         AbstractAI ai = GetComponent<AbstractAI>();
-        if (shoots && SpellContainer.allSpells.Count > 0 && ai == null)
+        if (shoots && SpellContainer.allSpells.Count > 0 && ai == null && attackable.IsOwner)
         {
             ai = gameObject.AddComponent<SimpleMobAI>();
             ai.ManualAwake();
@@ -153,12 +149,36 @@ public class Building : MonoBehaviour
     {
         if (!IsAllowedToUpgrade() || !attackable.player.Withdraw(GetUpgradeCost(), null))
             return false;
+        StartUpgrade();
+        if (NetworkLogic.IsNetworkGame())
+            networkView.RPC("StartUpgrade", RPCMode.Others);
+        return true;
+    }
+
+    // The upgrade runs over its time (on each peer in a network game).
+    [RPC]
+    private void StartUpgrade()
+    {
         SetState(State.Upgrading);
         stateStart = Time.time;
         stateEnd = Time.time + config.UpgradeTime;
         if (listener != null)
             listener.OnUpgradeStart();
-        return true;
+    }
+
+    // A network game: the copy of a building another peer built during the match goes live for
+    // that peer's side on the spawn it stands on.
+    [RPC]
+    private void InitRemoteRPC(int kind, int buildingLevel, NetworkPlayer owner)
+    {
+        BuildingSpawn at = null;
+        foreach (Slot slot in The.gameLogic.Slots)
+        {
+            if (at == null || Vector3.Distance(slot.buildingSpawn.transform.position, transform.position) < Vector3.Distance(at.transform.position, transform.position))
+                at = slot.buildingSpawn;
+        }
+        at.building = this;
+        The.gameLogic.SetUpBuilding(this, (BuildingKind)kind, buildingLevel, The.Players.GetPlayer(owner), at, false, false);
     }
 
     public void OnHit(float damage)
@@ -242,7 +262,7 @@ public class Building : MonoBehaviour
         attackable.Die();
         if (spawn != null && spawn.building == this)
             spawn.building = null;
-        Destroy(gameObject);
+        NetworkLogic.NetworkDestroy(gameObject);
         if (listener != null)
             listener.OnDestroyBuilding(sold);
         The.gameLogic.OnBuildingDestroyed(this, owner);

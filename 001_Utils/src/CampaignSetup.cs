@@ -65,12 +65,14 @@ public static class CampaignSetup
         return config;
     }
 
-    // The race starts with its main building, tier 1 units and first spells; each next tier comes
-    // at a later mission (level 1 then, level 2 ten missions on).
+    // The race starts with its main building, wood generator (upgradable from mission 2, as the
+    // tutorials ask), tier 1 units and first spells; each next tier comes at a later mission
+    // (level 1 then, level 2 ten missions on).
     private static void Unlocks(CampaignConfig config, Race race)
     {
         SessionProgress start = config.InitialHumanPlayer.SessionProgress;
         start.BuildingLevel.Add(BuildingsSetup.GetBuildingKind(race, BuildingRole.Main), 1);
+        start.BuildingLevel.Add(BuildingsSetup.GetBuildingKind(race, BuildingRole.WoodGenerator), 1);
         foreach (MonsterKind kind in TiersSetup.GetMonsters(race, 1))
         {
             start.MonsterLevel.Add(kind, 1);
@@ -79,7 +81,7 @@ public static class CampaignSetup
         {
             start.HeroSpellLevel.Add(kind, 1);
         }
-        config.BuildingsMinLevel.Add(BuildingsSetup.GetBuildingKind(race, BuildingRole.WoodGenerator), From(2, 12));
+        config.BuildingsMinLevel.Add(BuildingsSetup.GetBuildingKind(race, BuildingRole.WoodGenerator), From(1, 2));
         config.BuildingsMinLevel.Add(BuildingsSetup.GetBuildingKind(race, BuildingRole.DefenseTower), From(3, 14));
         int[] tierFrom = { 1, 1, 3, 8, 15 };
         for (int tier = 2; tier <= 4; tier++)

@@ -94,7 +94,7 @@ public class ExpProgressListener : MonoBehaviour {
         if (The.gameLogic != null) {
             The.gameLogic.SkirmishListener = this;
         }
-        SetHeroFace(Session.sessionPlayer.HeroMonster + "-hero-face");
+        SetHeroFace(The.Players.Local.sessionPlayer.HeroMonster + "-hero-face");
 
         // The AI toggle needs the global flag, a phone layout and a current level that allows the
         // helper AI.
@@ -177,7 +177,7 @@ public class ExpProgressListener : MonoBehaviour {
         if (enableAI && isSkirmishAiEnabled) {
             SetHeroFace("AI-hero-face");
         } else {
-            SetHeroFace(Session.sessionPlayer.HeroMonster + "-hero-face");
+            SetHeroFace(The.Players.Local.sessionPlayer.HeroMonster + "-hero-face");
         }
 
         BottomPanel.GetInstance().Bake();

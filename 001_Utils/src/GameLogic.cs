@@ -61,7 +61,6 @@ public class GameLogic : Script
     private bool expGain = true;
     private int pauseDepth;
     private float gameTimeScale = 1f;
-    private float startTime;
     private float endTime = -1f;
     private float nextRegroup;
     private float heroDiedAt = -1f;
@@ -146,6 +145,9 @@ public class GameLogic : Script
         }
         if (computer.HeroKind == MonsterKind.None && level.EnemyHero != MonsterKind.None)
             computer.HeroKind = level.EnemyHero;
+        // The computer plays at the difficulty chosen for the mission (skirmish chose its own).
+        if (Session.GameType == GameType.Campaign && human.sessionPlayer != null)
+            computer.DifficultyLevel = human.sessionPlayer.DifficultyLevel;
         foreach (PlayerClass p in The.Players.players.Values)
         {
             if (p.Race == Race.None)
@@ -156,8 +158,10 @@ public class GameLogic : Script
                 SessionPlayer profile = new SessionPlayer();
                 profile.CheckHero();
                 MonsterKind hero = p.HeroKind;
+                DifficultyLevel difficulty = p.DifficultyLevel;
                 profile.SetSkirmishOrMultiplayerRace(p.Race, p == The.Players.Local);
                 p.SetSessionPlayer(profile);
+                p.DifficultyLevel = difficulty;
                 if (hero != MonsterKind.None)
                     p.HeroKind = hero;
             }
@@ -186,15 +190,16 @@ public class GameLogic : Script
         {
             PlayerClass owner = The.Players.GetPlayer(spawn.InitialPlayer);
             if (spawn.InitialBuilding != BuildingKind.None && owner != null)
-                spawn.ImmediateBuild(spawn.InitialBuilding, owner);
+                spawn.ImmediateBuild(KindFor(owner, spawn.InitialBuilding), owner);
             else if (gui != null && owner == The.Players.Local)
                 spawn.slotListener = gui.CreateBuildingSlotButton(spawn);
             if (gui != null && owner == The.Players.Local)
                 gui.CreateBuildingSpawnListener(spawn);
         }
+        // The computer runs its economy, but in a tutorial its side is played by the script.
         foreach (PlayerClass p in The.Players.players.Values)
         {
-            if (p.Control == PlayerControl.Computer && Building.IsAlive(p.Main))
+            if (p.Control == PlayerControl.Computer && Building.IsAlive(p.Main) && !(scenario is Tutorial))
                 AddComputerAI(p, null);
         }
         if (NetworkLogic.IsNetworkGame() && networkLogic != null)
@@ -203,12 +208,22 @@ public class GameLogic : Script
             StartGame();
     }
 
+    // A side that chose its race (skirmish, network) gets that race's building of the scene's role.
+    private static BuildingKind KindFor(PlayerClass owner, BuildingKind kind)
+    {
+        if (owner.Race == Race.None)
+            return kind;
+        BuildingKind own = BuildingsSetup.GetBuildingKind(owner.Race, BuildingsSetup.GetBuildingRole(kind));
+        return own != BuildingKind.None ? own : kind;
+    }
+
     public void StartGame()
     {
         if (GameStarted)
             return;
         GameStarted = true;
-        startTime = Time.time;
+        if (NetworkLogic.IsNetworkGame() && Ping.PingSingleton != null && networkLogic != null)
+            Ping.PingSingleton.StartSendRequiests(networkLogic.OnPlayerTimeout);
         GameTimeScale = gameTimeScale;
         ShowOnBottomPanel(The.Players.Local.UnitBuildContainer);
         if (The.Players.Local.Hero != null)
@@ -299,7 +314,7 @@ public class GameLogic : Script
             heroDiedAt = -1f;
             return;
         }
-        if (local.HeroKind == MonsterKind.None || NativeScenario.hero == null)
+        if (local.HeroKind == MonsterKind.None || (object)NativeScenario.hero == null)
             return;
         if (heroDiedAt < 0f)
             heroDiedAt = Time.time;
@@ -329,7 +344,13 @@ public class GameLogic : Script
         MonsterLevelConfig config = player.sessionPlayer != null
             ? player.sessionPlayer.GetHeroConfigRaw()
             : MonstersSetup.GetMonsterConfig(player.HeroKind).MakeLevel(player.GetLevel(player.HeroKind));
-        Monster hero = Spawn(player.HeroKind, config, player, node, false, false, true);
+        // The hero's own attack counts as researched (the hero AI uses researched spells only).
+        foreach (SpellConfig spell in config.SpellConfig)
+        {
+            if (spell.DefaultAttack && !player.IsSpellResearched(spell.SpellKind))
+                player.ResearchDefaultAttack(spell.SpellKind);
+        }
+        Monster hero = Spawn(player.HeroKind, config, player, node, false, NetworkLogic.IsNetworkGame(), true);
         player.Hero = hero;
         if (player == The.Players.Local)
         {
@@ -352,11 +373,13 @@ public class GameLogic : Script
             : player.MobGraph.Spawn.GetAnyGraphPosition();
         Vector3 position = at.GetRealPosition();
         Transform t = usePool
-            ? ObjectPool.Instantiate(prefab.transform, position, Quaternion.identity)
+            ? ObjectPool.NetworkInstantiate(prefab.transform, position, Quaternion.identity)
             : (Transform)Object.Instantiate(prefab.transform, position, Quaternion.identity);
         t.name = kind + " " + player.player;
         Monster monster = t.GetComponent<Monster>();
         monster.Init(kind, config, player, hero, at, idle);
+        if (usePool && NetworkLogic.IsNetworkGame())
+            monster.networkView.RPC("InitRemoteRPC", RPCMode.Others, (int)kind, config.Level, player.NetworkPlayer, hero ? 1 : 0);
         if (hero && player == The.Players.Local)
             SetLocalHeroAi(monster, false);
         return monster;
@@ -365,18 +388,31 @@ public class GameLogic : Script
     public Building CreateBuilding(BuildingKind kind, int level, PlayerClass player, BuildingSpawn spawn, bool immediate)
     {
         BuildingPrefabConfig prefab = PrefabLibrary.GetBuildingPrefabConfig(kind);
-        Transform t = (Transform)Object.Instantiate(prefab.transform, spawn.transform.position, Quaternion.identity);
-        t.name = kind + " " + player.player;
+        // A network game: what a side builds during the match reaches the other peer (the starting
+        // buildings are made on each peer).
+        bool network = GameStarted && NetworkLogic.IsNetworkGame();
+        Transform t = network
+            ? NetworkLogic.NetworkInstantiate(prefab.transform, spawn.transform.position, Quaternion.identity)
+            : (Transform)Object.Instantiate(prefab.transform, spawn.transform.position, Quaternion.identity);
         Building building = t.GetComponent<Building>();
+        SetUpBuilding(building, kind, level, player, spawn, immediate, true);
+        if (network)
+            building.networkView.RPC("InitRemoteRPC", RPCMode.Others, (int)kind, level, player.NetworkPlayer);
+        return building;
+    }
+
+    // Puts a building on its spawn: one made here, or (owner false) another peer's.
+    internal void SetUpBuilding(Building building, BuildingKind kind, int level, PlayerClass player, BuildingSpawn spawn, bool immediate, bool owner)
+    {
+        building.name = kind + " " + player.player;
         if (spawn.slotListener != null && gui != null)
         {
             gui.RemoveBuildingSlotButton((SmallUpgradeButton)spawn.slotListener);
             spawn.slotListener = null;
         }
-        building.Init(kind, level, player, spawn, immediate);
+        building.Init(kind, level, player, spawn, immediate, owner);
         if (gui != null && player == The.Players.Local)
             building.listener = gui.CreateBuildingButtonListener(kind, spawn, building);
-        return building;
     }
 
     // A unit has died: its killer's hero learns from it.
@@ -622,11 +658,6 @@ public class GameLogic : Script
     {
         if (endTime < 0f)
             endTime = Time.time;
-    }
-
-    public float GameTime
-    {
-        get { return (endTime < 0f ? Time.time : endTime) - startTime; }
     }
 
     // Back to daylight: the night's lights go out.

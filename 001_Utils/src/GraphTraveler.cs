@@ -27,9 +27,6 @@ public class GraphTraveler : MonoBehaviour
         get { return goal != Goal.None; }
     }
 
-    // Whether the last step went nowhere (held by a blocker, or at the end of the way).
-    public bool Stuck { get; private set; }
-
     public Vector3 WorldPosition
     {
         get { return attached ? graphPosition.GetRealPosition() : transform.position; }
@@ -99,13 +96,6 @@ public class GraphTraveler : MonoBehaviour
     {
         goal = Goal.None;
         velocityX = 0f;
-        Stuck = false;
-    }
-
-    // Whether a walk to a place has arrived.
-    public bool Arrived
-    {
-        get { return goal == Goal.None; }
     }
 
     private void Update()
@@ -130,7 +120,6 @@ public class GraphTraveler : MonoBehaviour
         }
         transform.position = graphPosition.GetRealPosition();
         velocityX = Time.deltaTime > 0f ? (WorldPosition.x - before) / Time.deltaTime : 0f;
-        Stuck = goal != Goal.None && Mathf.Abs(WorldPosition.x - before) < 0.00001f;
     }
 
     private void StepTowards(GraphDirection dir, float step, Node stopAt)

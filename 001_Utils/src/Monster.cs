@@ -35,12 +35,7 @@ public class Monster : MonoBehaviour
 
     public static bool IsAlive(Monster monster)
     {
-        return monster != null && monster.IsAlive();
-    }
-
-    public bool IsAlive()
-    {
-        return attackable != null && attackable.IsAlive() && !dying;
+        return monster != null && monster.attackable != null && monster.attackable.IsAlive() && !monster.dying;
     }
 
     // A new unit (a pooled one too) waits, its parts still, until it is spawned (Init).
@@ -53,10 +48,12 @@ public class Monster : MonoBehaviour
         attackable.ManualAwake();
         attackable.enabled = false;
         graphTraveler.enabled = false;
+        enabled = false;
     }
 
-    // Makes the unit ready to live: called by GameLogic.SpawnMonster on a new or pooled object.
-    internal void Init(MonsterKind kind, MonsterLevelConfig levelConfig, PlayerClass player, bool hero, GraphPosition at, bool idle)
+    // Makes the unit ready to live: called by GameLogic.SpawnMonster on a new or pooled object
+    // (owner false: another peer's unit, which that peer plays).
+    internal void Init(MonsterKind kind, MonsterLevelConfig levelConfig, PlayerClass player, bool hero, GraphPosition at, bool idle, bool owner = true)
     {
         MonsterKind = kind;
         IsHero = hero;
@@ -99,20 +96,20 @@ public class Monster : MonoBehaviour
         }
         SpellContainer.SetCaster(attackable, animator);
         SetPlayer(player);
-        graphTraveler.enabled = true;
+        graphTraveler.enabled = owner;
         graphTraveler.Stop();
         graphTraveler.SetGraphPosition(at);
         transform.forward = player.DefaultDirection == GraphDirection.Left ? Vector3.left : Vector3.right;
-        attackable.ManualStart(true);
+        attackable.ManualStart(owner);
         attackable.AutoHealEnabled = true;
 
         AbstractAI oldAi = GetComponent<AbstractAI>();
         if (oldAi != null)
             Destroy(oldAi);
         ai = null;
-        if (!hero)
+        if (owner && !hero)
             ai = gameObject.AddComponent<SimpleMobAI>();
-        else if (player != The.Players.Local)
+        else if (owner && player != The.Players.Local)
             ai = gameObject.AddComponent<SkirmishHeroAI>();
         if (ai != null)
             SetAi(ai, idle, true);
@@ -120,6 +117,22 @@ public class Monster : MonoBehaviour
     }
 
     internal int level;
+
+    // A network game: the copy of a unit another peer made (NetworkLogic.NetworkInstantiateRPC)
+    // goes live for that peer's side, which plays it; its place comes with the network.
+    [RPC]
+    private void InitRemoteRPC(int kind, int monsterLevel, NetworkPlayer owner, int hero)
+    {
+        PlayerClass player = The.Players.GetPlayer(owner);
+        MonsterKind monsterKind = (MonsterKind)kind;
+        MonsterLevelConfig levelConfig = hero != 0 && player.sessionPlayer != null
+            ? player.sessionPlayer.GetHeroConfigRaw()
+            : MonstersSetup.GetMonsterConfig(monsterKind).MakeLevel(monsterLevel);
+        PlayerGraph graph = hero != 0 ? player.HeroGraph : player.MobGraph;
+        Init(monsterKind, levelConfig, player, hero != 0, graph.GetNearestPosition(transform.position, player.DefaultDirection), true, false);
+        if (hero != 0)
+            player.Hero = this;
+    }
 
     // Wires an AI to the unit and starts it; without allowMove it only fights from where it stands.
     internal void SetAi(AbstractAI newAi, bool idle, bool allowMove)
@@ -328,8 +341,14 @@ public class Monster : MonoBehaviour
 
     private void Update()
     {
-        if (!IsAlive())
+        if (!IsAlive(this))
             return;
+        if (!attackable.IsOwner)
+        {
+            // Another peer's unit: it stays on the graph where the network puts it.
+            graphTraveler.SetGraphPosition(graphTraveler.graph.GetNearestPosition(transform.position, attackable.player.DefaultDirection));
+            return;
+        }
         if (attackable.IsAlmostDead() && attackable.IsOwner && !deathLocked)
         {
             Die(1f, true);
@@ -400,8 +419,6 @@ public class Monster : MonoBehaviour
         if (ai != null)
             ai.Disable();
         SpellContainer.TryCancelSpells();
-        if (IsHero && attackable.player != null && attackable.player.Hero == this)
-            attackable.player.Hero = null;
         if (animator != null)
             animator.Death = true;
         StartCoroutine(DieLater(delay));
@@ -427,7 +444,7 @@ public class Monster : MonoBehaviour
             attackable.Die();
             The.gameLogic.OnUnitDied(attackable);
         }
-        ObjectPool.Destroy(gameObject);
+        ObjectPool.NetworkDestroy(gameObject);
     }
 
     // Hidden into the pool: it leaves the match's lists and stops.
@@ -446,8 +463,6 @@ public class Monster : MonoBehaviour
             The.Cells.Remove(attackable);
         if (The.DeadCells != null)
             The.DeadCells.Remove(attackable);
-        if (attackable.player != null && attackable.player.Hero == this)
-            attackable.player.Hero = null;
         graphTraveler.Detach();
         graphTraveler.enabled = false;
         attackable.enabled = false;

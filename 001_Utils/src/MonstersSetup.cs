@@ -1,6 +1,6 @@
 // The unit table: each kind's body, its plain attack, what it costs (wood, crystal) and how fast it
-// trains. Heroes attack with their race's hero attack (SpellsSetup); bosses and small kinds serve
-// the missions' scripts.
+// trains. Heroes attack with their race's hero attack and heal with Healing (SpellsSetup); bosses
+// and small kinds serve the missions' scripts.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -90,7 +90,7 @@ public static class MonstersSetup
                 DropAbsolute = new Dictionary<ResourceType, float> { { ResourceType.Wood, 0f }, { ResourceType.Gold, 10f } },
             },
             BuyCost = new GameResources(wood, crystal, 0, 0),
-            ResearchCost = new GameResources(0, 0, 100 + 2 * (wood + crystal), 0),
+            ResearchCost = new GameResources(50 + wood, crystal, 0, 0),
             BuildTime = 2 + (wood + crystal) / 40f,
             InitialPollSize = 2,
         };
@@ -122,6 +122,7 @@ public static class MonstersSetup
         unit.HpGrowth = 0;
         unit.DropChance = null;
         config.InitialPollSize = 0;
+        config.SpellConfig.Add(SpellsSetup.GetSpellConfig(SpellKind.Healing));
     }
 
     public static MonsterConfig GetMonsterConfig(MonsterKind kind, bool showWarningPopup = false)

@@ -37,9 +37,32 @@ public class NativeScenario : MonoBehaviour
         StartScenario();
     }
 
+    /// <summary>
+    /// A plain level (one with no script of its own): the hero at the human spawn, the goal, and
+    /// the default end: won when the enemy main buildings fall, lost when the local one does.
+    /// </summary>
     protected virtual void StartScenario()
     {
+        SpawnHero(Player.Human);
         The.ui.SetGoal("tut_step_07R_goa_02");
+        StartCoroutine(PlainWinCondition());
+        StartCoroutine(PlainLoseCondition());
+    }
+
+    private IEnumerator PlainWinCondition()
+    {
+        yield return DefaultWinCondition();
+        PreWin();
+        MoveAllMonstersToRight();
+        yield return new WaitForSeconds(2f);
+        Win();
+    }
+
+    private IEnumerator PlainLoseCondition()
+    {
+        yield return StartCoroutine(DefaultLoseCondition());
+        yield return new WaitForSeconds(3f);
+        Lose();
     }
 
     /// <summary>Before the script runs: the camera goes to the local main building.</summary>

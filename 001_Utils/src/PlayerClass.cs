@@ -29,8 +29,6 @@ public class PlayerClass
     public bool NetworkPlayerSet;
     public bool Ready;
     public float LoadingProgress;
-    public int Rank;
-    public string Photo;
 
     // Levels this side may use in the match: from its profile or its scenario's initial progress.
     private readonly Dictionary<MonsterKind, int> monsterLevels = new Dictionary<MonsterKind, int>();
@@ -616,10 +614,9 @@ public class PlayerClass
         Race = race;
     }
 
+    // The peer's name (its rank and photo are shown by the lobby, not kept in the match).
     public void SetInfo(string name, int rank, string photo)
     {
         Name = name;
-        Rank = rank;
-        Photo = photo;
     }
 }

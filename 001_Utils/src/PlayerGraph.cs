@@ -53,11 +53,6 @@ public class PlayerGraph
         return edge != null && edges.Contains(edge);
     }
 
-    public Node End(GraphDirection direction)
-    {
-        return direction == GraphDirection.Left ? Left : Right;
-    }
-
     // The place on this graph closest to a point, measured from the node that lies against the
     // given direction (so moving in that direction makes the distance grow).
     public GraphPosition GetNearestPosition(Vector3 point, GraphDirection direction)

@@ -80,11 +80,11 @@ public static class Session
         get { return player != null ? player.CurrentCampaignConfig : null; }
     }
 
-    // The profile in PlayerPrefs, loaded once and kept. A broken save throws when asked to, else it
-    // is logged and no profile is returned.
+    // The profile in PlayerPrefs, loaded once and kept; none before the first save. A broken save
+    // throws when asked to, else it is logged and no profile is returned.
     public static SessionPlayer LoadSave(bool throwIfBroken = false)
     {
-        if (player != null)
+        if (player != null || !SessionPlayer.HasSave())
         {
             return player;
         }
@@ -291,6 +291,13 @@ public static class Session
         string next = GameType == GameType.Network || GameType == GameType.AfterNetwork ? "Multiplayer" : "MainMenu";
         if (GameType == GameType.Network)
         {
+            // The match's normal end: the lobby game is reported and the peers part.
+            if (IntegrationServiceExists())
+            {
+                IntegrationService.FinishMultiplayerGame(win);
+            }
+            Network.Disconnect();
+            Ping.StopSendRequests();
             GameType = GameType.AfterNetwork;
         }
         Runner.StartCoroutine(LoadAfterResult(next));

@@ -24,7 +24,7 @@ public static class SkillsSetup
 
     private static readonly Dictionary<SkillKind, SkillConfig> HumanSkills = new Dictionary<SkillKind, SkillConfig>
     {
-        { SkillKind.Physical, Skill(0, 1, 0) },
+        { SkillKind.Physical, Skill(10, 1, 0) },
         { SkillKind.MaxHp, Skill(600, 60, 20) },
         { SkillKind.Armor, Skill(2, 1, 0) },
         { SkillKind.AutoHealSpeed, Skill(2, 0.5f, 0) },
@@ -40,7 +40,7 @@ public static class SkillsSetup
 
     private static readonly Dictionary<SkillKind, SkillConfig> EnergySkills = new Dictionary<SkillKind, SkillConfig>
     {
-        { SkillKind.Physical, Skill(0, 1, 0) },
+        { SkillKind.Physical, Skill(10, 1, 0) },
         { SkillKind.MaxHp, Skill(550, 55, 20) },
         { SkillKind.Armor, Skill(1, 1, 0) },
         { SkillKind.AutoHealSpeed, Skill(3, 0.5f, 0) },

@@ -27,9 +27,30 @@ public class SkirmishAI : MonoBehaviour
         StartCoroutine(Run());
     }
 
+    // How often the computer decides, by the difficulty it plays at; a side's helper AI keeps the
+    // plain pace.
+    private float ThinkEvery()
+    {
+        if (player.Control != PlayerControl.Computer)
+        {
+            return Tick;
+        }
+        switch (player.DifficultyLevel)
+        {
+            case DifficultyLevel.Easy:
+                return 4f * Tick;
+            case DifficultyLevel.Normal:
+                return 2f * Tick;
+            case DifficultyLevel.Hard:
+                return 1.5f * Tick;
+            default:
+                return Tick;
+        }
+    }
+
     private IEnumerator Run()
     {
-        var delay = new WaitForSeconds(Tick);
+        var delay = new WaitForSeconds(ThinkEvery());
         while (true)
         {
             yield return delay;

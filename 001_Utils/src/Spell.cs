@@ -130,6 +130,10 @@ public class Spell : MonoBehaviour
         return state == SpellState.Casting;
     }
 
+    /// <summary>
+    /// Whether the spell may be cast now. The caster's energy is always checked; checkMoney adds
+    /// the player's resources (wood, crystal, gold), which the AI may be saving for.
+    /// </summary>
     public bool CanCast(bool checkMoney = true)
     {
         if (state != SpellState.Idle || !CheckCaster())
@@ -140,7 +144,12 @@ public class Spell : MonoBehaviour
         {
             return false;
         }
-        return !checkMoney || player == null || player.Fits(CastCost, caster);
+        GameResources cost = CastCost;
+        if (hasCaster && cost[ResourceType.Energy] > 0 && !caster.FitsEnergy(cost[ResourceType.Energy]))
+        {
+            return false;
+        }
+        return !checkMoney || player == null || player.Fits(cost, caster);
     }
 
     public bool CanCastIgnoringMoneyCheck()

@@ -52,7 +52,7 @@ public static class SpellsSetup
 
     private static void Add(SpellConfig config)
     {
-        config.ResearchCost = new GameResources(0, 0, 200, 0);
+        config.ResearchCost = new GameResources(100, 30, 0, 0);
         Spells.Add(config.SpellKind, config);
     }
 

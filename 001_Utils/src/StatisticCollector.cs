@@ -425,9 +425,9 @@ public class StatisticCollector
 		}
         if (GlobalSetup.StatisticEnabled && client != null)
         {
-            // Reads the difficulty from Session.sessionPlayer at the time of the call, so it must
-            // be set when a level finishes.
-            requests.Add(new LevelFinish(Session.sessionPlayer.DifficultyLevel, finishState, duration));
+            // Reads the difficulty from Session.sessionPlayer at the time of the call; skirmish and
+            // network matches have no profile there.
+            requests.Add(new LevelFinish(Session.sessionPlayer != null ? Session.sessionPlayer.DifficultyLevel : DifficultyLevel.None, finishState, duration));
             Apply();
         }    
         return;

@@ -20,6 +20,9 @@ public class cInput
                 bindings["Pause"] = new[] { KeyCode.P, KeyCode.Pause };
                 bindings["BuildingMode"] = new[] { KeyCode.B, KeyCode.None };
                 bindings["EquipmentScreenMode"] = new[] { KeyCode.I, KeyCode.None };
+                bindings["Left"] = new[] { KeyCode.LeftArrow, KeyCode.A };
+                bindings["Right"] = new[] { KeyCode.RightArrow, KeyCode.D };
+                bindings["Shoot"] = new[] { KeyCode.Space, KeyCode.None };
                 KeyCode[] spells = { KeyCode.Q, KeyCode.W, KeyCode.E, KeyCode.R, KeyCode.T, KeyCode.Y };
                 KeyCode[] specials = { KeyCode.Z, KeyCode.X, KeyCode.C, KeyCode.V };
                 for (int i = 0; i < 8; i++)

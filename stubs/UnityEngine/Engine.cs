@@ -164,6 +164,10 @@ namespace UnityEngine
             objects.Clear();
             behaviours.Clear();
             templates.Clear();
+            scenes.Clear();
+            sceneOrder.Clear();
+            prefabs.Clear();
+            HostMap.Clear();
             CoroutineRunner.Clear();
             destroyQueue.Clear();
             pendingLoads.Clear();

@@ -139,8 +139,7 @@ namespace UnityEngine
             Engine.Resetting += Clear;
         }
 
-        // The wire, written in a transport file of its own. Unimplemented, each call is dropped and
-        // `started`/`error` stay as they were: nothing is sent, nobody connects.
+        // The wire, in NetworkTransport.cs.
         static partial void TransportListen(int port, int connections, ref NetworkConnectionError error);
         static partial void TransportConnect(string host, int port, string guid, ref bool started);
         static partial void TransportSend(NetworkPlayer? target, RPCMode mode, NetworkView view, string name, object[] args);

@@ -82,13 +82,15 @@ namespace UnityEngine
 
     public static partial class Network
     {
-        private enum Wire : byte { Hello = 1, Welcome, Refused, Rpc, Destroy, Bye }
+        private enum Wire : byte { Hello = 1, Welcome, Refused, Rpc, Destroy, State, Bye }
 
         private static readonly TimeSpan HandshakeTimeout = TimeSpan.FromSeconds(10);
         private static readonly List<NetworkLink> links = new List<NetworkLink>();
         private static readonly List<KeyValuePair<int, byte[]>> buffered = new List<KeyValuePair<int, byte[]>>();
         private static readonly Stopwatch handshake = new Stopwatch();
         private static readonly Stopwatch wall = new Stopwatch();
+        private static readonly Dictionary<NetworkView, KeyValuePair<Vector3, Quaternion>> sentStates = new Dictionary<NetworkView, KeyValuePair<Vector3, Quaternion>>();
+        private static float nextStates;
         private static TcpListener listener;
         private static int lastPlayerIndex;
         private static float pacedSince;
@@ -241,6 +243,7 @@ namespace UnityEngine
             }
             links.Clear();
             buffered.Clear();
+            sentStates.Clear();
             handshake.Reset();
             if (listener != null)
                 listener.Stop();
@@ -265,6 +268,38 @@ namespace UnityEngine
             }
             if (peerType == NetworkPeerType.Connecting && handshake.Elapsed > HandshakeTimeout)
                 FailConnect(NetworkConnectionError.ConnectionFailed);
+            SendStates();
+        }
+
+        // State synchronization, 15 times a second: the peer that allocated a view's id sends the observed
+        // transform (its own when none is set, as the editor sets it) when it has changed, and the other peers'
+        // copies take it.
+        private static void SendStates()
+        {
+            if (!(isServer || isClient) || Time.realtimeSinceStartup < nextStates)
+                return;
+            nextStates = Time.realtimeSinceStartup + 1f / 15f;
+            foreach (Object o in Object.FindObjectsOfType(typeof(NetworkView)))
+            {
+                NetworkView view = (NetworkView)o;
+                Transform t = (view.observed != null ? view.observed : view.transform) as Transform;
+                KeyValuePair<Vector3, Quaternion> last;
+                if (t == null || view.viewID == NetworkViewID.unassigned || view.viewID.owner != self || view.stateSynchronization == NetworkStateSynchronization.Off
+                    || sentStates.TryGetValue(view, out last) && last.Key == t.position && last.Value == t.rotation)
+                    continue;
+                sentStates[view] = new KeyValuePair<Vector3, Quaternion>(t.position, t.rotation);
+                Dispatch(Frame(w =>
+                {
+                    Header(w, Wire.State, self.index, RPCMode.Others, -1, view);
+                    WriteArg(w, t.position);
+                    WriteArg(w, t.rotation);
+                }), RPCMode.Others, -1, null);
+            }
+            foreach (NetworkView gone in new List<NetworkView>(sentStates.Keys))
+            {
+                if (gone == null)
+                    sentStates.Remove(gone);
+            }
         }
 
         private static void Handle(NetworkLink link, byte[] message)
@@ -344,6 +379,16 @@ namespace UnityEngine
             if (kind == Wire.Destroy)
             {
                 Object.Destroy(view.gameObject);
+                return;
+            }
+            if (kind == Wire.State)
+            {
+                Transform t = (view.observed != null ? view.observed : view.transform) as Transform;
+                if (t != null)
+                {
+                    t.position = (Vector3)ReadArg(r);
+                    t.rotation = (Quaternion)ReadArg(r);
+                }
                 return;
             }
             string name = r.ReadString();

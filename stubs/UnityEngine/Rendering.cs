@@ -259,6 +259,7 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
+    [RequireComponent(typeof(MeshRenderer))]
     public class TextMesh : Component
     {
         public string text = "";

@@ -12,7 +12,7 @@ public class CombatTests : IDisposable
 {
     public CombatTests()
     {
-        Engine.Reset();
+        GameStatics.Reset();
         // The match statics of an earlier test's match (players, cells) go first.
         The.OnGameEnd();
         Engine.PrefsFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "combat-tests-" + Guid.NewGuid().ToString("N"));

@@ -8,7 +8,7 @@ public class CountDownTests : IDisposable
 {
     public CountDownTests()
     {
-        Engine.Reset();
+        GameStatics.Reset();
     }
 
     public void Dispose()

@@ -20,7 +20,7 @@ public class MultiplayerTests : IDisposable
 
     public MultiplayerTests()
     {
-        Engine.Reset();
+        GameStatics.Reset();
         Engine.PrefsFolder = Path.Combine(Path.GetTempPath(), "mp-tests-" + Guid.NewGuid().ToString("N"));
         Engine.RegisterPrefab("Popups/ConfirmPopup", () =>
         {
@@ -88,7 +88,9 @@ public class MultiplayerTests : IDisposable
     public void Dispose()
     {
         Session.IntegrationService = null;
+        Singletons.Forget(typeof(IntegrationService));
         The.Multiplayer = null;
+        The.OnGameEnd();
         Engine.Reset();
     }
 

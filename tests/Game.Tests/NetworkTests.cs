@@ -15,7 +15,7 @@ public class NetworkTests : IDisposable
 {
     public NetworkTests()
     {
-        Engine.Reset();
+        GameStatics.Reset();
     }
 
     public void Dispose()

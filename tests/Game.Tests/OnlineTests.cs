@@ -41,7 +41,7 @@ public class OnlineTests : IDisposable
         lobby = GameServer.Program.Start(0);
         string address = "127.0.0.1:" + GameServer.Program.Port(lobby);
         Engine.PrefsFolder = Path.Combine(Path.GetTempPath(), "online-tests-" + Guid.NewGuid().ToString("N"));
-        Engine.Reset();
+        GameStatics.Reset();
         Engine.HostMap.Clear();
         foreach (string host in new[] { "dir.game.example", "lobby.game.example", "game.example" })
         {
@@ -54,7 +54,12 @@ public class OnlineTests : IDisposable
         service = new GameObject("IntegrationService").AddComponent<IntegrationService>();
         Engine.Step();
         service.StartSystem(loader);
-        Assert.True(Engine.RunUntil(() => loader.SaveReady > 0 || loader.Failed != null, 30f), "no sign-in");
+        bool answered = Engine.RunUntil(() => loader.SaveReady > 0 || loader.Failed != null, 30f);
+        if (!answered)
+        {
+            Dispose();
+        }
+        Assert.True(answered, "no sign-in");
     }
 
     public void Dispose()

@@ -15,7 +15,7 @@ public class SaveTests : IDisposable
     public SaveTests()
     {
         Engine.PrefsFolder = Path.Combine(Path.GetTempPath(), "data-tests-" + Guid.NewGuid().ToString("N"));
-        Engine.Reset();
+        GameStatics.Reset();
         Session.Save = null;
         JsonHelper.ClearHacking();
         GlobalSetup.EncryptSave = true;

@@ -11,7 +11,7 @@ public class ScreensTests : IDisposable
 
     public ScreensTests()
     {
-        Engine.Reset();
+        GameStatics.Reset();
         Engine.PrefsFolder = Path.Combine(Path.GetTempPath(), "screens-tests-" + Guid.NewGuid().ToString("N"));
         Engine.RegisterScene("ScreensTest", BuildInterface);
         foreach (Type popup in new[] { typeof(NewItemsPopup), typeof(SellPopup), typeof(ArtifactBuyPopup), typeof(BuyGoldScreenNew), typeof(ArtifactPopup), typeof(CollectArtifactPopup), typeof(SmallUnitPopup), typeof(SmallPopup) })

@@ -1,0 +1,68 @@
+// The match: a campaign mission scene from the host's tables (one lane of nodes, building spawns
+// with both main buildings, GameLogic, the interface, the mission's scenario), played to its end by
+// the units: the side whose main building falls loses.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class MatchTests : IDisposable
+{
+    private readonly SessionPlayer player;
+    private readonly LevelConfig level;
+
+    public MatchTests()
+    {
+        GameStatics.Reset();
+        Engine.PrefsFolder = Path.Combine(Path.GetTempPath(), "match-tests-" + Guid.NewGuid().ToString("N"));
+        HostTables.Register();
+        GlobalSetup.SetProjectConfig(Resources.Load("ProjectConfig", typeof(ProjectConfig)) as ProjectConfig);
+        player = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
+        Session.sessionPlayer = player;
+        level = CampaignSetup.Campaigns[Campaign.HumanCampaign].Levels[12];
+        Session.LoadLevel(level);
+        Assert.True(Engine.RunUntil(() => The.gameLogic != null && The.gameLogic.GameStarted, 10f));
+        // The hero's fall and level-ups are left out (no resurrect window, no skill choice, which
+        // would pause the match for the player): the units decide.
+        The.gameLogic.AllowRessurect = false;
+        The.gameLogic.DisableExpGain();
+    }
+
+    public void Dispose()
+    {
+        Session.sessionPlayer = null;
+        Engine.Reset();
+    }
+
+    [Fact]
+    public void MissionIsWonWhenTheUnitsTakeTheEnemyMainBuilding()
+    {
+        PlayerClass human = The.Players.Human;
+        Building enemyMain = The.Players.Computer.Main;
+        // The player's units, upgraded in the profile, and the helper AI training them from a full purse.
+        foreach (MonsterKind kind in TiersSetup.GetMonsters(Race.Human, 4))
+            player.UnlockMonsterRaw(kind, 10);
+        human.UpdateUnlocked();
+        human.Increase(ResourceType.Wood, 20000);
+        human.Increase(ResourceType.Crystal, 20000);
+        The.gameLogic.TogleSkirmishAI();
+
+        Assert.True(Engine.RunUntil(() => The.gameLogic == null || The.gameLogic.GameEnded, 1200f));
+
+        Assert.False(Building.IsAlive(enemyMain));
+        Assert.True(player.IsLevelCompleted(level.GetLevelName()));
+    }
+
+    [Fact]
+    public void MissionIsLostWhenTheEnemyUnitsTakeTheMainBuilding()
+    {
+        Building main = The.Players.Human.Main;
+        Assert.True(Building.IsAlive(main));
+
+        Assert.True(Engine.RunUntil(() => The.gameLogic == null || The.gameLogic.GameEnded, 1200f));
+
+        Assert.False(Building.IsAlive(main));
+        Assert.False(player.IsLevelCompleted(level.GetLevelName()));
+    }
+}
