@@ -1,5 +1,5 @@
 // The host's view of the interface: the screen print (NGUI panels, labels, buttons, open popups,
-// IMGUI texts, TextMesh texts) and the click and typing that find their target in it.
+// IMGUI texts, TextMesh texts, the match's units) and the click and typing that find their target in it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +25,11 @@ public static class HostScreen
             o.WriteLine("imgui   " + OneLine(line));
         foreach (string text in TextMesh.HostTexts())
             o.WriteLine("text    " + OneLine(text));
+        // The match as it stands on screen: each live unit and building and where it is (ObjectPool
+        // keeps the units it holds hidden, named "Pool...").
+        foreach (Attackable unit in Object.FindObjectsOfType<Attackable>())
+            if (unit.IsAlive() && !unit.name.StartsWith("Pool"))
+                o.WriteLine("unit    " + unit.name.Replace("(Clone)", "") + " at " + unit.Position.x.ToString("0.0") + (unit.IsOwner ? "" : " (remote)"));
         o.WriteLine("==");
     }
 

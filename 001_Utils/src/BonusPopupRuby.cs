@@ -1,20 +1,10 @@
-using UnityEngine;
-
 /// <summary>
-/// Shows a collected Ruby bonus; the reward itself is applied by IntegrationService.
+/// Shows a collected Ruby bonus.
 /// </summary>
-public class BonusPopupRuby : IngamePopup
+public class BonusPopupRuby : BonusPopup
 {
-	public UILabel HeaderLabel;
-	public UILabel RewardLabel;
-
-	private BonusResponse bonus;
-
-	internal void SetBonus(BonusResponse newBonus)
+	internal void SetBonus(BonusResponse bonus)
 	{
-		bonus = newBonus;
-		HeaderLabel.text = Localization.Get("Bonus" + bonus.bonusType);
-		RewardLabel.text = bonus.amount + " [ruby]";
-
+		SetBonus(bonus, " [ruby]");
 	}
 }

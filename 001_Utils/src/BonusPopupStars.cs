@@ -1,20 +1,10 @@
-using UnityEngine;
-
 /// <summary>
-/// Shows a collected Stars bonus; the reward itself is applied by IntegrationService.
+/// Shows a collected Stars bonus.
 /// </summary>
-public class BonusPopupStars : IngamePopup
+public class BonusPopupStars : BonusPopup
 {
-	public UILabel HeaderLabel;
-	public UILabel RewardLabel;
-
-	private BonusResponse bonus;
-
-	internal void SetBonus(BonusResponse newBonus)
+	internal void SetBonus(BonusResponse bonus)
 	{
-		bonus = newBonus;
-		HeaderLabel.text = Localization.Get("Bonus" + bonus.bonusType);
-		RewardLabel.text = bonus.amount + " [star]";
-
+		SetBonus(bonus, " [star]");
 	}
 }

@@ -4,17 +4,9 @@ using UnityEngine;
 /// Unlock/upgrade button of one building on the upgrade screen: name, icon, level and price, and
 /// whether the player can buy it now; a click opens the building's small popup.
 /// </summary>
-public class BuildingUnlockButton : DefaultUnlockButton
+public class BuildingUnlockButton : KindUnlockButton
 {
-	private const float ButtonWidth = 130f;
-	private const int ButtonsPerRow = 6;
-
 	internal BuildingKind buildingKind = BuildingKind.None;
-
-	private void Awake()
-	{
-		ManualAwake();
-	}
 
 	internal BuildingRole buildingRole;
 
@@ -24,11 +16,6 @@ public class BuildingUnlockButton : DefaultUnlockButton
 		buildingKind = BuildingsSetup.GetBuildingKind(Session.sessionPlayer.Race, role);
 		initialized = true;
 		GetNewState();
-	}
-
-	public void SetPositionIndex(int index)
-	{
-		transform.localPosition = new Vector3((index % ButtonsPerRow) * ButtonWidth, -(index / ButtonsPerRow) * ButtonWidth, 0f);
 	}
 
 	/// <summary>
@@ -64,34 +51,7 @@ public class BuildingUnlockButton : DefaultUnlockButton
 		maxLevel = BuildingsSetup.GetMaxLevel(buildingKind);
 		nextLevel = player.GetNextUpgradeLevel(buildingKind);
 		upgradeCost = nextLevel <= maxLevel ? player.GetNextBuildingUpgradeCost(buildingKind) : 0;
-		bool unlocked = currentLevel > 0;
-		if (currentLevel >= maxLevel)
-		{
-			unlockButtonState = UnlockButtonState.MaxLevel;
-		}
-		else if (!reqs.Fits(player))
-		{
-			unlockButtonState = reqs.FitsAtLeastOne(player) ? UnlockButtonState.LockedReqs : UnlockButtonState.LockedReqsAll;
-		}
-		else if (!player.EnoughGold(upgradeCost))
-		{
-			unlockButtonState = unlocked ? UnlockButtonState.UpgradeNoMoney : UnlockButtonState.UnlockNoMoney;
-		}
-		else
-		{
-			unlockButtonState = unlocked ? UnlockButtonState.Upgrade : UnlockButtonState.Unlock;
-		}
-
-		buttonName.text = Localization.Get(buildingKind.ToString());
-		icon.spriteName = SdUtils.GetSpriteName(buildingKind, "icon90");
-		level.text = currentLevel.ToString();
-		NGUITools.SetActive(level.gameObject, unlocked);
-		bool buyable = unlockButtonState != UnlockButtonState.MaxLevel && unlockButtonState != UnlockButtonState.LockedReqsAll;
-		NGUITools.SetActive(labelGold.gameObject, buyable);
-		labelGold.text = upgradeCost + " [gold]";
-		reqsDescr.text = unlockButtonState == UnlockButtonState.LockedReqs || unlockButtonState == UnlockButtonState.LockedReqsAll ? reqs.Lacking(player) : string.Empty;
-		NGUITools.SetActive(upgradeArrow.gameObject, unlockButtonState == UnlockButtonState.Upgrade || unlockButtonState == UnlockButtonState.Unlock);
-		icon.color = unlocked || unlockButtonState == UnlockButtonState.Unlock ? Color.white : Color.grey;
+		ShowState(reqs, buildingKind.ToString(), SdUtils.GetSpriteName(buildingKind, "icon90"));
 	}
 
 	protected override void Activate(GameObject go)

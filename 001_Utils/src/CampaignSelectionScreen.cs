@@ -106,9 +106,7 @@ public class CampaignSelectionScreen : IngamePopup
 		}
 		if (mode == Mode.CreateProfile || Session.sessionPlayer == null)
 		{
-			SessionPlayer player = SessionPlayer.CreateDefaultSave(campaign);
-			Session.sessionPlayer = player;
-			Session.Save = player;
+			Session.sessionPlayer = SessionPlayer.CreateDefaultSave(campaign);
 		}
 		StartCampaign(campaign);
 	}

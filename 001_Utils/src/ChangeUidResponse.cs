@@ -1,6 +1,4 @@
-// Whether the account now goes by the new id.
+// The lobby's answer to a change of the account's id.
 public class ChangeUidResponse
 {
-    public bool success;
-    public string uid;
 }

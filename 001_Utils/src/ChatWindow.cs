@@ -7,13 +7,11 @@ public class ChatWindow : MonoBehaviour
     public enum SoundType
     {
         Send,
-        Receive,
     }
 
     public CustomChatInput chatInput;
     public UIWidget background;
     public AudioClip sendSound;
-    public AudioClip receiveSound;
 
     public void Join()
     {
@@ -31,6 +29,6 @@ public class ChatWindow : MonoBehaviour
 
     public void PlaySound(SoundType type)
     {
-        NGUITools.PlaySound(type == SoundType.Send ? sendSound : receiveSound, 1f);
+        NGUITools.PlaySound(sendSound, 1f);
     }
 }

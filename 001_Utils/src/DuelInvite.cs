@@ -4,7 +4,6 @@ public class DuelInvite
     public string fromUid;
     public string toUid;
     public string gameId;
-    public bool isHost;
     public string state;
 
     public override string ToString()

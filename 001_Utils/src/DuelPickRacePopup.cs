@@ -28,23 +28,26 @@ public class DuelPickRacePopup : IngamePopup
 		gameId = newGameId;
 	}
 
+	/// <summary>
+	/// isHost defaults to false, so SetHost must run before the race is picked, or the host would
+	/// try to join as a client. The host's server takes its map from the duel's kind.
+	/// </summary>
 	public void StartGameHuman() {
-		StartGame(Race.Human, MultiplayerKind.DuelHuman);
+		The.Multiplayer.quickPlayRace = Race.Human;
+		Session.IntegrationService.WaitDuel(The.Multiplayer);
+		if (isHost) {
+			Session.MultiplayerKind = MultiplayerKind.DuelHuman;
+			Session.IntegrationService.RegisterMultiplayerGameServer (gameId);
+		} else {
+			Session.IntegrationService.RegisterConnectClientMode (gameId);
+		}
 	}
 
 	public void StartGameNature() {
-		StartGame(Race.Nature, MultiplayerKind.DuelNature);
-	}
-
-	/// <summary>
-	/// isHost defaults to false, so SetHost must run before the race is picked, or the host would
-	/// try to join as a client. The host's server picks its map from the duel's kind.
-	/// </summary>
-	void StartGame(Race race, MultiplayerKind kind) {
-		The.Multiplayer.quickPlayRace = race;
-		Session.MultiplayerKind = kind;
+		The.Multiplayer.quickPlayRace = Race.Nature;
 		Session.IntegrationService.WaitDuel(The.Multiplayer);
 		if (isHost) {
+			Session.MultiplayerKind = MultiplayerKind.DuelNature;
 			Session.IntegrationService.RegisterMultiplayerGameServer (gameId);
 		} else {
 			Session.IntegrationService.RegisterConnectClientMode (gameId);

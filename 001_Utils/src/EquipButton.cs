@@ -30,7 +30,7 @@ public class EquipButton : MonoBehaviour
 		// highlighted equip-mode look.
 		if (currentArtifact == null)
 		{
-			if (StandartItemSlot.SlotMode == StandartItemSlot.ItemSlotMode.Equip)
+			if (ArtifactItemSlot.SlotMode == ArtifactItemSlot.ItemSlotMode.Equip)
 			{
 				EquipModeOn();
 			}
@@ -105,7 +105,7 @@ public class EquipButton : MonoBehaviour
 				}
 			}
 			
-			if (StandartItemSlot.SlotMode == StandartItemSlot.ItemSlotMode.Equip)
+			if (ArtifactItemSlot.SlotMode == ArtifactItemSlot.ItemSlotMode.Equip)
 			{
 				UnityEngine.Debug.Log("Setting artifact to nullll!");
 			
@@ -114,16 +114,16 @@ public class EquipButton : MonoBehaviour
 		}
 		else
 		{
-			if (StandartItemSlot.SlotMode == StandartItemSlot.ItemSlotMode.Equip)
+			if (ArtifactItemSlot.SlotMode == ArtifactItemSlot.ItemSlotMode.Equip)
 			{
-				StandartItemSlot.SlotMode = StandartItemSlot.ItemSlotMode.Menu;
+				ArtifactItemSlot.SlotMode = ArtifactItemSlot.ItemSlotMode.Menu;
 				EquipModeOff();
 			}
 			else
 			{
-				StandartItemSlot.SlotMode = StandartItemSlot.ItemSlotMode.Equip;
+				ArtifactItemSlot.SlotMode = ArtifactItemSlot.ItemSlotMode.Equip;
 
-				StandartItemSlot.modeAction = delegate() { Equip(); };
+				ArtifactItemSlot.modeAction = delegate() { Equip(); };
 
 				EquipModeOn();
 			}

@@ -10,11 +10,6 @@ public class Error : Exception
     {
     }
 
-    public Error(string error) : base(error)
-    {
-        this.error = error;
-    }
-
     public override string ToString()
     {
         return "Error: " + error;

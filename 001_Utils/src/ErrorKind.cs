@@ -1,11 +1,4 @@
-// The errors the lobby answers with (Error.error holds the name).
+// The kind of an error the lobby answers with (ErrorWithKind; Error.error holds the name).
 public enum ErrorKind
 {
-    NoSavesFound,
-    NewerSaveExists,
-    ServerOverloaded,
-    LoginCredentialsWrong,
-    LoginExists,
-    NotAuthorized,
-    InvalidCard,
 }

@@ -57,11 +57,10 @@ public class GameLogic : Script
     private NetworkLogic networkLogic;
     private NativeScenario scenario;
     private readonly Dictionary<PlayerClass, SkirmishAI> computerAIs = new Dictionary<PlayerClass, SkirmishAI>();
-    private readonly HashSet<Player> spawnDisallowed = new HashSet<Player>();
     private bool expGain = true;
     private int pauseDepth;
     private float gameTimeScale = 1f;
-    private float endTime = -1f;
+    internal float EndTime = -1f;
     private float nextRegroup;
     private float heroDiedAt = -1f;
     private Color dayLight;
@@ -225,6 +224,8 @@ public class GameLogic : Script
         if (NetworkLogic.IsNetworkGame() && Ping.PingSingleton != null && networkLogic != null)
             Ping.PingSingleton.StartSendRequiests(networkLogic.OnPlayerTimeout);
         GameTimeScale = gameTimeScale;
+        if (Session.PaymentServiceExists())
+            Session.IntegrationService.PaymentService.OnEnteredMission();
         ShowOnBottomPanel(The.Players.Local.UnitBuildContainer);
         if (The.Players.Local.Hero != null)
             ShowOnBottomPanel(The.Players.Local.Hero.SpellContainer);
@@ -249,6 +250,10 @@ public class GameLogic : Script
             return;
         if (ui != null)
             ui.ManualUpdate();
+        // A unit the player queued (short of resources, or in the cooldown) is trained once it can be.
+        Spell queued = The.Players.Local.UnitBuildContainer.Dequeue();
+        if (queued != null)
+            queued.Cast();
         QualityDetection.ManualUpdate();
         if (Time.time >= nextRegroup)
         {
@@ -429,11 +434,7 @@ public class GameLogic : Script
             return;
         int exp = Mathf.RoundToInt(reward.GetValue(unit.monster != null ? unit.monster.level : unit.building.level));
         if (exp > 0)
-        {
             killer.sessionPlayer.AddExpUsingWisdom(exp, true);
-            if (ui != null && killer.Hero != null)
-                ui.AccumulateExperienceText(exp);
-        }
     }
 
     // A building has fallen (or been pulled down); a fallen main building ends the match for its side.
@@ -505,7 +506,6 @@ public class GameLogic : Script
     // Stops a side's own unit building (scripted spawns still come).
     public void DisallowSpawn(Player side)
     {
-        spawnDisallowed.Add(side);
         PlayerClass p = The.Players.GetPlayer(side);
         if (p != null && p.UnitBuildContainer != null)
             p.UnitBuildContainer.AllowNextSpell = false;
@@ -656,8 +656,8 @@ public class GameLogic : Script
     // Marks when the match ended, for its statistics.
     public void SetEndGameTime()
     {
-        if (endTime < 0f)
-            endTime = Time.time;
+        if (EndTime < 0f)
+            EndTime = Time.time;
     }
 
     // Back to daylight: the night's lights go out.

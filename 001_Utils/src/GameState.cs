@@ -2,6 +2,5 @@
 public enum GameState
 {
     Waiting,
-    Playing,
     Stopping,
 }

@@ -27,11 +27,13 @@ public class IngameMenu : IngamePopup
 		UIEventListener.Get(LeaveButton.gameObject).onClick = delegate(GameObject go)
 		{
 			Close();
-			Session.LoadScene(Session.GameType == GameType.Campaign ? "UpgradeScreen" : "MainMenu");
+			QuitNetworkMatch();
+			Session.LoadScene(Session.GameType == GameType.Campaign ? "UpgradeScreen" : Session.GameType == GameType.AfterNetwork ? "Multiplayer" : "MainMenu");
 		};
 		UIEventListener.Get(MainMenuButton.gameObject).onClick = delegate(GameObject go)
 		{
 			Close();
+			QuitNetworkMatch();
 			Session.LoadScene("MainMenu");
 		};
 		UIEventListener.Get(SoundButton.gameObject).onClick = delegate(GameObject go)
@@ -50,13 +52,25 @@ public class IngameMenu : IngamePopup
 		};
 	}
 
+	// Leaving a network match loses it: the other peer wins, the lobby hears of it and the peers
+	// part (NetworkLogic.OnQuit); this side goes at once, without the match's end.
+	private static void QuitNetworkMatch()
+	{
+		if (NetworkLogic.IsNetworkGame() && The.networkLogic != null)
+		{
+			The.gameLogic.GameEnded = true;
+			The.networkLogic.OnQuit();
+		}
+	}
+
 	/// <summary>
-	/// Restart and leave belong to a running match; the multiplayer game cannot be restarted.
+	/// Restart and leave belong to a running match; only a campaign mission can be restarted (a
+	/// skirmish or network match is set up by its menu).
 	/// </summary>
 	protected override void BeforeStartAnimation()
 	{
 		bool inMatch = The.gameLogic != null && Session.CurrentLevel != null;
-		NGUITools.SetActive(RestartButton.gameObject, inMatch && Session.GameType != GameType.Network);
+		NGUITools.SetActive(RestartButton.gameObject, inMatch && Session.GameType == GameType.Campaign);
 		NGUITools.SetActive(LeaveButton.gameObject, inMatch);
 		SyncSound();
 		SyncFullScreen();

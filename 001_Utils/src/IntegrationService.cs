@@ -462,7 +462,7 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
         try
         {
             localProgress = Session.LoadSave(true);
-            localDescription = SessionPlayer.LoadDescription(string.Empty);
+            localDescription = SessionPlayer.LoadDescription();
             if (localProgress == null)
             {
                 Session.Log("SAVE: Clearing local save");
@@ -3071,7 +3071,7 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
                 SessionPlayer localProgress = Session.LoadSave(false);
                 // The current progress and its hash are handed to the new partner service so that
                 // it can handle them once the partner has signed in.
-                string description = SessionPlayer.LoadDescription(string.Empty);
+                string description = SessionPlayer.LoadDescription();
                 string saveHash;
                 localProgress.GetSaveTextAndHash(out saveHash);
                 paymentService = gameObject.AddComponent<OkAndroidPaymentService>();
@@ -3084,7 +3084,7 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
             case PartnerKind.Facebook:
                 IPaymentService defaultPaymentService2 = paymentService;
                 SessionPlayer localProgress2 = Session.LoadSave(false);
-                string description2 = SessionPlayer.LoadDescription(string.Empty);
+                string description2 = SessionPlayer.LoadDescription();
                 string saveHash2;
                 localProgress2.GetSaveTextAndHash(out saveHash2);
                 paymentService = gameObject.AddComponent<FacebookPlugin>();

@@ -397,11 +397,6 @@ public class Monster : MonoBehaviour
         return deathLocked;
     }
 
-    public void LockDeath()
-    {
-        deathLocked = true;
-    }
-
     public void UnlockDeath()
     {
         deathLocked = false;

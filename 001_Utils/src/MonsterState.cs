@@ -3,6 +3,4 @@ public enum MonsterState
 {
     Idle,
     Walk,
-    Cast,
-    Dead,
 }

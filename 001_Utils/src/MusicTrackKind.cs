@@ -5,7 +5,4 @@ public enum MusicTrackKind
     HumanSmallest,
     Starring,
     LevelUp,
-    Battle,
-    Victory,
-    Defeat,
 }

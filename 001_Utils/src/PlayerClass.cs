@@ -262,18 +262,6 @@ public class PlayerClass
         }
     }
 
-    // The tier of the main building: what the side may research and use.
-    public int Tier
-    {
-        get { return researchedTier; }
-    }
-
-    // Upgrading the main building researches the next tier.
-    public bool ResearchNextTier()
-    {
-        return Building.IsAlive(Main) && Main.Upgrade();
-    }
-
     public bool IsTierResearched(int tier)
     {
         return tier <= researchedTier;

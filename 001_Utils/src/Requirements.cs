@@ -23,7 +23,7 @@ public class Requirements
     // The requirements the player does not meet, one "kind level" a line.
     public string Lacking(SessionPlayer player)
     {
-        return string.Join("\n", LackingList(player).ToArray());
+        return string.Join("\n", LackingLines(player).ToArray());
     }
 
     // The lacking requirements as kind and level.
@@ -64,10 +64,14 @@ public class Requirements
         return lines;
     }
 
-    // Tells the player what is missing, with each kind's localised name.
+    // Tells the player what is missing, with each kind's localised name (nothing when nothing is).
     public void PopupLacking(SessionPlayer player)
     {
-        Session.ShowMessageBox(ToPopup(player));
+        string text = ToPopup(player);
+        if (text.Length > 0)
+        {
+            Session.ShowMessageBox(text);
+        }
     }
 
     // Whether reaching this level of the kind is one of these requirements.

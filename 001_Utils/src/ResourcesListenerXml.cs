@@ -9,7 +9,6 @@ public class ResourcesListenerXml : IResourcesListener
 {
 	public ResourceType resourceType = ResourceType.Gold;
 	public XmlLabel label;
-	public XmlSprite icon;
 
 	private void OnEnable()
 	{

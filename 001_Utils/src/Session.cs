@@ -5,8 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Game.Tests")]
-
 public static class Session
 {
     private const int LogLimit = 20;
@@ -199,7 +197,6 @@ public static class Session
     public static void LoadLevel(LevelConfig level)
     {
         CurrentLevel = level;
-        GameType = GameType.Campaign;
         lastPlayedCampaign = level.Campaign;
         LoadScene(level.Scene);
     }
@@ -266,7 +263,13 @@ public static class Session
             }
             logic.GameEnded = true;
         }
-        StatisticCollector.FinishLevel(state, Time.timeSinceLevelLoad);
+        // The match's own time: up to its end (SetEndGameTime), without the outro after it.
+        float duration = Time.timeSinceLevelLoad;
+        if (logic != null && logic.EndTime >= 0f)
+        {
+            duration -= Time.time - logic.EndTime;
+        }
+        StatisticCollector.FinishLevel(state, duration);
         bool win = state == FinishState.Win || state == FinishState.Victory;
         if (GameType == GameType.Campaign && player != null)
         {
@@ -450,7 +453,8 @@ public static class Session
         }
     }
 
-    private static SceneRunner Runner
+    // Runs the session's coroutines (and Utils.SetTimeout's) across scenes.
+    internal static MonoBehaviour Runner
     {
         get
         {

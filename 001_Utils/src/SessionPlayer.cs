@@ -783,7 +783,7 @@ public class SessionPlayer
 		UnequipArtifact(artifact, false);
 		if (ArtifactItemSlots.draggedArtifact != null && ArtifactItemSlots.draggedArtifact.Serial == artifact.Serial)
 		{
-			StandartItemSlot.SetDraggedArtifact(null);
+			ArtifactItemSlot.SetDraggedArtifact(null);
 		}
 		if (artifact.IsOwnedBy(this))
 		{
@@ -2243,7 +2243,7 @@ public class SessionPlayer
 		return LoadProgressRaw(string.Empty);
 	}
 
-	public static string LoadDescription(string prefix)
+	public static string LoadDescription(string prefix = "")
 	{
 		return PlayerPrefs.GetString(SaveFileName(prefix, RWMode.Read));
 	}

@@ -187,9 +187,9 @@ public class SharpenPopup : IngamePopup
 				{
 					GuiBase.ShowArtifactPopup(this.artifact, new Action(this.Close), ArtifactPopup.PopupType.ArtifactSharpenFailed, Localization.Get("SharpenFailed"), Localization.Get("SharpenFailedDescr"), "sharpen-blue", true, false, delegate
 					{
-						// Retry reopens a fresh sharpen popup with the same artifact and close
+						// Retry reopens a fresh sharpen popup with the same artifact and done
 						// callback.
-						GuiBase.ShowSharpenPopup(this.artifact, this.onClose);
+						GuiBase.ShowSharpenPopup(this.artifact, this.onProcessDoneAction);
 					});
 					base.EnableButtons();
 				}, true);

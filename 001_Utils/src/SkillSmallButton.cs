@@ -37,7 +37,7 @@ public class SkillSmallButton : MonoBehaviour {
 			string spriteSuffix = string.Empty;
 			// Some skills are named and drawn per race of the starting human player; the race name
 			// is added to the key.
-			if (SkillsSetup.GetSkillConfig(sessionPlayer.CurrentCampaign, skillKind) != null && SkillsSetup.GetSkillConfig(sessionPlayer.CurrentCampaign, skillKind).LocalizeByRace) {
+			if (SkillsSetup.GetSkillConfig(sessionPlayer.CurrentCampaign, skillKind).LocalizeByRace) {
 				spriteSuffix = sessionPlayer.CurrentCampaignConfig.InitialHumanPlayer.Race.ToString();
 			}
 

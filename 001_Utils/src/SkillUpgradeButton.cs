@@ -25,7 +25,7 @@ public class SkillUpgradeButton : MonoBehaviour {
 	
 	internal void SetSkillInfo() {
 		string spriteSuffix = string.Empty;
-		if (SkillsSetup.GetSkillConfig(sessionPlayer.CurrentCampaign, skillKind) != null && SkillsSetup.GetSkillConfig(sessionPlayer.CurrentCampaign, skillKind).LocalizeByRace) {
+		if (SkillsSetup.GetSkillConfig(sessionPlayer.CurrentCampaign, skillKind).LocalizeByRace) {
 			spriteSuffix = sessionPlayer.CurrentCampaignConfig.InitialHumanPlayer.Race.ToString();
 		}
 

@@ -2,9 +2,6 @@
 public enum StatisticsFinishState
 {
     None,
-    Win,
     WinCampaign,
-    Lose,
     PreLose,
-    Quit,
 }

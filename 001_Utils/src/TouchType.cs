@@ -3,5 +3,4 @@ public enum TouchType
 {
     Touch,
     MouseLeft,
-    MouseRight,
 }

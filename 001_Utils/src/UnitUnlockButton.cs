@@ -4,28 +4,15 @@ using UnityEngine;
 /// Unlock/upgrade button of one unit on the upgrade screen: name, icon, level and price, and
 /// whether the player can buy it now; a click opens the unit's small popup.
 /// </summary>
-public class UnitUnlockButton : DefaultUnlockButton
+public class UnitUnlockButton : KindUnlockButton
 {
-	private const float ButtonWidth = 130f;
-	private const int ButtonsPerRow = 6;
-
 	internal MonsterKind monsterKind = MonsterKind.None;
-
-	private void Awake()
-	{
-		ManualAwake();
-	}
 
 	public void SetMonsterKind(MonsterKind kind)
 	{
 		monsterKind = kind;
 		initialized = true;
 		GetNewState();
-	}
-
-	public void SetPositionIndex(int index)
-	{
-		transform.localPosition = new Vector3((index % ButtonsPerRow) * ButtonWidth, -(index / ButtonsPerRow) * ButtonWidth, 0f);
 	}
 
 	/// <summary>
@@ -61,34 +48,7 @@ public class UnitUnlockButton : DefaultUnlockButton
 		maxLevel = SmallUnitPopup.GetMaxLevel(player, monsterKind);
 		nextLevel = player.GetNextUpgradeLevel(monsterKind);
 		upgradeCost = nextLevel <= maxLevel ? player.GetNextMonsterUpgradeCost(monsterKind, nextLevel) : 0;
-		bool unlocked = currentLevel > 0;
-		if (currentLevel >= maxLevel)
-		{
-			unlockButtonState = UnlockButtonState.MaxLevel;
-		}
-		else if (!reqs.Fits(player))
-		{
-			unlockButtonState = reqs.FitsAtLeastOne(player) ? UnlockButtonState.LockedReqs : UnlockButtonState.LockedReqsAll;
-		}
-		else if (!player.EnoughGold(upgradeCost))
-		{
-			unlockButtonState = unlocked ? UnlockButtonState.UpgradeNoMoney : UnlockButtonState.UnlockNoMoney;
-		}
-		else
-		{
-			unlockButtonState = unlocked ? UnlockButtonState.Upgrade : UnlockButtonState.Unlock;
-		}
-
-		buttonName.text = Localization.Get(monsterKind.ToString());
-		icon.spriteName = SdUtils.GetSpriteName(monsterKind, "icon90");
-		level.text = currentLevel.ToString();
-		NGUITools.SetActive(level.gameObject, unlocked);
-		bool buyable = unlockButtonState != UnlockButtonState.MaxLevel && unlockButtonState != UnlockButtonState.LockedReqsAll;
-		NGUITools.SetActive(labelGold.gameObject, buyable);
-		labelGold.text = upgradeCost + " [gold]";
-		reqsDescr.text = unlockButtonState == UnlockButtonState.LockedReqs || unlockButtonState == UnlockButtonState.LockedReqsAll ? reqs.Lacking(player) : string.Empty;
-		NGUITools.SetActive(upgradeArrow.gameObject, unlockButtonState == UnlockButtonState.Upgrade || unlockButtonState == UnlockButtonState.Unlock);
-		icon.color = unlocked || unlockButtonState == UnlockButtonState.Unlock ? Color.white : Color.grey;
+		ShowState(reqs, monsterKind.ToString(), SdUtils.GetSpriteName(monsterKind, "icon90"));
 	}
 
 	protected override void Activate(GameObject go)

@@ -197,23 +197,16 @@ public static class Utils
     // Runs the action once after the given real seconds (time scale does not shorten the wait).
     public static void SetTimeout(Action action, float seconds)
     {
-        var go = new GameObject("_Timeout");
-        UnityEngine.Object.DontDestroyOnLoad(go);
-        go.AddComponent<TimeoutRunner>().StartCoroutine(RunAfter(go, action, seconds));
+        Session.Runner.StartCoroutine(RunAfter(action, seconds));
     }
 
-    private static IEnumerator RunAfter(GameObject go, Action action, float seconds)
+    private static IEnumerator RunAfter(Action action, float seconds)
     {
         float end = Time.realtimeSinceStartup + seconds;
         while (Time.realtimeSinceStartup < end)
         {
             yield return null;
         }
-        UnityEngine.Object.Destroy(go);
         action();
-    }
-
-    private class TimeoutRunner : MonoBehaviour
-    {
     }
 }

@@ -2,5 +2,4 @@
 public enum VersusImageKind
 {
     Small,
-    Big,
 }

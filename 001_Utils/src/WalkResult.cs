@@ -2,6 +2,5 @@
 public enum WalkResult
 {
     Pass,
-    Stop,
     Destroyed,
 }

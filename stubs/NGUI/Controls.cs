@@ -104,14 +104,6 @@ public class UISlider : UIProgressBar
 
 public class UIScrollBar : UIProgressBar
 {
-    [SerializeField] protected float mSize = 1f;
-
-    // The share of the content the view shows.
-    public float barSize
-    {
-        get { return mSize; }
-        set { mSize = Mathf.Clamp01(value); }
-    }
 }
 
 // A clipped panel whose content moves inside the clip region; scroll bars show and set the position.
@@ -121,7 +113,6 @@ public class UIScrollView : MonoBehaviour
     {
         Horizontal,
         Vertical,
-        Unrestricted,
     }
 
     public Movement movement = Movement.Horizontal;
@@ -221,8 +212,6 @@ public class UIScrollView : MonoBehaviour
         float range = (cmax - cmin) - viewSize;
         float v = range > 0f ? Mathf.Clamp01((viewMin - cmin) / range) : 0f;
         bar.value = inverted ? 1f - v : v;
-        UIScrollBar sb = bar as UIScrollBar;
-        if (sb != null) sb.barSize = cmax > cmin ? Mathf.Clamp01(viewSize / (cmax - cmin)) : 1f;
     }
 
     public void OnScrollBar()
@@ -314,7 +303,6 @@ public class UIGrid : MonoBehaviour
     public enum Arrangement
     {
         Horizontal,
-        Vertical,
     }
 
     public Arrangement arrangement = Arrangement.Horizontal;
@@ -461,6 +449,8 @@ public class UIInput : MonoBehaviour
         {
             current = this;
             EventDelegate.Execute(onSubmit);
+            // The legacy event: scripts beside the input get "OnSubmit", as the game's chat input expects.
+            gameObject.SendMessage("OnSubmit", SendMessageOptions.DontRequireReceiver);
             current = null;
         }
     }

@@ -16,10 +16,6 @@ public class EventDelegate
 
     [NonSerialized] Callback mCallback;
 
-    public EventDelegate()
-    {
-    }
-
     public EventDelegate(Callback call)
     {
         mCallback = call;
@@ -139,7 +135,6 @@ public class UIEventListener : MonoBehaviour
     public delegate void BoolDelegate(GameObject go, bool state);
     public delegate void FloatDelegate(GameObject go, float delta);
 
-    public object parameter;
     public VoidDelegate onClick;
     public BoolDelegate onHover;
     public BoolDelegate onPress;
@@ -251,12 +246,6 @@ public class UIButtonColor : MonoBehaviour
     [NonSerialized] protected bool mInitDone = false;
     [NonSerialized] protected UIWidget mWidget;
     [NonSerialized] protected State mState = State.Normal;
-
-    public State state
-    {
-        get { return mState; }
-        set { SetState(value, false); }
-    }
 
     public Color defaultColor
     {
@@ -376,12 +365,6 @@ public class UIButton : UIButtonColor
                 enabled = value;
             }
         }
-    }
-
-    public string normalSprite
-    {
-        get { if (!mInitDone) OnInit(); return mNormalSprite; }
-        set { if (!mInitDone) OnInit(); mNormalSprite = value; if (mState == State.Normal) SetSprite(value); }
     }
 
     protected override void OnInit()

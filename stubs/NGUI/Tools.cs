@@ -9,12 +9,6 @@ public class BetterList<T>
     public T[] buffer = new T[0];
     public int size = 0;
 
-    public T this[int i]
-    {
-        get { return buffer[i]; }
-        set { buffer[i] = value; }
-    }
-
     public void Add(T item)
     {
         if (size == buffer.Length)
@@ -40,21 +34,16 @@ public class BetterList<T>
 
 public static class NGUITools
 {
-    static float mGlobalVolume = 1f;
     static AudioSource mSoundSource;
 
     // Set by the game (GuiBase) to its interface camera; the UI sound source sits on it.
     public static Func<Camera> GetBaseCamera;
 
-    public static float soundVolume
-    {
-        get { return mGlobalVolume; }
-        set { mGlobalVolume = value; }
-    }
+    public static float soundVolume = 1f;
 
     public static AudioSource PlaySound(AudioClip clip, float volume)
     {
-        volume *= mGlobalVolume;
+        volume *= soundVolume;
         if (clip == null || volume <= 0.01f)
         {
             return null;
@@ -233,7 +222,6 @@ public static class NGUIText
     {
         None,
         Normal,
-        Colored,
         Uncolored,
     }
 

@@ -228,11 +228,6 @@ public abstract class UITweener : MonoBehaviour
         Play(true);
     }
 
-    public void PlayReverse()
-    {
-        Play(false);
-    }
-
     // Back to the start of the current direction, to play again from there.
     public void ResetToBeginning()
     {
@@ -515,11 +510,6 @@ public class IgnoreTimeScale : MonoBehaviour
 {
     [NonSerialized] float mTimeStart = -1f;
     [NonSerialized] float mTimeDelta = 0f;
-
-    public float realTimeDelta
-    {
-        get { return mTimeDelta; }
-    }
 
     protected virtual void OnEnable()
     {

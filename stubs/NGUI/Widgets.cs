@@ -18,50 +18,22 @@ public class UIWidget : MonoBehaviour
         BottomRight,
     }
 
-    [SerializeField] protected Color mColor = Color.white;
+    public Color color = Color.white;
+    public int depth;
     [SerializeField] protected Pivot mPivot = Pivot.Center;
     [SerializeField] protected int mWidth = 100;
     [SerializeField] protected int mHeight = 100;
-    [SerializeField] protected int mDepth = 0;
 
     // Keeps a BoxCollider on this object sized to the widget.
     public bool autoResizeBoxCollider = false;
 
-    [NonSerialized] UIPanel mPanel;
+    [NonSerialized] public UIPanel panel;
     [NonSerialized] protected bool mChanged = true;
-
-    public UIPanel panel
-    {
-        get { return mPanel; }
-        set { mPanel = value; }
-    }
-
-    public Color color
-    {
-        get { return mColor; }
-        set { mColor = value; }
-    }
 
     public float alpha
     {
-        get { return mColor.a; }
-        set { mColor.a = value; }
-    }
-
-    // Alpha as drawn: the widget's own times that of the panels above it.
-    public float finalAlpha
-    {
-        get
-        {
-            UIPanel p = UIPanel.Find(transform);
-            return p != null ? mColor.a * p.finalAlpha : mColor.a;
-        }
-    }
-
-    public int depth
-    {
-        get { return mDepth; }
-        set { mDepth = value; }
+        get { return color.a; }
+        set { color.a = value; }
     }
 
     public Pivot pivot
@@ -142,23 +114,23 @@ public class UIWidget : MonoBehaviour
 
     public UIPanel CreatePanel()
     {
-        if (mPanel == null && enabled && NGUITools.GetActive(gameObject))
+        if (panel == null && enabled && NGUITools.GetActive(gameObject))
         {
-            mPanel = UIPanel.Find(transform);
-            if (mPanel != null)
+            panel = UIPanel.Find(transform);
+            if (panel != null)
             {
-                mPanel.AddWidget(this);
+                panel.AddWidget(this);
             }
         }
-        return mPanel;
+        return panel;
     }
 
     public void RemoveFromPanel()
     {
-        if (mPanel != null)
+        if (panel != null)
         {
-            mPanel.RemoveWidget(this);
-            mPanel = null;
+            panel.RemoveWidget(this);
+            panel = null;
         }
     }
 
@@ -189,75 +161,39 @@ public class UIBasicSprite : UIWidget
         Sliced,
         Tiled,
         Filled,
-        Advanced,
     }
 
+    // Named by the game's mesh cache key; no value is used.
     public enum FillDirection
     {
-        Horizontal,
-        Vertical,
-        Radial90,
-        Radial180,
-        Radial360,
     }
 
-    [SerializeField] protected Type mType = Type.Simple;
-    [SerializeField] protected FillDirection mFillDirection = FillDirection.Radial360;
+    public Type type = Type.Simple;
+    public bool invert;
     [SerializeField] protected float mFillAmount = 1f;
-    [SerializeField] protected bool mInvert = false;
-
-    public Type type
-    {
-        get { return mType; }
-        set { mType = value; }
-    }
-
-    public FillDirection fillDirection
-    {
-        get { return mFillDirection; }
-        set { mFillDirection = value; }
-    }
 
     public float fillAmount
     {
         get { return mFillAmount; }
         set { mFillAmount = Mathf.Clamp01(value); }
     }
-
-    public bool invert
-    {
-        get { return mInvert; }
-        set { mInvert = value; }
-    }
 }
 
 public class UISprite : UIBasicSprite
 {
     [HideInInspector][SerializeField] UIAtlas mAtlas;
-    [SerializeField] string mSpriteName;
-
-    public UIAtlas atlas
-    {
-        get { return mAtlas; }
-        set { mAtlas = value; }
-    }
-
-    public string spriteName
-    {
-        get { return mSpriteName; }
-        set { mSpriteName = value; }
-    }
+    public string spriteName;
 
     public UISpriteData GetAtlasSprite()
     {
-        return (mAtlas != null && !string.IsNullOrEmpty(mSpriteName)) ? mAtlas.GetSprite(mSpriteName) : null;
+        return (mAtlas != null && !string.IsNullOrEmpty(spriteName)) ? mAtlas.GetSprite(spriteName) : null;
     }
 
     // Sizes the widget to the sprite's pixels (the atlas' pixel size applied).
     public void MakePixelPerfect()
     {
         UISpriteData sp = GetAtlasSprite();
-        if (sp == null || mType == Type.Sliced || mType == Type.Tiled)
+        if (sp == null || type == Type.Sliced || type == Type.Tiled)
         {
             return;
         }
@@ -313,25 +249,24 @@ public class UILabel : UIWidget
     public enum Overflow
     {
         ShrinkContent,
-        ClampContent,
         ResizeFreely,
         ResizeHeight,
     }
 
     [SerializeField] string mText = "";
     [SerializeField] int mFontSize = 16;
-    [SerializeField] FontStyle mFontStyle = FontStyle.Normal;
-    [SerializeField] Effect mEffectStyle = Effect.None;
-    [SerializeField] Color mEffectColor = Color.black;
-    [SerializeField] Vector2 mEffectDistance = Vector2.one;
     [SerializeField] Overflow mOverflow = Overflow.ShrinkContent;
-    [SerializeField] bool mApplyGradient = false;
-    [SerializeField] Color mGradientTop = Color.white;
-    [SerializeField] Color mGradientBottom = new Color(0.7f, 0.7f, 0.7f);
     [SerializeField] int mMaxLineCount = 0;
     [SerializeField] bool mEncoding = true;
-    [SerializeField] NGUIText.SymbolStyle mSymbols = NGUIText.SymbolStyle.Normal;
 
+    public FontStyle fontStyle = FontStyle.Normal;
+    public Effect effectStyle = Effect.None;
+    public Color effectColor = Color.black;
+    public Vector2 effectDistance = Vector2.one;
+    public bool applyGradient = false;
+    public Color gradientTop = Color.white;
+    public Color gradientBottom = new Color(0.7f, 0.7f, 0.7f);
+    public NGUIText.SymbolStyle symbolStyle = NGUIText.SymbolStyle.Normal;
     public int spacingX;
     public int spacingY;
 
@@ -355,52 +290,10 @@ public class UILabel : UIWidget
         set { value = Mathf.Clamp(value, 0, 256); if (mFontSize != value) { mFontSize = value; ProcessText(); } }
     }
 
-    public FontStyle fontStyle
-    {
-        get { return mFontStyle; }
-        set { mFontStyle = value; }
-    }
-
-    public Effect effectStyle
-    {
-        get { return mEffectStyle; }
-        set { mEffectStyle = value; }
-    }
-
-    public Color effectColor
-    {
-        get { return mEffectColor; }
-        set { mEffectColor = value; }
-    }
-
-    public Vector2 effectDistance
-    {
-        get { return mEffectDistance; }
-        set { mEffectDistance = value; }
-    }
-
     public Overflow overflowMethod
     {
         get { return mOverflow; }
         set { if (mOverflow != value) { mOverflow = value; ProcessText(); } }
-    }
-
-    public bool applyGradient
-    {
-        get { return mApplyGradient; }
-        set { mApplyGradient = value; }
-    }
-
-    public Color gradientTop
-    {
-        get { return mGradientTop; }
-        set { mGradientTop = value; }
-    }
-
-    public Color gradientBottom
-    {
-        get { return mGradientBottom; }
-        set { mGradientBottom = value; }
     }
 
     // 0 means no limit.
@@ -414,12 +307,6 @@ public class UILabel : UIWidget
     {
         get { return mEncoding; }
         set { if (mEncoding != value) { mEncoding = value; ProcessText(); } }
-    }
-
-    public NGUIText.SymbolStyle symbolStyle
-    {
-        get { return mSymbols; }
-        set { mSymbols = value; }
     }
 
     public override int width
@@ -486,10 +373,11 @@ public class UIDrawCall : MonoBehaviour
 public class UIPanel : MonoBehaviour
 {
     [SerializeField] float mAlpha = 1f;
-    [SerializeField] int mDepth = 0;
-    [SerializeField] UIDrawCall.Clipping mClipping = UIDrawCall.Clipping.None;
-    [SerializeField] Vector4 mClipRange;
-    [SerializeField] Vector2 mClipOffset;
+    public int depth;
+    public UIDrawCall.Clipping clipping = UIDrawCall.Clipping.None;
+    // Centre x, y and size z (width), w (height) of the clipped area.
+    public Vector4 baseClipRegion;
+    public Vector2 clipOffset;
 
     [NonSerialized] List<UIWidget> mWidgets = new List<UIWidget>();
 
@@ -512,58 +400,18 @@ public class UIPanel : MonoBehaviour
         set { mAlpha = Mathf.Clamp01(value); }
     }
 
-    public float finalAlpha
-    {
-        get
-        {
-            UIPanel parent = transform.parent != null ? Find(transform.parent) : null;
-            return parent != null ? mAlpha * parent.finalAlpha : mAlpha;
-        }
-    }
-
-    public int depth
-    {
-        get { return mDepth; }
-        set { mDepth = value; }
-    }
-
-    public UIDrawCall.Clipping clipping
-    {
-        get { return mClipping; }
-        set { mClipping = value; }
-    }
-
-    // Centre x, y and size z (width), w (height) of the clipped area.
-    public Vector4 baseClipRegion
-    {
-        get { return mClipRange; }
-        set { mClipRange = value; }
-    }
-
-    public Vector2 clipOffset
-    {
-        get { return mClipOffset; }
-        set { mClipOffset = value; }
-    }
-
     // Clip region with the offset applied; the whole screen when not clipping.
     public Vector4 finalClipRegion
     {
         get
         {
-            if (mClipping == UIDrawCall.Clipping.None)
+            if (clipping == UIDrawCall.Clipping.None)
             {
                 Vector2 size = UIRoot.VirtualScreenSize(gameObject);
                 return new Vector4(0f, 0f, size.x, size.y);
             }
-            return new Vector4(mClipRange.x + mClipOffset.x, mClipRange.y + mClipOffset.y, mClipRange.z, mClipRange.w);
+            return new Vector4(baseClipRegion.x + clipOffset.x, baseClipRegion.y + clipOffset.y, baseClipRegion.z, baseClipRegion.w);
         }
-    }
-
-    // The widgets drawn by this panel.
-    public List<UIWidget> widgets
-    {
-        get { return mWidgets; }
     }
 
     public void AddWidget(UIWidget w)
@@ -607,7 +455,6 @@ public class UIRoot : MonoBehaviour
     {
         PixelPerfect,
         FixedSize,
-        FixedSizeOnMobiles,
     }
 
     public Scaling scalingStyle = Scaling.FixedSize;
@@ -790,12 +637,6 @@ public class UIAtlas : MonoBehaviour
         set { if (mReplacement != null) mReplacement.pixelSize = value; else mPixelSize = value; }
     }
 
-    public List<UISpriteData> spriteList
-    {
-        get { return mReplacement != null ? mReplacement.spriteList : mSprites; }
-        set { if (mReplacement != null) mReplacement.spriteList = value; else mSprites = value; }
-    }
-
     public UISpriteData GetSprite(string name)
     {
         if (mReplacement != null) return mReplacement.GetSprite(name);
@@ -824,10 +665,6 @@ public class BMSymbol
 {
     public string sequence;
     public string spriteName;
-    public int x;
-    public int y;
-    public int width;
-    public int height;
 }
 
 // A bitmap font; only its emoticon symbols and replacement are used here.

@@ -208,16 +208,6 @@ namespace Boomlagoon.JSON
             values.Add(value);
         }
 
-        public int Length
-        {
-            get { return values.Count; }
-        }
-
-        public JSONValue this[int index]
-        {
-            get { return values[index]; }
-        }
-
         public IEnumerator<JSONValue> GetEnumerator()
         {
             return values.GetEnumerator();

@@ -1,35 +1,22 @@
-// Stand-in for the CameraFade community script: a screen overlay colour faded over game time, then a callback.
+// Stand-in for the CameraFade community script: nothing is drawn; a fade waits out its delay and
+// duration in game time, then calls back.
 using System;
 using UnityEngine;
 
 public class CameraFade : MonoBehaviour
 {
     private static CameraFade instance;
-    private Color current = new Color(0f, 0f, 0f, 0f);
-    private Color from;
-    private Color target = new Color(0f, 0f, 0f, 0f);
     private float duration;
     private float delay;
     private float elapsed;
     private Action onFinish;
 
-    // The overlay colour now on screen (alpha 0: nothing covers the view).
-    public static Color CurrentColor
-    {
-        get { return instance == null ? new Color(0f, 0f, 0f, 0f) : instance.current; }
-    }
-
-    // A fade-in goes from the colour to clear, a fade-out from clear to the colour.
     public static void StartAlphaFade(Color color, bool isFadeIn, float fadeDuration, float fadeDelay, Action onComplete)
     {
         if (instance == null)
         {
             instance = new GameObject("CameraFade").AddComponent<CameraFade>();
         }
-        Color clear = new Color(color.r, color.g, color.b, 0f);
-        instance.from = isFadeIn ? color : clear;
-        instance.target = isFadeIn ? clear : color;
-        instance.current = instance.from;
         instance.duration = fadeDuration;
         instance.delay = fadeDelay;
         instance.elapsed = 0f;
@@ -45,9 +32,7 @@ public class CameraFade : MonoBehaviour
             return;
         }
         elapsed += Time.deltaTime;
-        float t = duration <= 0f ? 1f : Mathf.Clamp01(elapsed / duration);
-        current = Color.Lerp(from, target, t);
-        if (t >= 1f)
+        if (elapsed >= duration)
         {
             enabled = false;
             Action finish = onFinish;

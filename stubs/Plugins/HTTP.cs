@@ -20,12 +20,6 @@ namespace HTTP
         {
             get { return Bytes == null ? null : Encoding.UTF8.GetString(Bytes); }
         }
-
-        public string GetHeader(string name)
-        {
-            List<string> list;
-            return headers.TryGetValue(name, out list) ? string.Join(", ", list.ToArray()) : string.Empty;
-        }
     }
 
     // Send completes the request on the calling (main) thread, waiting at most Timeout, then runs the callback.

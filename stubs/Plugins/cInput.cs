@@ -58,11 +58,6 @@ public class cInput
         return Check(action, Input.GetKey);
     }
 
-    public static bool GetKeyUp(string action)
-    {
-        return Check(action, Input.GetKeyUp);
-    }
-
     private static bool Check(string action, Func<KeyCode, bool> test)
     {
         KeyCode[] keys;

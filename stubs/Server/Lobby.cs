@@ -1,8 +1,8 @@
-// The lobby list (GET /lobby{v}.json) and the lobby's REST service: POST /adlobby{v}/rest/<request>,
-// one handler for each request class the game posts (the path is the class's name, the body its
-// fields as JSON; ReportTransactionsRequest and SyncFriendsRequest post a list, with the sign-in
-// token in the query). Answers carry the fields of the game's response classes; a refusal is
-// {"_t":"Error","error":...}.
+// Stand-in for the game's lobby server: the lobby list (GET /lobby{v}.json) and the lobby's REST
+// service, POST /adlobby{v}/rest/<request>, one handler for each request class the game posts (the
+// path is the class's name, the body its fields as JSON; ReportTransactionsRequest and
+// SyncFriendsRequest post a list, with the sign-in token in the query). Answers carry the fields of
+// the game's response classes; a refusal is {"_t":"Error","error":...}.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -153,8 +153,7 @@ namespace GameServer
                 case "ListMyDivisionRequest":
                     return Json(new { players = s.Division(me).Select(a => new { name = a.Name, photo = a.Photo, rating = a.Rating }).ToList() });
                 case "InitPayment":
-                    string order = "order-" + (s.Orders.Count + 1);
-                    s.Orders.Add(new Dictionary<string, object> { { "orderId", order }, { "account", me.Id }, { "partner", Str(json, "partner") }, { "type", Str(json, "type") }, { "paid", false } });
+                    string order = "order-" + (++s.OrderIds);
                     return Json(new { orderId = order, externalLink = order });
                 default:
                     return Duels.Handle(s, me, name, sub, json, now) ?? throw new LobbyError("UnknownRequest", 404);

@@ -1,6 +1,7 @@
-// The lobby's duel invitations and quick-play pairing. A duel's steps reach the other player as
-// commands in the answer to their next ping (duel_invite, duel_start with the game and side,
-// duel_cancel); quick play pairs queued players two by two, the first queued hosting the game.
+// Stand-in for the game's lobby server: its duel invitations and quick-play pairing. A duel's steps
+// reach the other player as commands in the answer to their next ping (duel_invite, duel_start with
+// the game and side, duel_cancel); quick play pairs queued players two by two, the first queued
+// hosting the game.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,6 @@
-// The lobby stand-in's state, kept in memory: accounts (sign-in, save, wealth and its ledger, friends,
-// gifts, bonuses, ratings), chat rooms, gift cards, duels and the quick-play queue.
+// Stand-in for the game's lobby server: its state, kept in memory: accounts (sign-in, save, wealth and
+// its ledger, friends, gifts, bonuses, ratings), chat rooms, gift cards, duels and the quick-play
+// queue.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -82,7 +83,7 @@ namespace GameServer
         public readonly Dictionary<string, KeyValuePair<string, int>> OneTimeBonuses = new Dictionary<string, KeyValuePair<string, int>> { { "welcome", new KeyValuePair<string, int>("RUBIES", 10) } };
         public readonly List<Duel> Duels = new List<Duel>();
         public readonly List<QueuedPlayer> Queue = new List<QueuedPlayer>();
-        public readonly List<Dictionary<string, object>> Orders = new List<Dictionary<string, object>>();
+        public int OrderIds;
         public int Games;
 
         // "CODE=REWARD:AMOUNT", e.g. "CARD1=RUBIES:50".

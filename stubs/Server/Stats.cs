@@ -1,7 +1,7 @@
-// The statistics endpoint (POST /stats/stats.php: a GameUpdate, i.e. {clientid, stats:[events]},
-// or a single event; GET /stats/stats.php tells how many of each event came) and the benchmark
-// endpoint (GET /benchmark/benchmark.php?description=&device=&platform=&result=&mark=: the result
-// is kept and the answer tells its place among all results by mark). In memory.
+// Stand-in for the game's statistics and benchmark server: POST /stats/stats.php takes a GameUpdate
+// ({clientid, stats:[events]}) or a single event as JSON and answers OK; GET /benchmark/benchmark.php
+// ?description=&device=&platform=&result=&mark= keeps the result in memory and answers its place
+// among all results by mark.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -18,30 +18,12 @@ namespace GameServer
     {
         public static void Map(IEndpointRouteBuilder app)
         {
-            Dictionary<string, int> events = new Dictionary<string, int>();
             List<KeyValuePair<string, double>> marks = new List<KeyValuePair<string, double>>();
             app.MapPost("/stats/stats.php", (HttpContext ctx) =>
             {
-                JsonNode json = JsonNode.Parse(new StreamReader(ctx.Request.Body).ReadToEndAsync().Result);
-                JsonArray stats = json["stats"] as JsonArray ?? new JsonArray(json.DeepClone());
-                lock (events)
-                {
-                    foreach (JsonNode stat in stats)
-                    {
-                        string name = stat["evnt"] != null ? stat["evnt"].ToString() : "unknown";
-                        int count;
-                        events.TryGetValue(name, out count);
-                        events[name] = count + 1;
-                    }
-                }
+                // Nothing reads the events back: the body need only be JSON.
+                JsonNode.Parse(new StreamReader(ctx.Request.Body).ReadToEndAsync().Result);
                 return Results.Text("OK");
-            });
-            app.MapGet("/stats/stats.php", () =>
-            {
-                lock (events)
-                {
-                    return Results.Text(string.Join("\n", events.Select(e => e.Key + " " + e.Value)));
-                }
             });
             app.MapGet("/benchmark/benchmark.php", (string description, string device, string platform, string result, string mark) =>
             {

@@ -113,11 +113,9 @@ namespace UnityEngine
         private object Read(JavaSide target, string field) { return target != null ? target.Get(field) : Unsupported(field); }
 
         public void Call(string methodName, params object[] args) { Invoke(side ?? Statics, methodName, args); }
-        public T Call<T>(string methodName, params object[] args) { return FromJava<T>(Invoke(side ?? Statics, methodName, args)); }
         public void CallStatic(string methodName, params object[] args) { Invoke(Statics, methodName, args); }
         public T CallStatic<T>(string methodName, params object[] args) { return FromJava<T>(Invoke(Statics, methodName, args)); }
 
-        public T Get<T>(string fieldName) { return FromJava<T>(Read(side ?? Statics, fieldName)); }
         public T GetStatic<T>(string fieldName) { return FromJava<T>(Read(Statics, fieldName)); }
 
         public void SetStatic<T>(string fieldName, T val)
@@ -270,10 +268,10 @@ namespace UnityEngine
         }
     }
 
-    // com.unity3d.player.UnityPlayer: the current activity, and messages from Java to the game's objects.
+    // com.unity3d.player.UnityPlayer: the current activity (JavaStores sets it), and messages from Java to the game's objects.
     internal sealed class UnityPlayerSide : JavaSide
     {
-        public UnityPlayerSide() : base("com.unity3d.player.UnityPlayer") { Set("currentActivity", new ActivitySide()); }
+        public UnityPlayerSide() : base("com.unity3d.player.UnityPlayer") { }
 
         public override object Call(string method, object[] args)
         {
@@ -285,21 +283,6 @@ namespace UnityEngine
             else
                 Debug.Log("[java] UnitySendMessage: no object named " + args[0]);
             return null;
-        }
-    }
-
-    // The player's activity: calls are logged; runOnUiThread runs its runnable at once (the game's thread is the only one).
-    internal sealed class ActivitySide : JavaSide
-    {
-        public ActivitySide() : base("com.unity3d.player.UnityPlayerActivity") { }
-
-        public override object Call(string method, object[] args)
-        {
-            object result = base.Call(method, args);
-            AndroidJavaRunnable run = args.Length == 1 ? args[0] as AndroidJavaRunnable : null;
-            if (method == "runOnUiThread" && run != null)
-                run();
-            return result;
         }
     }
 }

@@ -50,28 +50,12 @@ namespace UnityEngine
             queued.Clear();
             playing = null;
         }
-
-        public bool isPlaying
-        {
-            get
-            {
-                Advance();
-                return playing != null;
-            }
-        }
-
-        public bool IsPlaying(string name)
-        {
-            Advance();
-            return playing == name;
-        }
     }
 
     public class Animator : Behaviour
     {
         // A list, not a dictionary, so that Instantiate gives a copy its own values.
         private readonly List<KeyValuePair<int, object>> parameters = new List<KeyValuePair<int, object>>();
-        public float speed = 1f;
 
         // A CRC-32 of the name, as Unity's hashes are.
         public static int StringToHash(string name)
@@ -103,14 +87,8 @@ namespace UnityEngine
             parameters.Add(new KeyValuePair<int, object>(id, value));
         }
 
-        public void SetTrigger(string name) { Put(name, true); }
-        public void ResetTrigger(string name) { Put(name, false); }
         public void SetBool(string name, bool value) { Put(name, value); }
-        public bool GetBool(string name) { return Get<bool>(StringToHash(name)); }
-        public void SetFloat(string name, float value) { Put(name, value); }
         public float GetFloat(string name) { return Get<float>(StringToHash(name)); }
-        public void SetInteger(string name, int value) { Put(name, value); }
-        public int GetInteger(string name) { return Get<int>(StringToHash(name)); }
     }
 
     public class ParticleSystem : Component

@@ -6,23 +6,15 @@ namespace UnityEngine
 {
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-        static LogCallback logCallback;
-        static int mTargetFrameRate = -1;
-        static bool mRunInBackground;
-
         public static RuntimePlatform platform { get { return Engine.Platform; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static SystemLanguage systemLanguage { get { return Engine.Language; } }
         public static NetworkReachability internetReachability { get { return Engine.Reachability; } }
-        public static int targetFrameRate { get { return mTargetFrameRate; } set { mTargetFrameRate = value; } }
-        public static bool runInBackground { get { return mRunInBackground; } set { mRunInBackground = value; } }
+        public static int targetFrameRate = -1;
+        public static bool runInBackground;
 
         public static string loadedLevelName { get { return Engine.loadedLevelName; } }
-        public static int loadedLevel { get { return Engine.loadedLevel; } }
-        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
 
         public static string persistentDataPath
         {
@@ -35,15 +27,9 @@ namespace UnityEngine
         }
 
         public static void LoadLevel(string name) { Engine.QueueLoad(name, false); }
-        public static void LoadLevel(int index) { Engine.QueueLoad(Engine.SceneName(index), false); }
         public static AsyncOperation LoadLevelAsync(string name) { return Engine.QueueLoad(name, false); }
-        public static AsyncOperation LoadLevelAsync(int index) { return Engine.QueueLoad(Engine.SceneName(index), false); }
-        public static void LoadLevelAdditive(string name) { Engine.QueueLoad(name, true); }
-        public static void LoadLevelAdditive(int index) { Engine.QueueLoad(Engine.SceneName(index), true); }
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Engine.QueueLoad(name, true); }
-        public static AsyncOperation LoadLevelAdditiveAsync(int index) { return Engine.QueueLoad(Engine.SceneName(index), true); }
         public static bool CanStreamedLevelBeLoaded(string name) { return Engine.HasScene(name); }
-        public static bool CanStreamedLevelBeLoaded(int index) { return Engine.SceneName(index) != null; }
 
         public static void Quit()
         {
@@ -100,30 +86,10 @@ namespace UnityEngine
             file.Write(word, 0, 4);
         }
 
-        public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
-
-        public static void RegisterLogCallback(LogCallback handler) { logCallback = handler; }
-
-        internal static void OnLog(string condition, string stackTrace, LogType type)
-        {
-            LogCallback cb = logCallback;
-            if (cb == null) return;
-            logCallback = null;
-            try
-            {
-                cb(condition, stackTrace, type);
-            }
-            finally
-            {
-                if (logCallback == null) logCallback = cb;
-            }
-        }
-
         internal static void Reset()
         {
-            logCallback = null;
-            mTargetFrameRate = -1;
-            mRunInBackground = false;
+            targetFrameRate = -1;
+            runInBackground = false;
         }
     }
 
@@ -133,37 +99,17 @@ namespace UnityEngine
         OSXPlayer = 1,
         WindowsPlayer = 2,
         OSXWebPlayer = 3,
-        OSXDashboardPlayer = 4,
-        WindowsWebPlayer = 5,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        PS3 = 9,
-        XBOX360 = 10,
-        Android = 11,
-        NaCl = 12,
-        LinuxPlayer = 13,
-        FlashPlayer = 15,
-        MetroPlayerX86 = 18,
-        MetroPlayerX64 = 19,
-        MetroPlayerARM = 20,
-        WP8Player = 21,
-        BB10Player = 22,
-        TizenPlayer = 23
+        OSXDashboardPlayer = 4
     }
 
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
     public enum SystemLanguage
     {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-        Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-        Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-        Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown,
-        Hungarian = Hugarian
+        English
     }
 }

@@ -5,15 +5,8 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        private int samples;
-        private int frequency = 44100;
-
-        public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
-        {
-            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
-        }
+        // A placeholder clip holds no samples.
+        public float length { get { return 0f; } }
     }
 
     public class AudioListener : Behaviour { public static float volume = 1f; }
@@ -24,7 +17,6 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
         private bool playing;
         private float playEnd;
         private readonly List<float> oneShotEnds = new List<float>();

@@ -33,7 +33,6 @@ namespace UnityEngine
 
         public bool isDone { get { return done; } }
         public float progress { get { return done ? 1f : 0f; } }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; }
 
         internal AsyncOperation(bool done) { this.done = done; allowSceneActivation = true; }

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Debug and LogType: one line per message on standard output, also passed to Engine.Logged and the log callback.
+// Stands in for UnityEngine.Debug and LogType: one line per message on standard output.
 using System;
 
 namespace UnityEngine
@@ -6,7 +6,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error = 0,
-        Assert = 1,
         Warning = 2,
         Log = 3,
         Exception = 4
@@ -14,14 +13,9 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-
         public static void Log(object message) { Write(LogType.Log, message, null); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message, null); }
         public static void LogWarning(object message) { Write(LogType.Warning, message, null); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message, null); }
         public static void LogError(object message) { Write(LogType.Error, message, null); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message, null); }
         public static void LogException(Exception exception) { LogException(exception, null); }
 
         public static void LogException(Exception exception, Object context)
@@ -37,8 +31,6 @@ namespace UnityEngine
             string line = "[" + type + "] " + OneLine(text);
             if (type == LogType.Exception && stackTrace.Length > 0) line += " | " + OneLine(stackTrace.Trim());
             Console.Out.WriteLine(line);
-            Engine.OnLogged(line);
-            Application.OnLog(text, stackTrace ?? "", type);
         }
 
         static string OneLine(string s)

@@ -24,7 +24,6 @@ namespace UnityEngine
 
         public static event Action BeforeFrame;
         public static event Action AfterFrame;
-        public static event Action<string> Logged;
         internal static event Action Resetting;
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
@@ -37,17 +36,10 @@ namespace UnityEngine
         static bool inFrame;
 
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-        static readonly List<string> sceneOrder = new List<string>();
         static readonly Dictionary<string, Func<GameObject>> prefabs = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
         internal static readonly Dictionary<string, GameObject> templates = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
         static readonly List<AsyncOperation> pendingLoads = new List<AsyncOperation>();
         internal static string loadedLevelName = "";
-        internal static int loadedLevel = -1;
-
-        internal static void OnLogged(string line)
-        {
-            if (Logged != null) Logged(line);
-        }
 
         // ---- host-name setting ----
 
@@ -78,7 +70,6 @@ namespace UnityEngine
         public static void RegisterScene(string name, Action build)
         {
             scenes[name] = build;
-            if (!sceneOrder.Contains(name)) sceneOrder.Add(name);
         }
 
         public static void RegisterPrefab(string path, Func<GameObject> build)
@@ -88,8 +79,6 @@ namespace UnityEngine
         }
 
         internal static bool HasScene(string name) { return name != null && scenes.ContainsKey(name); }
-
-        internal static string SceneName(int index) { return index >= 0 && index < sceneOrder.Count ? sceneOrder[index] : null; }
 
         // ---- the frame loop ----
 
@@ -165,7 +154,6 @@ namespace UnityEngine
             behaviours.Clear();
             templates.Clear();
             scenes.Clear();
-            sceneOrder.Clear();
             prefabs.Clear();
             HostMap.Clear();
             CoroutineRunner.Clear();
@@ -175,7 +163,6 @@ namespace UnityEngine
             collector = null;
             inFrame = false;
             loadedLevelName = "";
-            loadedLevel = -1;
             QuitRequested = false;
             Time.Reset();
             Random.Reseed();
@@ -366,7 +353,6 @@ namespace UnityEngine
                 objects.RemoveAll(go => go.destroyed);
                 behaviours.RemoveAll(mb => mb.destroyed);
                 loadedLevelName = name;
-                loadedLevel = sceneOrder.IndexOf(name);
                 Time.LevelLoaded();
             }
             List<GameObject> saved = collector;

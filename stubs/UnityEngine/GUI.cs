@@ -5,12 +5,9 @@ namespace UnityEngine
 {
     public class GUIContent
     {
-        public static readonly GUIContent none = new GUIContent("");
         public string text;
         public Texture image;
 
-        public GUIContent() : this("", null) { }
-        public GUIContent(string text) : this(text, null) { }
         public GUIContent(Texture image) : this("", image) { }
         public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
 
@@ -22,8 +19,6 @@ namespace UnityEngine
     {
         public static readonly GUIStyle none = new GUIStyle();
         public string name = "";
-
-        public static implicit operator GUIStyle(string styleName) { return GUI.skin.GetStyle(styleName); }
     }
 
     public class GUISkin : Object
@@ -83,7 +78,6 @@ namespace UnityEngine
         public static readonly List<string> HostDrawn = new List<string>();
 
         public static bool enabled = true;
-        public static int depth;
         public static Color color = Color.white;
         public static Matrix4x4 matrix = Matrix4x4.identity;
 
@@ -206,13 +200,8 @@ namespace UnityEngine
         public static bool Button(Rect position, string text) { return Clicked("Button", text); }
         public static bool Button(Rect position, Texture image) { return Button(position, new GUIContent(image)); }
         public static bool Button(Rect position, GUIContent content) { return Clicked("Button", content.Caption); }
-        public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, text); }
         public static bool Button(Rect position, Texture image, GUIStyle style) { return Button(position, image); }
-        public static bool Button(Rect position, GUIContent content, GUIStyle style) { return Button(position, content); }
         public static void Label(Rect position, string text) { Labelled("Label", text); }
-        public static void Box(Rect position, string text) { Labelled("Box", text); }
-        public static string TextField(Rect position, string text) { return Field("TextField", text, text); }
-        public static bool Toggle(Rect position, bool value, string text) { return Toggled(value, text); }
     }
 
     public static class GUILayout
@@ -221,12 +210,6 @@ namespace UnityEngine
 
         public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
         public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
-        public static GUILayoutOption MinWidth(float width) { return new GUILayoutOption(); }
-        public static GUILayoutOption MaxWidth(float width) { return new GUILayoutOption(); }
-        public static GUILayoutOption MinHeight(float height) { return new GUILayoutOption(); }
-        public static GUILayoutOption MaxHeight(float height) { return new GUILayoutOption(); }
-        public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
-        public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(); }
         internal static void NewFrame() { groups.Clear(); }
         private static void Begin(string kind) { groups.Push(kind); }
 
@@ -256,7 +239,6 @@ namespace UnityEngine
         public static void FlexibleSpace() { }
 
         public static void Label(string text, params GUILayoutOption[] options) { GUI.Labelled("Label", text); }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Labelled("Label", text); }
         public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Clicked("Button", text); }
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Toggled(value, text); }
 

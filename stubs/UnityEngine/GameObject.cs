@@ -24,11 +24,6 @@ namespace UnityEngine
             Engine.OnCreated(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
-
         public Transform transform { get { return mTransform; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeSelfValue; } }
@@ -49,13 +44,8 @@ namespace UnityEngine
             set { mTag = value ?? "Untagged"; }
         }
 
-        public bool CompareTag(string t) { return mTag == t; }
-
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Animation animation { get { return GetComponent<Animation>(); } }
-        public NetworkView networkView { get { return GetComponent<NetworkView>(); } }
 
         internal void Attach(Component c)
         {
@@ -79,8 +69,7 @@ namespace UnityEngine
         {
             if (destroyed) throw new InvalidOperationException("AddComponent on a destroyed GameObject");
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type need in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (need != null && GetComponent(need) == null) AddComponent(need);
+                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             if (typeof(Transform).IsAssignableFrom(type)) return mTransform;
             Component c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
@@ -101,11 +90,6 @@ namespace UnityEngine
             foreach (Component c in components)
                 if (c is T) return (T)(object)c;
             return default(T);
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return (Component[])Engine.TypedArray(type, components.FindAll(c => type.IsInstanceOfType(c)), typeof(Component));
         }
 
         public T[] GetComponents<T>()
@@ -141,8 +125,6 @@ namespace UnityEngine
             return result;
         }
 
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             List<Component> found = new List<Component>();
@@ -166,8 +148,6 @@ namespace UnityEngine
             }
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -208,11 +188,6 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return Engine.objects.FindAll(go => !go.destroyed && go.mTag == tag && go.activeInHierarchy).ToArray();
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return Engine.objects.Find(go => !go.destroyed && go.mTag == tag && go.activeInHierarchy);
         }
     }
 }

@@ -16,12 +16,10 @@ namespace UnityEngine
         public float yMin { get { return y; } set { float m = yMax; y = value; height = m - y; } }
         public float xMax { get { return x + width; } set { width = value - x; } }
         public float yMax { get { return y + height; } set { height = value - y; } }
-        public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
 
         public void Set(float left, float top, float w, float h) { x = left; y = top; width = w; height = h; }
 
         public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
-        public bool Contains(Vector3 p) { return Contains((Vector2)p); }
 
         public static bool operator ==(Rect a, Rect b) { return a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height; }
         public static bool operator !=(Rect a, Rect b) { return !(a == b); }
@@ -32,40 +30,31 @@ namespace UnityEngine
 
     public struct Bounds
     {
-        Vector3 mCenter;
+        public Vector3 center;
         Vector3 mExtents;
 
-        public Bounds(Vector3 center, Vector3 size) { mCenter = center; mExtents = size * 0.5f; }
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; mExtents = size * 0.5f; }
 
-        public Vector3 center { get { return mCenter; } set { mCenter = value; } }
-        public Vector3 extents { get { return mExtents; } set { mExtents = value; } }
         public Vector3 size { get { return mExtents * 2f; } set { mExtents = value * 0.5f; } }
-        public Vector3 min { get { return mCenter - mExtents; } }
-        public Vector3 max { get { return mCenter + mExtents; } }
+        public Vector3 min { get { return center - mExtents; } }
+        public Vector3 max { get { return center + mExtents; } }
 
-        public void SetMinMax(Vector3 min, Vector3 max) { mExtents = (max - min) * 0.5f; mCenter = min + mExtents; }
+        public void SetMinMax(Vector3 min, Vector3 max) { mExtents = (max - min) * 0.5f; center = min + mExtents; }
         public void Encapsulate(Vector3 p) { SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p)); }
 
-        public bool Contains(Vector3 p)
-        {
-            Vector3 lo = min, hi = max;
-            return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
-        }
-
-        public override string ToString() { return "Center: " + mCenter + ", Extents: " + mExtents; }
+        public override string ToString() { return "Center: " + center + ", Extents: " + mExtents; }
     }
 
     public struct Ray
     {
-        Vector3 mOrigin;
+        public Vector3 origin;
         Vector3 mDirection;
 
-        public Ray(Vector3 origin, Vector3 direction) { mOrigin = origin; mDirection = direction.normalized; }
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; mDirection = direction.normalized; }
 
-        public Vector3 origin { get { return mOrigin; } set { mOrigin = value; } }
         public Vector3 direction { get { return mDirection; } set { mDirection = value.normalized; } }
-        public Vector3 GetPoint(float distance) { return mOrigin + mDirection * distance; }
-        public override string ToString() { return "Origin: " + mOrigin + ", Dir: " + mDirection; }
+        public Vector3 GetPoint(float distance) { return origin + mDirection * distance; }
+        public override string ToString() { return "Origin: " + origin + ", Dir: " + mDirection; }
     }
 
     public struct Plane
@@ -74,13 +63,6 @@ namespace UnityEngine
         float mDistance;
 
         public Plane(Vector3 inNormal, Vector3 inPoint) { mNormal = inNormal.normalized; mDistance = -Vector3.Dot(mNormal, inPoint); }
-        public Plane(Vector3 inNormal, float d) { mNormal = inNormal.normalized; mDistance = d; }
-
-        public Vector3 normal { get { return mNormal; } set { mNormal = value; } }
-        public float distance { get { return mDistance; } set { mDistance = value; } }
-
-        public float GetDistanceToPoint(Vector3 p) { return Vector3.Dot(mNormal, p) + mDistance; }
-        public bool GetSide(Vector3 p) { return GetDistanceToPoint(p) > 0f; }
 
         public bool Raycast(Ray ray, out float enter)
         {

@@ -29,9 +29,6 @@ namespace UnityEngine
     {
         public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
-        public float deltaTime;
-        public int tapCount;
         public TouchPhase phase;
     }
 
@@ -95,8 +92,6 @@ namespace UnityEngine
                     continue;
                 }
                 t.phase = TouchPhase.Ended;
-                t.deltaPosition = Vector2.zero;
-                t.deltaTime = Time.deltaTime;
                 current[i] = t;
             }
             foreach (KeyCode key in queued)
@@ -104,7 +99,7 @@ namespace UnityEngine
             queued.Clear();
             foreach (Vector2 p in queuedTaps)
             {
-                current.Add(new Touch { fingerId = nextFingerId++, position = p, tapCount = 1, phase = TouchPhase.Began });
+                current.Add(new Touch { fingerId = nextFingerId++, position = p, phase = TouchPhase.Began });
                 mousePosition = new Vector3(p.x, p.y, 0f);
                 Press(KeyCode.Mouse0);
             }
@@ -156,26 +151,8 @@ namespace UnityEngine
 
         public static bool GetButton(string buttonName) { return AnyOf(buttonName, held); }
         public static bool GetButtonDown(string buttonName) { return AnyOf(buttonName, down); }
-        public static bool GetButtonUp(string buttonName) { return AnyOf(buttonName, up); }
 
-        public static float GetAxis(string axisName)
-        {
-            switch (axisName)
-            {
-                case "Horizontal":
-                    return Axis(KeyCode.RightArrow, KeyCode.D) - Axis(KeyCode.LeftArrow, KeyCode.A);
-                case "Vertical":
-                    return Axis(KeyCode.UpArrow, KeyCode.W) - Axis(KeyCode.DownArrow, KeyCode.S);
-                default:
-                    return 0f;
-            }
-        }
-
-        private static float Axis(KeyCode a, KeyCode b) { return held.Contains(a) || held.Contains(b) ? 1f : 0f; }
-        public static bool anyKey { get { return held.Count > 0; } }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
         public static int touchCount { get { return current.Count; } }
         public static Touch[] touches { get { return current.ToArray(); } }
-        public static Touch GetTouch(int index) { return current[index]; }
     }
 }

@@ -43,15 +43,12 @@ namespace UnityEngine
         static readonly int[] levelLights = { 0, 0, 1, 2, 3, 4 };
         static int level = 3;
 
-        public static string[] names { get { return (string[])levelNames.Clone(); } }
         public static int vSyncCount { get; set; }
         public static int pixelLightCount { get; set; }
 
         static QualitySettings() { Reset(); }
 
         public static int GetQualityLevel() { return level; }
-
-        public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
 
         public static void SetQualityLevel(int index, bool applyExpensiveChanges)
         {
@@ -87,24 +84,11 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
+        DontSave = 52
     }
 
     public enum PrimitiveType
     {
-        Sphere,
-        Capsule,
-        Cylinder,
-        Cube,
-        Plane,
         Quad
     }
 
@@ -133,12 +117,8 @@ namespace UnityEngine
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
 
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -47,17 +47,6 @@ namespace UnityEngine
                 if (c.methodName == methodName) CoroutineRunner.Stop(c);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in coroutines.ToArray())
-                if (c.routine == routine) CoroutineRunner.Stop(c);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.owner == this) CoroutineRunner.Stop(routine);
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in coroutines.ToArray()) CoroutineRunner.Stop(c);

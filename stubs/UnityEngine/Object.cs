@@ -19,8 +19,6 @@ namespace UnityEngine
             set { objName = value; }
         }
 
-        public int GetInstanceID() { return id; }
-
         internal Object ShallowCopy()
         {
             Object o = (Object)MemberwiseClone();
@@ -62,8 +60,6 @@ namespace UnityEngine
         }
 
         public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {

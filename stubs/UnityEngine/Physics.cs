@@ -5,11 +5,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
-        public Vector3 normal;
         public float distance;
-
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public class Collider : Component
@@ -44,7 +40,6 @@ namespace UnityEngine
         }
 
         public static int NameToLayer(string layerName) { return System.Array.IndexOf(names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] ?? "" : ""; }
     }
 
     public static class Physics
@@ -55,11 +50,6 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
-        {
-            return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers);
         }
 
         // The nearest enabled collider on an active object of the mask's layers whose box the ray enters.
@@ -73,23 +63,21 @@ namespace UnityEngine
                 if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0)
                     continue;
                 float enter;
-                Vector3 normal;
-                if (!Enter(ray, c.bounds, out enter, out normal) || enter > distance || found && enter >= hitInfo.distance)
+                if (!Enter(ray, c.bounds, out enter) || enter > distance || found && enter >= hitInfo.distance)
                     continue;
                 found = true;
-                hitInfo = new RaycastHit { collider = c, distance = enter, point = ray.GetPoint(enter), normal = normal };
+                hitInfo = new RaycastHit { collider = c, distance = enter };
             }
             return found;
         }
 
         private static float[] Axes(Vector3 v) { return new[] { v.x, v.y, v.z }; }
 
-        // Slab test: where the ray enters the box (0 if it starts inside), and the face it crosses.
-        private static bool Enter(Ray ray, Bounds box, out float enter, out Vector3 normal)
+        // Slab test: where the ray enters the box (0 if it starts inside).
+        private static bool Enter(Ray ray, Bounds box, out float enter)
         {
             float[] o = Axes(ray.origin), d = Axes(ray.direction), min = Axes(box.min), max = Axes(box.max);
             enter = 0f;
-            normal = -ray.direction;
             float exit = float.PositiveInfinity;
             for (int axis = 0; axis < 3; axis++)
             {
@@ -100,13 +88,7 @@ namespace UnityEngine
                     continue;
                 }
                 float t1 = (min[axis] - o[axis]) / d[axis], t2 = (max[axis] - o[axis]) / d[axis];
-                if (Mathf.Min(t1, t2) > enter)
-                {
-                    enter = Mathf.Min(t1, t2);
-                    float[] n = new float[3];
-                    n[axis] = d[axis] > 0f ? -1f : 1f;
-                    normal = new Vector3(n[0], n[1], n[2]);
-                }
+                enter = Mathf.Max(enter, Mathf.Min(t1, t2));
                 exit = Mathf.Min(exit, Mathf.Max(t1, t2));
                 if (enter > exit)
                     return false;

@@ -9,7 +9,6 @@ namespace UnityEngine
 {
     public class PlayerPrefsException : Exception
     {
-        public PlayerPrefsException(string error) : base(error) { }
     }
 
     public static class PlayerPrefs
@@ -90,8 +89,6 @@ namespace UnityEngine
             object v;
             return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
         }
-
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
 
         public static float GetFloat(string key, float defaultValue)
         {

@@ -3,13 +3,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12 }
+    public enum TextureFormat { Alpha8 = 1, ARGB32 = 5, RGB565 = 7 }
     public enum TextureWrapMode { Repeat, Clamp }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum FontStyle { Normal, Bold }
     public enum TextAlignment { Left, Center, Right }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum LightType { Spot, Directional, Point, Area }
+    public enum LightType { Directional = 1, Point = 2 }
 
     public class Shader : Object
     {
@@ -65,14 +64,11 @@ namespace UnityEngine
         public void SetColor(string propertyName, Color value) { values[propertyName] = value; }
         public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
         public void SetTexture(string propertyName, Texture value) { values[propertyName] = value; }
-        public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
-        public void SetFloat(string propertyName, float value) { values[propertyName] = value; }
     }
 
     public class Texture : Object
     {
         public TextureWrapMode wrapMode;
-        public FilterMode filterMode = FilterMode.Bilinear;
         protected int w;
         protected int h;
 
@@ -82,10 +78,9 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public readonly TextureFormat format;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap) { w = width; h = height; this.format = format; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap) { w = width; h = height; }
 
         // Takes the size from a PNG or JPEG header; false if the bytes are neither.
         public bool LoadImage(byte[] data)

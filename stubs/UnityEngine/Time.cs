@@ -3,17 +3,14 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static float mTime, mDelta, mUnscaledTime, mUnscaledDelta, mLevelLoad, mScale = 1f;
+        static float mTime, mDelta, mUnscaledTime, mLevelLoad, mScale = 1f;
         static int mFrames;
 
         public static float time { get { return mTime; } }
         public static float deltaTime { get { return mDelta; } }
-        public static float unscaledTime { get { return mUnscaledTime; } }
-        public static float unscaledDeltaTime { get { return mUnscaledDelta; } }
         public static float realtimeSinceStartup { get { return mUnscaledTime; } }
         public static float timeSinceLevelLoad { get { return mTime - mLevelLoad; } }
         public static int frameCount { get { return mFrames; } }
-        public static float fixedDeltaTime { get; set; }
 
         public static float timeScale
         {
@@ -21,12 +18,9 @@ namespace UnityEngine
             set { mScale = value < 0f ? 0f : value; }
         }
 
-        static Time() { fixedDeltaTime = 0.02f; }
-
         internal static void Advance(float frame)
         {
             mFrames++;
-            mUnscaledDelta = frame;
             mUnscaledTime += frame;
             mDelta = frame * mScale;
             mTime += mDelta;
@@ -36,10 +30,9 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            mTime = mDelta = mUnscaledTime = mUnscaledDelta = mLevelLoad = 0f;
+            mTime = mDelta = mUnscaledTime = mLevelLoad = 0f;
             mScale = 1f;
             mFrames = 0;
-            fixedDeltaTime = 0.02f;
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stands in for UnityEngine.WWW: real HTTP through the host-name setting; a response is awaited when it is first looked at, so it lands within that frame.
 using System;
-using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -12,15 +11,12 @@ namespace UnityEngine
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
         private static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseProxy = false, AllowAutoRedirect = false }) { Timeout = Timeout };
 
-        public readonly string url;
         private readonly Task pending;
         private string failure;
         private byte[] body = new byte[0];
-        private readonly Dictionary<string, string> headers = new Dictionary<string, string>();
 
         public WWW(string url)
         {
-            this.url = url;
             string target = Engine.ResolveUrl(url);
             if (target == null)
                 failure = "Cannot resolve destination host";
@@ -35,11 +31,6 @@ namespace UnityEngine
                 using (HttpResponseMessage response = await client.GetAsync(target).ConfigureAwait(false))
                 {
                     body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                    headers["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
-                    foreach (KeyValuePair<string, IEnumerable<string>> h in response.Headers)
-                        headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                    foreach (KeyValuePair<string, IEnumerable<string>> h in response.Content.Headers)
-                        headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
                     if (!response.IsSuccessStatusCode)
                         failure = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
@@ -77,8 +68,6 @@ namespace UnityEngine
             }
         }
 
-        public Dictionary<string, string> responseHeaders { get { Wait(); return headers; } }
-
         // A placeholder of the image's size (the pixels are not decoded).
         public Texture2D texture
         {
@@ -92,6 +81,5 @@ namespace UnityEngine
 
         // Form-style escaping: spaces become '+', other reserved characters %XX.
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s.Replace('+', ' ')); }
     }
 }

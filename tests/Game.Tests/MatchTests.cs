@@ -20,6 +20,7 @@ public class MatchTests : IDisposable
         GlobalSetup.SetProjectConfig(Resources.Load("ProjectConfig", typeof(ProjectConfig)) as ProjectConfig);
         player = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
         Session.sessionPlayer = player;
+        Session.GameType = GameType.Campaign;
         level = CampaignSetup.Campaigns[Campaign.HumanCampaign].Levels[12];
         Session.LoadLevel(level);
         Assert.True(Engine.RunUntil(() => The.gameLogic != null && The.gameLogic.GameStarted, 10f));
