@@ -24,6 +24,13 @@ public static partial class HostTables
             }
         },
         { typeof(XmlSprite), c => ((XmlSprite)c).atlas = Pf<XmlAtlas>("Prefabs/XmlAtlas") },
+        { typeof(DefaultSmallPopup), c =>
+            {
+                ((DefaultSmallPopup)c).buttonUpgrade = Obj("buttonUpgrade", c, C<UISprite>(), C<BoxCollider>(), go => Obj("ButtonLabel", go, C<UILabel>()));
+                ((DefaultSmallPopup)c).buttonUpgradeRuby = Obj("buttonUpgradeRuby", c, C<UISprite>(), C<BoxCollider>(), go => Obj("ButtonLabel", go, C<UILabel>()));
+            }
+        },
+        { typeof(SkillUpgradeButton), c => Add<UIButtonMessage>(c.gameObject, m => m.functionName = "Activate") },
         { typeof(XmlLabel), c =>
             {
                 ((XmlLabel)c).atlas = Pf<XmlAtlas>("Prefabs/XmlAtlas");

@@ -129,6 +129,7 @@ public class Monster : MonoBehaviour
             ? player.sessionPlayer.GetHeroConfigRaw()
             : MonstersSetup.GetMonsterConfig(monsterKind).MakeLevel(monsterLevel);
         PlayerGraph graph = hero != 0 ? player.HeroGraph : player.MobGraph;
+        name = monsterKind + " " + player.player;
         Init(monsterKind, levelConfig, player, hero != 0, graph.GetNearestPosition(transform.position, player.DefaultDirection), true, false);
         if (hero != 0)
             player.Hero = this;

@@ -17,7 +17,16 @@ public class WaitingForServerPlayerPopup : IngamePopup
 			Multiplayer.StopListenServer();
 			Close();
 		};
-		if (!Multiplayer.StartServer(race, map, playerName, serverName, Close, true))
+		startServer = () => Multiplayer.StartServer(race, map, playerName, serverName, Close, true);
+	}
+
+	private System.Func<bool> startServer;
+
+	// The server starts once the popup is up (GuiBase starts its animation after SetPlayer); if it
+	// cannot, the popup goes again.
+	private void Start()
+	{
+		if (!startServer())
 		{
 			Close();
 		}

@@ -225,6 +225,19 @@ public class UICamera : MonoBehaviour
     }
 }
 
+// On click, sends functionName to the target (itself when none) with the clicked object, as a
+// prefab wires a button to a script's method in the editor.
+public class UIButtonMessage : MonoBehaviour
+{
+    public GameObject target;
+    public string functionName;
+
+    void OnClick()
+    {
+        (target != null ? target : gameObject).SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+    }
+}
+
 // Tints its target on hover, press and disable.
 public class UIButtonColor : MonoBehaviour
 {

@@ -137,7 +137,7 @@ namespace UnityEngine
         }
 
         // The wire, in NetworkTransport.cs.
-        static partial void TransportListen(int port, int connections, ref NetworkConnectionError error);
+        static partial void TransportListen(ref int port, int connections, ref NetworkConnectionError error);
         static partial void TransportConnect(string host, int port, string guid, ref bool started);
         static partial void TransportSend(NetworkPlayer? target, RPCMode mode, NetworkView view, string name, object[] args);
         static partial void TransportClose(NetworkPlayer player, bool notify);
@@ -194,7 +194,7 @@ namespace UnityEngine
             if (peerType != NetworkPeerType.Disconnected)
                 return NetworkConnectionError.AlreadyConnectedToAnotherServer;
             NetworkConnectionError error = NetworkConnectionError.NoError;
-            TransportListen(listenPort, connections, ref error);
+            TransportListen(ref listenPort, connections, ref error);
             if (error != NetworkConnectionError.NoError)
                 return error;
             maxConnections = connections;

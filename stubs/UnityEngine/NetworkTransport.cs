@@ -140,13 +140,15 @@ namespace UnityEngine
             return IPAddress.TryParse(mapped, out address) ? new IPEndPoint(address, port) : null;
         }
 
-        static partial void TransportListen(int port, int connections, ref NetworkConnectionError error)
+        // Port 0 listens on a port the system picks, handed back.
+        static partial void TransportListen(ref int port, int connections, ref NetworkConnectionError error)
         {
             KeepPace();
             try
             {
                 listener = new TcpListener(IPAddress.Loopback, port);
                 listener.Start();
+                port = ((IPEndPoint)listener.LocalEndpoint).Port;
                 lastPlayerIndex = 0;
             }
             catch (SocketException e)

@@ -1,121 +1,32 @@
-// Spells and scenario end conditions in a plain campaign level built from code: a lane of nodes,
-// both main buildings, a few free slots, GameLogic and a scenario. Units and spells are the game's
-// own (GameLogic.SpawnMonster, their SpellContainer); the tests drive them and run the frame loop.
+// Spells, training and the hero's level-up in a plain campaign level from the host's tables (Level03,
+// a level with no script of its own). Units and spells are the game's own (GameLogic.SpawnMonster,
+// their SpellContainer); the tests drive them and run the frame loop.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-[Collection("Engine")]
 public class CombatTests : IDisposable
 {
+    private readonly SessionPlayer player;
+
     public CombatTests()
     {
         GameStatics.Reset();
-        // The match statics of an earlier test's match (players, cells) go first.
-        The.OnGameEnd();
-        Engine.PrefsFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "combat-tests-" + Guid.NewGuid().ToString("N"));
-        EndConditionsScenario.Outcome = null;
-        foreach (MonsterKind k in Enum.GetValues(typeof(MonsterKind)))
-        {
-            MonsterKind kind = k;
-            Engine.RegisterPrefab("Monsters/" + kind, () =>
-            {
-                var go = new GameObject(kind.ToString());
-                go.AddComponent<Monster>();
-                go.AddComponent<Attackable>();
-                go.AddComponent<GraphTraveler>();
-                go.AddComponent<HealthBar>();
-                go.AddComponent<MobAnimator>();
-                go.AddComponent<UnitPrefabConfig>().MonsterKind = kind;
-                return go;
-            });
-        }
-        foreach (BuildingKind k in Enum.GetValues(typeof(BuildingKind)))
-        {
-            BuildingKind kind = k;
-            Engine.RegisterPrefab("Buildings/" + kind, () =>
-            {
-                var go = new GameObject(kind.ToString());
-                go.AddComponent<Building>();
-                go.AddComponent<Attackable>();
-                go.AddComponent<GraphTraveler>();
-                go.AddComponent<HealthBar>();
-                go.AddComponent<BuildingPrefabConfig>().BuildingKind = kind;
-                return go;
-            });
-        }
-        Engine.RegisterScene("CombatLevel", BuildLevel);
-
-        CampaignConfig campaign = null;
-        foreach (CampaignConfig config in CampaignSetup.GetUnlockedByDefaultCampaigns())
-        {
-            campaign = config;
-            break;
-        }
-        GlobalSetup.SetProjectConfig(new GameObject("ProjectConfig").AddComponent<ProjectConfig>());
-        Session.sessionPlayer = SessionPlayer.CreateDefaultSave(campaign.Campaign);
-        Session.GameType = GameType.Campaign;
-        foreach (LevelConfig level in campaign.Levels)
-        {
-            Session.CurrentLevel = level;
-            break;
-        }
-        Engine.LoadFirstScene("CombatLevel");
-        Engine.RunUntil(() => The.gameLogic != null && The.gameLogic.GameStarted, 5);
+        player = GameStatics.StartLevel(Campaign.HumanCampaign, 2);
         // The computer's economy would train units into the tests' fights.
         The.gameLogic.RemoveSkimishAI(The.Players.Computer);
     }
 
     public void Dispose()
     {
-        Session.sessionPlayer = null;
-        Session.CurrentLevel = null;
-        Engine.Reset();
-        The.OnGameEnd();
+        GameStatics.Cleanup();
     }
 
-    private static readonly List<Node> nodes = new List<Node>();
-
-    private static void BuildLevel()
-    {
-        GameObject camera = new GameObject("Main Camera");
-        camera.tag = "MainCamera";
-        camera.AddComponent<Camera>();
-        camera.transform.position = new Vector3(40, 5, -20);
-        new GameObject("Graph").AddComponent<Graph>();
-        nodes.Clear();
-        for (int i = 0; i <= 10; i++)
-        {
-            Node node = new GameObject("Node" + i).AddComponent<Node>();
-            node.transform.position = new Vector3(i * 8, 0, 0);
-            if (nodes.Count > 0)
-            {
-                nodes[nodes.Count - 1].links.Add(node);
-            }
-            nodes.Add(node);
-        }
-        AddSpawn(2, Player.Human, BuildingKind.HumanMain);
-        AddSpawn(78, Player.Computer, BuildingKind.NatureMain);
-        AddSpawn(20, Player.Human, BuildingKind.None);
-        AddSpawn(60, Player.Computer, BuildingKind.None);
-        new GameObject("GameLogic").AddComponent<GameLogic>();
-        new GameObject("Scenario").AddComponent<EndConditionsScenario>();
-    }
-
-    private static void AddSpawn(float x, Player side, BuildingKind kind)
-    {
-        BuildingSpawn spawn = new GameObject("Spawn" + x).AddComponent<BuildingSpawn>();
-        spawn.transform.position = new Vector3(x, 0, 0);
-        spawn.InitialPlayer = side;
-        spawn.InitialBuilding = kind;
-    }
-
-    /// <summary>A unit that stands where it is put and does nothing by itself.</summary>
+    // A unit that stands where it is put (a node of the lane, 5 apart) and does nothing by itself.
     private static Monster StillUnit(MonsterKind kind, Player side, int node)
     {
-        Monster unit = The.gameLogic.SpawnMonster(kind, The.Players.GetPlayer(side), nodes[node], true, null, true);
+        Monster unit = The.gameLogic.SpawnMonster(kind, The.Players.GetPlayer(side), The.Graph.nodes[node], true, null, true);
         unit.ai.Disable();
         return unit;
     }
@@ -123,8 +34,8 @@ public class CombatTests : IDisposable
     [Fact]
     public void AnAttackHitsOnceThenWaitsOutItsCooldown()
     {
-        Monster archer = StillUnit(MonsterKind.ElfArcher, Player.Computer, 5);
-        Monster girl = StillUnit(MonsterKind.RevoGirl, Player.Human, 5);
+        Monster archer = StillUnit(MonsterKind.ElfArcher, Player.Computer, 8);
+        Monster girl = StillUnit(MonsterKind.RevoGirl, Player.Human, 8);
         Spell shot = archer.SpellContainer.DefaultSpell;
         float hp = girl.attackable.HP;
         float damage = shot.GetDamage(girl.attackable);
@@ -147,10 +58,10 @@ public class CombatTests : IDisposable
     [Fact]
     public void AnAttackReachesOnlyEnemiesInRangeThatMayBeHit()
     {
-        Monster archer = StillUnit(MonsterKind.ElfArcher, Player.Computer, 5);
-        Monster friend = StillUnit(MonsterKind.Scorpion, Player.Computer, 5);
+        Monster archer = StillUnit(MonsterKind.ElfArcher, Player.Computer, 8);
+        Monster friend = StillUnit(MonsterKind.Scorpion, Player.Computer, 8);
         Monster far = StillUnit(MonsterKind.RevoGirl, Player.Human, 0);
-        Monster near = StillUnit(MonsterKind.RevoGirl, Player.Human, 5);
+        Monster near = StillUnit(MonsterKind.RevoGirl, Player.Human, 8);
         Spell shot = archer.SpellContainer.DefaultSpell;
 
         Assert.False(shot.CanBeTargeted(friend.attackable));
@@ -214,55 +125,38 @@ public class CombatTests : IDisposable
         return count;
     }
 
+    // A kill that takes the hero over the next level's threshold: the level and a skill point come,
+    // the skill choice opens, and the skill clicked there takes the point.
     [Fact]
-    public void TheLevelIsWonWhenTheEnemyMainBuildingFalls()
+    public void AKillLevelsTheHeroUpAndTheSkillChosenTakesThePoint()
     {
-        Engine.Run(3);
-        Assert.Null(EndConditionsScenario.Outcome);
-        Building main = The.Players.Computer.Main;
-        main.attackable.Hit(main.attackable.MaxHP * 2, DamageEffect.None, null, The.Players.Human);
-        Engine.RunUntil(() => EndConditionsScenario.Outcome != null, 5);
-        Assert.Equal("win", EndConditionsScenario.Outcome);
-    }
+        int level = player.CurrentHeroLevel;
+        int points = player.CurrentSkillPoints;
+        Dictionary<SkillKind, int> skills = new Dictionary<SkillKind, int>();
+        foreach (var skill in player.CurrentHeroSkillLevel)
+        {
+            skills[skill.Key] = (int)skill.Value;
+        }
+        player.Experience[player.HeroMonster] = player.GetExpForNextLevel() - 1;
+        Monster enemy = StillUnit(MonsterKind.ElfArcher, Player.Computer, 8);
 
-    [Fact]
-    public void TheLevelIsLostWhenTheLocalMainBuildingFalls()
-    {
-        Engine.Run(3);
-        Assert.Null(EndConditionsScenario.Outcome);
-        Building main = The.Players.Human.Main;
-        main.attackable.Hit(main.attackable.MaxHP * 2, DamageEffect.None, null, The.Players.Computer);
-        Engine.RunUntil(() => EndConditionsScenario.Outcome != null, 5);
-        Assert.Equal("lose", EndConditionsScenario.Outcome);
-    }
-}
+        enemy.attackable.Hit(enemy.attackable.MaxHP * 2, DamageEffect.None, null, The.Players.Human);
+        Engine.Run(3f);
 
-/// <summary>A level script with only the default win and lose conditions (no interface in these tests).</summary>
-public class EndConditionsScenario : NativeScenario
-{
-    internal static string Outcome;
+        Assert.Equal(level + 1, player.CurrentHeroLevel);
+        Assert.Equal(points + 1, player.CurrentSkillPoints);
+        SkillPickPanel panel = (SkillPickPanel)UnityEngine.Object.FindObjectOfType(typeof(SkillPickPanel));
+        Assert.NotNull(panel);
+        Assert.True(UICamera.HostClick(panel.skillUpgradeButtons[0].gameObject));
+        Engine.Run(1f);
 
-    public override void OnStartLevel()
-    {
-    }
-
-    protected override void StartScenario()
-    {
-        StartCoroutine(WinCondition());
-        StartCoroutine(LoseCondition());
-    }
-
-    private IEnumerator WinCondition()
-    {
-        yield return DefaultWinCondition();
-        Outcome = Outcome ?? "win";
-        Win();
-    }
-
-    private IEnumerator LoseCondition()
-    {
-        yield return StartCoroutine(DefaultLoseCondition());
-        Outcome = Outcome ?? "lose";
-        Lose();
+        Assert.Equal(points, player.CurrentSkillPoints);
+        int raised = 0;
+        foreach (var skill in player.CurrentHeroSkillLevel)
+        {
+            raised += (int)skill.Value - skills[skill.Key];
+        }
+        Assert.Equal(1, raised);
+        Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(SkillPickPanel)));
     }
 }

@@ -13,7 +13,7 @@ public class CountDownTests : IDisposable
 
     public void Dispose()
     {
-        Engine.Reset();
+        GameStatics.Cleanup();
     }
 
     [Fact]

@@ -1,48 +1,61 @@
 // The host's tables: its first scene, the platform loader, goes on through the game's own
-// DefaultPlatformLoader, Session and LoaderUI (and the intro comic) to the main menu's buttons.
+// DefaultPlatformLoader, Session and LoaderUI (and the intro comic) to the main menu's buttons, which
+// the host clicks as its `click` command does (HostScreen.Click): a new campaign, a skirmish.
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
-[Collection("Engine")]
 public class HostTests : IDisposable
 {
     public HostTests()
     {
         GameStatics.Reset();
-        Engine.PrefsFolder = Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
+        GameStatics.ToMainMenu();
     }
 
     public void Dispose()
     {
-        Engine.Reset();
+        GameStatics.Cleanup();
     }
 
     [Fact]
     public void FirstSceneGoesThroughTheLoaderToTheMainMenu()
     {
-        HostTables.Register();
-        Engine.LoadFirstScene(HostTables.FirstScene);
-
-        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Loader", 5f));
-        Assert.True(Engine.RunUntil(() => MenuButton("Skirmish") != null, 300f));
         Assert.Equal("MainMenu", Application.loadedLevelName);
         Assert.NotNull(MainMenu.GetInstance());
-        Assert.NotNull(MenuButton("Campaign"));
+        Assert.NotNull(GameStatics.MenuButton("Campaign"));
     }
 
-    // A main menu button by its caption.
-    private static GameObject MenuButton(string caption)
+    // A new install has no profile: choosing a campaign makes one, and its first level is offered
+    // at a difficulty chosen next, then played from its comic.
+    [Fact]
+    public void CampaignChoiceMakesTheProfileAndPlaysItsFirstLevelAtTheChosenDifficulty()
     {
-        foreach (UILabel label in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)))
-        {
-            UIButton button = NGUITools.FindInParents<UIButton>(label.gameObject);
-            if (label.text == caption && button != null && NGUITools.FindInParents<MainMenuButtonPanel>(button.gameObject) != null)
-            {
-                return button.gameObject;
-            }
-        }
-        return null;
+        Assert.Null(Session.sessionPlayer);
+        Assert.True(HostScreen.Click("Campaign"));
+        Engine.Run(1f);
+        Assert.True(HostScreen.Click("HumanCampaign"));
+        Engine.Run(2f);
+
+        Assert.NotNull(Session.sessionPlayer);
+        Assert.Equal(Campaign.HumanCampaign, Session.sessionPlayer.CurrentCampaign);
+        Assert.Equal(GameType.Campaign, Session.GameType);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(DifficultySelector)));
+
+        Assert.True(HostScreen.Click("Easy"));
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Level01Comix", 5f));
+        Assert.Equal(DifficultyLevel.Easy, Session.sessionPlayer.DifficultyLevel);
+    }
+
+    [Fact]
+    public void SkirmishPopupOfTheMainMenuStartsTheSkirmishMap()
+    {
+        Assert.True(HostScreen.Click("Skirmish"));
+        Engine.Run(1f);
+        Assert.True(HostScreen.Click("Play"));
+
+        Assert.True(Engine.RunUntil(() => The.gameLogic != null && The.gameLogic.GameStarted, 10f));
+        Assert.Equal("Skirmish01", Application.loadedLevelName);
+        Assert.Equal(GameType.Skirmish, Session.GameType);
     }
 }

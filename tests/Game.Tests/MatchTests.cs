@@ -2,28 +2,18 @@
 // with both main buildings, GameLogic, the interface, the mission's scenario), played to its end by
 // the units: the side whose main building falls loses.
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
-[Collection("Engine")]
 public class MatchTests : IDisposable
 {
     private readonly SessionPlayer player;
-    private readonly LevelConfig level;
+    private readonly LevelConfig level = CampaignSetup.Campaigns[Campaign.HumanCampaign].Levels[12];
 
     public MatchTests()
     {
         GameStatics.Reset();
-        Engine.PrefsFolder = Path.Combine(Path.GetTempPath(), "match-tests-" + Guid.NewGuid().ToString("N"));
-        HostTables.Register();
-        GlobalSetup.SetProjectConfig(Resources.Load("ProjectConfig", typeof(ProjectConfig)) as ProjectConfig);
-        player = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
-        Session.sessionPlayer = player;
-        Session.GameType = GameType.Campaign;
-        level = CampaignSetup.Campaigns[Campaign.HumanCampaign].Levels[12];
-        Session.LoadLevel(level);
-        Assert.True(Engine.RunUntil(() => The.gameLogic != null && The.gameLogic.GameStarted, 10f));
+        player = GameStatics.StartLevel(Campaign.HumanCampaign, 12);
         // The hero's fall and level-ups are left out (no resurrect window, no skill choice, which
         // would pause the match for the player): the units decide.
         The.gameLogic.AllowRessurect = false;
@@ -32,8 +22,7 @@ public class MatchTests : IDisposable
 
     public void Dispose()
     {
-        Session.sessionPlayer = null;
-        Engine.Reset();
+        GameStatics.Cleanup();
     }
 
     [Fact]

@@ -1,114 +1,74 @@
-// MP: the multiplayer popups and Multiplayer on the engine's networking: joining by address and port
-// gives the Play button back when the attempt fails.
+// Multiplayer through the host's main menu, as two host processes play it (host/mp-create.txt,
+// mp-join.txt) signed in to the server stand-in: Multiplayer, then "Create game" on one peer and
+// "Connect to IP" on the other. The
+// second peer is a whole host of its own: the engine, the game, the host's tables and these tests
+// loaded again in an assembly load context of their own, so no static state is shared.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Loader;
+using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 
 public class MultiplayerTests : IDisposable
 {
-    private ConnectIpPopup popup;
-
-    // Lets this test's integration service be the one again after the engine's Reset.
-    private class Singletons : SingletonScript
-    {
-        public static void Forget(Type type) { singletons.Remove(type); }
-    }
+    private readonly WebApplication server;
 
     public MultiplayerTests()
     {
         GameStatics.Reset();
-        Engine.PrefsFolder = Path.Combine(Path.GetTempPath(), "mp-tests-" + Guid.NewGuid().ToString("N"));
-        Engine.RegisterPrefab("Popups/ConfirmPopup", () =>
-        {
-            GameObject confirm = new GameObject("ConfirmPopup");
-            confirm.AddComponent<UIPanel>();
-            confirm.AddComponent<ConfirmPopup>();
-            return confirm;
-        });
-        Singletons.Forget(typeof(IntegrationService));
-        Engine.RegisterScene("Multiplayer", () =>
-        {
-            Interface();
-            Session.IntegrationService = new GameObject("IntegrationService").AddComponent<IntegrationService>();
-            new GameObject("Multiplayer").AddComponent<Multiplayer>();
-            GameObject connectIp = new GameObject("ConnectIpPopup");
-            connectIp.AddComponent<UIPanel>();
-            popup = connectIp.AddComponent<ConnectIpPopup>();
-            popup.myRace = new GameObject("Race").AddComponent<RaceSelector>();
-            popup.myRace.raceIcons = new List<RaceIcon>();
-            popup.loadingObject = new GameObject("Loading");
-            popup.loadingObject.transform.parent = popup.transform;
-            GameObject play = new GameObject("Play");
-            play.transform.parent = popup.transform;
-            play.AddComponent<BoxCollider>();
-            popup.playButton = play.AddComponent<UIButton>();
-        });
-        The.Multiplayer = null;
-        Engine.LoadFirstScene("Multiplayer");
-        Engine.Step();
-    }
-
-    // The interface root with its popup panel, which the confirmation popups go in.
-    private static void Interface()
-    {
-        GameObject root = new GameObject("UIRoot");
-        GameObject popups = new GameObject("PopupPanel");
-        popups.transform.parent = root.transform;
-        popups.AddComponent<UIPanel>();
-        GuiFontsForLanguages fonts = new GuiFontsForLanguages
-        {
-            GameUIAtlas = new GameObject("Atlas").AddComponent<UIAtlas>(),
-            StandartFont = new GameObject("Font").AddComponent<UIFont>(),
-            StandartBoldFont = new GameObject("BoldFont").AddComponent<UIFont>(),
-            HeaderFont = new GameObject("HeaderFont").AddComponent<UIFont>(),
-            ComixFont = new GameObject("ComixFont").AddComponent<UIFont>(),
-            DigitsFont = new GameObject("DigitsFont").AddComponent<UIFont>()
-        };
-        GameObject holder = new GameObject("GuiPrefabs");
-        holder.SetActive(false);
-        GuiBasePrefabs prefabs = holder.AddComponent<GuiBasePrefabs>();
-        prefabs.ReferenceAssets = prefabs.EnglishAssets = prefabs.LatvianAssets = prefabs.RussianAssets = prefabs.SpanishAssets = fonts;
-        prefabs.PanelCenter = prefabs.PanelCenterNoResize = prefabs.PopupPanel = prefabs.PopupPanelNoResize = popups;
-        prefabs.uiRoot2D = root.AddComponent<UIRoot>();
-        prefabs.uiRoot3D = new GameObject("UIRoot3D").AddComponent<UIRoot>();
-        prefabs.uiRoot3D.gameObject.SetActive(false);
-        holder.SetActive(true);
-    }
-
-    private static string Confirmation()
-    {
-        ConfirmPopup confirm = (ConfirmPopup)UnityEngine.Object.FindObjectOfType(typeof(ConfirmPopup));
-        return confirm != null ? confirm.Message.text : null;
+        server = GameStatics.StartServer();
     }
 
     public void Dispose()
     {
-        Session.IntegrationService = null;
-        Singletons.Forget(typeof(IntegrationService));
-        The.Multiplayer = null;
-        The.OnGameEnd();
-        Engine.Reset();
+        GameStatics.Cleanup();
+        server.StopAsync().Wait();
     }
 
-    private void Play(string ip, string port)
+    private static T Find<T>() where T : Component
+    {
+        return UnityEngine.Object.FindObjectOfType(typeof(T)) as T;
+    }
+
+    // The main menu's Multiplayer, then Connect to IP: the popup, with its address and port typed in.
+    private static ConnectIpPopup ConnectIp()
+    {
+        GameStatics.ToMainMenu();
+        Assert.True(HostScreen.Click("Multiplayer"));
+        Engine.Run(1f);
+        Assert.True(HostScreen.Click("ConnectToIP"));
+        Engine.Run(1f);
+        return Find<ConnectIpPopup>();
+    }
+
+    private static void Play(ConnectIpPopup popup, string ip, string port)
     {
         popup.serverIp.input.value = ip;
         popup.serverPort.input.value = port;
-        popup.Play();
+        Assert.True(HostScreen.Click("playButton"));
     }
 
-    [Fact]
-    public void AFailedConnectionGivesThePlayButtonBack()
+    // The messages of the confirmation popups open.
+    private static List<string> Confirmations()
     {
-        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int closedPort = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        Play("localhost", closedPort.ToString());
+        List<string> texts = new List<string>();
+        foreach (ConfirmPopup confirm in UnityEngine.Object.FindObjectsOfType(typeof(ConfirmPopup)))
+        {
+            texts.Add(confirm.Message.text);
+        }
+        return texts;
+    }
+
+    // A host that can't be reached and a port that isn't a number each give the Play button back,
+    // with the reason.
+    [Fact]
+    public void AFailedConnectionOrAWrongPortGivesThePlayButtonBack()
+    {
+        ConnectIpPopup popup = ConnectIp();
+        Play(popup, "unmapped.example", "7100");
         Assert.False(popup.playButton.isEnabled);
         Assert.True(popup.loadingObject.activeSelf);
         Engine.Step();
@@ -116,15 +76,110 @@ public class MultiplayerTests : IDisposable
         Assert.Equal(NetworkPeerType.Disconnected, Network.peerType);
         Assert.True(popup.playButton.isEnabled);
         Assert.False(popup.loadingObject.activeSelf);
-        Assert.Equal(Localization.Get("NetworkConnectionErrorConnectionFailed"), Confirmation());
-    }
+        Assert.Equal(new[] { Localization.Get("NetworkConnectionErrorConnectionFailed") }, Confirmations());
 
-    [Fact]
-    public void AWrongPortGivesThePlayButtonBack()
-    {
-        Play("localhost", "port");
+        Play(popup, "localhost", "port");
         Assert.True(popup.playButton.isEnabled);
         Assert.False(popup.loadingObject.activeSelf);
-        Assert.Equal("Wrong port port", Confirmation());
+        Assert.Contains("Wrong port port", Confirmations());
+    }
+
+    // The second peer's side, called in its own load context.
+    public static class Peer
+    {
+        private static ConnectIpPopup popup;
+
+        public static void Start(string server)
+        {
+            GameStatics.Reset();
+            GameStatics.MapHosts(server);
+            popup = ConnectIp();
+        }
+
+        public static void Join(int port)
+        {
+            Play(popup, "localhost", port.ToString());
+        }
+
+        public static void Step()
+        {
+            Engine.Step();
+        }
+
+        public static bool Started()
+        {
+            return The.gameLogic != null && The.gameLogic.GameStarted;
+        }
+
+        public static string Level()
+        {
+            return Application.loadedLevelName;
+        }
+
+        public static void Stop()
+        {
+            GameStatics.Cleanup();
+        }
+    }
+
+    private class PeerContext : AssemblyLoadContext
+    {
+        public PeerContext() : base("peer", true)
+        {
+        }
+
+        protected override Assembly Load(AssemblyName name)
+        {
+            bool own = Array.IndexOf(new[] { "UnityEngine", "Game", "Host", typeof(Peer).Assembly.GetName().Name }, name.Name) >= 0;
+            return own ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
+        }
+    }
+
+    private static object Call(Type peer, string method, params object[] args)
+    {
+        return peer.GetMethod(method).Invoke(null, args);
+    }
+
+    // The port the server listens on (asked for 0, the system's choice). Network.player.port keeps
+    // the port asked for, so it is read from the engine's listener.
+    // This engine creates a game from the main menu; the peer joins it by address and port. The
+    // client's information goes to the server, the level to the client, both load the map, and the
+    // server's OnGameStart RPC starts the match on both.
+    [Fact]
+    public void AGameCreatedFromTheMenuIsJoinedByItsAddressAndStartsOnBothPeers()
+    {
+        PeerContext context = new PeerContext();
+        Type peer = context.LoadFromAssemblyPath(typeof(Peer).Assembly.Location).GetType(typeof(Peer).FullName);
+        try
+        {
+            Call(peer, "Start", Engine.HostMap["master.game.example"]);
+            GameStatics.ToMainMenu();
+            Multiplayer.ServerPort = 0;
+            Assert.True(HostScreen.Click("Multiplayer"));
+            Engine.Run(1f);
+            Assert.True(HostScreen.Click("CreateGame"));
+            Engine.Run(1f);
+            Assert.True(HostScreen.Click("PlayButton"));
+            Engine.Step();
+            Assert.True(Network.isServer);
+
+            Call(peer, "Join", Network.player.port);
+            Func<bool> started = () => Peer.Started() && (bool)Call(peer, "Started");
+            for (int frame = 0; frame < 600 && !started(); frame++)
+            {
+                Engine.Step();
+                Call(peer, "Step");
+            }
+
+            Assert.True(started());
+            Assert.Equal(Session.CurrentLevel.Scene, Application.loadedLevelName);
+            Assert.Equal(Application.loadedLevelName, Call(peer, "Level"));
+            Assert.Equal(GameType.Network, Session.GameType);
+        }
+        finally
+        {
+            Call(peer, "Stop");
+            context.Unload();
+        }
     }
 }

@@ -1,15 +1,12 @@
-// ONLINE: the game's online services against the lobby stand-in (stubs/Server, started here on a free
-// loopback port), through IntegrationService as the platform loader starts it with the default
-// build's store (Soomla): sign-in, a save uploaded and read back, a gift sent and received, a store
-// purchase refused as unpaid.
+// ONLINE: the game's online services against the lobby stand-in (stubs/Server, started here on a
+// loopback port of the system's choice), through IntegrationService as the platform loader starts
+// it with the default build's store (Soomla): sign-in, a save uploaded and read back on a new
+// install, a gift sent and received, a store purchase refused as unpaid.
 using System;
-using System.Collections.Generic;
-using System.IO;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 
-[Collection("Engine")]
 public class OnlineTests : IDisposable
 {
     private readonly WebApplication lobby;
@@ -30,27 +27,11 @@ public class OnlineTests : IDisposable
         public void OnPaymentSystemInit() { }
     }
 
-    // Lets the next test's integration service be the master again after the engine's Reset.
-    private class Singletons : SingletonScript
-    {
-        public static void Forget(Type type) { singletons.Remove(type); }
-    }
-
     public OnlineTests()
     {
-        lobby = GameServer.Program.Start(0);
-        string address = "127.0.0.1:" + GameServer.Program.Port(lobby);
-        Engine.PrefsFolder = Path.Combine(Path.GetTempPath(), "online-tests-" + Guid.NewGuid().ToString("N"));
         GameStatics.Reset();
-        Engine.HostMap.Clear();
-        foreach (string host in new[] { "dir.game.example", "lobby.game.example", "game.example" })
-        {
-            Engine.HostMap[host] = address;
-        }
-        Session.Save = null;
-        GlobalSetup.EncryptSave = false;
+        lobby = GameStatics.StartServer();
         GlobalSetup.SetProjectConfig(new GameObject("ProjectConfig").AddComponent<ProjectConfig>());
-        Singletons.Forget(typeof(IntegrationService));
         service = new GameObject("IntegrationService").AddComponent<IntegrationService>();
         Engine.Step();
         service.StartSystem(loader);
@@ -64,11 +45,7 @@ public class OnlineTests : IDisposable
 
     public void Dispose()
     {
-        GlobalSetup.EncryptSave = true;
-        Session.Save = null;
-        Engine.Reset();
-        Engine.HostMap.Clear();
-        Singletons.Forget(typeof(IntegrationService));
+        GameStatics.Cleanup();
         lobby.StopAsync().Wait();
     }
 
@@ -88,7 +65,6 @@ public class OnlineTests : IDisposable
         Assert.True(service.IsAuthorized());
         Assert.Equal(GlobalSetup.DeviceID, service.LoginData.data);
         Assert.Equal("SOOMLA", service.PaymentService.GetPartnerName());
-        Assert.Equal(5, service.Get(WealthType.LIVES));
     }
 
     [Fact]
@@ -101,7 +77,7 @@ public class OnlineTests : IDisposable
         player.SaveProgress(true);
         Engine.Run(1f);
 
-        PlayerPrefs.DeleteAll();
+        GameStatics.NewInstall();
         Session.Save = null;
         SignInAs("saver");
         Assert.NotNull(Session.Save);

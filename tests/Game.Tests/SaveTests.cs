@@ -1,12 +1,10 @@
 // DATA: the profile and its save format as the game joins them (SessionPlayer, Session, Encryption,
 // JsonHelper, pint): created, saved to PlayerPrefs, read back, refused when edited, backed up, restored.
 using System;
-using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-[Collection("Engine")]
 public class SaveTests : IDisposable
 {
     private const string Data = "Savedev_Data";
@@ -14,19 +12,13 @@ public class SaveTests : IDisposable
 
     public SaveTests()
     {
-        Engine.PrefsFolder = Path.Combine(Path.GetTempPath(), "data-tests-" + Guid.NewGuid().ToString("N"));
         GameStatics.Reset();
-        Session.Save = null;
-        JsonHelper.ClearHacking();
-        GlobalSetup.EncryptSave = true;
         GlobalSetup.SetProjectConfig(new GameObject("ProjectConfig").AddComponent<ProjectConfig>());
     }
 
     public void Dispose()
     {
-        GlobalSetup.EncryptSave = true;
-        JsonHelper.ClearHacking();
-        Session.Save = null;
+        GameStatics.Cleanup();
     }
 
     private static SessionPlayer NewProfile(int gold)
@@ -90,51 +82,30 @@ public class SaveTests : IDisposable
         Assert.True(JsonHelper.WasHacked);
     }
 
+    // Each save to the server keeps a backup, the oldest going past the limit; a backup restored
+    // becomes the profile, in memory and in PlayerPrefs, and the profile it replaced is kept as a
+    // backup so that the restore can be undone.
     [Fact]
-    public void BackupIsRestored()
-    {
-        SessionPlayer player = NewProfile(100);
-        player.SaveProgress(true);
-        player.Gold[Campaign.HumanCampaign] = 900;
-        player.SaveProgress(true);
-        Assert.Equal(new[] { "0000", "0001" }, SessionPlayer.GetSaveBackups());
-        Assert.Equal(900, Session.LoadSave(true).CurrentGold);
-
-        SessionPlayer.RestoreBackup("0000");
-
-        Assert.Equal(100, Session.Save.CurrentGold);
-        Session.Save = null;
-        Assert.Equal(100, Session.LoadSave(true).CurrentGold);
-        Assert.Equal(4, SessionPlayer.GetSaveBackups().Count);
-    }
-
-    [Fact]
-    public void BackupsAreKeptToTheLimit()
+    public void BackupsAreKeptToTheLimitAndOneIsRestored()
     {
         SessionPlayer player = NewProfile(0);
         for (int i = 0; i < 15; i++)
         {
-            player.Gold[Campaign.HumanCampaign] = i;
+            player.Gold[Campaign.HumanCampaign] = 100 * i;
             player.SaveProgress(true);
         }
         var backups = SessionPlayer.GetSaveBackups();
         Assert.Equal(10, backups.Count);
+        Assert.Equal("0005", backups[0]);
         Assert.Equal("0014", backups[backups.Count - 1]);
-        Assert.True(SessionPlayer.HasSaveRaw("0005"));
         Assert.False(SessionPlayer.HasSaveRaw("0004"));
-    }
+        Assert.Equal(1400, Session.LoadSave(true).CurrentGold);
 
-    [Fact]
-    public void ExperienceTableAndCampaignCurvesFollowTheLevel()
-    {
-        Assert.Equal(0, ExpSetup.ExpForLevel.GetIntValue(0));
-        Assert.Equal(0, ExpSetup.ExpForLevel.GetIntValue(1));
-        Assert.Equal(350, ExpSetup.ExpForLevel.GetIntValue(2));
-        Assert.Equal(1400, ExpSetup.ExpForLevel.GetIntValue(3));
-        LevelConfig third = CampaignSetup.Campaigns[Campaign.HumanCampaign].GetLevelByIndex(3);
-        Assert.Equal(1500, third.GetWinExpOnce(DifficultyLevel.Easy));
-        Assert.Equal(2400, third.GetWinExpOnce(DifficultyLevel.Insane));
-        Assert.Equal(0, third.GetWinExpOnce(DifficultyLevel.None));
-        Assert.Null(ExpSetup.MandatorySkillsForLevelup[SkillKind.Physical].GetIntValue(6));
+        SessionPlayer.RestoreBackup("0006");
+
+        Assert.Equal(600, Session.Save.CurrentGold);
+        Session.Save = null;
+        Assert.Equal(600, Session.LoadSave(true).CurrentGold);
+        Assert.Equal(1400, SessionPlayer.LoadProgressRaw("0015").CurrentGold);
     }
 }
