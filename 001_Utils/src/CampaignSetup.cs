@@ -54,7 +54,6 @@ public static class CampaignSetup
                 Campaign = campaign,
                 Index = i,
                 UnlockedByDefault = i == 1,
-                DontShowUpgradeScreen = i == 1,
                 EnemyHero = enemyHero,
                 WinGoldOnce = 400 + 50 * i,
                 WinGoldEveryWin = 100 + 10 * i,

@@ -26,8 +26,8 @@ public class HostTests : IDisposable
         Assert.NotNull(GameStatics.MenuButton("Campaign"));
     }
 
-    // A new install has no profile: choosing a campaign makes one, and its first level is offered
-    // at a difficulty chosen next, then played from its comic.
+    // A new install has no profile: choosing a campaign makes one and opens its map, where the first
+    // level is offered at a difficulty chosen next, then played from its comic.
     [Fact]
     public void CampaignChoiceMakesTheProfileAndPlaysItsFirstLevelAtTheChosenDifficulty()
     {
@@ -40,6 +40,8 @@ public class HostTests : IDisposable
         Assert.NotNull(Session.sessionPlayer);
         Assert.Equal(Campaign.HumanCampaign, Session.sessionPlayer.CurrentCampaign);
         Assert.Equal(GameType.Campaign, Session.GameType);
+        Assert.Equal("UpgradeScreen", Application.loadedLevelName);
+        Assert.True(HostScreen.Click("Level1"));
         Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(DifficultySelector)));
 
         Assert.True(HostScreen.Click("Easy"));

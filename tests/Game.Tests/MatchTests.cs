@@ -42,6 +42,16 @@ public class MatchTests : IDisposable
 
         Assert.False(Building.IsAlive(enemyMain));
         Assert.True(player.IsLevelCompleted(level.GetLevelName()));
+        // The victory screen: its reward taken, then each popup it shows and the screen itself closed,
+        // the campaign map follows.
+        Assert.True(Engine.RunUntil(() => HostScreen.Click("rewardButtonSmall"), 10f));
+        for (int popup = 0; popup < 5 && Application.loadedLevelName != "UpgradeScreen"; popup++)
+        {
+            Engine.Run(1f);
+            if (!HostScreen.Click("CloseButton"))
+                HostScreen.Click("CloseCross");
+        }
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "UpgradeScreen", 5f));
     }
 
     [Fact]
