@@ -60,7 +60,7 @@ public static class HostScreen
                 GUI.HostType(text);
                 return;
             }
-        Input.HostType(text);
+        Console.Out.WriteLine("! nothing to type into");
     }
 
     // Active objects that take a click: a component with OnClick (an event listener only with a delegate).

@@ -23,16 +23,9 @@ public static class AssetBundleLoader
     private static List<string> GetScenes(Pack pack)
     {
         var scenes = new List<string>();
-        if (pack == Pack.Network)
+        foreach (string[] set in MultiplayerSetup.ScenesSets.Values)
         {
-            foreach (string[] set in MultiplayerSetup.ScenesSets.Values)
-            {
-                scenes.AddRange(set);
-            }
-        }
-        else
-        {
-            scenes.AddRange(BuildSetup.InstantScenes.Keys);
+            scenes.AddRange(set);
         }
         return scenes;
     }

@@ -3,17 +3,13 @@ using UnityEngine;
 /// <summary>
 /// Shows a collected Artifact bonus; the reward itself is applied by IntegrationService.
 /// </summary>
-public class BonusPopupArtifact : IngamePopup
+public class BonusPopupArtifact : BonusPopup
 {
-	public UILabel HeaderLabel;
-	public UILabel RewardLabel;
 	public UISprite ArtifactIcon;
-	private BonusResponse bonus;
 
-	internal void SetBonus(BonusResponse newBonus)
+	internal void SetBonus(BonusResponse bonus)
 	{
-		bonus = newBonus;
-		HeaderLabel.text = Localization.Get("Bonus" + bonus.bonusType);
+		SetBonus(bonus, string.Empty);
 		RewardLabel.text = Localization.Get(bonus.name);
 		ArtifactIcon.spriteName = bonus.name;
 	}

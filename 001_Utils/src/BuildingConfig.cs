@@ -30,7 +30,6 @@ public class BuildingConfig
         }
         return new BuildingLevelConfig
         {
-            BuildingKind = BuildingKind,
             Level = level,
             UnitLevelConfig = UnitConfig.MakeLevel(level),
             SpellConfig = SpellConfig,

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 public class BuildingLevelConfig
 {
-    public BuildingKind BuildingKind;
     public int Level;
     public UnitLevelConfig UnitLevelConfig;
     public List<SpellConfig> SpellConfig;
@@ -14,10 +13,10 @@ public class BuildingLevelConfig
     public List<KeyValuePair<string, string>> ToPopup()
     {
         var list = new List<KeyValuePair<string, string>>();
-        list.Add(new KeyValuePair<string, string>(Localization.Get("Level"), Level.ToString()));
+        list.Add(new KeyValuePair<string, string>(Localization.Get("Level") + ": {0}", Level.ToString()));
         foreach (KeyValuePair<ResourceType, int> r in Income)
         {
-            list.Add(new KeyValuePair<string, string>(Localization.Get(r.Key.ToString()), "+" + r.Value));
+            list.Add(new KeyValuePair<string, string>(Localization.Get(r.Key.ToString()) + ": {0}", "+" + r.Value));
         }
         return list;
     }

@@ -8,11 +8,8 @@ public class BuildingUnlockButton : KindUnlockButton
 {
 	internal BuildingKind buildingKind = BuildingKind.None;
 
-	internal BuildingRole buildingRole;
-
 	public void SetBuildingRole(BuildingRole role)
 	{
-		buildingRole = role;
 		buildingKind = BuildingsSetup.GetBuildingKind(Session.sessionPlayer.Race, role);
 		initialized = true;
 		GetNewState();

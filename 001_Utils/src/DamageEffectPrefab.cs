@@ -3,12 +3,9 @@ using UnityEngine;
 
 public class DamageEffectPrefab : MonoBehaviour
 {
-    internal float lastDamage;
-
     public void Make(Transform hitPoint, float damage)
     {
         transform.position = hitPoint.position;
-        lastDamage = damage;
         ParticleSystem particles = GetComponent<ParticleSystem>();
         if (particles != null)
         {

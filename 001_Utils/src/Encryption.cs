@@ -97,7 +97,7 @@ public static class Encryption
 
     public static string HashString(string text)
     {
-        return ToHex(Hash(text));
+        return WWWRequestEncoder.ByteArrayToHexString(Hash(text));
     }
 
     // FNV-1a over the UTF-8 bytes: the same text gives the same number on every run and machine.
@@ -117,16 +117,6 @@ public static class Encryption
         {
             return md5.ComputeHash(Encoding.UTF8.GetBytes(text ?? string.Empty));
         }
-    }
-
-    private static string ToHex(byte[] bytes)
-    {
-        var sb = new StringBuilder(bytes.Length * 2);
-        foreach (byte b in bytes)
-        {
-            sb.Append(b.ToString("x2"));
-        }
-        return sb.ToString();
     }
 
     private static Aes CreateAes()

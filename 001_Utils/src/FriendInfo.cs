@@ -89,7 +89,7 @@ public class FriendInfo
 
     private static void ShowFace(GameObject loading, UITexture texture, MonsterKind face)
     {
-        texture.mainTexture = Resources.Load("Faces/" + face, typeof(Texture2D)) as Texture2D;
+        texture.mainTexture = PrefabLibrary.GetFace(face.ToString());
         NGUITools.SetActive(loading, false);
     }
 

@@ -3,7 +3,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class LivingCreature : MonoBehaviour
+public abstract class LivingCreature : MonoBehaviour
 {
     internal PlayerClass player;
     internal GraphTraveler graphTraveler;
@@ -24,15 +24,9 @@ public class LivingCreature : MonoBehaviour
 
     public virtual bool IsNetworkOwner { get; set; }
 
-    public virtual bool IsAlive()
-    {
-        return true;
-    }
+    public abstract bool IsAlive();
 
-    public virtual bool HasCategory(UnitCategory unitCategory)
-    {
-        return false;
-    }
+    public abstract bool HasCategory(UnitCategory unitCategory);
 
     public void ManualAwake()
     {

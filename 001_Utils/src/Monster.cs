@@ -26,7 +26,6 @@ public class Monster : MonoBehaviour
     private bool deathLocked;
     private bool dying;
     private Vector3? lookAt;
-    private Vector3 scale = Vector3.one;
 
     public UnitPrefabConfig InternalPrefabConfig
     {
@@ -211,8 +210,7 @@ public class Monster : MonoBehaviour
 
     public void SetScale(float value)
     {
-        scale = new Vector3(value, value, value);
-        transform.localScale = scale;
+        transform.localScale = new Vector3(value, value, value);
     }
 
     public bool ShowBullets()

@@ -43,7 +43,6 @@ public class MonsterConfig
     {
         return new MonsterLevelConfig
         {
-            MonsterKind = MonsterKind,
             Level = level,
             UnitLevelConfig = UnitConfig.MakeLevel(level),
             SpellConfig = SpellConfig,

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 public class MonsterLevelConfig
 {
-    public MonsterKind MonsterKind;
     public int Level;
     public UnitLevelConfig UnitLevelConfig;
     public List<SpellConfig> SpellConfig;

@@ -297,41 +297,18 @@ public class PlayerClass
     // Whether the kind belongs to this side's race at all.
     public bool IsCanUnlock(MonsterKind kind)
     {
-        Dictionary<int, List<MonsterKind>> tiers;
-        if (TiersSetup.Monsters.TryGetValue(Race, out tiers))
-        {
-            foreach (KeyValuePair<int, List<MonsterKind>> tier in tiers)
-            {
-                if (tier.Value.Contains(kind))
-                    return true;
-            }
-        }
-        return false;
+        return TiersSetup.GetMonsters(Race, int.MaxValue).Contains(kind);
     }
 
     public bool IsCanUnlock(SpellKind kind)
     {
-        return GetTier(kind) > 0;
-    }
-
-    public int GetTier(SpellKind kind)
-    {
-        Dictionary<int, List<SpellKind>> tiers;
-        if (TiersSetup.Spells.TryGetValue(Race, out tiers))
-        {
-            foreach (KeyValuePair<int, List<SpellKind>> tier in tiers)
-            {
-                if (tier.Value.Contains(kind))
-                    return tier.Key;
-            }
-        }
-        return 0;
+        return TiersSetup.GetSpellTier(Race, kind) > 0;
     }
 
     // A hero spell the side may research now: unlocked, in a researched tier, not yet researched.
     public bool IsAvailableForResearch(SpellKind kind)
     {
-        return IsUnlocked(kind) && IsTierResearched(GetTier(kind)) && !researchedSpells.Contains(kind);
+        return IsUnlocked(kind) && IsTierResearched(TiersSetup.GetSpellTier(Race, kind)) && !researchedSpells.Contains(kind);
     }
 
     // The hero has gained a level in the match: it takes its new values and spells.

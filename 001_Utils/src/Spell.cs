@@ -485,7 +485,7 @@ public class Spell : MonoBehaviour
             {
                 if (levelConfig.CastCost.ContainsKey(r) && levelConfig.CastCost[r] > 0)
                 {
-                    rows.Add(new KeyValuePair<string, string>(Localization.Get(r.ToString()), levelConfig.CastCost[r].ToString()));
+                    rows.Add(new KeyValuePair<string, string>(Localization.Get(r.ToString()) + ": {0}", levelConfig.CastCost[r].ToString()));
                 }
             }
         }
@@ -496,7 +496,7 @@ public class Spell : MonoBehaviour
     {
         if (value > 0.0001f)
         {
-            rows.Add(new KeyValuePair<string, string>(Localization.Get(key), value.ToString("0.##")));
+            rows.Add(new KeyValuePair<string, string>(Localization.Get(key) + ": {0}", value.ToString("0.##")));
         }
     }
 }

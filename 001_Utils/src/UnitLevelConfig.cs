@@ -27,18 +27,18 @@ public class UnitLevelConfig
     public Dictionary<ResourceType, float> DropPercent;
     public Dictionary<ResourceType, float> DropAbsolute;
 
-    // The stats an info popup lists: localised name and value.
+    // The stats an info popup lists: a pattern with the localised name ({0} is the value) and the value.
     public List<KeyValuePair<string, string>> ToPopupList()
     {
         var list = new List<KeyValuePair<string, string>>();
-        list.Add(new KeyValuePair<string, string>(Localization.Get("MaxHp"), Mathf.RoundToInt(MaxHP).ToString()));
+        list.Add(new KeyValuePair<string, string>(Localization.Get("MaxHp") + ": {0}", Mathf.RoundToInt(MaxHP).ToString()));
         if (Armor > 0)
         {
-            list.Add(new KeyValuePair<string, string>(Localization.Get("Armor"), Armor.ToString("0.#")));
+            list.Add(new KeyValuePair<string, string>(Localization.Get("Armor") + ": {0}", Armor.ToString("0.#")));
         }
         if (Speed > 0)
         {
-            list.Add(new KeyValuePair<string, string>(Localization.Get("Speed"), Speed.ToString("0.#")));
+            list.Add(new KeyValuePair<string, string>(Localization.Get("Speed") + ": {0}", Speed.ToString("0.#")));
         }
         return list;
     }

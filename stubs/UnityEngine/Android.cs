@@ -46,7 +46,7 @@ namespace UnityEngine
         {
             RegisterJavaClass(new JavaString(null));
             RegisterJavaClass(new JavaHashMap());
-            RegisterJavaClass(new UnityPlayerSide());
+            RegisterJavaClass(new JavaSide("com.unity3d.player.UnityPlayer"));
         }
 
         // Makes `statics` the Java class named by its ClassName (replacing an earlier one).
@@ -169,7 +169,6 @@ namespace UnityEngine
 #pragma warning disable CS8981 // Unity's own lower-case name
     public struct jvalue
     {
-        public IntPtr l;
         internal object value;
     }
 #pragma warning restore CS8981
@@ -196,8 +195,6 @@ namespace UnityEngine
             for (int i = 0; i < java.Length; i++)
             {
                 result[i].value = java[i];
-                if (java[i] is JavaSide || java[i] is string)
-                    result[i].l = AndroidJavaObject.Handle(java[i]);
             }
             return result;
         }
@@ -228,7 +225,6 @@ namespace UnityEngine
 
         public override JavaSide New(object[] args) { return new JavaString(args.Length > 0 && args[0] != null ? args[0].ToString() : ""); }
 
-        public override object Call(string method, object[] args) { return method == "toString" ? Value : base.Call(method, args); }
         public override string ToString() { return Value; }
     }
 
@@ -243,21 +239,10 @@ namespace UnityEngine
 
         public override object Call(string method, object[] args)
         {
-            object old;
-            switch (method)
-            {
-                case "put":
-                    map.TryGetValue(Key(args[0]), out old);
-                    map[Key(args[0])] = args[1];
-                    return old;
-                case "get":
-                    map.TryGetValue(Key(args[0]), out old);
-                    return old;
-                case "size":
-                    return map.Count;
-                default:
-                    return base.Call(method, args);
-            }
+            if (method != "put")
+                return base.Call(method, args);
+            map[Key(args[0])] = args[1];
+            return null;
         }
 
         // A Java string and a C# string of the same text are one key.
@@ -265,24 +250,6 @@ namespace UnityEngine
         {
             JavaString s = k as JavaString;
             return s != null ? s.Value : k ?? "";
-        }
-    }
-
-    // com.unity3d.player.UnityPlayer: the current activity (JavaStores sets it), and messages from Java to the game's objects.
-    internal sealed class UnityPlayerSide : JavaSide
-    {
-        public UnityPlayerSide() : base("com.unity3d.player.UnityPlayer") { }
-
-        public override object Call(string method, object[] args)
-        {
-            if (method != "UnitySendMessage")
-                return base.Call(method, args);
-            GameObject target = GameObject.Find((string)args[0]);
-            if (target != null)
-                target.SendMessage((string)args[1], args[2] != null ? args[2].ToString() : "", SendMessageOptions.DontRequireReceiver);
-            else
-                Debug.Log("[java] UnitySendMessage: no object named " + args[0]);
-            return null;
         }
     }
 }

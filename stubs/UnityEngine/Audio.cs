@@ -6,7 +6,7 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         // A placeholder clip holds no samples.
-        public float length { get { return 0f; } }
+        public float length { get { return Animation.NominalClipLength; } }
     }
 
     public class AudioListener : Behaviour { public static float volume = 1f; }

@@ -21,10 +21,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal bool done;
@@ -33,15 +29,8 @@ namespace UnityEngine
 
         public bool isDone { get { return done; } }
         public float progress { get { return done ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; }
 
-        internal AsyncOperation(bool done) { this.done = done; allowSceneActivation = true; }
-    }
-
-    // What a coroutine may yield besides the engine's own instructions: it resumes once keepWaiting is false (WWW implements it).
-    internal interface IYieldable
-    {
-        bool keepWaiting { get; }
+        internal AsyncOperation(bool done) { this.done = done; }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -53,7 +42,6 @@ namespace UnityEngine
         internal object wait;
         internal float resumeAt;
         internal int yieldFrame;
-        internal int yieldPhase;
         internal Coroutine waitingOn;
         internal List<Coroutine> waiters;
 
@@ -62,9 +50,7 @@ namespace UnityEngine
 
     static class CoroutineRunner
     {
-        internal const int UpdatePhase = 1, ResumePhase = 2, EndPhase = 5;
         internal static readonly List<Coroutine> all = new List<Coroutine>();
-        static readonly Dictionary<Type, PropertyInfo> isDoneProps = new Dictionary<Type, PropertyInfo>();
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string name)
         {
@@ -140,7 +126,6 @@ namespace UnityEngine
         {
             c.wait = y;
             c.yieldFrame = Time.frameCount;
-            c.yieldPhase = Engine.phase;
             WaitForSeconds ws = y as WaitForSeconds;
             if (ws != null) c.resumeAt = Time.time + ws.seconds;
             IEnumerator nested = y as IEnumerator;
@@ -153,34 +138,23 @@ namespace UnityEngine
             return true;
         }
 
-        static bool Ready(Coroutine c, int phase)
+        static bool Ready(Coroutine c)
         {
             if (c.waitingOn != null) return false;
             object y = c.wait;
-            if (y is WaitForEndOfFrame) return phase == EndPhase && (Time.frameCount > c.yieldFrame || c.yieldPhase < EndPhase);
-            if (phase != ResumePhase || Time.frameCount <= c.yieldFrame) return false;
+            if (Time.frameCount <= c.yieldFrame) return false;
             if (y is WaitForSeconds) return Time.time >= c.resumeAt;
             if (y is AsyncOperation) return ((AsyncOperation)y).done;
-            if (y is IYieldable) return !((IYieldable)y).keepWaiting;
-            if (y == null || y is YieldInstruction || y is string || y.GetType().IsPrimitive) return true;
-            PropertyInfo p;
-            Type t = y.GetType();
-            if (!isDoneProps.TryGetValue(t, out p))
-            {
-                p = t.GetProperty("isDone", BindingFlags.Instance | BindingFlags.Public);
-                if (p != null && p.PropertyType != typeof(bool)) p = null;
-                isDoneProps[t] = p;
-            }
-            return p == null || (bool)p.GetValue(y, null);
+            return true;
         }
 
-        internal static void RunPhase(int phase)
+        internal static void Resume()
         {
             foreach (Coroutine c in all.ToArray())
             {
                 if (c.finished) continue;
                 if (!Alive(c)) Stop(c);
-                else if (Ready(c, phase)) Advance(c);
+                else if (Ready(c)) Advance(c);
             }
         }
 

@@ -28,7 +28,6 @@ namespace UnityEngine
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-        internal static int phase;
         internal static int holdDepth;
         static int prefabDepth;
         static List<GameObject> collector;
@@ -90,7 +89,6 @@ namespace UnityEngine
             {
                 if (BeforeFrame != null) BeforeFrame();
                 Time.Advance(FrameTime);
-                phase = CoroutineRunner.UpdatePhase;
                 MonoBehaviour[] list = behaviours.ToArray();
                 foreach (MonoBehaviour mb in list)
                 {
@@ -102,22 +100,16 @@ namespace UnityEngine
                 }
                 foreach (MonoBehaviour mb in list)
                     if (mb.enableSent && mb.started) MessageTable.Call(mb, "Update");
-                phase = CoroutineRunner.ResumePhase;
-                CoroutineRunner.RunPhase(phase);
-                phase = 3;
+                CoroutineRunner.Resume();
                 foreach (MonoBehaviour mb in behaviours.ToArray())
                     if (mb.enableSent && mb.started) MessageTable.Call(mb, "LateUpdate");
-                phase = 4;
                 foreach (MonoBehaviour mb in behaviours.ToArray())
                     if (mb.enableSent && mb.started) MessageTable.Call(mb, "OnGUI");
-                phase = CoroutineRunner.EndPhase;
-                CoroutineRunner.RunPhase(phase);
                 RunDestroyQueue();
                 RunPendingLoads();
             }
             finally
             {
-                phase = 0;
                 inFrame = false;
             }
             if (AfterFrame != null) AfterFrame();
@@ -159,7 +151,7 @@ namespace UnityEngine
             CoroutineRunner.Clear();
             destroyQueue.Clear();
             pendingLoads.Clear();
-            holdDepth = prefabDepth = phase = 0;
+            holdDepth = prefabDepth = 0;
             collector = null;
             inFrame = false;
             loadedLevelName = "";

@@ -160,11 +160,9 @@ namespace UnityEngine
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             GameObject go = new GameObject(type.ToString());
-            foreach (string part in new[] { "MeshFilter", "MeshRenderer", "BoxCollider" })
-            {
-                Type t = Engine.EngineType(part);
-                if (t != null) go.AddComponent(t);
-            }
+            go.AddComponent<MeshFilter>();
+            go.AddComponent<MeshRenderer>();
+            go.AddComponent<BoxCollider>();
             return go;
         }
 

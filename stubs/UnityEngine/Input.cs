@@ -41,11 +41,9 @@ namespace UnityEngine
         private static readonly List<KeyCode> releaseNext = new List<KeyCode>();
         private static readonly List<Vector2> queuedTaps = new List<Vector2>();
         private static readonly List<Touch> current = new List<Touch>();
-        private static string queuedText = "";
         private static int nextFingerId;
 
         public static Vector3 mousePosition { get; private set; }
-        public static string inputString { get; private set; } = "";
 
         static Input()
         {
@@ -56,7 +54,6 @@ namespace UnityEngine
         // The host's side: each takes effect at the start of the next frame.
         public static void HostPressKey(KeyCode key) { queued.Add(key); }
         public static void HostTap(float x, float y) { queuedTaps.Add(new Vector2(x, y)); }
-        public static void HostType(string text) { queuedText += text; }
 
         private static void Clear()
         {
@@ -67,8 +64,6 @@ namespace UnityEngine
             releaseNext.Clear();
             queuedTaps.Clear();
             current.Clear();
-            queuedText = "";
-            inputString = "";
             mousePosition = Vector3.zero;
         }
 
@@ -104,8 +99,6 @@ namespace UnityEngine
                 Press(KeyCode.Mouse0);
             }
             queuedTaps.Clear();
-            inputString = queuedText;
-            queuedText = "";
         }
 
         private static void Press(KeyCode key)

@@ -89,67 +89,15 @@ namespace UnityEngine
             }
         }
 
-        // A JSON object of the given key/value pairs (values: string, number, bool, null or nested JSON text marked with Raw).
-        internal static string Json(params object[] pairs)
+        // A JSON object of the given key/value pairs.
+        internal static string Json(params object[] pairs) { return System.Text.Json.JsonSerializer.Serialize(Pairs(pairs)); }
+
+        internal static Dictionary<string, object> Pairs(params object[] pairs)
         {
-            StringBuilder sb = new StringBuilder("{");
+            Dictionary<string, object> o = new Dictionary<string, object>();
             for (int i = 0; i + 1 < pairs.Length; i += 2)
-            {
-                if (i > 0)
-                {
-                    sb.Append(',');
-                }
-                sb.Append(Quote((string)pairs[i])).Append(':');
-                object v = pairs[i + 1];
-                if (v == null)
-                {
-                    sb.Append("null");
-                }
-                else if (v is Raw)
-                {
-                    sb.Append(((Raw)v).Text);
-                }
-                else if (v is string)
-                {
-                    sb.Append(Quote((string)v));
-                }
-                else if (v is bool)
-                {
-                    sb.Append((bool)v ? "true" : "false");
-                }
-                else
-                {
-                    sb.Append(Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture));
-                }
-            }
-            return sb.Append('}').ToString();
-        }
-
-        internal sealed class Raw
-        {
-            public readonly string Text;
-            public Raw(string text) { Text = text; }
-        }
-
-        private static string Quote(string s)
-        {
-            StringBuilder sb = new StringBuilder("\"");
-            foreach (char c in s)
-            {
-                if (c == '"' || c == '\\')
-                {
-                    sb.Append('\\').Append(c);
-                }
-                else if (c < ' ')
-                {
-                    sb.Append("\\u").Append(((int)c).ToString("x4"));
-                }
-                else
-                {
-                    sb.Append(c);
-                }
-            }
-            return sb.Append('"').ToString();
+                o[(string)pairs[i]] = pairs[i + 1];
+            return o;
         }
 
         internal static string Arg(object[] args, int i)
@@ -276,7 +224,7 @@ namespace UnityEngine
                     return "uc-session-" + JavaStores.UserId;
                 case "pay":
                     JavaStores.Answer("OnUCGameSdkCallback", JavaStores.Paid
-                        ? JavaStores.Json("callbackType", "Pay", "code", 0, "data", new JavaStores.Raw(JavaStores.Json("orderId", JavaStores.NextOrder(), "payWayId", 1, "payWayName", "test", "orderAmount", JavaStores.Arg(args, 1))))
+                        ? JavaStores.Json("callbackType", "Pay", "code", 0, "data", JavaStores.Pairs("orderId", JavaStores.NextOrder(), "payWayId", 1, "payWayName", "test", "orderAmount", JavaStores.Arg(args, 1)))
                         : JavaStores.Json("callbackType", "Pay", "code", -500, "data", null));
                     break;
             }
@@ -371,7 +319,7 @@ namespace UnityEngine
                     JavaStores.Answer("OnLogin", JavaStores.Json("id", JavaStores.UserId, "nick", JavaStores.UserName, "name", JavaStores.UserName + " " + JavaStores.UserLastName, "avatar", string.Empty));
                     break;
                 case "listFriends":
-                    JavaStores.Answer("OnListFriends", JavaStores.Json("data", new JavaStores.Raw("[]")));
+                    JavaStores.Answer("OnListFriends", JavaStores.Json("data", new object[0]));
                     break;
                 case "purchase":
                     if (JavaStores.Paid)

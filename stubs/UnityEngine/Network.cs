@@ -67,11 +67,9 @@ namespace UnityEngine
     public struct NetworkMessageInfo
     {
         private readonly NetworkPlayer from;
-        private readonly double time;
 
-        internal NetworkMessageInfo(NetworkPlayer sender, double timestamp) { from = sender; time = timestamp; }
+        internal NetworkMessageInfo(NetworkPlayer sender) { from = sender; }
         public NetworkPlayer sender { get { return from; } }
-        public double timestamp { get { return time; } }
     }
 
     public sealed class HostData
@@ -313,7 +311,7 @@ namespace UnityEngine
                 for (int i = 0; i < args.Length; i++)
                     call[i] = ConvertArg(args[i], ps[i].ParameterType);
                 if (withInfo)
-                    call[ps.Length - 1] = new NetworkMessageInfo(sender, time);
+                    call[ps.Length - 1] = new NetworkMessageInfo(sender);
                 try
                 {
                     m.Invoke(mb, call);

@@ -22,14 +22,6 @@ namespace UnityEngine
     {
         static readonly string[] textExtensions = { ".txt", ".bytes", ".json", ".xml", ".csv" };
         static readonly string[] artTypes = { "Texture", "Texture2D", "AudioClip", "Material", "Font", "Mesh", "Sprite" };
-        static readonly string[][] artFolders =
-        {
-            new[] { "Texture2D", "texture", "image", "sprite", "icon", "picture", "background", "atlas" },
-            new[] { "AudioClip", "sound", "audio", "music", "sfx", "voice" },
-            new[] { "Material", "material" },
-            new[] { "Font", "font" },
-            new[] { "Mesh", "mesh", "model" }
-        };
         static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
@@ -104,20 +96,8 @@ namespace UnityEngine
 
         static Type ArtType(string path, Type type)
         {
-            string wanted = null;
-            if (type != typeof(Object) && type != typeof(GameObject))
-            {
-                if (Array.IndexOf(artTypes, type.Name) < 0 || type.Assembly != typeof(Object).Assembly) return null;
-                wanted = type.IsAbstract ? "Texture2D" : type.Name;
-            }
-            else
-            {
-                string folders = path.Contains("/") ? path.Substring(0, path.LastIndexOf('/')).ToLowerInvariant() : "";
-                foreach (string[] kind in artFolders)
-                    for (int i = 1; i < kind.Length && wanted == null; i++)
-                        if (folders.Contains(kind[i])) wanted = kind[0];
-            }
-            return wanted == null ? null : Engine.EngineType(wanted);
+            if (Array.IndexOf(artTypes, type.Name) < 0 || type.Assembly != typeof(Object).Assembly) return null;
+            return type.IsAbstract ? typeof(Texture2D) : type;
         }
 
         static Object Placeholder(string path, Type type)

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public sealed class WWW : IYieldable
+    public sealed class WWW
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
         private static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseProxy = false, AllowAutoRedirect = false }) { Timeout = Timeout };
@@ -52,8 +52,6 @@ namespace UnityEngine
         }
 
         public bool isDone { get { Wait(); return true; } }
-
-        bool IYieldable.keepWaiting { get { return !isDone; } }
 
         public string error { get { Wait(); return failure; } }
         public byte[] bytes { get { Wait(); return body; } }

@@ -141,6 +141,8 @@ public class ScreensTests : IDisposable
         GuiBase.ShowSmallUnitPopup(unit, player);
         Engine.Run(0.5f);
         SmallUnitPopup popup = Find<SmallUnitPopup>();
+        // The unit's stats: each localised name with its value.
+        Assert.Matches(Localization.Get("MaxHp") + @": \d+", popup.description1.text + popup.description2.text);
         Assert.True(UICamera.HostClick(popup.buttonUpgrade));
         Engine.Run(0.5f);
         Assert.Equal(level, player.GetMonsterLevel(unit));
