@@ -36,17 +36,20 @@ public static class HostScreen
     // An active object by name or path, else a button by its caption, else an IMGUI control.
     public static bool Click(string target)
     {
+        GameObject go = Find(target);
+        if (go != null)
+            return UICamera.HostClick(go);
+        return GUI.HostClick(target);
+    }
+
+    public static GameObject Find(string target)
+    {
         GameObject go = GameObject.Find(target);
         if (go == null)
             foreach (GameObject button in Buttons())
                 if (Caption(button) == target)
-                {
-                    go = button;
-                    break;
-                }
-        if (go != null)
-            return UICamera.HostClick(go);
-        return GUI.HostClick(target);
+                    return button;
+        return go;
     }
 
     // Into the selected NGUI input, else an IMGUI text field drawn last frame, else the keyboard.

@@ -46,21 +46,9 @@ public static partial class HostTables
         Prefab("ui/TutorialArrowAbilities", () => Obj("TutorialArrowAbilities", (GameObject)null, C<UISprite>()));
         Prefab("ui/BackFade", () => Obj("BackFade", (GameObject)null, C<UISprite>(), C<BoxCollider>()));
         Prefab("ui/UIRoot", () => Obj("UIRoot", (GameObject)null, C<UIRoot>(), go => Obj("PanelCenter", go, C<UIPanel>())));
-        // A speech cloud: its label, and the cloud mesh whose first 23 vertices it stretches.
+        // A speech cloud: its label, and the cloud mesh whose first 23 vertices it places.
         Prefab("DialogCloud/DialogCloud", () => Obj("DialogCloud", (GameObject)null, C<BoxCollider>(), C<SimpleDialog>(), C<MeshFilter>(f =>
-        {
-            Mesh mesh = new Mesh();
-            mesh.vertices = new Vector3[24];
-            mesh.uv = new Vector2[24];
-            for (int i = 0; i < 24; i++)
-                mesh.vertices[i] = new Vector3(i % 6, i / 6, 0f);
-            List<int> triangles = new List<int>();
-            for (int i = 0; i + 7 < 24; i++)
-                if (i % 6 != 5)
-                    triangles.AddRange(new[] { i, i + 6, i + 1, i + 1, i + 6, i + 7 });
-            mesh.triangles = triangles.ToArray();
-            f.mesh = mesh;
-        }), C<DialogCloud>(d => d.uilabel = Add<UILabel>(Obj("Label", d)))));
+            f.mesh = new Mesh { vertices = new Vector3[24], uv = new Vector2[24] }), C<DialogCloud>(d => d.uilabel = Add<UILabel>(Obj("Label", d)))));
     }
 
     // What units and buildings share: hit points, a place on the graph, a health bar, a network view.

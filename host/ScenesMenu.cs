@@ -143,11 +143,14 @@ public static partial class HostTables
         WindowPanelUnlock window = Add<WindowPanelUnlock>(Obj("WindowPanelUnlock", (GameObject)null));
         Wire(window);
         Obj("UpgradeScreen", (GameObject)null, C<UpgradeScreen>(u => u.windowPanelUnlock = window));
-        Wire(Add<WorldMap>(Obj("WorldMap", (GameObject)null), m =>
+        WorldMap map = Add<WorldMap>(Obj("WorldMap", (GameObject)null), m =>
         {
             m.HumanMap = Pf<GameObject>("Prefabs/HumanCampaignMap");
             m.NatureMap = Pf<GameObject>("Prefabs/NatureCampaignMap");
-        }));
+        });
+        Wire(map);
+        map.draggablePanel.movement = UIScrollView.Movement.Vertical;
+        map.draggablePanel.panel.clipping = UIDrawCall.Clipping.SoftClip;
         Wire(Add<WorldMapOver>(Obj("WorldMapOver", (GameObject)null)));
     }
 

@@ -437,11 +437,12 @@ public class GameLogic : Script
             killer.sessionPlayer.AddExpUsingWisdom(exp, true);
     }
 
-    // A building has fallen (or been pulled down); a fallen main building ends the match for its side.
+    // A building has fallen (or been pulled down): its button, now an empty slot's, stays the slot's;
+    // a fallen main building ends the match for its side.
     internal void OnBuildingDestroyed(Building building, PlayerClass owner)
     {
         if (gui != null && owner == The.Players.Local && building.spawn != null && building.buildingRole != BuildingRole.Main)
-            building.spawn.slotListener = gui.CreateBuildingSlotButton(building.spawn);
+            building.spawn.slotListener = building.listener != null ? building.listener : gui.CreateBuildingSlotButton(building.spawn);
         if (building.buildingRole == BuildingRole.Main && owner != null && owner.Main == building && !GameEnded)
             StartCoroutine(EndAfterMainFell(owner));
     }

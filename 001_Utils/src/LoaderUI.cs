@@ -49,7 +49,8 @@ public class LoaderUI : LoadingCommon {
     }
 
     /// <summary>
-    /// Waits until all start scenes are downloaded and MainMenu can be streamed, then loads it.
+    /// Waits until all start scenes are downloaded. If MainMenu still cannot be streamed it stops
+    /// without loading anything.
     /// </summary>
     private IEnumerator LoadMainMenu()
     {
@@ -57,7 +58,7 @@ public class LoaderUI : LoadingCommon {
         yield return StartCoroutine(this.WaitForLevel(this.startScenes));
         while (!Application.CanStreamedLevelBeLoaded("MainMenu"))
         {
-            yield return null;
+            yield break;
         }
         yield return StartCoroutine(this.LoadSceneWithProgress("MainMenu"));
     }

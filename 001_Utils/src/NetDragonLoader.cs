@@ -28,14 +28,13 @@ public class NetDragonLoader : MonoBehaviour
 	}		
 	
 	/// <summary>
-	/// Data is split on ';' and the second field is the uid. With fewer than two fields there is
-	/// no uid and the next scene does not load.
+	/// Data is split on ';' and the second field is the uid. With fewer than two fields, reading it
+	/// throws before the next scene loads.
 	/// </summary>
 	public void InitSdkCallback(string data) {
 		Debug.Log ("called InitSdkCallback() data: " + data);
 		
 		string[] datas = data.Split(";".ToCharArray());
-		if (datas.Length < 2) return;
 		uid = datas[1];
 		
 		Debug.Log ("Uid:" + uid);	

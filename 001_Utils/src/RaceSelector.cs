@@ -114,8 +114,8 @@ public class RaceSelector : MonoBehaviour
     {
         SetTextureForRace(race);
         currentRace = race;
-        // The race's index in allowedRaces is stored, as the next load reads it back.
-        this.PrefsData.SetValue(Mathf.Max(0, this.allowedRaces.IndexOf(race)));
+        // The clamp keeps the stored index within allowedRaces, so the next load can read it back.
+        this.PrefsData.SetValue(Mathf.Clamp((int)race, 0, this.allowedRaces.Count-1));
         var raceKey = Types.RaceKey(currentRace);
         // The guard stops the list's onChange from re-entering without end.
         if (this.list.value != raceKey)

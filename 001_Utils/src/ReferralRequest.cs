@@ -3,10 +3,6 @@ public class ReferralRequest : Request
 {
     public string uid;
 
-    public ReferralRequest()
-    {
-    }
-
     public ReferralRequest(string uid)
     {
         this.uid = uid;

@@ -4,10 +4,6 @@ public class RegisterRequest : Request
     public string login;
     public string password;
 
-    public RegisterRequest()
-    {
-    }
-
     public RegisterRequest(string login, string password)
     {
         this.login = login;

@@ -6,10 +6,6 @@ public class SendMessageRequest : Request
     public string room;
     public MsgType type;
 
-    public SendMessageRequest()
-    {
-    }
-
     public SendMessageRequest(int lastPos, string text, string room, MsgType type)
     {
         this.lastPos = lastPos;

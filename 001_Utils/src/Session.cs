@@ -134,11 +134,6 @@ public static class Session
     public static void SetLanguage(Language language)
     {
         CurrentLanguage = language;
-        if (Localization.instance != null && Localization.language != language.ToString())
-        {
-            Localization.language = language.ToString();
-        }
-        PlayerPrefs.SetString("Language", language.ToString());
     }
 
     // Statistics start with the session (the loader reports the game's start). The intro comic
@@ -288,7 +283,8 @@ public static class Session
                 AfterCampaignWin();
                 return;
             }
-            Runner.StartCoroutine(LoadAfterResult(player.CanShowUpgradeScreen() ? "UpgradeScreen" : "MainMenu"));
+            string scene = player.CanShowUpgradeScreen() ? "UpgradeScreen" : "MainMenu";
+            Utils.SetTimeout(() => LoadScene(scene, false), ResultSeconds);
             return;
         }
         string next = GameType == GameType.Network || GameType == GameType.AfterNetwork ? "Multiplayer" : "MainMenu";
@@ -303,7 +299,7 @@ public static class Session
             Ping.StopSendRequests();
             GameType = GameType.AfterNetwork;
         }
-        Runner.StartCoroutine(LoadAfterResult(next));
+        Utils.SetTimeout(() => LoadScene(next, false), ResultSeconds);
     }
 
     // After a won mission: the campaign's end (comic, final screen) once, else on to the upgrade
@@ -327,16 +323,6 @@ public static class Session
         {
             LoadScene("MainMenu", false);
         }
-    }
-
-    private static IEnumerator LoadAfterResult(string scene)
-    {
-        float end = Time.realtimeSinceStartup + ResultSeconds;
-        while (Time.realtimeSinceStartup < end)
-        {
-            yield return null;
-        }
-        LoadScene(scene, false);
     }
 
     // What the player chose after the hero fell; Restart plays the level again.

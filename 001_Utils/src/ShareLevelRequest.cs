@@ -5,10 +5,6 @@ public class ShareLevelRequest : Request
     public string source;
     public string message;
 
-    public ShareLevelRequest()
-    {
-    }
-
     public ShareLevelRequest(int level, string source, string message)
     {
         this.level = level;

@@ -4,10 +4,6 @@ public class ShareUnlockRequest : Request
     public string source;
     public string message;
 
-    public ShareUnlockRequest()
-    {
-    }
-
     public ShareUnlockRequest(string source, string message)
     {
         this.source = source;

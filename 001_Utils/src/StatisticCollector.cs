@@ -53,8 +53,9 @@ public class StatisticCollector
         catch (Exception e)
         {
             Debug.Log("Failed to init stat client:" + e.ToString());
-            if (client != null)
-                client.Shutdown();
+            // If the reporter constructor itself threw, client is still null here and this call
+            // throws from inside the catch.
+            client.Shutdown();
             client = null;
         }
     }

@@ -4,10 +4,6 @@ using System.Collections.Generic;
 // (EncodeRequestWWWPostArray) and the answer is those of them that play (GetFriendsResponse).
 public class SyncFriendsRequest : Request
 {
-    public SyncFriendsRequest()
-    {
-    }
-
     public SyncFriendsRequest(List<SyncFriend> friends)
     {
     }

@@ -7,10 +7,6 @@ public class SyncMyInfoRequest : Request
     public int age;
     public string lang;
 
-    public SyncMyInfoRequest()
-    {
-    }
-
     public SyncMyInfoRequest(string name, string photo, string gender, int age, string lang)
     {
         this.name = name;

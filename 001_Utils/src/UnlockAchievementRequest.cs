@@ -4,10 +4,6 @@ public class UnlockAchievementRequest : Request
     public string name;
     public int value;
 
-    public UnlockAchievementRequest()
-    {
-    }
-
     public UnlockAchievementRequest(string name, int value)
     {
         this.name = name;

@@ -20,10 +20,7 @@ public class UpgradeScreen : MonoBehaviour
 	{
 		instance = this;
 		Session.GameType = GameType.Campaign;
-		if (Session.sessionPlayer == null)
-		{
-			Session.sessionPlayer = Session.LoadSave(false);
-		}
+		Session.LoadSave();
 	}
 
 	private void OnDestroy()

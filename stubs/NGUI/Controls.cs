@@ -6,18 +6,9 @@ using UnityEngine;
 // A 0..1 value shown by the foreground widget (fill amount or width) and the thumb's position.
 public class UIProgressBar : MonoBehaviour
 {
-    public enum FillDirection
-    {
-        LeftToRight,
-        RightToLeft,
-        BottomToTop,
-        TopToBottom,
-    }
-
     public static UIProgressBar current;
 
     public Transform thumb;
-    public FillDirection fillDirection = FillDirection.LeftToRight;
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
     [HideInInspector][SerializeField] protected UIWidget mFG;
@@ -50,16 +41,6 @@ public class UIProgressBar : MonoBehaviour
         }
     }
 
-    bool isHorizontal
-    {
-        get { return fillDirection == FillDirection.LeftToRight || fillDirection == FillDirection.RightToLeft; }
-    }
-
-    bool isInverted
-    {
-        get { return fillDirection == FillDirection.RightToLeft || fillDirection == FillDirection.TopToBottom; }
-    }
-
     protected virtual void Start()
     {
         ForceUpdate();
@@ -72,28 +53,15 @@ public class UIProgressBar : MonoBehaviour
         {
             return;
         }
-        if (mFullSize < 0) mFullSize = isHorizontal ? foregroundWidget.width : foregroundWidget.height;
+        if (mFullSize < 0) mFullSize = foregroundWidget.width;
         UIBasicSprite sprite = foregroundWidget as UIBasicSprite;
-        if (sprite != null && sprite.type == UIBasicSprite.Type.Filled)
-        {
-            sprite.fillAmount = v;
-            sprite.invert = isInverted;
-        }
-        else
-        {
-            int size = Mathf.RoundToInt(mFullSize * v);
-            if (isHorizontal) foregroundWidget.width = size;
-            else foregroundWidget.height = size;
-        }
+        if (sprite != null && sprite.type == UIBasicSprite.Type.Filled) sprite.fillAmount = v;
+        else foregroundWidget.width = Mathf.RoundToInt(mFullSize * v);
         if (thumb != null)
         {
             // Along the bar's full length, from the edge where the pivot puts its start.
-            Vector2 po = foregroundWidget.pivotOffset;
             Vector3 pos = foregroundWidget.transform.localPosition;
-            float along = (isInverted ? 1f - v : v) * mFullSize;
-            thumb.localPosition = isHorizontal
-                ? new Vector3(pos.x - po.x * mFullSize + along, pos.y, pos.z)
-                : new Vector3(pos.x, pos.y - po.y * mFullSize + along, pos.z);
+            thumb.localPosition = new Vector3(pos.x - foregroundWidget.pivotOffset.x * mFullSize + v * mFullSize, pos.y, pos.z);
         }
     }
 }
@@ -232,67 +200,29 @@ public class UIScrollView : MonoBehaviour
 public class UIDragScrollView : MonoBehaviour
 {
     public UIScrollView scrollView;
-
-    void OnEnable()
-    {
-        if (scrollView == null) scrollView = NGUITools.FindInParents<UIScrollView>(gameObject);
-    }
 }
 
 // Lays its active children out in columns (0 = one column), each cell as large as the
 // widest child of its column and the tallest child of its row.
 public class UITable : MonoBehaviour
 {
-    public int columns = 0;
-    public Vector2 padding = Vector2.zero;
-    public bool sorted = false;
-    public bool hideInactive = true;
-
     protected virtual void Start()
     {
         Reposition();
     }
 
-    public List<Transform> GetChildList()
+    // One column: each active child below the one before.
+    public void Reposition()
     {
-        List<Transform> list = new List<Transform>();
+        float y = 0f;
         for (int i = 0; i < transform.childCount; ++i)
         {
             Transform t = transform.GetChild(i);
-            if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
-        }
-        if (sorted) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
-        return list;
-    }
-
-    public void Reposition()
-    {
-        List<Transform> children = GetChildList();
-        int cols = columns > 0 ? columns : 1;
-        int rows = (children.Count + cols - 1) / cols;
-        Vector3[] mins = new Vector3[children.Count];
-        Vector3[] maxs = new Vector3[children.Count];
-        float[] colWidth = new float[cols];
-        float[] rowHeight = new float[Math.Max(rows, 1)];
-        for (int i = 0; i < children.Count; ++i)
-        {
-            NGUIMath.CalculateRelativeWidgetBounds(children[i], children[i], out mins[i], out maxs[i]);
-            colWidth[i % cols] = Mathf.Max(colWidth[i % cols], maxs[i].x - mins[i].x);
-            rowHeight[i / cols] = Mathf.Max(rowHeight[i / cols], maxs[i].y - mins[i].y);
-        }
-        float y = 0f;
-        for (int r = 0; r < rows; ++r)
-        {
-            float x = 0f;
-            for (int c = 0; c < cols && r * cols + c < children.Count; ++c)
-            {
-                int i = r * cols + c;
-                Transform t = children[i];
-                Vector3 pos = t.localPosition;
-                t.localPosition = new Vector3(x + padding.x - mins[i].x, y - padding.y - maxs[i].y, pos.z);
-                x += colWidth[c] + padding.x * 2f;
-            }
-            y -= rowHeight[r] + padding.y * 2f;
+            if (!t.gameObject.activeSelf) continue;
+            Vector3 min, max;
+            NGUIMath.CalculateRelativeWidgetBounds(t, t, out min, out max);
+            t.localPosition = new Vector3(-min.x, y - max.y, t.localPosition.z);
+            y -= max.y - min.y;
         }
     }
 }
@@ -300,17 +230,7 @@ public class UITable : MonoBehaviour
 // Lays its active children out on a grid of fixed cells.
 public class UIGrid : MonoBehaviour
 {
-    public enum Arrangement
-    {
-        Horizontal,
-    }
-
-    public Arrangement arrangement = Arrangement.Horizontal;
-    public int maxPerLine = 0;
     public float cellWidth = 200f;
-    public float cellHeight = 200f;
-    public bool sorted = false;
-    public bool hideInactive = true;
 
     protected virtual void Start()
     {
@@ -323,21 +243,11 @@ public class UIGrid : MonoBehaviour
         for (int i = 0; i < transform.childCount; ++i)
         {
             Transform t = transform.GetChild(i);
-            if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
+            if (t.gameObject.activeSelf) list.Add(t);
         }
-        if (sorted) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
-        int x = 0, y = 0;
-        foreach (Transform t in list)
+        for (int x = 0; x < list.Count; ++x)
         {
-            float z = t.localPosition.z;
-            t.localPosition = arrangement == Arrangement.Horizontal
-                ? new Vector3(cellWidth * x, -cellHeight * y, z)
-                : new Vector3(cellWidth * y, -cellHeight * x, z);
-            if (++x >= maxPerLine && maxPerLine > 0)
-            {
-                x = 0;
-                ++y;
-            }
+            list[x].localPosition = new Vector3(cellWidth * x, 0f, list[x].localPosition.z);
         }
     }
 }
@@ -350,7 +260,6 @@ public class UIInput : MonoBehaviour
     public static UIInput selection;
 
     public UILabel label;
-    public int characterLimit = 0;
     public List<EventDelegate> onSubmit = new List<EventDelegate>();
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
@@ -380,7 +289,6 @@ public class UIInput : MonoBehaviour
         {
             Init();
             if (value == null) value = "";
-            if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
             if (mValue != value)
             {
                 mValue = value;
@@ -528,13 +436,10 @@ public class UIPopupList : MonoBehaviour
 // A check box; in a group (group != 0) checking one unchecks the others.
 public class UIToggle : MonoBehaviour
 {
-    public static List<UIToggle> list = new List<UIToggle>();
     public static UIToggle current;
 
-    public int group = 0;
     public UIWidget activeSprite;
     public bool startsActive = false;
-    public bool optionCanBeNone = false;
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
     [NonSerialized] bool mIsActive = true;
@@ -546,18 +451,8 @@ public class UIToggle : MonoBehaviour
         set
         {
             if (!mStarted) startsActive = value;
-            else if (group == 0 || value || optionCanBeNone) Set(value);
+            else Set(value);
         }
-    }
-
-    void OnEnable()
-    {
-        if (!list.Contains(this)) list.Add(this);
-    }
-
-    void OnDisable()
-    {
-        list.Remove(this);
     }
 
     void Start()
@@ -575,13 +470,6 @@ public class UIToggle : MonoBehaviour
     void Set(bool state)
     {
         if (mIsActive == state) return;
-        if (group != 0 && state)
-        {
-            foreach (UIToggle t in list.ToArray())
-            {
-                if (t != this && t.group == group) t.Set(false);
-            }
-        }
         mIsActive = state;
         if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
         if (current == null)

@@ -346,14 +346,7 @@ public class UIButton : UIButtonColor
 {
     public static UIButton current;
 
-    public string hoverSprite;
-    public string pressedSprite;
-    public string disabledSprite;
-    public bool pixelSnap = false;
     public List<EventDelegate> onClick = new List<EventDelegate>();
-
-    [NonSerialized] UISprite mSprite;
-    [NonSerialized] string mNormalSprite;
 
     // Enabled while the component is and its collider (when it has one) is on.
     public override bool isEnabled
@@ -380,13 +373,6 @@ public class UIButton : UIButtonColor
         }
     }
 
-    protected override void OnInit()
-    {
-        base.OnInit();
-        mSprite = mWidget as UISprite;
-        if (mSprite != null) mNormalSprite = mSprite.spriteName;
-    }
-
     protected virtual void OnEnable()
     {
         if (!isEnabled) SetState(State.Disabled, true);
@@ -400,27 +386,6 @@ public class UIButton : UIButtonColor
             current = this;
             EventDelegate.Execute(onClick);
             current = null;
-        }
-    }
-
-    public override void SetState(State state, bool instant)
-    {
-        base.SetState(state, instant);
-        switch (state)
-        {
-            case State.Normal: SetSprite(mNormalSprite); break;
-            case State.Hover: SetSprite(hoverSprite); break;
-            case State.Pressed: SetSprite(pressedSprite); break;
-            case State.Disabled: SetSprite(disabledSprite); break;
-        }
-    }
-
-    protected void SetSprite(string sp)
-    {
-        if (mSprite != null && !string.IsNullOrEmpty(sp) && mSprite.spriteName != sp)
-        {
-            mSprite.spriteName = sp;
-            if (pixelSnap) mSprite.MakePixelPerfect();
         }
     }
 }

@@ -32,7 +32,6 @@ public abstract class UITweener : MonoBehaviour
 
     public Method method = Method.Linear;
     public Style style = Style.Once;
-    public bool ignoreTimeScale = true;
     public float delay = 0f;
     public float duration = 1f;
     public bool steeperCurves = false;
@@ -67,15 +66,11 @@ public abstract class UITweener : MonoBehaviour
 
     float Now
     {
-        get { return ignoreTimeScale ? Time.realtimeSinceStartup : Time.time; }
+        get { return Time.realtimeSinceStartup; }
     }
 
     float Delta()
     {
-        if (!ignoreTimeScale)
-        {
-            return Time.deltaTime;
-        }
         float now = Time.realtimeSinceStartup;
         float d = mLastReal < 0f ? 0f : Mathf.Max(0f, now - mLastReal);
         mLastReal = now;

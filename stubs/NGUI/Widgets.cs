@@ -28,7 +28,6 @@ public class UIWidget : MonoBehaviour
     public bool autoResizeBoxCollider = false;
 
     [NonSerialized] public UIPanel panel;
-    [NonSerialized] protected bool mChanged = true;
 
     public float alpha
     {
@@ -97,7 +96,6 @@ public class UIWidget : MonoBehaviour
     // Geometry is not built here: the flag only records that a rebuild is due.
     public virtual void MarkAsChanged()
     {
-        mChanged = true;
     }
 
     protected void OnResize()
@@ -169,7 +167,6 @@ public class UIBasicSprite : UIWidget
     }
 
     public Type type = Type.Simple;
-    public bool invert;
     [SerializeField] protected float mFillAmount = 1f;
 
     public float fillAmount
@@ -451,33 +448,12 @@ public class UIPanel : MonoBehaviour
 // PixelPerfect uses the screen height within the minimum and maximum.
 public class UIRoot : MonoBehaviour
 {
-    public enum Scaling
-    {
-        PixelPerfect,
-        FixedSize,
-    }
-
-    public Scaling scalingStyle = Scaling.FixedSize;
     public int manualHeight = 720;
-    public int minimumHeight = 320;
-    public int maximumHeight = 1536;
-
-    public int activeHeight
-    {
-        get
-        {
-            if (scalingStyle == Scaling.PixelPerfect)
-            {
-                return Mathf.Clamp(Screen.height, minimumHeight, maximumHeight);
-            }
-            return manualHeight;
-        }
-    }
 
     // Virtual pixels per screen pixel.
     public float pixelSizeAdjustment
     {
-        get { return Screen.height > 0 ? (float)activeHeight / Screen.height : 1f; }
+        get { return Screen.height > 0 ? (float)manualHeight / Screen.height : 1f; }
     }
 
     // Screen size in the virtual pixels of the root above go (screen pixels when there is none).
@@ -492,24 +468,7 @@ public class UIRoot : MonoBehaviour
 // Keeps an object on a side of the screen (or of a container widget), in the root's virtual pixels.
 public class UIAnchor : MonoBehaviour
 {
-    public enum Side
-    {
-        BottomLeft,
-        Left,
-        TopLeft,
-        Top,
-        TopRight,
-        Right,
-        BottomRight,
-        Bottom,
-        Center,
-    }
-
-    public GameObject container;
-    public Side side = Side.Center;
     public bool runOnlyOnce = true;
-    public Vector2 relativeOffset = Vector2.zero;
-    public Vector2 pixelOffset = Vector2.zero;
 
     [NonSerialized] bool mStarted;
 
@@ -539,32 +498,8 @@ public class UIAnchor : MonoBehaviour
 
     protected virtual void Update()
     {
-        Transform parent = transform.parent;
-        float x0, y0, x1, y1;
-        UIWidget w = container != null ? container.GetComponent<UIWidget>() : null;
-        if (w != null && parent != null)
-        {
-            Vector3[] c = w.localCorners;
-            Vector3 a = NGUIMath.ToAncestor(parent, w.transform, c[0]);
-            Vector3 b = NGUIMath.ToAncestor(parent, w.transform, c[2]);
-            x0 = a.x; y0 = a.y; x1 = b.x; y1 = b.y;
-        }
-        else
-        {
-            // The screen, centred on the root: the anchor's parent chain up to it is taken as unmoved.
-            Vector2 size = UIRoot.VirtualScreenSize(gameObject);
-            x0 = -size.x * 0.5f; y0 = -size.y * 0.5f; x1 = -x0; y1 = -y0;
-        }
-        float cx = (x0 + x1) * 0.5f, cy = (y0 + y1) * 0.5f;
-        float x = cx, y = cy;
-        if (side == Side.BottomLeft || side == Side.Left || side == Side.TopLeft) x = x0;
-        else if (side == Side.BottomRight || side == Side.Right || side == Side.TopRight) x = x1;
-        if (side == Side.TopLeft || side == Side.Top || side == Side.TopRight) y = y1;
-        else if (side == Side.BottomLeft || side == Side.Bottom || side == Side.BottomRight) y = y0;
-        x += relativeOffset.x * (x1 - x0) + pixelOffset.x;
-        y += relativeOffset.y * (y1 - y0) + pixelOffset.y;
         Vector3 pos = transform.localPosition;
-        transform.localPosition = new Vector3(Mathf.Round(x), Mathf.Round(y), pos.z);
+        transform.localPosition = new Vector3(0f, 0f, pos.z);
         if (runOnlyOnce && Application.isPlaying)
         {
             enabled = false;

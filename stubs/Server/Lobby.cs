@@ -100,9 +100,6 @@ namespace GameServer
                 case "SyncMyInfoRequest":
                     me.Name = Str(json, "name") ?? me.Name;
                     me.Photo = Str(json, "photo") ?? me.Photo;
-                    me.Gender = Str(json, "gender");
-                    me.Age = Int(json, "age");
-                    me.Lang = Str(json, "lang");
                     return Json(new { });
                 case "IsFriendsRegisteredRequest":
                     return Json(new { uids = (json["uids"] as JsonArray ?? new JsonArray()).Select(u => u.ToString()).Where(u => s.Find(u) != null).ToList() });
@@ -134,15 +131,8 @@ namespace GameServer
                     return Json(new { });
                 case "ShareLevelRequest":
                 case "ShareUnlockRequest":
-                    me.Shares.Add(name + ": " + Str(json, "message"));
-                    return Json(new { });
                 case "InventoryGiveRequest":
-                    me.Inventory.Add(Str(json, "itemName") + " " + Str(json, "expires"));
-                    return Json(new { });
                 case "UnlockAchievementRequest":
-                    int value;
-                    me.Achievements.TryGetValue(Str(json, "name"), out value);
-                    me.Achievements[Str(json, "name")] = Math.Max(value, Int(json, "value"));
                     return Json(new { });
                 case "GetChatRequest":
                     return Json(ChatAfter(s, Str(json, "room"), Int(json, "lastPos")));
@@ -182,7 +172,7 @@ namespace GameServer
                 a = s.Find(uid);
                 if (a == null)
                 {
-                    a = new Account { Id = uid, Type = Str(json, "type") };
+                    a = new Account { Id = uid };
                     s.Accounts[uid] = a;
                 }
             }

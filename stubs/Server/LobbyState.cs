@@ -10,15 +10,11 @@ namespace GameServer
     public class Account
     {
         public string Id;
-        public string Type;
         public string Login;
         public string Password;
         public string Name = string.Empty;
         public string LastName = string.Empty;
         public string Photo = string.Empty;
-        public string Gender;
-        public int Age;
-        public string Lang;
         public DateTime LastSeen;
 
         public byte[] Save;
@@ -28,7 +24,6 @@ namespace GameServer
 
         public readonly Dictionary<string, int> Wealth = new Dictionary<string, int> { { "RUBIES", 0 }, { "LIVES", LobbyState.MaxLives }, { "PREMIUM_ACCOUNT", 0 } };
         public DateTime? LifeClock;
-        public readonly List<Dictionary<string, object>> Ledger = new List<Dictionary<string, object>>();
 
         public readonly HashSet<string> Friends = new HashSet<string>();
         public readonly List<Dictionary<string, object>> Gifts = new List<Dictionary<string, object>>();
@@ -41,9 +36,6 @@ namespace GameServer
 
         public int Rating = 1200;
         public readonly Dictionary<string, int> Campaigns = new Dictionary<string, int>();
-        public readonly Dictionary<string, int> Achievements = new Dictionary<string, int>();
-        public readonly List<string> Shares = new List<string>();
-        public readonly List<string> Inventory = new List<string>();
         public readonly Queue<Dictionary<string, object>> Commands = new Queue<Dictionary<string, object>>();
     }
 
@@ -129,7 +121,6 @@ namespace GameServer
             if (type == "LIVES")
                 value = Math.Min(MaxLives, value);
             a.Wealth[type] = value;
-            a.Ledger.Add(new Dictionary<string, object> { { "type", type }, { "delta", delta }, { "balance", value }, { "txType", txType }, { "time", now } });
             Regenerate(a, now);
         }
 

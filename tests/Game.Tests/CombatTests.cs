@@ -127,6 +127,21 @@ public class CombatTests : IDisposable
 
     // A kill that takes the hero over the next level's threshold: the level and a skill point come,
     // the skill choice opens, and the skill clicked there takes the point.
+    // A fallen building's slot keeps its one button, which serves the next building there.
+    [Fact]
+    public void AFallenBuildingsSlotKeepsOneButton()
+    {
+        PlayerClass me = The.Players.Local;
+        BuildingSpawn spawn = The.gameLogic.buildingSpawns.Find(s => s.building == null && s.IsAllowedToBuid(me));
+        BuildingKind mill = BuildingsSetup.GetBuildingKind(me.Race, BuildingRole.WoodGenerator);
+        spawn.ImmediateBuild(mill, me).DestroyOwnBuilding();
+        Engine.Run(1f);
+        spawn.ImmediateBuild(mill, me);
+        Engine.Run(1f);
+
+        Assert.Single(The.gameLogic.gui.smallUpgradeButtons.FindAll(b => b != null && b.buildingSpawn == spawn));
+    }
+
     [Fact]
     public void AKillLevelsTheHeroUpAndTheSkillChosenTakesThePoint()
     {

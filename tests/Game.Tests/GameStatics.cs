@@ -130,21 +130,7 @@ public static class GameStatics
         HostTables.Register();
         Engine.LoadFirstScene(HostTables.FirstScene);
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Loader", 5f));
-        Assert.True(Engine.RunUntil(() => MenuButton("Skirmish") != null, 300f));
-    }
-
-    // A main menu button by its caption.
-    public static GameObject MenuButton(string caption)
-    {
-        foreach (UILabel label in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)))
-        {
-            UIButton button = NGUITools.FindInParents<UIButton>(label.gameObject);
-            if (label.text == caption && button != null && NGUITools.FindInParents<MainMenuButtonPanel>(button.gameObject) != null)
-            {
-                return button.gameObject;
-            }
-        }
-        return null;
+        Assert.True(Engine.RunUntil(() => HostScreen.Find("Skirmish") != null, 300f));
     }
 
     // The host's tables, its project config and a new profile in a campaign level of the host's,

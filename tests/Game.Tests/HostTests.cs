@@ -23,7 +23,7 @@ public class HostTests : IDisposable
     {
         Assert.Equal("MainMenu", Application.loadedLevelName);
         Assert.NotNull(MainMenu.GetInstance());
-        Assert.NotNull(GameStatics.MenuButton("Campaign"));
+        Assert.NotNull(HostScreen.Find("Campaign"));
     }
 
     // A new install has no profile: choosing a campaign makes one and opens its map, where the first
