@@ -224,6 +224,8 @@ public class GameLogic : Script
         if (NetworkLogic.IsNetworkGame() && Ping.PingSingleton != null && networkLogic != null)
             Ping.PingSingleton.StartSendRequiests(networkLogic.OnPlayerTimeout);
         GameTimeScale = gameTimeScale;
+        if (UseCampaignProgress && The.Players.Local.sessionPlayer != null)
+            The.Players.Local.sessionPlayer.OnGameStart();
         if (Session.PaymentServiceExists())
             Session.IntegrationService.PaymentService.OnEnteredMission();
         ShowOnBottomPanel(The.Players.Local.UnitBuildContainer);
@@ -521,6 +523,25 @@ public class GameLogic : Script
         drop.resourceType = type;
         drop.amount = amount;
         drop.ManualStart(position, index);
+    }
+
+    // A fallen enemy of the local side may leave an item, by its kind's drop chances, of a kind the
+    // profile owns none of; the hero who walks over it (or the match's end) collects it.
+    public void TryDropArtifact(Monster monster)
+    {
+        SessionPlayer profile = The.Players.Local.sessionPlayer;
+        ArtifactsDropConfig drops;
+        if (!UseCampaignProgress || profile == null || !The.Players.Local.IsEnemy(monster.attackable.player) || !ArtifactsSetup.MonsterDrop.TryGetValue(monster.MonsterKind, out drops))
+            return;
+        int index = 0;
+        foreach (KeyValuePair<ArtifactKind, lfloat> drop in drops)
+        {
+            if (profile.CanDropArtifact(drop.Key) && Random.Range(0f, 1f) < drop.Value.GetValue(monster.level) * profile.GetDropMultiplier())
+            {
+                GameObject go = new GameObject("Dropped " + drop.Key);
+                go.AddComponent<ArtifactObject>().ManualStart(profile.CreateArtifact(drop.Key, 1), monster.graphTraveler.graphPosition, index++);
+            }
+        }
     }
 
     // Everything still lying on the lane goes to the local side.

@@ -417,7 +417,10 @@ public class Monster : MonoBehaviour
             animator.Death = true;
         StartCoroutine(DieLater(delay));
         if (drop && config != null)
+        {
             attackable.TryDropResources(config.BuyCost);
+            The.gameLogic.TryDropArtifact(this);
+        }
         The.gameLogic.OnUnitDied(attackable);
     }
 

@@ -268,6 +268,11 @@ public static class Session
         bool win = state == FinishState.Win || state == FinishState.Victory;
         if (GameType == GameType.Campaign && player != null)
         {
+            // The items have worn for the match's time; the broken ones come off.
+            if (logic != null)
+            {
+                player.CheckBrokenArtifacts();
+            }
             if (win && logic != null)
             {
                 player.WinLevel();

@@ -125,6 +125,25 @@ public class CombatTests : IDisposable
         return count;
     }
 
+    // A fallen enemy leaves an item by its kind's drop chances (a dragon's: three items, a tenth each);
+    // the match's end collects it for the new-items popup, and a kind that is owned drops no more.
+    [Fact]
+    public void AFallenEnemyDropsAnItemThatIsCollectedAndDropsNoMoreOfAnOwnedKind()
+    {
+        Predicate<AbstractDroppedResource> item = d => d is ArtifactObject && d != null;
+        for (int deaths = 0; deaths < 200 && AbstractDroppedResource.lying.Find(item) == null; deaths++)
+            StillUnit(MonsterKind.Dragon, Player.Computer, 8).Die(0f, true);
+        ArtifactObject drop = (ArtifactObject)AbstractDroppedResource.lying.Find(item);
+        Assert.NotNull(drop);
+        Assert.True(player.CanDropArtifact(drop.Artifact.ArtifactKind));
+
+        GameLogic.CollectAllResources();
+
+        Assert.Contains(drop.Artifact, player.gameInfo.CollectedArtifacts);
+        Assert.True(player.OwnsArtifact(drop.Artifact));
+        Assert.False(player.CanDropArtifact(drop.Artifact.ArtifactKind));
+    }
+
     // A kill that takes the hero over the next level's threshold: the level and a skill point come,
     // the skill choice opens, and the skill clicked there takes the point.
     // A fallen building's slot keeps its one button, which serves the next building there.

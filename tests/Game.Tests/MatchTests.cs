@@ -36,12 +36,19 @@ public class MatchTests : IDisposable
         human.UpdateUnlocked();
         human.Increase(ResourceType.Wood, 20000);
         human.Increase(ResourceType.Crystal, 20000);
+        // An item worn almost through (a few seconds of its life left) breaks in the match.
+        Artifact worn = player.CreateArtifact(ArtifactKind.SteamTurbineAccelerator, 1);
+        worn.Durability = 0.002f;
+        Assert.True(player.CollectArtifactRaw(worn, true) && player.EquipArtifact(worn));
         The.gameLogic.TogleSkirmishAI();
 
         Assert.True(Engine.RunUntil(() => The.gameLogic == null || The.gameLogic.GameEnded, 1200f));
 
         Assert.False(Building.IsAlive(enemyMain));
         Assert.True(player.IsLevelCompleted(level.GetLevelName()));
+        // It came off and is listed for the victory screen's broken-items step.
+        Assert.False(player.IsEquipped(worn));
+        Assert.Equal(new[] { worn }, player.gameInfo.BrokenArtifacts);
         // The victory screen: its reward taken, then each popup it shows and the screen itself closed,
         // the campaign map follows.
         Assert.True(Engine.RunUntil(() => HostScreen.Click("rewardButtonSmall"), 10f));
