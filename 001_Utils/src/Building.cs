@@ -214,6 +214,7 @@ public class Building : MonoBehaviour
                 {
                     attackable.HP = attackable.MaxHP;
                     SetState(State.Ready);
+                    StatisticCollector.BuildingBuilt(buildingKind, level, transform.position.x, this);
                     if (listener != null)
                         listener.OnBuildingReady(false);
                 }

@@ -3008,6 +3008,12 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
         }
     }
 
+    // The game quits: the last statistics event, with who was signed in.
+    void OnApplicationQuit()
+    {
+        StatisticCollector.ApplicationQuit(currentAuth);
+    }
+
     public void NotifyWhenLivesFull(bool onlyWhenEmpty)
     {
         if (Session.PaymentServiceExists())

@@ -60,6 +60,7 @@ public class LoaderUI : LoadingCommon {
         {
             yield break;
         }
+        StatisticCollector.MainMenuLoading();
         yield return StartCoroutine(this.LoadSceneWithProgress("MainMenu"));
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for the game's statistics and benchmark server: POST /stats/stats.php takes a GameUpdate
-// ({clientid, stats:[events]}) or a single event as JSON and answers OK; GET /benchmark/benchmark.php
+// ({clientid, stats:[events]}) or a single event as JSON, prints each event's name and answers OK; GET /benchmark/benchmark.php
 // ?description=&device=&platform=&result=&mark= keeps the result in memory and answers its place
 // among all results by mark.
 using System;
@@ -21,8 +21,10 @@ namespace GameServer
             List<KeyValuePair<string, double>> marks = new List<KeyValuePair<string, double>>();
             app.MapPost("/stats/stats.php", (HttpContext ctx) =>
             {
-                // Nothing reads the events back: the body need only be JSON.
-                JsonNode.Parse(new StreamReader(ctx.Request.Body).ReadToEndAsync().Result);
+                // Nothing reads the events back: each event's name is printed, so a run shows what arrived.
+                JsonNode body = JsonNode.Parse(new StreamReader(ctx.Request.Body).ReadToEndAsync().Result);
+                foreach (JsonNode stat in body?["stats"] as JsonArray ?? new JsonArray(body))
+                    Console.WriteLine("stats: " + stat?["evnt"]);
                 return Results.Text("OK");
             });
             app.MapGet("/benchmark/benchmark.php", (string description, string device, string platform, string result, string mark) =>

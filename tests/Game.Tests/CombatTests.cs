@@ -144,6 +144,24 @@ public class CombatTests : IDisposable
         Assert.False(player.CanDropArtifact(drop.Artifact.ArtifactKind));
     }
 
+    // A building the player finishes is reported at the statistics level 3 (the default).
+    [Fact]
+    public void AFinishedBuildingIsReportedToTheStatistics()
+    {
+        StatisticCollector.Init();
+        List<GameStat> queued = (List<GameStat>)typeof(StatisticCollector).GetField("requests", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        PlayerClass me = The.Players.Local;
+        me.Increase(ResourceType.Wood, 5000);
+        me.Increase(ResourceType.Crystal, 5000);
+        BuildingSpawn spawn = The.gameLogic.buildingSpawns.Find(s => s.building == null && s.IsAllowedToBuid(me));
+        Assert.True(spawn.Build(BuildingRole.WoodGenerator, me));
+        Assert.DoesNotContain(queued, s => s is BuildingBuilt);
+
+        Engine.Run(BuildingsSetup.GetBuildingConfig(spawn.building.buildingKind).ConstructionTime + 1f);
+
+        Assert.Single(queued, s => s is BuildingBuilt);
+    }
+
     // A kill that takes the hero over the next level's threshold: the level and a skill point come,
     // the skill choice opens, and the skill clicked there takes the point.
     // A fallen building's slot keeps its one button, which serves the next building there.
