@@ -3142,6 +3142,7 @@ public class SessionPlayer
 			}
 			Session.IntegrationService.LoginData.bonuses.Clear();
 		}
+		ApplyGoldBonus();
 		Validate();
 	}
 

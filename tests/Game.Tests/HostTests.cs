@@ -49,6 +49,27 @@ public class HostTests : IDisposable
         Assert.Equal(DifficultyLevel.Easy, Session.sessionPlayer.DifficultyLevel);
     }
 
+    // Bonus gold that came before a campaign was picked (the daily bonus at sign-in) reaches the purse
+    // of the campaign picked next, once.
+    [Fact]
+    public void BonusGoldFromBeforeTheCampaignIsPickedReachesItsPurse()
+    {
+        SessionPlayer saved = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
+        int gold = saved.Gold[Campaign.HumanCampaign];
+        Session.sessionPlayer = saved;
+        saved.AddBonusGold(100);
+        Session.SoftSave();
+        Session.sessionPlayer = null;
+
+        Assert.True(HostScreen.Click("Campaign"));
+        Engine.Run(1f);
+        Assert.True(HostScreen.Click("HumanCampaign"));
+        Engine.Run(2f);
+
+        Assert.Equal(gold + 100, (int)Session.sessionPlayer.Gold[Campaign.HumanCampaign]);
+        Assert.False(Session.sessionPlayer.ApplyGoldBonus());
+    }
+
     [Fact]
     public void SkirmishPopupOfTheMainMenuStartsTheSkirmishMap()
     {
