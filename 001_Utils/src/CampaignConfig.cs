@@ -38,10 +38,11 @@ public class CampaignConfig
         return level != null ? level.GetLevelName() : null;
     }
 
-    // One star (an Easy win) for each mission before it.
+    // Five stars for each four missions before it: an Easy win (one star) each time falls short from
+    // the fifth mission on, unless a harder win or bought stars make up the difference.
     public int GetNeededStartForLevel(int index)
     {
-        return index - 1;
+        return (index - 1) * 5 / 4;
     }
 
     public int GetTotalStars()

@@ -70,6 +70,29 @@ public class HostTests : IDisposable
         Assert.False(Session.sessionPlayer.ApplyGoldBonus());
     }
 
+    // A player who wins each mission on Easy (one star) meets the star gate at the fifth: its selector
+    // offers stars for rubies instead of the difficulties, and without the rubies the payment window.
+    [Fact]
+    public void StarGateStopsAPlayerOfEasyWinsAtTheFifthMission()
+    {
+        Assert.True(HostScreen.Click("Campaign"));
+        Engine.Run(1f);
+        Assert.True(HostScreen.Click("HumanCampaign"));
+        Engine.Run(2f);
+        CampaignConfig campaign = CampaignSetup.Campaigns[Campaign.HumanCampaign];
+        for (int index = 1; index <= 5; index++)
+        {
+            Assert.True(GuiBase.ShowDifficultySelectorOrLoadLevel(campaign.GetLevelByIndex(index)));
+            DifficultySelector selector = (DifficultySelector)UnityEngine.Object.FindObjectOfType(typeof(DifficultySelector));
+            Assert.Equal(index < 5, selector.easyButton.gameObject.activeSelf);
+            Assert.Equal(index == 5, selector.buyStarsButton.activeSelf);
+            Session.sessionPlayer.CompletedLevels[campaign.GetLevelName(index)] = DifficultyLevel.Easy;
+        }
+
+        Assert.True(HostScreen.Click("buyStarsButton"));
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(BuyScreenNew)));
+    }
+
     [Fact]
     public void SkirmishPopupOfTheMainMenuStartsTheSkirmishMap()
     {
