@@ -291,6 +291,7 @@ public class MainMenu : Script, IntegrationCallback
                     this.AddButton("GiftCardButton", () => { GuiBase.GiftCardPopup(null); }, 1);
                 }
 
+                this.AddButton("Options", () => this.SetState(MainMenu.MainMenuState.Options), 1);
                 this.AddButton("Quit", new System.Action(this.Quit));
                 break;
 
