@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Platform loader with no store sign-in. All callbacks are left empty and the next scene loads
-/// straight away.
+/// Platform loader with no store sign-in. The next scene loads once the payment system is in, when
+/// the uid that the saves are kept under is known; the other callbacks are left empty.
 /// </summary>
 public class DefaultPlatformLoader : MonoBehaviour, IntegrationCallback {
     public ProjectConfig ProjectConfig;
@@ -12,7 +12,6 @@ public class DefaultPlatformLoader : MonoBehaviour, IntegrationCallback {
         GlobalSetup.SetProjectConfig(ProjectConfig);
         // The project config must be set before the integration service starts.
         Session.IntegrationService.StartSystem(this);
-        Session.LoadNextSceneAfterPlatformLoader();
     }
 
     public void OnLoginFailed(string message)
@@ -41,5 +40,6 @@ public class DefaultPlatformLoader : MonoBehaviour, IntegrationCallback {
 
     public void OnPaymentSystemInit()
     {
+        Session.LoadNextSceneAfterPlatformLoader();
     }
 }
