@@ -51,6 +51,8 @@ public static class Program
                 break;
             Engine.Step();
         }
+        // `quit` and the end of the input end the game as the player does: OnApplicationQuit, prefs saved.
+        Application.Quit();
         return 0;
     }
 
