@@ -46,7 +46,7 @@ public static partial class HostTables
         Obj("Localization", (GameObject)null, C<CustomLocalization>(l =>
         {
             l.ProjectConfig = Config;
-            l.languages = new[] { Resources.Load<TextAsset>("English"), Resources.Load<TextAsset>("Russian") };
+            l.languages = new[] { Resources.Load<TextAsset>("English"), Resources.Load<TextAsset>("Russian"), Resources.Load<TextAsset>("Spanish") };
         }));
     }
 
@@ -89,6 +89,8 @@ public static partial class HostTables
     {
         GameObject center = Interface();
         Comix comic = comix == null ? null : Comic(center, comix, pages, frames, comix == typeof(InitialComixPaged) ? 1 : 0);
+        // The language list (the comic follows a change of language).
+        Obj("LanguageSelection", center, C<BoxCollider>(), C<UIPopupList>(p => p.textLabel = Add<UILabel>(Obj("Label", p))), C<CustomLanguageSelection>());
         Loading<LoaderUI>(center, l =>
         {
             l.ProjectConfig = Config;

@@ -11,7 +11,7 @@ public class ProjectConfig : MonoBehaviour
     public string LastBuildMachine = "build";
     public string LastBuildUser = "build";
     public string BuildConfig = "Release";
-    public List<Language> Languages = new List<Language> { Language.English, Language.Russian };
+    public List<Language> Languages = new List<Language> { Language.English, Language.Russian, Language.Spanish };
     public Quality MaxQuality = Quality.High;
     public PartnerKind Partner = PartnerKind.Soomla;
     public BuildFlags Flags = BuildFlags.None;

@@ -387,7 +387,8 @@ public class UIInput : MonoBehaviour
     }
 }
 
-// A choice among items; setting value runs onChange with current set.
+// A choice among items; setting value runs onChange with current set. A click opens the items
+// (one labelled child each); a click on an item chooses it and closes them.
 public class UIPopupList : MonoBehaviour
 {
     public static UIPopupList current;
@@ -414,6 +415,20 @@ public class UIPopupList : MonoBehaviour
                     current = null;
                 }
             }
+        }
+    }
+
+    void OnClick()
+    {
+        GameObject list = new GameObject("Items");
+        list.transform.parent = transform;
+        foreach (string item in items)
+        {
+            string chosen = item;
+            GameObject entry = new GameObject(item);
+            entry.transform.parent = list.transform;
+            entry.AddComponent<UILabel>().text = item;
+            UIEventListener.Get(entry).onClick = go => { Destroy(list); value = chosen; };
         }
     }
 

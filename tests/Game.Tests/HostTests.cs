@@ -2,6 +2,7 @@
 // DefaultPlatformLoader, Session and LoaderUI (and the intro comic) to the main menu's buttons, which
 // the host clicks as its `click` command does (HostScreen.Click): a new campaign, a skirmish.
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -24,6 +25,94 @@ public class HostTests : IDisposable
         Assert.Equal("MainMenu", Application.loadedLevelName);
         Assert.NotNull(MainMenu.GetInstance());
         Assert.NotNull(HostScreen.Find("Campaign"));
+    }
+
+    // The Main page's Options button opens the Options page; the developer pages (Keys, Tests) come
+    // with the tenth visit; Keys opens the key bindings, a Tests entry loads its scene.
+    [Fact]
+    public void OptionsPageOpensFromTheMainPageWithItsDeveloperPagesOnTheTenthVisit()
+    {
+        for (int visit = 1; visit < 10; visit++)
+        {
+            Assert.True(HostScreen.Click("Options"));
+            Engine.Run(1f);
+            Assert.NotNull(HostScreen.Find("Quality"));
+            Assert.Null(HostScreen.Find("Tests"));
+            Assert.True(HostScreen.Click("Back"));
+            Engine.Run(1f);
+        }
+        Assert.True(HostScreen.Click("Options"));
+        Engine.Run(1f);
+        Assert.True(HostScreen.Click("Keys"));
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(KeyboardSettingsPopup)));
+        Assert.True(HostScreen.Click("Tests"));
+        Engine.Run(1f);
+        Assert.True(HostScreen.Click("Stability"));
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "StabilityTest", 10f));
+    }
+
+    // The quit question asks about the game; its Exit ends the game, its close keeps it running.
+    [Fact]
+    public void QuitAsksToQuitTheGameAndEndsItOnExit()
+    {
+        Assert.True(HostScreen.Click("Quit"));
+        Engine.Run(1f);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<UILabel>(), l => l.text == "Quit the game?");
+        Assert.True(HostScreen.Click("CloseButton"));
+        Engine.Run(1f);
+        Assert.False(Engine.QuitRequested);
+
+        Assert.True(HostScreen.Click("Quit"));
+        Engine.Run(1f);
+        Assert.True(HostScreen.Click("ConfirmButton"));
+        Assert.True(Engine.QuitRequested);
+    }
+
+    // With a profile saved, the next start goes to the loader without the intro comic.
+    [Fact]
+    public void SavedProfileStartsWithoutTheIntroComic()
+    {
+        Assert.True(HostScreen.Click("Campaign"));
+        Engine.Run(1f);
+        Assert.True(HostScreen.Click("HumanCampaign"));
+        Engine.Run(2f);
+
+        string prefs = Engine.PrefsFolder;
+        GameStatics.Reset();
+        Engine.PrefsFolder = prefs;
+        HostTables.Register();
+        Engine.LoadFirstScene(HostTables.FirstScene);
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LoaderNoComix", 5f));
+    }
+
+    // The language button offers the three languages of the build; Spanish turns the menu Spanish.
+    [Fact]
+    public void LanguagePickerOffersThreeLanguagesAndSwitchesToTheChosenOne()
+    {
+        Assert.True(HostScreen.Click("languageButton"));
+        Engine.Run(1f);
+        Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<LanguageButton>().Length);
+        Assert.True(HostScreen.Click("Español"));
+        Engine.Run(1f);
+
+        Assert.Equal(Language.Spanish, Session.CurrentLanguage);
+        Assert.NotNull(HostScreen.Find("Opciones"));
+    }
+
+    // The host's end of input ends the game as the player does: the language chosen on the loader's
+    // list (a pref set without a save) is kept for the next start.
+    [Fact]
+    public void HostEndOfInputKeepsTheLanguageChosenOnTheLoader()
+    {
+        GameStatics.Reset();
+        string prefs = Engine.PrefsFolder;
+        string input = Path.Combine(prefs + "-data", "input.txt");
+        Directory.CreateDirectory(prefs + "-data");
+        File.WriteAllText(input, "wait 1\nclick LanguageSelection\nclick Russian\n");
+
+        Assert.Equal(0, Program.Main(new[] { "--prefs", prefs, "--input", input }));
+
+        Assert.Contains("Language\tRussian", File.ReadAllText(Path.Combine(prefs, "playerprefs.txt")));
     }
 
     // A new install has no profile: choosing a campaign makes one and opens its map, where the first
