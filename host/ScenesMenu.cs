@@ -89,7 +89,7 @@ public static partial class HostTables
     {
         GameObject center = Interface();
         Comix comic = comix == null ? null : Comic(center, comix, pages, frames, comix == typeof(InitialComixPaged) ? 1 : 0);
-        // The language list (the comic follows a change of language).
+        // The language list of the first screens, before the main menu has its language button.
         Obj("LanguageSelection", center, C<BoxCollider>(), C<UIPopupList>(p => p.textLabel = Add<UILabel>(Obj("Label", p))), C<CustomLanguageSelection>());
         Loading<LoaderUI>(center, l =>
         {

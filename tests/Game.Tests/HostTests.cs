@@ -92,7 +92,7 @@ public class HostTests : IDisposable
         Assert.True(HostScreen.Click("languageButton"));
         Engine.Run(1f);
         Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<LanguageButton>().Length);
-        Assert.True(HostScreen.Click("Español"));
+        Assert.True(HostScreen.Click("Spanish"));
         Engine.Run(1f);
 
         Assert.Equal(Language.Spanish, Session.CurrentLanguage);
