@@ -242,7 +242,7 @@ public static class Session
             return;
         }
         CurrentLevel = level;
-        LoadCurrentGameLevelOrComix();
+        GuiBase.ShowDifficultySelectorOrLoadLevel(level);
     }
 
     // Ends the match once: statistics, the result kept in the profile, then the next scene (a

@@ -155,18 +155,25 @@ public class ScreensTests : IDisposable
         Assert.Equal(0, Gold);
     }
 
-    // The map's Play button plays the next level: its comic first, then the level itself.
+    // The map's Play button offers the next level at a difficulty chosen next (a profile loaded from
+    // its save has none), then plays its comic and the level itself.
     [Fact]
-    public void CampaignMapPlayButtonPlaysTheNextLevelAfterItsComic()
+    public void CampaignMapPlayButtonPlaysTheNextLevelAtTheChosenDifficultyAfterItsComic()
     {
         LevelConfig next = player.DetectNextUnlockedLevel();
         Assert.True(UnityEngine.Object.FindObjectsOfType(typeof(LevelButtonNew)).Length > 1);
+        new GameObject("IntegrationService").AddComponent<IntegrationService>();
+        Session.SoftSave();
+        Session.Save = null;
+        Assert.Equal(DifficultyLevel.None, Session.LoadSave().DifficultyLevel);
 
         Assert.True(UICamera.HostClick(WorldMapOver.GetInstance().PlayButton.gameObject));
+        Assert.True(HostScreen.Click("Hard"));
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == next.Comix, 5f));
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == next.Scene, 300f));
 
         Assert.Equal(GameType.Campaign, Session.GameType);
         Assert.Same(next, Session.CurrentLevel);
+        Assert.Equal(DifficultyLevel.Hard, Session.sessionPlayer.DifficultyLevel);
     }
 }
