@@ -226,6 +226,9 @@ public class GameLogic : Script
         GameTimeScale = gameTimeScale;
         if (Session.PaymentServiceExists())
             Session.IntegrationService.PaymentService.OnEnteredMission();
+        // A campaign mission or a ranked game takes a life; a win gives it back (Session.FinishLevel).
+        if ((Session.GameType == GameType.Campaign || (NetworkLogic.IsNetworkGame() && Session.UseLobby)) && Session.IntegrationServiceExists() && !Session.IntegrationService.IsPremiumAccount())
+            Session.IntegrationService.Consume(WealthType.LIVES, 1, TransactionType.SpendLife);
         ShowOnBottomPanel(The.Players.Local.UnitBuildContainer);
         if (The.Players.Local.Hero != null)
             ShowOnBottomPanel(The.Players.Local.Hero.SpellContainer);

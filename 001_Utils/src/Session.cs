@@ -271,6 +271,10 @@ public static class Session
             if (win && logic != null)
             {
                 player.WinLevel();
+                if (IntegrationServiceExists())
+                {
+                    IntegrationService.ReturnLife();
+                }
             }
             SaveToServer(false);
             if (win && logic != null && logic.gui != null && logic.gui.WinScreenNewPrefab != null)
@@ -294,6 +298,10 @@ public static class Session
             if (IntegrationServiceExists())
             {
                 IntegrationService.FinishMultiplayerGame(win);
+                if (win && UseLobby)
+                {
+                    IntegrationService.ReturnLife();
+                }
             }
             Network.Disconnect();
             Ping.StopSendRequests();

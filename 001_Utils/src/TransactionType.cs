@@ -12,6 +12,7 @@ public enum TransactionType
     Resurrect,
     PurchaseLives,
     PurchaseStars,
+    SpendLife,
     ReturnLife,
     LifeIncomeByTimer,
 }

@@ -49,6 +49,44 @@ public class HostTests : IDisposable
         Assert.Equal(DifficultyLevel.Easy, Session.sessionPlayer.DifficultyLevel);
     }
 
+    // A campaign mission takes a life as it starts and a win gives it back; with none left, the map's
+    // Play button opens the lives popup, whose purchase (no rubies) opens the store, which answers unpaid.
+    [Fact]
+    public void AMissionTakesALifeAWinGivesItBackAndWithNoneLeftTheLivesPopupOpens()
+    {
+        IntegrationService service = Session.IntegrationService;
+        Assert.True(HostScreen.Click("Campaign"));
+        Engine.Run(1f);
+        Assert.True(HostScreen.Click("HumanCampaign"));
+        Engine.Run(2f);
+        service.Set(WealthType.LIVES, 1);
+        for (int mission = 1; mission <= 2; mission++)
+        {
+            Assert.True(HostScreen.Click("PlayButton"));
+            Assert.True(HostScreen.Click("Easy"));
+            Assert.True(Engine.RunUntil(() => The.gameLogic != null && The.gameLogic.GameStarted, 300f));
+            Assert.Equal(0, service.Get(WealthType.LIVES));
+            if (mission == 1)
+            {
+                The.gameLogic.Win();
+                Assert.Equal(1, service.Get(WealthType.LIVES));
+            }
+            Session.LoadScene("UpgradeScreen", false);
+            Engine.Run(2f);
+        }
+
+        Assert.True(HostScreen.Click("PlayButton"));
+        Engine.Run(1f);
+        Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(DifficultySelector)));
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(LifePopup)));
+        Assert.True(HostScreen.Click("LiveButton"));
+        Engine.Run(1f);
+        Assert.True(HostScreen.Click("purchase_25_rubies"));
+        Engine.Run(2f);
+        Assert.Equal(0, service.Get(WealthType.RUBIES));
+        Assert.Equal(0, service.Get(WealthType.LIVES));
+    }
+
     [Fact]
     public void SkirmishPopupOfTheMainMenuStartsTheSkirmishMap()
     {
