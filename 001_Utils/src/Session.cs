@@ -292,6 +292,11 @@ public static class Session
             return;
         }
         string next = GameType == GameType.Network || GameType == GameType.AfterNetwork ? "Multiplayer" : "MainMenu";
+        // The outcome stays on the screen until the next scene (a peer that left has its own message).
+        if (state != FinishState.Disconnected && The.ui != null)
+        {
+            The.ui.messages.Add(Localization.Get(win ? "Victory" : "Defeat"), MessageKind.Centred, "Finish", ResultSeconds);
+        }
         if (GameType == GameType.Network)
         {
             // The match's normal end: the lobby game is reported and the peers part.

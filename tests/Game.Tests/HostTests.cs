@@ -97,5 +97,11 @@ public class HostTests : IDisposable
         Assert.True(Engine.RunUntil(() => The.gameLogic != null && The.gameLogic.GameStarted, 10f));
         Assert.Equal("Skirmish01", Application.loadedLevelName);
         Assert.Equal(GameType.Skirmish, Session.GameType);
+
+        // Left alone, the player's side falls to the computer's: the outcome is shown, then the menu.
+        Assert.True(Engine.RunUntil(() => The.gameLogic.GameEnded, 600f));
+        Engine.Run(1f);
+        Assert.Contains("Label: " + Localization.Get("Defeat"), GUI.HostDrawn);
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MainMenu", 5f));
     }
 }
