@@ -242,7 +242,7 @@ public static class Session
             return;
         }
         CurrentLevel = level;
-        LoadCurrentGameLevelOrComix();
+        GuiBase.ShowDifficultySelectorOrLoadLevel(level);
     }
 
     // Ends the match once: statistics, the result kept in the profile, then the next scene (a
@@ -276,6 +276,10 @@ public static class Session
             if (win && logic != null)
             {
                 player.WinLevel();
+                if (IntegrationServiceExists())
+                {
+                    IntegrationService.ReturnLife();
+                }
             }
             SaveToServer(false);
             if (win && logic != null && logic.gui != null && logic.gui.WinScreenNewPrefab != null)
@@ -293,12 +297,21 @@ public static class Session
             return;
         }
         string next = GameType == GameType.Network || GameType == GameType.AfterNetwork ? "Multiplayer" : "MainMenu";
+        // The outcome stays on the screen until the next scene (a peer that left has its own message).
+        if (state != FinishState.Disconnected && The.ui != null)
+        {
+            The.ui.messages.Add(Localization.Get(win ? "Victory" : "Defeat"), MessageKind.Centred, "Finish", ResultSeconds);
+        }
         if (GameType == GameType.Network)
         {
             // The match's normal end: the lobby game is reported and the peers part.
             if (IntegrationServiceExists())
             {
                 IntegrationService.FinishMultiplayerGame(win);
+                if (win && UseLobby)
+                {
+                    IntegrationService.ReturnLife();
+                }
             }
             Network.Disconnect();
             Ping.StopSendRequests();
