@@ -15,6 +15,7 @@ public static class Program
     public static int Main(string[] args)
     {
         TextReader input = Console.In;
+        string firstScene = HostTables.FirstScene;
         for (int i = 0; i < args.Length; i++)
         {
             switch (args[i])
@@ -32,13 +33,14 @@ public static class Program
                     break;
                 case "--input": input = File.OpenText(args[++i]); break;
                 case "--realtime": realtime = true; break;
+                case "--scene": firstScene = args[++i]; break;
                 default:
-                    Console.Error.WriteLine("usage: Host [--hosts name=127.0.0.1:port,...] [--prefs DIR] [--seed N] [--screen WxH] [--input FILE] [--realtime]");
+                    Console.Error.WriteLine("usage: Host [--hosts name=127.0.0.1:port,...] [--prefs DIR] [--seed N] [--screen WxH] [--input FILE] [--realtime] [--scene NAME]");
                     return 2;
             }
         }
         HostTables.Register();
-        Engine.LoadFirstScene(HostTables.FirstScene);
+        Engine.LoadFirstScene(firstScene);
         Engine.Step();
         string line;
         while (!Engine.QuitRequested && (line = input.ReadLine()) != null)

@@ -28,7 +28,11 @@ public static partial class HostTables
             foreach (string scene in set.Value)
             {
                 bool network = set.Key != MultiplayerKind.Skirmish;
-                Engine.RegisterScene(scene, () => Level(Race.Human, Race.Nature, Script("NetworkScenario"), network, 16));
+                Engine.RegisterScene(scene, () =>
+                {
+                    Level(Race.Human, Race.Nature, Script("NetworkScenario"), network, 16);
+                    Obj("RedirectToMultiplayer", (GameObject)null, C<RedirectToMultiplayer>());
+                });
             }
         Test("Benchmark2", Script("BenchmarkScenario"));
         Test("AllUnits", Script("NewUnit_TestScenario"));
@@ -36,6 +40,12 @@ public static partial class HostTables
         // The stability test lines its units up along the one edge between the lane's ends.
         Engine.RegisterScene("StabilityTest", () => Level(Race.Human, Race.Nature, Script("StabilityTestScenario"), false, 2));
         Test("RamTest", Script("RamTestScenario"));
+        // The developers' scenes, started by name (the host's --scene).
+        foreach (string dev in new[] { "Empty", "BotWars", "Lanvavan", "Ralrizo" })
+            Test(dev, Script(dev + "Scenario"));
+        Engine.RegisterScene("Empty2", () => Obj("Empty2", (GameObject)null, C<FPS>(), C<Empty2Scenario>(e => e.DefaultSkin = Skin())));
+        Engine.RegisterScene("ShaderPrecompiler", () => Obj("ShaderPrecompiler", (GameObject)null, C<ShaderPrecompiler>(p =>
+            p.materials = new List<Material> { Resources.Load<Material>("Materials/Units"), Resources.Load<Material>("Materials/Buildings") })));
     }
 
     // A scenario class by name (several are internal to the game).

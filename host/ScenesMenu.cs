@@ -14,6 +14,19 @@ public static partial class HostTables
             Obj("DefaultPlatformLoader", (GameObject)null, C<DefaultPlatformLoader>(l => l.ProjectConfig = Config));
             Obj("IntegrationService", (GameObject)null, C<IntegrationService>(i => i.MergeDialog = Pf<GameObject>("Prefabs/MergeDialog")));
         });
+        // The store builds' first scenes, each with its build's ProjectConfig: the stores with a
+        // sign-in loader of their own, and those whose payment service signs in (the platform loader).
+        Store("UCLoader", PartnerKind.UC, go => Add<UCLoader>(go, l =>
+        {
+            l.initialBack = Kid(l, "initialBack", C<UITexture>());
+            l.loginBack = Kid(l, "loginBack", C<UITexture>(), Off);
+            l.leftPicture = Kid(l, "leftPicture", C<UITexture>(), Off);
+            l.rightPicture = Kid(l, "rightPicture", C<UITexture>(), Off);
+        }));
+        Store("NetDragonLoader", PartnerKind.NetDragon, C<NetDragonLoader>());
+        Store("QihoLoader", PartnerKind.Bririrel, C<QihoLoader>());
+        foreach (PartnerKind partner in new[] { PartnerKind.Nopay, PartnerKind.Samsung, PartnerKind.WildTangent, PartnerKind.Wandoujia, PartnerKind.WeChat, PartnerKind.OkAndroid, PartnerKind.SoomlaChinese })
+            Store(partner + "PlatformLoader", partner, C<DefaultPlatformLoader>(l => l.ProjectConfig = Config));
         Engine.RegisterScene("Loader", () => Loader(typeof(InitialComixPaged), 1, 9));
         Engine.RegisterScene("LoaderNoComix", () => Loader(null, 0, 0));
         Engine.RegisterScene("StarringComixScene", () => Loader(typeof(StarringComix), 18, 18));
@@ -29,7 +42,13 @@ public static partial class HostTables
             Engine.RegisterScene("InitialComix" + page, () => ComixPage(null, "Page" + page, Off));
         }
         Engine.RegisterScene("MainMenu", MainMenuScene);
-        Engine.RegisterScene("Multiplayer", MainMenuScene);
+        // Multiplayer also has the integration service (a second one removes itself): the maps
+        // redirect a start there (RedirectToMultiplayer).
+        Engine.RegisterScene("Multiplayer", () =>
+        {
+            MainMenuScene();
+            Service();
+        });
         Engine.RegisterScene("UpgradeScreen", UpgradeScreenScene);
         foreach (Campaign campaign in new[] { Campaign.HumanCampaign, Campaign.NatureCampaign })
         {
@@ -40,6 +59,28 @@ public static partial class HostTables
     }
 
     static ProjectConfig Config { get { return Pf<ProjectConfig>("ProjectConfig"); } }
+
+    // A store build's first scene: its "ProjectConfig" resource (the partner, and the China server
+    // for the Chinese store's build), the localisation, its loader and the integration service.
+    static void Store(string scene, PartnerKind partner, Action<GameObject> loader)
+    {
+        Engine.RegisterScene(scene, () =>
+        {
+            Prefab("ProjectConfig", () => Obj("ProjectConfig", (GameObject)null, C<ProjectConfig>(p =>
+            {
+                p.Partner = partner;
+                p.Flags = partner == PartnerKind.SoomlaChinese ? BuildFlags.ChinaServer : BuildFlags.None;
+            })));
+            Localization();
+            Obj(scene, (GameObject)null, loader);
+            Service();
+        });
+    }
+
+    static void Service()
+    {
+        Obj("IntegrationService", (GameObject)null, C<IntegrationService>(i => i.MergeDialog = Pf<GameObject>("Prefabs/MergeDialog")));
+    }
 
     static void Localization()
     {
