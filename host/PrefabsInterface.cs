@@ -92,6 +92,7 @@ public static partial class HostTables
                 Obj("GameListButton", c, Button("GameList", (MonoBehaviour)c, "GoToGameList"));
             }
         },
+        { typeof(GiftCardPopup), c => Obj("ActivateButton", c, Button("Activate", (MonoBehaviour)c, "ActivateGiftCard")) },
         { typeof(ConnectIpPopup), c => ((ConnectIpPopup)c).playButton = Obj("playButton", c, Button("Play", (MonoBehaviour)c, "Play")).GetComponent<UIButton>() },
         { typeof(RaceSelector), c =>
             {

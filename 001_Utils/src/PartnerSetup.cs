@@ -14,7 +14,9 @@ public static class PartnerSetup
             config.AuthDisabled = kind == PartnerKind.Nopay;
             config.RealMoneyPurchaseDisabled = kind == PartnerKind.Nopay;
             config.MultiplayerDisabled = kind == PartnerKind.Nopay;
-            config.AutoShare = kind == PartnerKind.OkAndroid || kind == PartnerKind.Facebook;
+            // The stores sharing through WeChat offer no share button (their services keep
+            // CanShare off): they share automatically.
+            config.AutoShare = kind == PartnerKind.OkAndroid || kind == PartnerKind.Facebook || kind == PartnerKind.UC || kind == PartnerKind.NetDragon || kind == PartnerKind.Wandoujia;
             config.ProfilesEnabled = kind == PartnerKind.Soomla;
             config.FullMultiplayer = kind == PartnerKind.Soomla;
             Partners.Add(kind, config);

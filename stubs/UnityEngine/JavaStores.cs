@@ -140,6 +140,8 @@ namespace UnityEngine
         public override object Call(string method, object[] args)
         {
             base.Call(method, args);
+            if (method == "purchaseItem" && !JavaStores.Paid)
+                Debug.Log("[java] Samsung payment for " + JavaStores.Arg(args, 1) + " not paid");
             if (method == "purchaseItem")
                 JavaStores.Answer("SamsungUnityHelperPurchaseCallback", JavaStores.Paid
                     ? JavaStores.Json("errorCode", 0, "itemId", JavaStores.Arg(args, 1), "paymentId", JavaStores.NextOrder())
@@ -190,7 +192,10 @@ namespace UnityEngine
                     if (JavaStores.Paid)
                         JavaStores.Answer("OnPurchaseAndDeleteOrder", serial);
                     else
+                    {
+                        Debug.Log("[java] NetDragon payment for " + JavaStores.Arg(args, 0) + " not paid");
                         JavaStores.Answer("DeleteOrder", JavaStores.Json("serial", serial));
+                    }
                     break;
                 case "checkPayment":
                     JavaStores.Answer("DeleteOrder", JavaStores.Json("serial", JavaStores.Arg(args, 0)));
@@ -223,6 +228,8 @@ namespace UnityEngine
                 case "getSid":
                     return "uc-session-" + JavaStores.UserId;
                 case "pay":
+                    if (!JavaStores.Paid)
+                        Debug.Log("[java] UC payment of " + JavaStores.Arg(args, 1) + " not paid");
                     JavaStores.Answer("OnUCGameSdkCallback", JavaStores.Paid
                         ? JavaStores.Json("callbackType", "Pay", "code", 0, "data", JavaStores.Pairs("orderId", JavaStores.NextOrder(), "payWayId", 1, "payWayName", "test", "orderAmount", JavaStores.Arg(args, 1)))
                         : JavaStores.Json("callbackType", "Pay", "code", -500, "data", null));

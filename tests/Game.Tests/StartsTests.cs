@@ -3,6 +3,7 @@
 // stand-in answers unpaid; the China server build's gift card; the developers' scenes; a map started
 // on its own is sent to the Multiplayer scene.
 using System;
+using System.IO;
 using GameServer;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
@@ -34,14 +35,89 @@ public class StartsTests : IDisposable
         Assert.True(Engine.RunUntil(() => HostScreen.Find("Skirmish") != null && (Session.IntegrationService.IsAuthorized() || PartnerSetup.CurrentPartnerConfig.AuthDisabled), 300f));
     }
 
+    // A ruby pack bought from the ruby shop as the player buys it: the store's answer is unpaid.
     [Theory]
-    [InlineData("UCLoader", PartnerKind.UC)]
-    [InlineData("NetDragonLoader", PartnerKind.NetDragon)]
-    [InlineData("QihoLoader", PartnerKind.Bririrel)]
-    public void EachStoreLoaderSignsInToTheMainMenuOfItsBuild(string scene, PartnerKind partner)
+    [InlineData("UCLoader", PartnerKind.UC, "UCPaymentService", null)]
+    [InlineData("NetDragonLoader", PartnerKind.NetDragon, "NetdragonPaymentService", null)]
+    [InlineData("QihoLoader", PartnerKind.Bririrel, "BririrelAndroidServiceChinaMobile", null)]
+    [InlineData("SamsungPlatformLoader", PartnerKind.Samsung, "SamsungPaymentService", null)]
+    [InlineData("WildTangentPlatformLoader", PartnerKind.WildTangent, "WildTangentPaymentService", null)]
+    [InlineData("WandoujiaPlatformLoader", PartnerKind.Wandoujia, "WdPaymentService", null)]
+    [InlineData("WeChatPlatformLoader", PartnerKind.WeChat, "WeChatPaymentService", null)]
+    [InlineData("OkAndroidPlatformLoader", PartnerKind.OkAndroid, "OkAndroidPaymentService", "PaymentErrorPopup")]
+    [InlineData("SoomlaChinesePlatformLoader", PartnerKind.SoomlaChinese, "SoomlaChinesePurchaseService", "PaymentErrorPopup")]
+    [InlineData("NopayPlatformLoader", PartnerKind.Nopay, "NopayPaymentService", "NotEnoughGoldPopup")]
+    public void EachStoreBuildStartsWithItsPaymentServiceAndAPurchaseEndsUnpaid(string scene, PartnerKind partner, string service, string error)
     {
         ToMainMenu(scene);
         Assert.Equal(partner, PartnerSetup.Partner);
+        Assert.Equal(service, Session.IntegrationService.PaymentService.GetType().Name);
+        if (partner == PartnerKind.Nopay)
+        {
+            Session.sessionPlayer = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
+        }
+        int rubies = Session.IntegrationService.Get(WealthType.RUBIES);
+
+        // The shop opened a second time still offers its packs.
+        GuiBase.OpenPaymentWindow(null);
+        Engine.Step();
+        Assert.True(HostScreen.Click("UIRoot/Camera/PopupPanel/BuyScreenNew(Clone)/CloseButton"));
+        Engine.Run(1f);
+        GuiBase.OpenPaymentWindow(null);
+        Engine.Step();
+        Assert.True(HostScreen.Click("purchase_25_rubies"));
+        Engine.Run(3f);
+
+        Assert.Equal(rubies, Session.IntegrationService.Get(WealthType.RUBIES));
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(WaitingRubyPopup)));
+        if (error != null)
+        {
+            Assert.NotNull(HostScreen.Find("UIRoot/Camera/PopupPanel/" + error + "(Clone)"));
+        }
+    }
+
+    // The stores sharing through WeChat share the day's bonus on their own (the Java side logs it).
+    [Fact]
+    public void UcBuildSharesTheDailyBonusThroughWeChat()
+    {
+        StringWriter log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            ToMainMenu("UCLoader");
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(DailyBonusPopup)));
+        Assert.Contains("WeixinShareAdapter.share(", log.ToString());
+    }
+
+    // The China server build's menu offers the gift card: a wrong code is refused, a good one
+    // gives its reward once.
+    [Fact]
+    public void GiftCardOfTheChinaServerBuildGivesItsRewardOnce()
+    {
+        lobby.AddGiftCard("CARD7=RUBIES:50");
+        ToMainMenu("SoomlaChinesePlatformLoader");
+        Assert.NotNull(HostScreen.Find("Quick charge"));
+        string uid = Session.IntegrationService.LoginData.data;
+
+        foreach (string code in new[] { "WRONG", "CARD7", "CARD7" })
+        {
+            Assert.True(HostScreen.Click("Gift card"));
+            Engine.Step();
+            Assert.True(HostScreen.Click("UIRoot/Camera/PopupPanel/GiftCardPopup(Clone)/message"));
+            HostScreen.Type(code);
+            Assert.True(HostScreen.Click("ActivateButton"));
+            Engine.Run(2f);
+        }
+
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<BonusPopupRuby>());
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<ConfirmPopup>().Length);
+        Assert.Equal(50, lobby.Find(uid).Wealth["RUBIES"]);
     }
 
     [Theory]
