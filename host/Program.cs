@@ -40,7 +40,15 @@ public static class Program
             }
         }
         HostTables.Register();
-        Engine.LoadFirstScene(firstScene);
+        try
+        {
+            Engine.LoadFirstScene(firstScene);
+        }
+        catch (ArgumentException e)
+        {
+            Console.Error.WriteLine(e.Message);
+            return 2;
+        }
         Engine.Step();
         string line;
         while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
