@@ -29,7 +29,7 @@ public static class HostScreen
         // keeps the units it holds hidden, named "Pool...").
         foreach (Attackable unit in Object.FindObjectsOfType<Attackable>())
             if (unit.IsAlive() && !unit.name.StartsWith("Pool"))
-                o.WriteLine("unit    " + unit.name.Replace("(Clone)", "") + " at " + unit.Position.x.ToString("0.0") + (unit.IsOwner ? "" : " (remote)"));
+                o.WriteLine("unit    " + unit.name.Replace("(Clone)", "") + " at " + unit.Position.x.ToString("0.0") + " hp " + (unit.HpPercent * 100f).ToString("0") + "%" + (unit.IsOwner ? "" : " (remote)"));
         o.WriteLine("==");
     }
 

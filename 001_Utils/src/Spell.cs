@@ -191,7 +191,7 @@ public class Spell : MonoBehaviour
         CastCount++;
         ActionIsAllowed = false;
         SetState(SpellState.Casting);
-        if (RequiresTouchInput == TouchInputKind.None || aim.HasValue || RequiresTouchInput == TouchInputKind.Attackable && target != null)
+        if (RequiresTouchInput == TouchInputKind.None || aim.HasValue || target != null)
         {
             AllowAction();
         }
@@ -235,11 +235,12 @@ public class Spell : MonoBehaviour
         }
     }
 
+    // The spell waits for its target: its button shows its state again (activating the button would cancel the cast).
     public void Activated()
     {
-        if (spellContainer != null && spellContainer.listener != null)
+        if (listener != null)
         {
-            spellContainer.listener.ActivateSpellButton(this);
+            listener.SpellStateChanged(state, state);
         }
     }
 

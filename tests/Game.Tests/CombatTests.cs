@@ -77,6 +77,39 @@ public class CombatTests : IDisposable
         Assert.Same(near.attackable, archer.ai.SearchTarget(shot, false));
     }
 
+    // The grenade's button, then a tap: out of its range nothing is thrown and the spell still waits;
+    // on an enemy in range the blast hurts it.
+    [Fact]
+    public void ASpellCastByATapHurtsTheEnemyInRangeOnly()
+    {
+        PlayerClass me = The.Players.Local;
+        me.Resources = new ProtectedResources(100000, 100000);
+        Assert.True(me.ResearchSpell(SpellKind.Grenade));
+        Engine.Run(1f);
+        Spell grenade = me.Hero.SpellContainer.Get(SpellKind.Grenade);
+        Assert.True(HostScreen.Click("grenade-spell-icon90"));
+        Engine.Run(0.5f);
+        Assert.True(grenade.IsCasting());
+        Monster near = StillUnit(MonsterKind.ElfArcher, Player.Computer, 1);
+        Monster far = StillUnit(MonsterKind.ElfArcher, Player.Computer, 3);
+        Engine.Run(0.5f);
+
+        float farHp = far.attackable.HP;
+        Vector3 at = The.camera.WorldToScreenPoint(far.attackable.Position);
+        Input.HostTap(at.x, at.y);
+        Engine.Run(1f);
+        Assert.Equal(farHp, far.attackable.HP, 1);
+        Assert.True(grenade.IsCasting());
+
+        float hp = near.attackable.HP;
+        float damage = grenade.GetDamage(near.attackable);
+        at = The.camera.WorldToScreenPoint(near.attackable.Position);
+        Input.HostTap(at.x, at.y);
+        Engine.Run(1f);
+        Assert.Equal(Mathf.Max(0f, hp - damage), near.attackable.HP, 1);
+        Assert.Equal(SpellState.Cooldown, grenade.spellState);
+    }
+
     [Fact]
     public void TrainingAUnitIsPaidFromThePlayersResourcesAndGivenBackWhenCalledOff()
     {
