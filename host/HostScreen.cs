@@ -21,6 +21,9 @@ public static class HostScreen
         foreach (UILabel label in Object.FindObjectsOfType<UILabel>())
             if (label.enabled && !string.IsNullOrEmpty(label.text) && label.alpha > 0f)
                 o.WriteLine("label   " + OneLine(label.text));
+        foreach (UIBasicSprite bar in Object.FindObjectsOfType<UIBasicSprite>())
+            if (bar.enabled && bar.type == UIBasicSprite.Type.Filled)
+                o.WriteLine("bar     " + bar.name + " " + (bar.fillAmount * 100f).ToString("0") + "%");
         foreach (string line in GUI.HostDrawn)
             o.WriteLine("imgui   " + OneLine(line));
         foreach (string text in TextMesh.HostTexts())

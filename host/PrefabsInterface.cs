@@ -67,6 +67,13 @@ public static partial class HostTables
                 Wire(Add<LogButton>(Obj("LogButton", c)));
             }
         },
+        // The hero's HP and energy bars beside its face, and the blood flash its hits show.
+        { typeof(ExpProgressListener), c =>
+            {
+                Add<HPListener>(Obj("HPBar", c, C<UISprite>(s => s.type = UIBasicSprite.Type.Filled)), h => h.bloodMesh = Obj("bloodMesh", c, C<MeshRenderer>(r => r.sharedMaterial = Resources.Load<Material>("Materials/Blood"))));
+                Add<EnergyListener>(Obj("EnergyBar", c, C<UISprite>(s => s.type = UIBasicSprite.Type.Filled)));
+            }
+        },
         { typeof(TextAnimation), c => Add<AccumulatedNumber>(c.gameObject) },
         { typeof(DialogCloudCinematic), c =>
             {
@@ -256,7 +263,10 @@ public static partial class HostTables
                 f.SetValue(c, Obj(f.Name, c).transform);
             else if (typeof(MonoBehaviour).IsAssignableFrom(ft) && !ft.IsAbstract && !prefab && GameType(ft))
             {
-                Component child = Obj(f.Name, c).AddComponent(ft);
+                GameObject kid = Obj(f.Name, c);
+                if (typeof(IngamePopup).IsAssignableFrom(ft))
+                    Add<UIPanel>(kid);
+                Component child = kid.AddComponent(ft);
                 f.SetValue(c, child);
                 Wire(child);
             }

@@ -77,6 +77,40 @@ public class CombatTests : IDisposable
         Assert.Same(near.attackable, archer.ai.SearchTarget(shot, false));
     }
 
+    // The hero's HP and energy bars on the screen follow the hero.
+    [Fact]
+    public void TheHerosBarsFollowItsHpAndEnergy()
+    {
+        Attackable hero = The.Players.Local.Hero.attackable;
+        hero.Hit(hero.MaxHP / 2f, DamageEffect.None, null, The.Players.Computer);
+        hero.Energy = hero.config.MaxEnergy / 4f;
+        Engine.Step();
+
+        Assert.Equal(hero.HpPercent, The.gameLogic.gui.hpListener.GetComponent<UISprite>().fillAmount, 2);
+        Assert.Equal(hero.EnergyPercent, The.gameLogic.gui.energyListener.GetComponent<UISprite>().fillAmount, 2);
+        Assert.True(hero.EnergyPercent < 0.5f && hero.HpPercent < 0.75f);
+    }
+
+    // The fallen hero's resurrect screen: its close button takes the defeat and gives the match back.
+    [Fact]
+    public void TheResurrectScreensCloseButtonClosesIt()
+    {
+        Attackable hero = The.Players.Local.Hero.attackable;
+        hero.Hit(hero.MaxHP * 2f, DamageEffect.None, null, The.Players.Computer);
+        Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(PreloseScreen)) != null, 10f));
+        Engine.Run(1f);
+        PreloseScreen screen = (PreloseScreen)UnityEngine.Object.FindObjectOfType(typeof(PreloseScreen));
+
+        Assert.True(UICamera.HostClick(screen.PanelMenu.CloseCross.gameObject));
+        Engine.Run(1f);
+        Assert.False(screen.PanelMenu.gameObject.activeSelf);
+        Assert.True(HostScreen.Click("buttonClose"));
+        Engine.Step();
+        Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(PreloseScreen)));
+        Assert.Equal(DefeatMode.HeroDeath, Session.RessurectMode);
+        Assert.False(The.gameLogic.IsPausedManual());
+    }
+
     // The grenade's button, then a tap: out of its range nothing is thrown and the spell still waits;
     // on an enemy in range the blast hurts it.
     [Fact]
