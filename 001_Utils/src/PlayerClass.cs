@@ -123,22 +123,18 @@ public class PlayerClass
         UpdateUnlocked();
     }
 
-    // Takes the side's progress from a scenario's initial progress (a side without a profile).
+    // Takes the side's progress from a scenario's initial progress (a side without a profile): a
+    // profile of its own with that progress merged in, as a campaign's first profile is made.
     public void SetProgress(InitialProgress progress)
     {
         if (progress == null)
             return;
         hasProgress = true;
-        if (progress.Race != Race.None)
-            Race = progress.Race;
-        if (progress.HeroMonster != MonsterKind.None)
-            HeroKind = progress.HeroMonster;
-        foreach (KeyValuePair<MonsterKind, pint> m in progress.SessionProgress.MonsterLevel)
-            monsterLevels[m.Key] = m.Value.GetValue();
-        foreach (KeyValuePair<BuildingKind, pint> b in progress.SessionProgress.BuildingLevel)
-            buildingLevels[b.Key] = b.Value.GetValue();
-        foreach (KeyValuePair<SpellKind, pint> s in progress.SessionProgress.HeroSpellLevel)
-            spellLevels[s.Key] = s.Value.GetValue();
+        SessionPlayer profile = new SessionPlayer();
+        profile.CheckHero();
+        profile.Merge(progress);
+        profile.ApplySkills();
+        SetSessionPlayer(profile);
     }
 
     // Reads again what the profile has unlocked (after a research in the match's menus).

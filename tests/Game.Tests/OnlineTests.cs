@@ -49,6 +49,19 @@ public class OnlineTests : IDisposable
         lobby.StopAsync().Wait();
     }
 
+    // The benchmark scene (loaded by name) runs its scenes and sends its mark to the benchmark
+    // server, whose answer the closing dialog shows.
+    [Fact]
+    public void TheBenchmarkSendsItsMarkToTheBenchmarkServer()
+    {
+        HostTables.Register();
+        Application.LoadLevel("Benchmark2");
+        Assert.True(Engine.RunUntil(() => The.gameLogic != null && The.gameLogic.GameStarted, 20f));
+        Assert.Same(The.Players.Human, The.Players.Human.sessionPlayer.player);
+
+        Assert.True(Engine.RunUntil(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<UILabel>(), l => l.text.StartsWith("Result 1 saved: mark ")), 400f));
+    }
+
     // Signs in again as another player of the store (as a new install of theirs would).
     private void SignInAs(string uid)
     {
