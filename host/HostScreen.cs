@@ -32,9 +32,12 @@ public static class HostScreen
         // keeps the units it holds hidden, named "Pool...").
         foreach (Attackable unit in Object.FindObjectsOfType<Attackable>())
             if (unit.IsAlive() && !unit.name.StartsWith("Pool"))
-                o.WriteLine("unit    " + unit.name.Replace("(Clone)", "") + " at " + unit.Position.x.ToString("0.0") + " hp " + (unit.HpPercent * 100f).ToString("0") + "%" + (unit.IsOwner ? "" : " (remote)"));
+                o.WriteLine("unit    " + unit.name.Replace("(Clone)", "") + " at " + unit.Position.x.ToString("0.0") + (HP.GetValue(unit) == null ? "" : " hp " + (unit.HpPercent * 100f).ToString("0") + "%") + (unit.IsOwner ? "" : " (remote)"));
         o.WriteLine("==");
     }
+
+    // A unit's health, unset until the unit is set up.
+    static readonly FieldInfo HP = typeof(Attackable).GetField("HP", BindingFlags.Instance | BindingFlags.NonPublic);
 
     // An active object by name or path, else a button by its caption, else an IMGUI control.
     public static bool Click(string target)

@@ -54,6 +54,22 @@ public class MatchTests : IDisposable
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "UpgradeScreen", 5f));
     }
 
+    // Missions 12-14 on the host's maps: each intro plays out (Level12's walks the hero to the
+    // soldier and waits for it there) and hands the match over with the hero unhurt.
+    [Theory]
+    [InlineData(11)]
+    [InlineData(12)]
+    [InlineData(13)]
+    public void AMissionsIntroEndsWithTheHeroUnhurt(int index)
+    {
+        GameStatics.Reset();
+        GameStatics.StartLevel(Campaign.HumanCampaign, index);
+        Assert.True(The.ui.CinematicMode);
+
+        Assert.True(Engine.RunUntil(() => !The.ui.CinematicMode, 30f));
+        Assert.Equal(1f, The.Players.Local.Hero.attackable.HpPercent);
+    }
+
     [Fact]
     public void MissionIsLostWhenTheEnemyUnitsTakeTheMainBuilding()
     {
