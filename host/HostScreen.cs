@@ -1,5 +1,6 @@
 // The host's view of the interface: the screen print (NGUI panels, labels, buttons, open popups,
-// IMGUI texts, TextMesh texts, the match's units) and the click and typing that find their target in it.
+// filled bars, IMGUI texts, TextMesh texts, the match's units with their HP) and the click and typing
+// that find their target in it.
 using System;
 using System.Collections.Generic;
 using System.IO;

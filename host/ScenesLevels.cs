@@ -108,8 +108,9 @@ public static partial class HostTables
     }
 
     // The scenario's places: the hero's and the human side's at the left, spawns of the other
-    // side and the creeps a script places (Creep..., Eagle...) on the right half, the rest spread along the lane in the order they are declared;
-    // building places take the human side's free ones, a Slot the enemy main's.
+    // side and the creeps a script places (Creep..., Eagle...) on the right half, the rest spread
+    // along the lane in the order they are declared; building places take the human side's free
+    // ones, a Slot the enemy main's; then the few a script uses otherwise than their names say.
     static void Place(Component script, List<Node> nodes, List<BuildingSpawn> human, BuildingSpawn enemyMain)
     {
         int last = nodes.Count - 1;

@@ -235,7 +235,8 @@ public class Spell : MonoBehaviour
         }
     }
 
-    // The spell waits for its target: its button shows its state again (activating the button would cancel the cast).
+    // The spell now waits for its target: its button shows its state again (activating the button,
+    // as a click does, would call the cast off).
     public void Activated()
     {
         if (listener != null)
