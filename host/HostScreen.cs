@@ -1,5 +1,6 @@
 // The host's view of the interface: the screen print (NGUI panels, labels, buttons, open popups,
-// IMGUI texts, TextMesh texts, the match's units) and the click and typing that find their target in it.
+// filled bars, IMGUI texts, TextMesh texts, the match's units with their HP) and the click and typing
+// that find their target in it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +22,9 @@ public static class HostScreen
         foreach (UILabel label in Object.FindObjectsOfType<UILabel>())
             if (label.enabled && !string.IsNullOrEmpty(label.text) && label.alpha > 0f)
                 o.WriteLine("label   " + OneLine(label.text));
+        foreach (UIBasicSprite bar in Object.FindObjectsOfType<UIBasicSprite>())
+            if (bar.enabled && bar.type == UIBasicSprite.Type.Filled)
+                o.WriteLine("bar     " + bar.name + " " + (bar.fillAmount * 100f).ToString("0") + "%");
         foreach (string line in GUI.HostDrawn)
             o.WriteLine("imgui   " + OneLine(line));
         foreach (string text in TextMesh.HostTexts())
@@ -29,9 +33,12 @@ public static class HostScreen
         // keeps the units it holds hidden, named "Pool...").
         foreach (Attackable unit in Object.FindObjectsOfType<Attackable>())
             if (unit.IsAlive() && !unit.name.StartsWith("Pool"))
-                o.WriteLine("unit    " + unit.name.Replace("(Clone)", "") + " at " + unit.Position.x.ToString("0.0") + (unit.IsOwner ? "" : " (remote)"));
+                o.WriteLine("unit    " + unit.name.Replace("(Clone)", "") + " at " + unit.Position.x.ToString("0.0") + (HP.GetValue(unit) == null ? "" : " hp " + (unit.HpPercent * 100f).ToString("0") + "%") + (unit.IsOwner ? "" : " (remote)"));
         o.WriteLine("==");
     }
+
+    // A unit's health, unset until the unit is set up.
+    static readonly FieldInfo HP = typeof(Attackable).GetField("HP", BindingFlags.Instance | BindingFlags.NonPublic);
 
     // An active object by name or path, else a button by its caption, else an IMGUI control.
     public static bool Click(string target)
