@@ -45,6 +45,11 @@ public static class HostScreen
     public static GameObject Find(string target)
     {
         GameObject go = GameObject.Find(target);
+        // A popup's backdrop covers what is behind it: a name shown in the last popup opened is its.
+        if (go != null && IngamePopup.PopupsShown())
+            foreach (Transform t in IngamePopup.GetLastVisiblePopup().GetComponentsInChildren<Transform>())
+                if (t.name == target)
+                    return t.gameObject;
         if (go == null)
             foreach (GameObject button in Buttons())
                 if (Caption(button) == target)

@@ -31,6 +31,13 @@ public static partial class HostTables
             }
         },
         { typeof(SkillUpgradeButton), c => Add<UIButtonMessage>(c.gameObject, m => m.functionName = "Activate") },
+        { typeof(SkillInfoScreen), c =>
+            {
+                SkillInfoScreen s = (SkillInfoScreen)c;
+                s.SkillPointsButton = Obj("SkillPointsButton", c, Button("", s, "OpenSkillPickWindow")).GetComponent<UIButton>();
+                s.SkillPointsText = s.SkillPointsButton.GetComponentInChildren<UILabel>();
+            }
+        },
         { typeof(XmlLabel), c =>
             {
                 ((XmlLabel)c).atlas = Pf<XmlAtlas>("Prefabs/XmlAtlas");
@@ -85,6 +92,9 @@ public static partial class HostTables
                 e.backpackSlots = Many(8, i => ItemSlot(c, "Backpack" + i, ArtifactSlot.None));
             }
         },
+        { typeof(EquipButton), c => Add<BoxCollider>(c.gameObject) },
+        { typeof(SharpenPopup), c => ((SharpenPopup)c).successIcon = Obj("successIcon", c, C<UISprite>(), C<TweenAlpha>(t => t.enabled = false), C<TweenScale>(t => t.enabled = false), Off) },
+        { typeof(BuyScreenNew), c => ((BuyScreenNew)c).PackButtonPrefab = Obj("PackButtonPrefab", c, Button("")).GetComponent<UIButton>() },
         { typeof(SkirmishPopup), c => Obj("PlayButton", c, Button("Play", (MonoBehaviour)c, "Play")) },
         { typeof(CreateMultiplayerGamePopup), c =>
             {

@@ -142,6 +142,9 @@ public static partial class HostTables
         Interface();
         WindowPanelUnlock window = Add<WindowPanelUnlock>(Obj("WindowPanelUnlock", (GameObject)null));
         Wire(window);
+        window.UnitScroll.transform.parent = window.PanelContentsUnlocksScreen.transform;
+        window.SpellScroll.transform.parent = window.PanelContentsEquipmentScreen.transform;
+        window.BuildScroll.transform.parent = window.PanelContentsBuildScreen.transform;
         Obj("UpgradeScreen", (GameObject)null, C<UpgradeScreen>(u => u.windowPanelUnlock = window));
         WorldMap map = Add<WorldMap>(Obj("WorldMap", (GameObject)null), m =>
         {

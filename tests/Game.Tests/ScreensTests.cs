@@ -114,6 +114,87 @@ public class ScreensTests : IDisposable
         Assert.Null(Find<ArtifactBuyPopup>());
     }
 
+    // The ruby shop keeps its pack template: the second opening lists the packs as the first.
+    [Fact]
+    public void RubyShopListsItsPacksEachTimeItOpens()
+    {
+        new GameObject("IntegrationService").AddComponent<IntegrationService>();
+        Engine.Step();
+        for (int i = 0; i < 2; i++)
+        {
+            GuiBase.OpenPaymentWindow(null);
+            Engine.Run(0.5f);
+            BuyScreenNew shop = Find<BuyScreenNew>();
+            Assert.Equal(6, shop.Grid.GetComponentsInChildren<UIButton>().Length);
+            shop.Close();
+            Engine.Run(1f);
+        }
+    }
+
+    // Each panel shows its own list and hides the others'.
+    [Fact]
+    public void EachUpgradePanelShowsOnlyItsOwnList()
+    {
+        WindowPanelUnlock window = Find<WindowPanelUnlock>();
+        window.GoToPanel(WindowPanelUnlock.PanelType.Units);
+        window.GoToPanel(WindowPanelUnlock.PanelType.Spells);
+        Engine.Run(0.5f);
+        Assert.True(window.SpellScroll.gameObject.activeInHierarchy);
+        Assert.False(window.UnitScroll.gameObject.activeInHierarchy);
+        Assert.False(window.BuildScroll.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
+    public void SkillPointsButtonOpensTheSkillChoice()
+    {
+        player.SkillPoints[player.HeroMonster] = 1;
+        Find<WindowPanelUnlock>().GoToPanel(WindowPanelUnlock.PanelType.Skills);
+        Engine.Run(0.5f);
+        Assert.True(UICamera.HostClick(Find<SkillInfoScreen>().SkillPointsButton.gameObject));
+        Engine.Run(0.5f);
+        Assert.NotNull(Find<SkillPickPanel>());
+    }
+
+    // A broken item's menu offers its repair; without the gold for it, the gold window.
+    [Fact]
+    public void ItemMenuRepairAsksForGoldWhenShort()
+    {
+        Artifact artifact = GiveSellableArtifact();
+        artifact.Durability = 0f;
+        player.WithdrawGold(Gold);
+
+        GuiBase.ShowArtifactMenuPopup(artifact);
+        Engine.Run(0.5f);
+        ArtifactMenuPopup menu = Find<ArtifactMenuPopup>();
+        Assert.Equal(Localization.Get(artifact.ArtifactKind.ToString()), menu.ArtifactName.text);
+        Assert.True(UICamera.HostClick(menu.RepairButton.gameObject));
+        Engine.Run(0.5f);
+        Assert.True(UICamera.HostClick(Find<RepairPopup>().RepairGoldButton.gameObject));
+        Engine.Run(0.5f);
+        Assert.NotNull(Find<BuyGoldScreenNew>());
+        Assert.Equal(0f, artifact.Durability);
+    }
+
+    // A sharpening sure to succeed (the hero's upgrade chance raised) shows its result.
+    [Fact]
+    public void SharpenSuccessShowsItsResult()
+    {
+        Artifact artifact = GiveSellableArtifact();
+        player.SkillPoints[player.HeroMonster] = 5;
+        for (int i = 0; i < 5; i++)
+        {
+            player.UpgradeSkill(SkillKind.UpgradeChance);
+        }
+        player.AddGold(artifact.GetUpgradeCost());
+
+        GuiBase.ShowSharpenPopup(artifact, null);
+        Engine.Run(0.5f);
+        Assert.True(UICamera.HostClick(Find<SharpenPopup>().sharpenButtonGold.gameObject));
+        Engine.Run(5f);
+        Assert.Equal(2, (int)artifact.Level);
+        Assert.NotNull(Find<ArtifactPopup>());
+    }
+
     // A unit of the player's race that may be unlocked or upgraded now, given the gold.
     private MonsterKind UpgradableUnit()
     {
@@ -147,6 +228,11 @@ public class ScreensTests : IDisposable
         Engine.Run(0.5f);
         Assert.Equal(level, player.GetMonsterLevel(unit));
         Assert.NotNull(Find<BuyGoldScreenNew>());
+        // The gold window's cross, over the popup's own, closes the gold window only.
+        Assert.True(HostScreen.Click("CloseCross"));
+        Engine.Run(1f);
+        Assert.Null(Find<BuyGoldScreenNew>());
+        Assert.NotNull(Find<SmallUnitPopup>());
 
         player.AddGold(cost);
         Assert.True(UICamera.HostClick(popup.buttonUpgrade));
