@@ -30,6 +30,7 @@ public static partial class HostTables
                 ((DefaultSmallPopup)c).buttonUpgradeRuby = Obj("buttonUpgradeRuby", c, C<UISprite>(), C<BoxCollider>(), go => Obj("ButtonLabel", go, C<UILabel>()));
             }
         },
+        { typeof(SmallBuildingInfoPopup), c => ((SmallBuildingInfoPopup)c).panelContents = Obj("panelContents", c, C<UIPanel>()).transform },
         { typeof(SkillUpgradeButton), c => Add<UIButtonMessage>(c.gameObject, m => m.functionName = "Activate") },
         { typeof(SkillInfoScreen), c =>
             {

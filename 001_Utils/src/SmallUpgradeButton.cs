@@ -2,8 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// Minimap button of one building spawn: the building's icon and level, its health and
-/// construction/upgrade progress; a click upgrades the local player's building when it may. The
-/// bottom panel's tier button is the one of the main building.
+/// construction/upgrade progress; a click upgrades the local player's building when it may, else
+/// shows the building's info at its level. The bottom panel's tier button is the one of the main
+/// building.
 /// </summary>
 public class SmallUpgradeButton : IBuildingStateListener
 {
@@ -141,6 +142,10 @@ public class SmallUpgradeButton : IBuildingStateListener
 		if (building != null && building.attackable.player == The.Players.Local && building.Upgrade())
 		{
 			Bounce();
+		}
+		else if (building != null && !building.IsAllowedToUpgrade())
+		{
+			GuiBase.ShowSmallBuildingInfoPopup(building.buildingKind, The.Players.Local.sessionPlayer, building.level);
 		}
 		UpdateButtonLevel();
 	}

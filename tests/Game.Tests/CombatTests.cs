@@ -142,6 +142,23 @@ public class CombatTests : IDisposable
         Assert.Single(The.gameLogic.gui.smallUpgradeButtons.FindAll(b => b != null && b.buildingSpawn == spawn));
     }
 
+    // A building at the level the player has unlocked can't be upgraded: its button shows its info.
+    [Fact]
+    public void ABuildingAtItsUnlockedLevelShowsItsInfo()
+    {
+        PlayerClass me = The.Players.Local;
+        BuildingSpawn spawn = The.gameLogic.buildingSpawns.Find(s => s.building == null && s.IsAllowedToBuid(me));
+        Building mill = spawn.ImmediateBuild(BuildingsSetup.GetBuildingKind(me.Race, BuildingRole.WoodGenerator), me);
+        Engine.Run(1f);
+        Assert.False(mill.IsAllowedToUpgrade());
+
+        Assert.True(UICamera.HostClick(The.gameLogic.gui.smallUpgradeButtons.Find(b => b != null && b.building == mill).gameObject));
+        Engine.Run(0.5f);
+        SmallBuildingInfoPopup popup = (SmallBuildingInfoPopup)UnityEngine.Object.FindObjectOfType(typeof(SmallBuildingInfoPopup));
+        Assert.Equal(string.Format(Localization.Get("UnitLevel"), Localization.Get(mill.buildingKind.ToString()), mill.level), popup.header.text);
+        Assert.Equal(-10f, popup.panelContents.localPosition.x);
+    }
+
     [Fact]
     public void AKillLevelsTheHeroUpAndTheSkillChosenTakesThePoint()
     {
