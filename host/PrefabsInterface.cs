@@ -30,7 +30,15 @@ public static partial class HostTables
                 ((DefaultSmallPopup)c).buttonUpgradeRuby = Obj("buttonUpgradeRuby", c, C<UISprite>(), C<BoxCollider>(), go => Obj("ButtonLabel", go, C<UILabel>()));
             }
         },
+        { typeof(SmallBuildingInfoPopup), c => ((SmallBuildingInfoPopup)c).panelContents = Obj("panelContents", c, C<UIPanel>()).transform },
         { typeof(SkillUpgradeButton), c => Add<UIButtonMessage>(c.gameObject, m => m.functionName = "Activate") },
+        { typeof(SkillInfoScreen), c =>
+            {
+                SkillInfoScreen s = (SkillInfoScreen)c;
+                s.SkillPointsButton = Obj("SkillPointsButton", c, Button("", s, "OpenSkillPickWindow")).GetComponent<UIButton>();
+                s.SkillPointsText = s.SkillPointsButton.GetComponentInChildren<UILabel>();
+            }
+        },
         { typeof(XmlLabel), c =>
             {
                 ((XmlLabel)c).atlas = Pf<XmlAtlas>("Prefabs/XmlAtlas");
@@ -92,6 +100,9 @@ public static partial class HostTables
                 e.backpackSlots = Many(8, i => ItemSlot(c, "Backpack" + i, ArtifactSlot.None));
             }
         },
+        { typeof(EquipButton), c => Add<BoxCollider>(c.gameObject) },
+        { typeof(SharpenPopup), c => ((SharpenPopup)c).successIcon = Obj("successIcon", c, C<UISprite>(), C<TweenAlpha>(t => t.enabled = false), C<TweenScale>(t => t.enabled = false), Off) },
+        { typeof(BuyScreenNew), c => ((BuyScreenNew)c).PackButtonPrefab = Obj("PackButtonPrefab", c, Button("")).GetComponent<UIButton>() },
         { typeof(SkirmishPopup), c => Obj("PlayButton", c, Button("Play", (MonoBehaviour)c, "Play")) },
         { typeof(CreateMultiplayerGamePopup), c =>
             {
