@@ -25,6 +25,7 @@ public class BuyScreenNew : IngamePopup
 			button.GetComponentInChildren<UILabel>().text = Localization.Get(item.ToString()) + " - " + Session.IntegrationService.GetItemPrice(item);
 			UIEventListener.Get(button).onClick = delegate(GameObject go) { Buy(item); };
 		}
+		NGUITools.SetActive(PackButtonPrefab.gameObject, false);
 		Grid.Reposition();
 	}
 
