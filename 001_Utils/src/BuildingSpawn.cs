@@ -51,9 +51,11 @@ public class BuildingSpawn : MonoBehaviour
         return true;
     }
 
-    // Puts a finished building here at once.
+    // Puts a finished building here at once; a free place (no initial building) stays free.
     public Building ImmediateBuild(BuildingKind kind, PlayerClass player)
     {
+        if (kind == BuildingKind.None)
+            return null;
         return Create(kind, kind == InitialBuilding ? InitialLevel : 1, player, true);
     }
 
