@@ -51,6 +51,7 @@ public static class Program
                 break;
             Engine.Step();
         }
+        Application.Quit();
         return 0;
     }
 

@@ -22,9 +22,35 @@ namespace HTTP
         }
     }
 
-    // Send completes the request on the calling (main) thread, waiting at most Timeout, then runs the callback.
+    // Send makes the transfer at once (waiting at most Timeout), but as the library, whose thread hands the answer to
+    // the main thread's update, the request is done and its callback runs only at the start of the next frame.
     public class Request
     {
+        private static readonly List<KeyValuePair<Request, Action<Request>>> answered = new List<KeyValuePair<Request, Action<Request>>>();
+
+        static Request()
+        {
+            Engine.BeforeFrame += Deliver;
+        }
+
+        private static void Deliver()
+        {
+            var due = new List<KeyValuePair<Request, Action<Request>>>(answered);
+            answered.Clear();
+            foreach (KeyValuePair<Request, Action<Request>> answer in due)
+            {
+                answer.Key.isDone = true;
+                if (LogAllRequests)
+                {
+                    Debug.Log(answer.Key.InfoString(VerboseLogging));
+                }
+                if (answer.Value != null)
+                {
+                    answer.Value(answer.Key);
+                }
+            }
+        }
+
         public static bool LogAllRequests;
         public static bool VerboseLogging;
         public static bool wwwGlobalFallback;
@@ -88,15 +114,7 @@ namespace HTTP
             {
                 exception = e;
             }
-            isDone = true;
-            if (LogAllRequests)
-            {
-                Debug.Log(InfoString(VerboseLogging));
-            }
-            if (callback != null)
-            {
-                callback(this);
-            }
+            answered.Add(new KeyValuePair<Request, Action<Request>>(this, callback));
         }
 
         private void Transfer()

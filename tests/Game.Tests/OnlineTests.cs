@@ -85,6 +85,44 @@ public class OnlineTests : IDisposable
         Assert.Equal(777, Session.Save.CurrentGold);
     }
 
+    // A change kept on this device while another device of the same player saved on the server: the
+    // sync state outlives the sign-in, so the merge dialog asks; each button keeps the save it names.
+    [Theory]
+    [InlineData("Button1", 150)]
+    [InlineData("Button2", 200)]
+    public void LocalChangeAgainstANewerServerSaveAsksWhichToKeep(string button, int gold)
+    {
+        HostTables.Register();
+        service.MergeDialog = Resources.Load("Prefabs/MergeDialog", typeof(GameObject)) as GameObject;
+        SignInAs("merger");
+        SessionPlayer player = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
+        Session.Save = player;
+        player.Gold[Campaign.HumanCampaign] = 100;
+        player.SaveProgress(true);
+        Engine.Run(1f);
+        player.Gold[Campaign.HumanCampaign] = 150;
+        player.SaveProgress();
+        PlayerPrefs.Save();
+        string first = Engine.PrefsFolder;
+
+        GameStatics.NewInstall();
+        Session.Save = null;
+        SignInAs("merger");
+        Session.Save.Gold[Campaign.HumanCampaign] = 200;
+        Session.Save.SaveProgress(true);
+        Engine.Run(1f);
+        PlayerPrefs.Save();
+
+        Engine.PrefsFolder = first;
+        Session.Save = null;
+        service.ReInitPayments("merger");
+        Assert.True(Engine.RunUntil(() => HostScreen.Find(button) != null, 30f), "no merge dialog");
+        Engine.Run(1f);
+        Assert.True(HostScreen.Click(button));
+        Engine.Run(1f);
+        Assert.Equal(gold, Session.Save.CurrentGold);
+    }
+
     [Fact]
     public void GiftIsSentToAFriendAndReceived()
     {
