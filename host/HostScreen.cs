@@ -20,7 +20,7 @@ public static class HostScreen
             o.WriteLine("button  " + button.name + " \"" + Caption(button) + "\"" + (Enabled(button) ? "" : " (disabled)"));
         foreach (UILabel label in Object.FindObjectsOfType<UILabel>())
             if (label.enabled && !string.IsNullOrEmpty(label.text) && label.alpha > 0f)
-                o.WriteLine("label   " + OneLine(label.text));
+                o.WriteLine("label   " + OneLine(Drawn(label)));
         foreach (string line in GUI.HostDrawn)
             o.WriteLine("imgui   " + OneLine(line));
         foreach (string text in TextMesh.HostTexts())
@@ -125,6 +125,16 @@ public static class HostScreen
         for (Transform t = go.transform.parent; t != null; t = t.parent)
             path = t.name + "/" + path;
         return path;
+    }
+
+    // A label's text as NGUI draws it with the game's font: a symbol of the font ("[gold]") is its icon, printed "{gold}".
+    static string Drawn(UILabel label)
+    {
+        string text = label.text;
+        if (label.supportEncoding && label.symbolStyle != NGUIText.SymbolStyle.None)
+            foreach (BMSymbol symbol in Resources.Load<UIFont>("Prefabs/Font").symbols)
+                text = text.Replace(symbol.sequence, "{" + symbol.spriteName + "}");
+        return text;
     }
 
     static string OneLine(string s)

@@ -145,11 +145,23 @@ public static partial class HostTables
             d => d.statesList = Many(2, s => new TextureColorState { state = (WidgetState)s, texture = Resources.Load<Texture2D>("Days/" + (WidgetState)s) }))) },
     };
 
+    static readonly string[] Icons = { "gold", "ruby", "wood", "crystal", "life", "star", "gift", "vip", "level", "right" };
+
     static void InterfacePrefabs()
     {
         Prefab("ProjectConfig", () => Obj("ProjectConfig", (GameObject)null, C<ProjectConfig>()));
-        Prefab("Prefabs/Atlas", () => Obj("Atlas", (GameObject)null, C<UIAtlas>()));
-        Prefab("Prefabs/Font", () => Obj("Font", (GameObject)null, C<UIFont>()));
+        // The font's symbols: the icons the game's texts name ("100 [gold]"), each a blank sprite of the atlas.
+        Prefab("Prefabs/Atlas", () => Obj("Atlas", (GameObject)null, C<UIAtlas>(a =>
+        {
+            a.spriteMaterial = new Material(Shader.Find("Unlit/Transparent Colored")) { mainTexture = new Texture2D(32 * Icons.Length, 32) };
+            for (int i = 0; i < Icons.Length; i++)
+                a.spriteList.Add(new UISpriteData { name = Icons[i], x = 32 * i, width = 32, height = 32 });
+        })));
+        Prefab("Prefabs/Font", () => Obj("Font", (GameObject)null, C<UIFont>(f =>
+        {
+            foreach (string icon in Icons)
+                f.symbols.Add(new BMSymbol { sequence = "[" + icon + "]", spriteName = icon });
+        })));
         Prefab("Prefabs/XmlAtlas", () => Obj("XmlAtlas", (GameObject)null, C<XmlAtlas>(a =>
         {
             a.DefaultFont = Resources.Load<Font>("Fonts/Default");

@@ -572,6 +572,11 @@ public class UIAtlas : MonoBehaviour
         set { if (mReplacement != null) mReplacement.pixelSize = value; else mPixelSize = value; }
     }
 
+    public List<UISpriteData> spriteList
+    {
+        get { return mReplacement != null ? mReplacement.spriteList : mSprites; }
+    }
+
     public UISpriteData GetSprite(string name)
     {
         if (mReplacement != null) return mReplacement.GetSprite(name);

@@ -130,6 +130,23 @@ public class ScreensTests : IDisposable
         throw new InvalidOperationException("no unit to upgrade");
     }
 
+    // A label's icon markup is one of the font's symbols: it is drawn as its atlas sprite, a quad;
+    // a bracket the font has no symbol for stays text.
+    [Fact]
+    public void IconMarkupInALabelIsDrawnAsTheFontsIcon()
+    {
+        XmlAtlas.lastAtlas = Resources.Load("Prefabs/XmlAtlas", typeof(XmlAtlas)) as XmlAtlas;
+        GameObject go = new GameObject("Price");
+        go.AddComponent<MeshRenderer>();
+        XmlLabel label = go.AddComponent<XmlLabel>();
+
+        label.text = "-80 [wood] [ffff00]5[-] [life] [nothing]";
+        Assert.DoesNotContain("[wood]", label.textMesh.text);
+        Assert.DoesNotContain("[life]", label.textMesh.text);
+        Assert.Equal(2, label.textMesh.text.Split("<quad").Length - 1);
+        Assert.Contains("[nothing]", label.textMesh.text);
+    }
+
     [Fact]
     public void UnitPopupUpgradesForGoldAndAsksForGoldWhenShort()
     {
