@@ -163,7 +163,8 @@ public class ScreensTests : IDisposable
         Assert.True(UICamera.HostClick(popup.buttonUpgrade));
         Engine.Run(0.5f);
         Assert.Equal(level, player.GetMonsterLevel(unit));
-        Assert.NotNull(Find<BuyGoldScreenNew>());
+        // Why, in the language file's words.
+        Assert.Equal("Not enough gold. Buy it for rubies?", Find<BuyGoldScreenNew>().DescrLabel.text);
 
         player.AddGold(cost);
         Assert.True(UICamera.HostClick(popup.buttonUpgrade));
