@@ -47,7 +47,7 @@ public class HostTests : IDisposable
         Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(KeyboardSettingsPopup)));
         Assert.True(HostScreen.Click("Tests"));
         Engine.Run(1f);
-        Assert.True(HostScreen.Click("Stability"));
+        Assert.True(HostScreen.Click("Stability test"));
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "StabilityTest", 10f));
     }
 
