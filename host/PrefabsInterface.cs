@@ -11,7 +11,12 @@ public static partial class HostTables
     // What a prefab needs beyond the default wiring, by component type.
     static readonly Dictionary<Type, Action<Component>> extra = new Dictionary<Type, Action<Component>>
     {
-        { typeof(MainMenuButtonPanel), c => ((MainMenuButtonPanel)c).mainMenu = None<MainMenu>() },
+        { typeof(MainMenuButtonPanel), c =>
+            {
+                ((MainMenuButtonPanel)c).mainMenu = None<MainMenu>();
+                ((MainMenuButtonPanel)c).fbLoginButton = Obj("fbLoginButton", c, Button("", (MonoBehaviour)c, "LoginWithFb")).GetComponent<UIButton>();
+            }
+        },
         { typeof(FriendSmallButton), c => ((FriendSmallButton)c).RatingLabel = Add<UILabel>(Obj("RatingLabel", c, C<LabelSizeListener>())) },
         { typeof(DifficultySelector), c =>
             {
@@ -90,6 +95,13 @@ public static partial class HostTables
             {
                 Obj("PlayButton", c, Button("Play", (MonoBehaviour)c, "Play"));
                 Obj("GameListButton", c, Button("GameList", (MonoBehaviour)c, "GoToGameList"));
+            }
+        },
+        { typeof(DuelPickRacePopup), c =>
+            {
+                Obj("HumanButton", c, Button("Human", (MonoBehaviour)c, "StartGameHuman"));
+                Obj("NatureButton", c, Button("Nature", (MonoBehaviour)c, "StartGameNature"));
+                ((DuelPickRacePopup)c).DeclineDuelButton = Obj("DeclineDuelButton", c, Button("", (MonoBehaviour)c, "DeclineDuel")).GetComponent<UIButton>();
             }
         },
         { typeof(ConnectIpPopup), c => ((ConnectIpPopup)c).playButton = Obj("playButton", c, Button("Play", (MonoBehaviour)c, "Play")).GetComponent<UIButton>() },

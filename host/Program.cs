@@ -32,8 +32,14 @@ public static class Program
                     break;
                 case "--input": input = File.OpenText(args[++i]); break;
                 case "--realtime": realtime = true; break;
+                case "--social-user":
+                    string[] user = args[++i].Split(':');
+                    JavaStores.UserId = user[0];
+                    JavaStores.UserName = user.Length > 1 ? user[1] : JavaStores.UserName;
+                    break;
+                case "--social-friends": JavaStores.Friends.AddRange(args[++i].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)); break;
                 default:
-                    Console.Error.WriteLine("usage: Host [--hosts name=127.0.0.1:port,...] [--prefs DIR] [--seed N] [--screen WxH] [--input FILE] [--realtime]");
+                    Console.Error.WriteLine("usage: Host [--hosts name=127.0.0.1:port,...] [--prefs DIR] [--seed N] [--screen WxH] [--input FILE] [--realtime] [--social-user UID[:NAME]] [--social-friends UID,...]");
                     return 2;
             }
         }

@@ -34,6 +34,7 @@ public class DuelPickRacePopup : IngamePopup
 	/// </summary>
 	public void StartGameHuman() {
 		The.Multiplayer.quickPlayRace = Race.Human;
+		The.Multiplayer.quickPlayName = Session.IntegrationService.GetMyInfo().name;
 		Session.IntegrationService.WaitDuel(The.Multiplayer);
 		if (isHost) {
 			Session.MultiplayerKind = MultiplayerKind.DuelHuman;
@@ -45,6 +46,7 @@ public class DuelPickRacePopup : IngamePopup
 
 	public void StartGameNature() {
 		The.Multiplayer.quickPlayRace = Race.Nature;
+		The.Multiplayer.quickPlayName = Session.IntegrationService.GetMyInfo().name;
 		Session.IntegrationService.WaitDuel(The.Multiplayer);
 		if (isHost) {
 			Session.MultiplayerKind = MultiplayerKind.DuelNature;

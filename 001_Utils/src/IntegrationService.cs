@@ -3018,11 +3018,13 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
 
     public void RegisterMultiplayerGameServer(string gameId)
     {
+        multiplayerState.gameId = gameId;
         multiplayerState.multiplayerCallback.OnRegisterGameServerMode(gameId);
     }
 
     public void RegisterConnectClientMode(string gameId)
     {
+        multiplayerState.gameId = gameId;
         multiplayerState.multiplayerCallback.OnRegisterConnectedClientMode(gameId);
     }
 

@@ -111,6 +111,12 @@ public class SoomlaPurchaseService : StandalonePaymentService
         return true;
     }
 
+    // The player may sign in with Facebook over the store (the main menu's button).
+    public override bool CanLoginWithFacebook()
+    {
+        return true;
+    }
+
     public override void InviteFriends()
     {
         CallJava(ShareJavaClass, "share", Localization.Get("InviteFriendsTitle"), Localization.Get("InviteFriendsText"), string.Empty);

@@ -118,10 +118,19 @@ namespace GameServer
             };
         }
 
-        // A finished game moves both players' ratings; the players leave the queue.
+        // A finished game (quick play or a duel) moves both players' ratings; the players leave the queue,
+        // a duel ends once both have told.
         private static void Finish(LobbyState s, Account me, string gameId, string status, bool isWinner)
         {
             QueuedPlayer mine = s.Queue.FirstOrDefault(q => q.GameId == gameId && q.Account == me);
+            Duel duel = s.Duels.FirstOrDefault(d => d.GameId == gameId && (d.From == me.Id || d.To == me.Id));
+            if (duel != null && status == "COMPLETE")
+            {
+                me.Rating += isWinner ? LobbyState.RatingStep : -LobbyState.RatingStep;
+                if (duel.State == "FINISHED")
+                    s.Duels.Remove(duel);
+                duel.State = "FINISHED";
+            }
             if (mine == null || status == "STARTED")
                 return;
             if (status == "COMPLETE")

@@ -1,7 +1,8 @@
 // Stands in for the Java side of the store, sign-in, share, notification and analytics SDKs that the
 // game calls by Java class name (Soomla store, Samsung IAP, WildTangent, NetDragon, UC, Wandoujia,
 // WeChat, Odnoklassniki, Facebook, the Qihoo 360 activity, Android share, local notifications,
-// Umeng analytics). Sign-in answers a made-up user; every purchase answers unpaid (only a test's own
+// Umeng analytics). Sign-in answers a made-up user (or the host's setting: UserId, UserName), with
+// the friends of the setting Friends (uids, none by default); every purchase answers unpaid (only a test's own
 // call to PayPurchasesInThisTest makes them paid; store test modes set by the game are ignored);
 // shares, invitations, notifications and analytics are accepted and logged. Answers come on the next
 // frame, sent as UnitySendMessage would be to the game object whose component has the method.
@@ -16,10 +17,11 @@ namespace UnityEngine
 {
     public static class JavaStores
     {
-        // The made-up user every sign-in answers with.
-        public const string UserId = "100001";
-        public const string UserName = "Alex";
+        // The made-up user every sign-in answers with, unless the host sets another, and their friends' uids.
+        public static string UserId = "100001";
+        public static string UserName = "Alex";
         public const string UserLastName = "Sample";
+        public static readonly List<string> Friends = new List<string>();
 
         private static readonly List<KeyValuePair<string, string>> answers = new List<KeyValuePair<string, string>>();
         private static bool paid;
@@ -262,7 +264,7 @@ namespace UnityEngine
         }
     }
 
-    // Odnoklassniki: login answers an access token, the user's friends (none) and the user.
+    // Odnoklassniki: login answers an access token, the user's friends and the user.
     internal sealed class OdnoklassnikiSdk : Accepted
     {
         public OdnoklassnikiSdk() : base("OdnoklassnikiAdapter") { }
@@ -273,7 +275,7 @@ namespace UnityEngine
             if (method == "login")
             {
                 JavaStores.Answer("OkLoginCallback", "ok-token-" + JavaStores.UserId);
-                JavaStores.Answer("OkFriendInfoCallback", "[]");
+                JavaStores.Answer("OkFriendInfoCallback", System.Text.Json.JsonSerializer.Serialize(JavaStores.Friends.ConvertAll(f => JavaStores.Pairs("uid", f, "first_name", string.Empty, "last_name", string.Empty, "pic_5", string.Empty))));
                 JavaStores.Answer("OkFriendsByDevicesCallback", "[]");
                 JavaStores.Answer("OkMyInfoCallback", JavaStores.Json("uid", JavaStores.UserId, "first_name", JavaStores.UserName, "last_name", JavaStores.UserLastName,
                     "pic_5", string.Empty, "gender", "male", "age", "30"));
@@ -282,7 +284,7 @@ namespace UnityEngine
         }
     }
 
-    // Facebook: Login answers the user and a token, GetFriends the user's friends (none).
+    // Facebook: Login answers the user and a token, GetFriends the user's friends.
     internal sealed class FacebookSdk : Accepted
     {
         public FacebookSdk() : base("com.facebook.unity.FB") { }
@@ -294,12 +296,12 @@ namespace UnityEngine
                 JavaStores.Answer("OnFacebookLogin", JavaStores.Json("user_id", JavaStores.UserId, "access_token", "fb-token-" + JavaStores.UserId,
                     "first_name", JavaStores.UserName, "last_name", JavaStores.UserLastName));
             else if (method == "GetFriends")
-                JavaStores.Answer("OnFacebookFriends", "[]");
+                JavaStores.Answer("OnFacebookFriends", System.Text.Json.JsonSerializer.Serialize(JavaStores.Friends.ConvertAll(f => JavaStores.Pairs("uid", f))));
             return null;
         }
     }
 
-    // The game's activity with the Qihoo 360 SDK in it: login answers the user, listFriends none,
+    // The game's activity with the Qihoo 360 SDK in it: login answers the user, listFriends the friends,
     // purchase is not paid (or, paid, answers OnPurchased); runOnUiThread runs its runnable at once.
     internal sealed class QihooActivity : JavaSide
     {
@@ -319,7 +321,7 @@ namespace UnityEngine
                     JavaStores.Answer("OnLogin", JavaStores.Json("id", JavaStores.UserId, "nick", JavaStores.UserName, "name", JavaStores.UserName + " " + JavaStores.UserLastName, "avatar", string.Empty));
                     break;
                 case "listFriends":
-                    JavaStores.Answer("OnListFriends", JavaStores.Json("data", new object[0]));
+                    JavaStores.Answer("OnListFriends", JavaStores.Json("data", JavaStores.Friends.ConvertAll(f => JavaStores.Pairs("qid", f, "nick", string.Empty, "avatar", string.Empty))));
                     break;
                 case "purchase":
                     if (JavaStores.Paid)
