@@ -2059,6 +2059,14 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
         multiplayerState = null;
         WWWRequest www = WWWRequestEncoder.EncodeRequestWWWPost(value);
         yield return StartCoroutine(www.www.WaitForResponse());
+        // The game moved the ratings: the lobby's data kept of the player and the friends is fetched again.
+        foreach (FriendInfo info in new List<FriendInfo>(ourFriends.Values) { myInfo })
+        {
+            if (info != null)
+            {
+                info.friendInfoResponse = null;
+            }
+        }
     }
 
     private GameStatusUpdateRequest GetGameStatusUpdateRequest(string gameId, bool isWinner, string status, string urlStatus)

@@ -60,7 +60,7 @@ namespace GameServer
     {
         public const int MaxLives = 5;
         public static readonly TimeSpan LifeTime = TimeSpan.FromMinutes(30);
-        public static readonly TimeSpan GiftInterval = TimeSpan.FromHours(4);
+        public static readonly TimeSpan GiftInterval = TimeSpan.FromHours(24);
         public static readonly TimeSpan OnlineTime = TimeSpan.FromSeconds(60);
         public const int DailyGold = 100;
         public const int ReferralRubies = 10;
