@@ -61,6 +61,9 @@ namespace UnityEngine
             {
                 answers.Clear();
                 paid = false;
+                UserId = "100001";
+                UserName = "Alex";
+                Friends.Clear();
             };
         }
 

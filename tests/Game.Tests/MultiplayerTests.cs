@@ -84,6 +84,48 @@ public class MultiplayerTests : IDisposable
         Assert.Contains("Wrong port port", Confirmations());
     }
 
+    private static void SignInAs(IntegrationService service, string uid)
+    {
+        service.ReInitPayments(uid);
+        Assert.True(Engine.RunUntil(() => service.LoginData != null && service.LoginData.data == uid, 30f), "no sign-in as " + uid);
+    }
+
+    // A duel: a friend invites, the other accepts, the lobby's ping brings the race choice; its Human
+    // button hosts the duel's game, and the duel's end moves the rating, which the player's own info
+    // shows anew (not the one kept from before).
+    [Fact]
+    public void AnAcceptedDuelIsHostedFromTheRaceChoiceAndItsEndMovesTheRating()
+    {
+        GameStatics.ToMainMenu();
+        IntegrationService service = Session.IntegrationService;
+        SignInAs(service, "bea");
+        SignInAs(service, "alex");
+        service.PaymentService.SyncFriends("[{\"uid\":\"bea\",\"name\":\"Bea\"}]");
+        Assert.True(Engine.RunUntil(() => service.GetFriendsCount() == 1, 10f), "no friend");
+        int rating = 0;
+        service.GetMyInfo().GetAdditionalData((info, me) => rating = info.rating);
+        Assert.True(Engine.RunUntil(() => rating != 0, 10f));
+        Assert.Equal(1200, rating);
+        service.CreateDuel("bea");
+        Engine.Run(1f);
+        SignInAs(service, "bea");
+        service.AcceptDuelRequest();
+        Engine.Run(1f);
+        SignInAs(service, "alex");
+        Assert.True(Engine.RunUntil(() => HostScreen.Find("HumanButton") != null, 30f), "no race choice");
+
+        Multiplayer.ServerPort = 0;
+        Assert.True(HostScreen.Click("HumanButton"));
+        Engine.Step();
+        Assert.True(Network.isServer);
+        service.FinishMultiplayerGame(true);
+        Engine.Run(2f);
+        rating = 0;
+        service.GetMyInfo().GetAdditionalData((info, me) => rating = info.rating);
+        Assert.True(Engine.RunUntil(() => rating != 0, 10f));
+        Assert.Equal(1216, rating);
+    }
+
     // The second peer's side, called in its own load context.
     public static class Peer
     {

@@ -99,6 +99,26 @@ public class OnlineTests : IDisposable
         GiftResponse gift = Assert.Single(service.CurrentGifts);
         Assert.Equal("giver", gift.uid);
         Assert.Equal(GiftType.LIFE, gift.giftType);
+        // The lobby lets the giver give again after the client's interval.
+        SignInAs("giver");
+        Assert.InRange(service.LoginData.giftSeconds, RubySetup.GiftsInterval - 60, RubySetup.GiftsInterval);
+    }
+
+    // The main menu's Facebook sign-in over the store: the player's friends from the sign-in who
+    // play become friends through the lobby.
+    [Fact]
+    public void FacebookSignInBringsTheFriendsWhoPlay()
+    {
+        SignInAs("fb-friend");
+        Session.Save = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
+        Assert.True(service.CanLoginWithFacebook());
+        JavaStores.UserId = "fb-me";
+        JavaStores.Friends.AddRange(new[] { "fb-friend", "fb-stranger" });
+        service.SwitchPaymentSystem(PartnerKind.Facebook);
+        Assert.True(Engine.RunUntil(() => service.GetFriendsCount() > 0, 10f), "no friend");
+        Assert.Equal("fb-me", service.LoginData.data);
+        Assert.Equal("fb-friend", Assert.Single(service.GetFriends()).uid);
+        Assert.False(service.CanLoginWithFacebook());
     }
 
     // Refused as the store answers; only once this test has the store take payment do rubies come,
