@@ -12,7 +12,7 @@ public static partial class HostTables
         {
             Localization();
             Obj("DefaultPlatformLoader", (GameObject)null, C<DefaultPlatformLoader>(l => l.ProjectConfig = Config));
-            Obj("IntegrationService", (GameObject)null, C<IntegrationService>(i => i.MergeDialog = Pf<GameObject>("Prefabs/MergeDialog")));
+            Service();
         });
         // The store builds' first scenes, each with its build's ProjectConfig: the stores with a
         // sign-in loader of their own, and those whose payment service signs in (the platform loader).
