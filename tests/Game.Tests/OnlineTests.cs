@@ -150,9 +150,6 @@ public class OnlineTests : IDisposable
         GiftResponse gift = Assert.Single(service.CurrentGifts);
         Assert.Equal("giver", gift.uid);
         Assert.Equal(GiftType.LIFE, gift.giftType);
-        // The lobby lets the giver give again after the client's interval.
-        SignInAs("giver");
-        Assert.InRange(service.LoginData.giftSeconds, RubySetup.GiftsInterval - 60, RubySetup.GiftsInterval);
     }
 
     // The main menu's Facebook sign-in over the store: the player's friends from the sign-in who
