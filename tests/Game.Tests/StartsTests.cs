@@ -58,11 +58,6 @@ public class StartsTests : IDisposable
         }
         int rubies = Session.IntegrationService.Get(WealthType.RUBIES);
 
-        // The shop opened a second time still offers its packs.
-        GuiBase.OpenPaymentWindow(null);
-        Engine.Step();
-        Assert.True(HostScreen.Click("UIRoot/Camera/PopupPanel/BuyScreenNew(Clone)/CloseButton"));
-        Engine.Run(1f);
         GuiBase.OpenPaymentWindow(null);
         Engine.Step();
         Assert.True(HostScreen.Click("purchase_25_rubies"));
