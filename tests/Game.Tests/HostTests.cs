@@ -72,10 +72,7 @@ public class HostTests : IDisposable
     [Fact]
     public void SavedProfileStartsWithoutTheIntroComic()
     {
-        Assert.True(HostScreen.Click("Campaign"));
-        Engine.Run(1f);
-        Assert.True(HostScreen.Click("HumanCampaign"));
-        Engine.Run(2f);
+        ChooseHumanCampaign();
 
         string prefs = Engine.PrefsFolder;
         GameStatics.Reset();
@@ -115,16 +112,22 @@ public class HostTests : IDisposable
         Assert.Contains("Language\tRussian", File.ReadAllText(Path.Combine(prefs, "playerprefs.txt")));
     }
 
+    // The main menu's Campaign, then the human campaign: its map opens.
+    private static void ChooseHumanCampaign()
+    {
+        Assert.True(HostScreen.Click("Campaign"));
+        Engine.Run(1f);
+        Assert.True(HostScreen.Click("HumanCampaign"));
+        Engine.Run(2f);
+    }
+
     // A new install has no profile: choosing a campaign makes one and opens its map, where the first
     // level is offered at a difficulty chosen next, then played from its comic.
     [Fact]
     public void CampaignChoiceMakesTheProfileAndPlaysItsFirstLevelAtTheChosenDifficulty()
     {
         Assert.Null(Session.sessionPlayer);
-        Assert.True(HostScreen.Click("Campaign"));
-        Engine.Run(1f);
-        Assert.True(HostScreen.Click("HumanCampaign"));
-        Engine.Run(2f);
+        ChooseHumanCampaign();
 
         Assert.NotNull(Session.sessionPlayer);
         Assert.Equal(Campaign.HumanCampaign, Session.sessionPlayer.CurrentCampaign);
@@ -150,10 +153,7 @@ public class HostTests : IDisposable
         Session.SoftSave();
         Session.sessionPlayer = null;
 
-        Assert.True(HostScreen.Click("Campaign"));
-        Engine.Run(1f);
-        Assert.True(HostScreen.Click("HumanCampaign"));
-        Engine.Run(2f);
+        ChooseHumanCampaign();
 
         Assert.Equal(gold + 100, (int)Session.sessionPlayer.Gold[Campaign.HumanCampaign]);
         Assert.False(Session.sessionPlayer.ApplyGoldBonus());
@@ -164,10 +164,7 @@ public class HostTests : IDisposable
     [Fact]
     public void StarGateStopsAPlayerOfEasyWinsAtTheFifthMission()
     {
-        Assert.True(HostScreen.Click("Campaign"));
-        Engine.Run(1f);
-        Assert.True(HostScreen.Click("HumanCampaign"));
-        Engine.Run(2f);
+        ChooseHumanCampaign();
         CampaignConfig campaign = CampaignSetup.Campaigns[Campaign.HumanCampaign];
         for (int index = 1; index <= 5; index++)
         {
@@ -188,10 +185,7 @@ public class HostTests : IDisposable
     public void AMissionTakesALifeAWinGivesItBackAndWithNoneLeftTheLivesPopupOpens()
     {
         IntegrationService service = Session.IntegrationService;
-        Assert.True(HostScreen.Click("Campaign"));
-        Engine.Run(1f);
-        Assert.True(HostScreen.Click("HumanCampaign"));
-        Engine.Run(2f);
+        ChooseHumanCampaign();
         service.Set(WealthType.LIVES, 1);
         for (int mission = 1; mission <= 2; mission++)
         {
