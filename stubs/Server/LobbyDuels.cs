@@ -126,12 +126,11 @@ namespace GameServer
             Duel duel = s.Duels.FirstOrDefault(d => d.GameId == gameId && (d.From == me.Id || d.To == me.Id));
             if (duel != null && status == "COMPLETE")
             {
-                me.Rating += isWinner ? LobbyState.RatingStep : -LobbyState.RatingStep;
                 if (duel.State == "FINISHED")
                     s.Duels.Remove(duel);
                 duel.State = "FINISHED";
             }
-            if (mine == null || status == "STARTED")
+            if (mine == null && duel == null || status == "STARTED")
                 return;
             if (status == "COMPLETE")
             {
