@@ -1,6 +1,7 @@
 // The start: sets the engine stand-in's settings from the command line, registers the scene and
-// prefab tables, loads the platform loader scene and runs the frame loop, acting on one input line
-// (standard input or --input FILE) between frames. The log goes to standard output as it comes.
+// prefab tables, loads the first scene (--scene, by default the platform loader) and runs the frame loop,
+// acting on one input line (standard input or --input FILE) between frames, then quits as the player does.
+// The log goes to standard output as it comes.
 using System;
 using System.Diagnostics;
 using System.Globalization;

@@ -1,5 +1,6 @@
-// The scenes outside a match: the platform loader, Loader/LoaderNoComix and the intro comic's page
-// scenes, the main menu and its additive scene, Loading, UpgradeScreen, Multiplayer, the comics.
+// The scenes outside a match: the platform loader and the store builds' loaders, Loader/LoaderNoComix
+// and the intro comic's page scenes, the main menu and its additive scene, Loading, UpgradeScreen,
+// Multiplayer, the comics.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
