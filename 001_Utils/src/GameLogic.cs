@@ -151,8 +151,8 @@ public class GameLogic : Script
         {
             if (p.Race == Race.None)
                 p.Race = p.player == Player.HumanAlly ? human.Race : computer.Race;
-            // A side without a profile or a scenario's progress plays what skirmish allows its race.
-            if (p.sessionPlayer == null && !p.HasProgress && p.Race != Race.None)
+            // A side without a profile (a scenario's progress makes one) plays what skirmish allows its race.
+            if (p.sessionPlayer == null && p.Race != Race.None)
             {
                 SessionPlayer profile = new SessionPlayer();
                 profile.CheckHero();

@@ -39,13 +39,6 @@ public class PlayerClass
     private readonly HashSet<SpellKind> skirmishSpells = new HashSet<SpellKind>();
     private GameResources reserved = new GameResources();
     private int researchedTier = 1;
-    private bool hasProgress;
-
-    // Whether a scenario gave this side its progress.
-    public bool HasProgress
-    {
-        get { return hasProgress; }
-    }
 
     public PlayerClass(Player player)
     {
@@ -129,7 +122,6 @@ public class PlayerClass
     {
         if (progress == null)
             return;
-        hasProgress = true;
         SessionPlayer profile = new SessionPlayer();
         profile.CheckHero();
         profile.Merge(progress);
