@@ -140,10 +140,39 @@ public static class Session
     // plays in "Loader" on a first run (no profile yet) unless the build hides it.
     public static void LoadNextSceneAfterPlatformLoader()
     {
+        // A store's own loader signs in before the payment service that keeps the saves' uid is
+        // made: the integration system starts here and the choice waits until the saves are read.
+        if (!PaymentServiceExists())
+        {
+            IntegrationService.StartSystem(new SavesReady());
+            return;
+        }
         StatisticCollector.Init();
         bool comix = GlobalSetup.ForceComix ||
                      (!SessionPlayer.HasSave() && !(GlobalSetup.ProjectConfig != null && GlobalSetup.ProjectConfig.HasFlag(BuildFlags.HideComix)));
         LoadScene(comix ? "Loader" : "LoaderNoComix", false);
+    }
+
+    // The store loader's wait for its saves; a failed sign-in goes on as the main menu shows it.
+    private class SavesReady : IntegrationCallback
+    {
+        private bool loaded;
+
+        public void OnAuthorizationSuccessSaveReady()
+        {
+            if (!loaded)
+            {
+                loaded = true;
+                LoadNextSceneAfterPlatformLoader();
+            }
+        }
+
+        public void OnLoginFailed(string message) { OnAuthorizationSuccessSaveReady(); }
+        public void OnConnectionFailed(string errorMessage) { OnAuthorizationSuccessSaveReady(); }
+        public void OnRubiesChanged() { }
+        public void OnLoadFromBackup() { }
+        public void OnFriendsReceived() { }
+        public void OnPaymentSystemInit() { }
     }
 
     // Loads a scene (through the "Loading" scene when asked and there is one) and calls onLoaded

@@ -76,6 +76,26 @@ public class StartsTests : IDisposable
         }
     }
 
+    // A store's own loader chooses the intro comic once its sign-in gives the uid the saves are kept
+    // under (UC's, from the lobby): with a profile saved, the next start skips it.
+    [Fact]
+    public void StoreBuildWithASavedProfileStartsWithoutTheIntroComic()
+    {
+        ToMainMenu("UCLoader");
+        Assert.True(HostScreen.Click("Campaign"));
+        Engine.Run(1f);
+        Assert.True(HostScreen.Click("HumanCampaign"));
+        Engine.Run(2f);
+
+        string prefs = Engine.PrefsFolder;
+        GameStatics.Reset();
+        Engine.PrefsFolder = prefs;
+        GameStatics.MapHosts("127.0.0.1:" + GameServer.Program.Port(server));
+        HostTables.Register();
+        Engine.LoadFirstScene("UCLoader");
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LoaderNoComix", 10f));
+    }
+
     // The stores sharing through WeChat share the day's bonus on their own (the Java side logs it).
     [Fact]
     public void UcBuildSharesTheDailyBonusThroughWeChat()
@@ -86,6 +106,7 @@ public class StartsTests : IDisposable
         try
         {
             ToMainMenu("UCLoader");
+            Engine.Run(1f);
         }
         finally
         {
