@@ -120,7 +120,7 @@ public static partial class HostTables
     // The scenario's places: the hero's and the human side's at the left, spawns of the other
     // side and the creeps a script places (Creep..., Eagle...) on the right half, the rest spread
     // along the lane in the order they are declared; building places take the human side's free
-    // ones, a Slot the enemy main's; then the few a script uses otherwise than their names say.
+    // ones, a Slot the enemy main's; then the one a script uses otherwise than its name says.
     static void Place(Component script, List<Node> nodes, List<BuildingSpawn> human, BuildingSpawn enemyMain)
     {
         int last = nodes.Count - 1;
@@ -151,16 +151,8 @@ public static partial class HostTables
             spread[i].SetValue(script, nodes[Math.Min(last, 2 + i * Math.Max(1, last - 3) / spread.Count)]);
         for (int i = 0; i < right.Count; i++)
             right[i].SetValue(script, nodes[Math.Max(0, last - 1 - i % Math.Max(1, last / 2))]);
-        string with;
-        foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-            if (placedWith.TryGetValue(script.GetType().Name + "." + f.Name, out with))
-                f.SetValue(script, script.GetType().GetField(with).GetValue(script));
+        // Level 12's intro walks the hero up to the soldier, then waits for it near MonsterSpawn: the two are placed the same.
+        if (script.GetType().Name == "Level12scenario")
+            script.GetType().GetField("MonsterSpawn").SetValue(script, script.GetType().GetField("SoldierSpawn").GetValue(script));
     }
-
-    // Nodes that a script uses otherwise than their names say, by scenario and field: the node placed the same.
-    static readonly Dictionary<string, string> placedWith = new Dictionary<string, string>
-    {
-        // Level 12's intro walks the hero up to the soldier, then waits for it near MonsterSpawn.
-        { "Level12scenario.MonsterSpawn", "SoldierSpawn" },
-    };
 }
