@@ -1,6 +1,6 @@
 // The host's view of the interface: the screen print (NGUI panels, labels, buttons, open popups,
-// filled bars, IMGUI texts, TextMesh texts, the match's units with their HP) and the click and typing
-// that find their target in it.
+// filled bars, IMGUI texts, TextMesh texts, the match's units with their HP, the volumes) and the
+// click and typing that find their target in it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,6 +34,9 @@ public static class HostScreen
         foreach (Attackable unit in Object.FindObjectsOfType<Attackable>())
             if (unit.IsAlive() && !unit.name.StartsWith("Pool"))
                 o.WriteLine("unit    " + unit.name.Replace("(Clone)", "") + " at " + unit.Position.x.ToString("0.0") + (HP.GetValue(unit) == null ? "" : " hp " + (unit.HpPercent * 100f).ToString("0") + "%") + (unit.IsOwner ? "" : " (remote)"));
+        // What the player hears: the listener's, the interface sounds' and the music's volumes.
+        GameObject music = GameObject.Find("Music");
+        o.WriteLine("sound   " + AudioListener.volume.ToString("0.##") + ", interface " + NGUITools.soundVolume.ToString("0.##") + (music == null ? "" : ", music " + music.GetComponent<AudioSource>().volume.ToString("0.##")));
         o.WriteLine("==");
     }
 

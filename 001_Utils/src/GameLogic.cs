@@ -29,6 +29,8 @@ public class GameLogic : Script
 
     public bool GameStarted { get; private set; }
     public bool GameEnded { get; set; }
+    // Whether the match's start took a life, so that only a taken life is given back.
+    public bool LifeTaken { get; private set; }
     public bool PreWinCalled { get; private set; }
     public bool WinLevelCalled { get; set; }
     public bool ResurrectWindowCalled { get; private set; }
@@ -230,7 +232,7 @@ public class GameLogic : Script
             Session.IntegrationService.PaymentService.OnEnteredMission();
         // A campaign mission or a ranked game takes a life; a win gives it back (Session.FinishLevel).
         if ((Session.GameType == GameType.Campaign || (NetworkLogic.IsNetworkGame() && Session.UseLobby)) && Session.IntegrationServiceExists() && !Session.IntegrationService.IsPremiumAccount())
-            Session.IntegrationService.Consume(WealthType.LIVES, 1, TransactionType.SpendLife);
+            LifeTaken = Session.IntegrationService.Consume(WealthType.LIVES, 1, TransactionType.SpendLife);
         ShowOnBottomPanel(The.Players.Local.UnitBuildContainer);
         if (The.Players.Local.Hero != null)
             ShowOnBottomPanel(The.Players.Local.Hero.SpellContainer);

@@ -27,6 +27,7 @@ public class LoaderUI : LoadingCommon {
         this.startScenes.Add("Loading");
         base.LoadingCommonManualStart();
         StatisticCollector.GameStart();
+        UIUtils.InitSounds();
         // The intro comic, when the scene has one, plays first; the main menu loads after it.
         this.comix = FindObjectOfType(typeof(Comix)) as Comix;
         if (this.comix != null)

@@ -305,7 +305,7 @@ public static class Session
             if (win && logic != null)
             {
                 player.WinLevel();
-                if (IntegrationServiceExists())
+                if (IntegrationServiceExists() && logic.LifeTaken)
                 {
                     IntegrationService.ReturnLife();
                 }
@@ -337,7 +337,7 @@ public static class Session
             if (IntegrationServiceExists())
             {
                 IntegrationService.FinishMultiplayerGame(win);
-                if (win && UseLobby)
+                if (win && UseLobby && logic != null && logic.LifeTaken)
                 {
                     IntegrationService.ReturnLife();
                 }

@@ -62,6 +62,8 @@ public static class GameStatics
         Singletons.Clear();
         JsonHelper.ClearHacking();
         GlobalSetup.EncryptSave = true;
+        AudioListener.volume = 1f;
+        NGUITools.soundVolume = 1f;
 
         // A fresh process has no project config yet (the device key comes with the first one).
         typeof(GlobalSetup).GetProperty("ProjectConfig").SetValue(null, null);

@@ -68,10 +68,12 @@ public class HostTests : IDisposable
         Assert.True(Engine.QuitRequested);
     }
 
-    // With a profile saved, the next start goes to the loader without the intro comic.
+    // With a profile saved, the next start goes to the loader without the intro comic, with the sound
+    // as the player left it (turned off).
     [Fact]
-    public void SavedProfileStartsWithoutTheIntroComic()
+    public void SavedProfileStartsWithoutTheIntroComicAndWithItsSoundSetting()
     {
+        UIUtils.ToggleSound();
         ChooseHumanCampaign();
 
         string prefs = Engine.PrefsFolder;
@@ -80,6 +82,9 @@ public class HostTests : IDisposable
         HostTables.Register();
         Engine.LoadFirstScene(HostTables.FirstScene);
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LoaderNoComix", 5f));
+        Engine.Step();
+        Assert.Equal(0f, AudioListener.volume);
+        Assert.Equal(0f, NGUITools.soundVolume);
     }
 
     // The language button offers the three languages of the build; Spanish turns the menu Spanish.
@@ -179,7 +184,7 @@ public class HostTests : IDisposable
         Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(BuyScreenNew)));
     }
 
-    // A campaign mission takes a life as it starts and a win gives it back; with none left, the map's
+    // A campaign mission takes a life as it starts and a win gives back the life it took; with none left, the map's
     // Play button opens the lives popup, whose purchase (no rubies) opens the store, which answers unpaid.
     [Fact]
     public void AMissionTakesALifeAWinGivesItBackAndWithNoneLeftTheLivesPopupOpens()
@@ -193,11 +198,16 @@ public class HostTests : IDisposable
             Assert.True(HostScreen.Click("Easy"));
             Assert.True(Engine.RunUntil(() => The.gameLogic != null && The.gameLogic.GameStarted, 300f));
             Assert.Equal(0, service.Get(WealthType.LIVES));
-            if (mission == 1)
+            if (mission == 2)
             {
-                The.gameLogic.Win();
-                Assert.Equal(1, service.Get(WealthType.LIVES));
+                // The match menu's Restart with no life left: the start takes none, so a win gives none.
+                GameLogic first = The.gameLogic;
+                Assert.True(HostScreen.Click("ConfigButton"));
+                Assert.True(HostScreen.Click("RestartButton"));
+                Assert.True(Engine.RunUntil(() => The.gameLogic != null && The.gameLogic != first && The.gameLogic.GameStarted, 300f));
             }
+            The.gameLogic.Win();
+            Assert.Equal(2 - mission, service.Get(WealthType.LIVES));
             Session.LoadScene("UpgradeScreen", false);
             Engine.Run(2f);
         }
