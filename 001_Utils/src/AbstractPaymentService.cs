@@ -262,7 +262,7 @@ public abstract class AbstractPaymentService : MonoBehaviour, IPaymentService
     }
 
     // Takes the wealth the lobby keeps, and when the next life comes.
-    protected void SyncWealth()
+    public void SyncWealth()
     {
         StartCoroutine(SendPostRequest(Session.IntegrationService.GetWealthRequest(), www =>
         {

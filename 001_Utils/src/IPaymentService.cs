@@ -24,6 +24,7 @@ public interface IPaymentService
     bool IsFriendsSupported();
     void OnWealthChanged(WealthType type, int newValue, int delta, TransactionType txType, DateTime updateTime);
     void IncomeTimerEnded(WealthType type);
+    void SyncWealth();
     void NotifyWhenLivesFull(bool onlyWhenEmpty);
     void ReportHeroLevelUp(MonsterKind monsterKind, int level);
     void ReportCampaignCompleted(Campaign campaign);

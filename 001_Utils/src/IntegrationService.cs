@@ -966,8 +966,9 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
             case RewardType.RUBIES:
                 shownGiftPopup = true;
                 GuiBase.ShowBonusRubyPopup(bonusResponse, recheckGiftsAndBonuses);
-                // Rubies are not applied on the client (ApplyBonusOnStartup ignores them), so this
-                // only removes the entry after showing it.
+                // Rubies are not applied on the client (ApplyBonusOnStartup ignores them): the lobby
+                // keeps them, so its balance is fetched, and the entry is removed after showing it.
+                paymentService.SyncWealth();
                 Session.IntegrationService.LoginData.bonuses.Remove(bonusResponse);
                 break;
             case RewardType.STARS:

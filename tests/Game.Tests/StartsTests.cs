@@ -112,7 +112,7 @@ public class StartsTests : IDisposable
     }
 
     // The China server build's menu offers the gift card: a wrong code is refused, a good one
-    // gives its reward once.
+    // gives its reward once, and the balance shown has it at once.
     [Fact]
     public void GiftCardOfTheChinaServerBuildGivesItsRewardOnce()
     {
@@ -134,6 +134,7 @@ public class StartsTests : IDisposable
         Assert.Single(UnityEngine.Object.FindObjectsOfType<BonusPopupRuby>());
         Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<ConfirmPopup>().Length);
         Assert.Equal(50, lobby.Find(uid).Wealth["RUBIES"]);
+        Assert.Equal(50, Session.IntegrationService.Get(WealthType.RUBIES));
     }
 
     [Theory]
