@@ -504,7 +504,7 @@ public class PlayerClass
 
     public float DamageTaken { get; private set; }
 
-    // What the side's living army is worth.
+    // What the side has on the field is worth: its units, hero and buildings.
     public float AverageArmyPower
     {
         get
@@ -512,8 +512,10 @@ public class PlayerClass
             float power = 0f;
             foreach (Attackable a in The.Cells.GetAllUnitsForPlayer(this))
             {
-                if (a.monster != null && !a.IsHero())
+                if (a.monster != null)
                     power += NormResource(a.monster.config.BuyCost) * a.HpPercent;
+                else if (a.building != null)
+                    power += NormResource(a.building.config.ConstructionCost) * a.HpPercent;
             }
             return power;
         }

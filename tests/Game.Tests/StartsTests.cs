@@ -148,6 +148,16 @@ public class StartsTests : IDisposable
         Assert.True(UnityEngine.Object.FindObjectsOfType<Attackable>().Length > 2);
     }
 
+    // BotWars2 shares out resources by what each side has on the field: both sides train.
+    [Fact]
+    public void BotWars2BothSidesTrain()
+    {
+        Engine.LoadFirstScene("BotWars2");
+        Engine.Run(20f);
+        foreach (PlayerClass side in new[] { The.Players.Human, The.Players.Computer })
+            Assert.Contains(The.Cells.GetAllUnitsForPlayer(side), a => a.monster != null && !a.IsHero());
+    }
+
     [Fact]
     public void MapStartedOnItsOwnIsSentToMultiplayer()
     {
