@@ -37,8 +37,13 @@ public static partial class HostTables
         Test("Benchmark2", Script("BenchmarkScenario"));
         Test("AllUnits", Script("NewUnit_TestScenario"));
         Test("BotWars2", Script("BotWars2Scenario"));
-        // The stability test lines its units up along the one edge between the lane's ends.
-        Engine.RegisterScene("StabilityTest", () => Level(Race.Human, Race.Nature, Script("StabilityTestScenario"), false, 2));
+        // The stability test lines its units up at the lane's left end: that end lies well behind
+        // the human main, out of their reach.
+        Engine.RegisterScene("StabilityTest", () =>
+        {
+            Level(Race.Human, Race.Nature, Script("StabilityTestScenario"), false, 2);
+            GameObject.Find("Node00").transform.position = new Vector3(-30f, 0f, 0f);
+        });
         Test("RamTest", Script("RamTestScenario"));
         // The developers' scenes, started by name (the host's --scene).
         foreach (string dev in new[] { "Empty", "BotWars", "Lanvavan", "Ralrizo" })

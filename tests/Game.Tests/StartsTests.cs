@@ -158,6 +158,15 @@ public class StartsTests : IDisposable
             Assert.Contains(The.Cells.GetAllUnitsForPlayer(side), a => a.monster != null && !a.IsHero());
     }
 
+    // The stability test's line-up of every unit kind passes without harming the human main.
+    [Fact]
+    public void StabilityTestPassesWithTheMainStanding()
+    {
+        Engine.LoadFirstScene("StabilityTest");
+        Assert.True(Engine.RunUntil(() => HostScreen.Find("Test passed") != null, 60f));
+        Assert.True(Building.IsAlive(The.Players.Human.Main));
+    }
+
     [Fact]
     public void MapStartedOnItsOwnIsSentToMultiplayer()
     {
