@@ -149,6 +149,25 @@ public class StartsTests : IDisposable
         Assert.True(UnityEngine.Object.FindObjectsOfType<Attackable>().Length > 2);
     }
 
+    // BotWars2 shares out resources by what each side has on the field: both sides train.
+    [Fact]
+    public void BotWars2BothSidesTrain()
+    {
+        Engine.LoadFirstScene("BotWars2");
+        Engine.Run(20f);
+        foreach (PlayerClass side in new[] { The.Players.Human, The.Players.Computer })
+            Assert.Contains(The.Cells.GetAllUnitsForPlayer(side), a => a.monster != null && !a.IsHero());
+    }
+
+    // The stability test's line-up of every unit kind passes without harming the human main.
+    [Fact]
+    public void StabilityTestPassesWithTheMainStanding()
+    {
+        Engine.LoadFirstScene("StabilityTest");
+        Assert.True(Engine.RunUntil(() => HostScreen.Find("Test passed") != null, 60f));
+        Assert.True(Building.IsAlive(The.Players.Human.Main));
+    }
+
     [Fact]
     public void MapStartedOnItsOwnIsSentToMultiplayer()
     {
