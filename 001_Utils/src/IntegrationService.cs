@@ -194,7 +194,6 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
             callback = aCallback;
             paymentService.SetCallback(aCallback);
             aCallback.OnAuthorizationSuccessSaveReady();
-            ShowGiftsAndBonusesPopup();
             return;
         }
         initialized = true;

@@ -1513,15 +1513,13 @@ public class MainMenu : Script, IntegrationCallback
     /// </summary>
     public void OnAuthorizationSuccessSaveReady()
     {
-        // Runs the post-login setup only once, before the main menu was first shown. Later
-        // authorizations do nothing here.
+        // Runs the post-login setup only once, before the main menu was first shown. Each report
+        // shows the bonuses and gifts, so a sign-in that ends after the menu shows them when ready.
         if (!this.mainMenuShowed)
         {
             this.LoadPrefs();
             this.SetState(MainMenu.MainMenuState.Main);
             ShowFriendsPanel();
-
-            Session.IntegrationService.ShowGiftsAndBonusesPopup();
 
             // The save is loaded without profile creation, and the result is discarded here.
             Session.LoadSave(false);
@@ -1537,6 +1535,7 @@ public class MainMenu : Script, IntegrationCallback
                 Session.IntegrationService.PaymentService.SyncFriends(Localization.Get("TestVKFriends"));
             }
         }
+        Session.IntegrationService.ShowGiftsAndBonusesPopup();
     }
 
     /// <summary>

@@ -189,6 +189,11 @@ internal class OkAndroidPaymentService : ProxyPaymentService
         SyncFriends(friendData);
     }
 
+    public override bool CanReadPrefs()
+    {
+        return uid != null;
+    }
+
     public override float GetAuthTimeout()
     {
         return 60f;

@@ -147,6 +147,17 @@ public static class Session
             IntegrationService.StartSystem(new SavesReady());
             return;
         }
+        Runner.StartCoroutine(ChooseIntro());
+    }
+
+    // A store's payment service may learn the saves' uid from its sign-in later (CanReadPrefs): the
+    // choice waits for it, or for the sign-in's end when it fails.
+    private static IEnumerator ChooseIntro()
+    {
+        while (!IntegrationService.PaymentService.CanReadPrefs() && !IntegrationService.Ready)
+        {
+            yield return null;
+        }
         StatisticCollector.Init();
         bool comix = GlobalSetup.ForceComix ||
                      (!SessionPlayer.HasSave() && !(GlobalSetup.ProjectConfig != null && GlobalSetup.ProjectConfig.HasFlag(BuildFlags.HideComix)));

@@ -71,12 +71,16 @@ public class StartsTests : IDisposable
         }
     }
 
-    // A store's own loader chooses the intro comic once its sign-in gives the uid the saves are kept
-    // under (UC's, from the lobby): with a profile saved, the next start skips it.
-    [Fact]
-    public void StoreBuildWithASavedProfileStartsWithoutTheIntroComic()
+    // A store build chooses the intro comic once its sign-in gives the uid the saves are kept under
+    // (UC's from the lobby, Wandoujia's and Odnoklassniki's from their login): with a profile saved,
+    // the next start skips it.
+    [Theory]
+    [InlineData("UCLoader")]
+    [InlineData("WandoujiaPlatformLoader")]
+    [InlineData("OkAndroidPlatformLoader")]
+    public void StoreBuildWithASavedProfileStartsWithoutTheIntroComic(string scene)
     {
-        ToMainMenu("UCLoader");
+        ToMainMenu(scene);
         Assert.True(HostScreen.Click("Campaign"));
         Engine.Run(1f);
         Assert.True(HostScreen.Click("HumanCampaign"));
@@ -87,8 +91,9 @@ public class StartsTests : IDisposable
         Engine.PrefsFolder = prefs;
         GameStatics.MapHosts("127.0.0.1:" + GameServer.Program.Port(server));
         HostTables.Register();
-        Engine.LoadFirstScene("UCLoader");
+        Engine.LoadFirstScene(scene);
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LoaderNoComix", 10f));
+        Engine.Run(1f);
     }
 
     // The stores sharing through WeChat share the day's bonus on their own (the Java side logs it).
