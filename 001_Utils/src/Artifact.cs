@@ -241,7 +241,7 @@ public class Artifact
 	public int ExpireAfter()
 	{
 		if (expireDate != null) 
-			return (int)(expireDate - DateTime.UtcNow).Value.TotalSeconds;
+			return (int)(expireDate - DateTime.Now).Value.TotalSeconds;
 		return 0;
 	}
 
