@@ -59,7 +59,7 @@ public class CustomLocalization : Localization
 
         // If nothing allowed was found, the first allowed entry in ProjectConfig.Languages is
         // used; if none, the result stays as it is.
-        if (result == string.Empty || !GlobalSetup.IsLanguageAllowed((Language) System.Enum.Parse(typeof (Language), result)))
+        if (result == string.Empty || !System.Enum.IsDefined(typeof (Language), result) || !GlobalSetup.IsLanguageAllowed((Language) System.Enum.Parse(typeof (Language), result)))
         {
             foreach (var language in ProjectConfig.Languages)
             {                
