@@ -199,7 +199,7 @@ public class FriendList : MonoBehaviour
             {
                 // Without friend support the toggle can only lead to chat, so its label stays on
                 // chat.
-                if (panelState == PanelState.Chat || !Session.IntegrationService.IsFriendsSupported())
+                if (panelState == PanelState.Chat || !Session.IntegrationServiceExists() || !Session.IntegrationService.IsFriendsSupported())
                 {
                     label.text = Localization.Get("GoToChat");
                 }
