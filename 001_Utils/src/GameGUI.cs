@@ -724,13 +724,15 @@ public class GameGUI : Script
             // The block is rebuilt as the OR of every remaining entry's flag, so it stays on while
             // any blocker entry is still stacked.
             inputBlockedByTutorial = false;
+            bool keepFade = false;
             foreach (TutorialAnimateObject tao in AnimatedObjects)
             {
                 inputBlockedByTutorial |= tao.inputBlocked;
+                keepFade |= tao.inputBlocked && tao.animateObject == animateObject;
             }
-            // The backfade is removed only when no blocker remains. Otherwise the dim layer stays
-            // under the arrow that is still blocking.
-            DestroyAnimatedArrow(animateObject, !inputBlockedByTutorial);
+            // The backfade under this target is removed unless a blocker entry on the same target
+            // remains. Other blockers keep their own dim layers under their own targets.
+            DestroyAnimatedArrow(animateObject, !keepFade);
             // Reveal the arrow of the new top entry, which was hidden when an entry was pushed
             // over it.
             if (AnimatedObjects.Count > 0)
