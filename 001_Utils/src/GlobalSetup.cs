@@ -237,6 +237,7 @@ public static class GlobalSetup
         if (ProjectConfig == null)
         {
             Debug.Log("ProjectConfig.Languages = null");
+            return false;
         }
         // A language counts as allowed only if it is in both AllowedLaunguages and the project
         // config's list.
