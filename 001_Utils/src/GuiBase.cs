@@ -12,7 +12,7 @@ using UnityEngine;
 /// Base class for all classes with GUI
 /// Gui cameras setter, getter, some resize settings.
 /// </summary>
-public class GuiBase
+public class GuiBase : MonoBehaviour
 {
     public static List<IResourcesListener> ResourceListeners = new List<IResourcesListener>();
 
