@@ -55,14 +55,17 @@ public class IngamePopup : MonoBehaviour
 		}
 	}
 
+	private static int lastBackFrame = -1;
+
 	/// <summary>
 	/// Every live popup instance runs this, but CloseLast is static and acts only on the last
-	/// registered popup, so one press can reach OnEscape several times in one frame.
+	/// visible popup, so a press is handled once per frame.
 	/// </summary>
 	protected void Update()
 	{
-		if (Utils.BackButtonWasPressed())
+		if (Utils.BackButtonWasPressed() && lastBackFrame != Time.frameCount)
 		{
+			lastBackFrame = Time.frameCount;
 			CloseLast();
 		}
 		if (popupShown)
@@ -754,6 +757,13 @@ public class IngamePopup : MonoBehaviour
 	/// </summary>
 	public static IngamePopup GetLastVisiblePopup()
 	{
+		for (int i = popups.Count - 1; i >= 0; i--)
+		{
+			if (popups[i] != null && popups[i].popupShown)
+			{
+				return popups[i];
+			}
+		}
 		return popups[popups.Count -1];
 	}
 
