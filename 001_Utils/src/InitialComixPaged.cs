@@ -10,7 +10,7 @@ public class InitialComixPaged : InitialComix
 {
     private const int TotalComixPages = 8;
     /// <summary>
-    /// Static, so the value carries over to later instances. It is the highest page index loaded so
+    /// Static, and reset to 0 each time a comic starts. It is the highest page index loaded so
     /// far; page 0 needs no load.
     /// </summary>
     internal static int LastLoadedPage;
@@ -18,6 +18,7 @@ public class InitialComixPaged : InitialComix
     // Methods
     protected override void StartLevelComix()
     {
+        LastLoadedPage = 0;
         base.StartLevelComix();
         StartCoroutine(this.StartInitialComix());
     }
