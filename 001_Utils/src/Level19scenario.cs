@@ -75,12 +75,12 @@ class Level19scenario : NativeScenario {
 		The.ui.CameraFollow(Main.transform, 25, 0);
 		The.ui.LockCamera();
 		
-		// The hero walks right until within 15 units of Main, then left until at least 15 units
+		// The hero walks toward Main until within 15 units of it, then left until at least 15 units
 		// away, so the cutscene always starts at about that distance whichever side the hero came
 		// from. Both loops stop if the hero dies.
 		while (Monster.IsAlive(hero) && Vector3.Distance(hero.transform.position, Main.transform.position) > 15)
 		{
-			The.Players.Local.MoveHeroOneFrame(GraphDirection.Right);
+			The.Players.Local.MoveHeroOneFrame(hero.transform.position.x > Main.transform.position.x ? GraphDirection.Left : GraphDirection.Right);
 			yield return null;
 		}
 		while (Monster.IsAlive(hero) && Vector3.Distance(hero.transform.position, Main.transform.position) < 15)
