@@ -136,9 +136,10 @@ public class MapSelector : MonoBehaviour
 
     public void SetAllowedMaps()
     {
-        // allowedMapsIndexes is never cleared, so a second call for the same selector throws on
-        // the first duplicate scene name.
+        // allowedMapsIndexes is cleared first, so a second call for the same selector rebuilds it
+        // from the new set.
         this.allowedMaps = MultiplayerSetup.ScenesSets[this.mapSet];
+        this.allowedMapsIndexes.Clear();
         var idx = 0;
         foreach (var map in allowedMaps)
         {
