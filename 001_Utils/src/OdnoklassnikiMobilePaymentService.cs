@@ -144,12 +144,12 @@ internal class OkAndroidPaymentService : ProxyPaymentService
         if (response.GetType().IsArray) {
             friendsToInvite = new List<FriendInfo>();
             foreach(var item in (IEnumerable) response) {
-                var responseItem = item as Dictionary<string, object>;
+                var responseItem = item as OkUserInfo;
                 FriendInfo info = new FriendInfo();
-                info.uid = (string) responseItem["uid"];
-                info.photo = (string) responseItem["pic_5"];
-                info.name = (string) responseItem["first_name"];
-                info.lastName = (string) responseItem["last_name"];
+                info.uid = responseItem.uid;
+                info.photo = responseItem.pic_5;
+                info.name = responseItem.first_name;
+                info.lastName = responseItem.last_name;
                 friendsToInvite.Add(info);
             }
         }
@@ -219,8 +219,8 @@ internal class OkAndroidPaymentService : ProxyPaymentService
                 object response = new JsonReader(syncData).DeserializeArray<OkUserInfo>();
                 if(response.GetType().IsArray) {
                     foreach(var item in (IEnumerable) response) {
-                        var responseItem = item as Dictionary<string, object>;
-                        friends.Add(new SyncFriend((string) responseItem["uid"], (string) responseItem["first_name"], (string) responseItem["pic_5"], (string) responseItem["last_name"]));
+                        var responseItem = item as OkUserInfo;
+                        friends.Add(new SyncFriend(responseItem.uid, responseItem.first_name, responseItem.pic_5, responseItem.last_name));
                     }
                     Debug.Log("Will sync " + friends.Count + " friends");
                     StartCoroutine(Session.IntegrationService.SendPostRequestArray(

@@ -96,6 +96,24 @@ public class StartsTests : IDisposable
         Engine.Run(1f);
     }
 
+    // Odnoklassniki's login gives the player's friends: those who play become friends through the
+    // lobby.
+    [Fact]
+    public void OdnoklassnikiSignInBringsTheFriendsWhoPlay()
+    {
+        JavaStores.UserId = "ok-friend";
+        ToMainMenu("OkAndroidPlatformLoader");
+
+        GameStatics.Reset();
+        GameStatics.MapHosts("127.0.0.1:" + GameServer.Program.Port(server));
+        HostTables.Register();
+        JavaStores.UserId = "ok-me";
+        JavaStores.Friends.AddRange(new[] { "ok-friend", "ok-stranger" });
+        ToMainMenu("OkAndroidPlatformLoader");
+        Assert.True(Engine.RunUntil(() => Session.IntegrationService.GetFriendsCount() > 0, 10f), "no friend");
+        Assert.Equal("ok-friend", Assert.Single(Session.IntegrationService.GetFriends()).uid);
+    }
+
     // The stores sharing through WeChat share the day's bonus on their own (the Java side logs it).
     [Fact]
     public void UcBuildSharesTheDailyBonusThroughWeChat()
