@@ -85,6 +85,7 @@ public class SmallSpellPopup : DefaultSmallPopup
         {
             maxLevel = int.MaxValue;
         }
+        upgradeCost = nextLevel <= maxLevel ? localPlayer.GetNextSpellUpgradeCost(spellKind, 0) : -1;
         spellConfig = SpellsSetup.GetSpellConfig(spellKind);
         spellPrefabConfig = PrefabLibrary.GetSpellPrefabConfig(spellKind);
         if (spellPrefabConfig != null)
