@@ -53,9 +53,12 @@ public class StatisticCollector
         catch (Exception e)
         {
             Debug.Log("Failed to init stat client:" + e.ToString());
-            // If the reporter constructor itself threw, client is still null here and this call
-            // throws from inside the catch.
-            client.Shutdown();
+            // If the reporter constructor itself threw, client is still null here and there is
+            // nothing to shut down.
+            if (client != null)
+            {
+                client.Shutdown();
+            }
             client = null;
         }
     }
