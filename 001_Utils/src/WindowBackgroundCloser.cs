@@ -8,6 +8,12 @@ class WindowBackgroundCloser : MonoBehaviour
     public bool closeOnClick;
     BoxCollider boxCollider;
     IngamePopup ingamePopup;
+    float baseZ;
+
+    private void Awake()
+    {
+        baseZ = this.transform.localPosition.z;
+    }
 
     private void Start()
     {
@@ -32,9 +38,8 @@ class WindowBackgroundCloser : MonoBehaviour
     void SetSize()
     {
         this.transform.localScale = Vector3.one;
-        // Each call pushes the backdrop one more unit along z, so repeated enables keep moving it
-        // back.
-        this.transform.localPosition = new Vector3(0, 0, this.transform.localPosition.z + 1f);
+        // Each call places the backdrop one unit behind its starting z.
+        this.transform.localPosition = new Vector3(0, 0, baseZ + 1f);
         this.transform.GetComponent<UISprite>().autoResizeBoxCollider = true;
         // Three times the screen size, scaled by the GUI factor, so the backdrop covers the screen
         // wherever it sits.
