@@ -430,7 +430,7 @@ public class WindowPanelUnlock : MonoBehaviour
 
             if (Utils.GetKeyDown(KeyCode.LeftArrow))
             {
-                if (prevButton.isEnabled)
+                if (prevButton.isEnabled && prevButton.gameObject.activeSelf)
                 {
                     prevButton.GetComponent<UIEventListener>().onClick(prevButton.gameObject);
                 }

@@ -131,12 +131,18 @@ public class ScreensTests : IDisposable
         }
     }
 
-    // Each panel shows its own list and hides the others'.
+    // Each panel shows its own list and hides the others'; the left arrow on the first panel, Units,
+    // stays there.
     [Fact]
     public void EachUpgradePanelShowsOnlyItsOwnList()
     {
         WindowPanelUnlock window = Find<WindowPanelUnlock>();
+        window.GoToPanel(WindowPanelUnlock.PanelType.Build);
         window.GoToPanel(WindowPanelUnlock.PanelType.Units);
+        Input.HostPressKey(KeyCode.LeftArrow);
+        Engine.Run(0.5f);
+        Assert.True(window.UnitScroll.gameObject.activeInHierarchy);
+        Assert.False(window.SpellScroll.gameObject.activeInHierarchy);
         window.GoToPanel(WindowPanelUnlock.PanelType.Spells);
         Engine.Run(0.5f);
         Assert.True(window.SpellScroll.gameObject.activeInHierarchy);
