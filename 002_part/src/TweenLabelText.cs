@@ -53,13 +53,15 @@ public class TweenLabelText : UITweener
 		{
 			cachedTransform.text = ((int) (from * (1f - factor) + to * factor)).ToString();
 		}
-	    // Text width changes as digits change, so anchors are re-run. Each UIAnchor found must be
-	    // a UIOptimizedAnchor, or the foreach cast throws.
+	    // Text width changes as digits change, so anchors are re-run. Only UIAnchors that are
+	    // UIOptimizedAnchors are re-run; others are skipped.
 	    if (anchors != null)
 	    {
-            foreach (UIOptimizedAnchor anchor in anchors)
+            foreach (UIAnchor found in anchors)
             {
-                anchor.UpdateAnchor();
+                UIOptimizedAnchor anchor = found as UIOptimizedAnchor;
+                if (anchor != null)
+                    anchor.UpdateAnchor();
             }
 	    }
 	}
