@@ -472,11 +472,12 @@ public class XmlLabel : MonoBehaviour
             }
             // Text already set on this label is kept. Only an empty label takes the UILabel's
             // text.
+            string labelText = component.text;
+            NGUITools.DestroyImmediate(component);
             if (this.text == string.Empty)
             {
-                this.text = component.text;
+                this.text = labelText;
             }
-            NGUITools.DestroyImmediate(component);
         }
     }
 
