@@ -16,18 +16,18 @@ public class SkillInfoPopup : IngamePopup
 	/// </summary>
 	protected override void ManualStart()
 	{
-		int num = 0;
+		int positionIndex = 0;
 		foreach (KeyValuePair<SkillKind, SkillConfig> current in SkillsSetup.GetSkillsForCampaign(this.sessionPlayer.CurrentCampaign))
 		{
 			if (SkillsSetup.ShowInUI(this.sessionPlayer, current.Key))
 			{
 				SkillKind skill = current.Key;
-				SkillSmallButton component = NGUITools.AddChild(base.gameObject, this.skillSmallButtonPrefab.gameObject).GetComponent<SkillSmallButton>();
-				component.SetSessionPlayer(this.sessionPlayer);
+				SkillSmallButton skillButton = NGUITools.AddChild(base.gameObject, this.skillSmallButtonPrefab.gameObject).GetComponent<SkillSmallButton>();
+				skillButton.SetSessionPlayer(this.sessionPlayer);
 				// Only visible skills take a slot, so position indices stay contiguous from 0.
-				component.SetPositionIndex(num);
-				component.SetSkillKind(skill);
-				num++;
+				skillButton.SetPositionIndex(positionIndex);
+				skillButton.SetSkillKind(skill);
+				positionIndex++;
 			}
 		}
 		if (this.shareButton != null)
