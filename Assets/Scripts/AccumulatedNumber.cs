@@ -34,7 +34,7 @@ public class AccumulatedNumber : MonoBehaviour {
         textAnimation.SetText(string.Format(format, number), true);
     }
 
-    public void UpdatePosition(Vector3 vector3) {
-        textAnimation.UpdateInitialPosition(vector3);
+    public void UpdatePosition(Vector3 position) {
+        textAnimation.UpdateInitialPosition(position);
     }
 }
