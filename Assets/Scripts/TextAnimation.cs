@@ -54,9 +54,9 @@ public class TextAnimation : MonoBehaviour {
         textNgui.text = newText;
     }
 
-    public void SetFontSize(float f) {
+    public void SetFontSize(float fontSize) {
         // Truncated to int because NGUI font sizes are whole numbers.
-        textNgui.fontSize = (int)f;
+        textNgui.fontSize = (int)fontSize;
         var sizeTween = TweenScale.Begin(textNgui.gameObject, 1f, Vector3.one);
         sizeTween.from = Vector3.one * 1.3f;
         sizeTween.method = UITweener.Method.BounceIn;
@@ -81,7 +81,7 @@ public class TextAnimation : MonoBehaviour {
         tween.from = Vector3.zero;
     }
 
-    public void UpdateInitialPosition(Vector3 vector3) {
-        SetPosition(vector3);
+    public void UpdateInitialPosition(Vector3 position) {
+        SetPosition(position);
     }
 }
