@@ -16,14 +16,14 @@ public class ShaderPrecompiler : MonoBehaviour
     {
         foreach (Material material in materials)
         {
-            GameObject obj = GameObject.CreatePrimitive(PrimitiveType.Quad);
-            obj.name = string.Format("ShaderPrecompiler{0}", material.shader);
+            GameObject quad = GameObject.CreatePrimitive(PrimitiveType.Quad);
+            quad.name = string.Format("ShaderPrecompiler{0}", material.shader);
             // The tiny scale and far position keep the quads from being visibly drawn in the
             // scene.
-            obj.transform.localScale = 0.00001f * Vector3.one;
-            obj.transform.position = Vector3.one * 100000;
-            obj.renderer.sharedMaterial = material;
-            objects.Add(obj);
+            quad.transform.localScale = 0.00001f * Vector3.one;
+            quad.transform.position = Vector3.one * 100000;
+            quad.renderer.sharedMaterial = material;
+            objects.Add(quad);
         }
         StartCoroutine(DestroyAfterOneFrame());
     }
@@ -33,9 +33,9 @@ public class ShaderPrecompiler : MonoBehaviour
         // Waits one frame so each quad renders once. The quads are then deactivated and kept, not
         // destroyed.
         yield return null;
-        foreach (GameObject o in objects)
+        foreach (GameObject quad in objects)
         {
-            o.SetActive(false);
+            quad.SetActive(false);
         }
         objects.Clear();
     }
