@@ -132,16 +132,16 @@ public class InitialComixPaged : InitialComix
     {
         // The button is shown while a loaded page lies ahead of the active one, or once all 8
         // pages are loaded.
-        bool flag = ((LastLoadedPage > this.activePage) || (LastLoadedPage == 8));
-        NGUITools.SetActive(this.SkipStepButton, flag);
-        return flag;
+        bool showSkipButton = ((LastLoadedPage > this.activePage) || (LastLoadedPage == TotalComixPages));
+        NGUITools.SetActive(this.SkipStepButton, showSkipButton);
+        return showSkipButton;
     }
 
     private IEnumerator LoadPages()
     {
         // Loads one at a time in order, so LastLoadedPage only grows. For example, i = 3 loads
         // scene InitialComix3 and finds page Page3.
-        for (int i = 1; i <= 8; i++)
+        for (int i = 1; i <= TotalComixPages; i++)
         {
             yield return base.StartCoroutine(this.LoadPage(string.Format("InitialComix{0}", i), string.Format("Page{0}", i), i));
         }
