@@ -17,10 +17,10 @@ public class StarringComix : Comix
     {
         float betweenTimeout = 2.2f;
         float beforeStartTimeout = 1.3f;
-        float oneFrameLength = (float)3.6f;
+        float oneFrameLength = 3.6f;
         yield return StartCoroutine(this.WaitForPage(beforeStartTimeout, string.Empty));
         yield return StartCoroutine(ShowPage(0, 0, true));
-        yield return StartCoroutine(ShowFrame(0, Vector2.zero, true, 0f, (float)4.2f, 0.7f));
+        yield return StartCoroutine(ShowFrame(0, Vector2.zero, true, 0f, 4.2f, 0.7f));
         yield return StartCoroutine(ShowPage(1, 1, true));
         yield return StartCoroutine(this.WaitForPage(betweenTimeout, string.Empty));
         yield return StartCoroutine(ShowFrame(1, Vector2.zero, true, 0f, oneFrameLength, 0.7f));
@@ -76,10 +76,10 @@ public class StarringComix : Comix
         this.Finish();
     }
 
-    private void LineSpacingAnimation(float time, Vector3 value, Transform o)
+    private void LineSpacingAnimation(float time, Vector3 value, Transform frame)
     {
-        UILabel component = o.GetComponentInChildren<UILabel>();
-        TweenLabelSpacing spacing = TweenLabelSpacing.Begin(component, time, new Vector2(value.x, value.y));
+        UILabel label = frame.GetComponentInChildren<UILabel>();
+        TweenLabelSpacing spacing = TweenLabelSpacing.Begin(label, time, new Vector2(value.x, value.y));
         spacing.method = UITweener.Method.EaseOut;
         spacing.steeperCurves = true;
     }
