@@ -64,8 +64,8 @@ public class ShortCutObject : MonoBehaviour {
 		}
 	}
 
-	public void Sync(bool b) {
-		isActiveNow = b;
+	public void Sync(bool isActive) {
+		isActiveNow = isActive;
 		Sync();
 	}
 
