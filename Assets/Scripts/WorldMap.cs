@@ -91,10 +91,10 @@ public class WorldMap : MonoBehaviour
         ResizeWorldMap();
     }
 
-    internal void SetScroll(UIScrollBar xxx)
+    internal void SetScroll(UIScrollBar scrollBar)
     {
-        uiScrollBar = xxx;
-        draggablePanel.verticalScrollBar = xxx;
+        uiScrollBar = scrollBar;
+        draggablePanel.verticalScrollBar = scrollBar;
     }
 
     public void ScrollToLevel(int levelIndex)
@@ -125,11 +125,11 @@ public class WorldMap : MonoBehaviour
             return null;
         }
 
-        foreach (var item in levelButtonsList)
+        foreach (var levelButton in levelButtonsList)
         {
-            if (item.levelIndex == levelIndex)
+            if (levelButton.levelIndex == levelIndex)
             {
-                return item;
+                return levelButton;
             }
         }
 
@@ -248,8 +248,7 @@ public class WorldMap : MonoBehaviour
         Campaign campaign = Session.CurrentCampaignConfig.Campaign;
         if (friendsPositions.ContainsKey(campaign) && friendsPositions[campaign].ContainsKey(thisFriendInfo.uid))
         {
-            int lastKnownPosition = friendsPositions[campaign][thisFriendInfo.uid];
-            return lastKnownPosition;
+            return friendsPositions[campaign][thisFriendInfo.uid];
         }
 
         return -1;
@@ -285,10 +284,10 @@ public class WorldMap : MonoBehaviour
         LevelButtonNew currentLevelButtonNew = GetLevelButton(lastKnownPosition);
         LevelButtonNew levelButtonNew = GetLevelButton(levelIndex);
 
-        FriendButton item = MapFriendPrefab;
+        FriendButton markerPrefab = MapFriendPrefab;
         if (me)
         {
-            item = MapMePrefab;
+            markerPrefab = MapMePrefab;
         }
 
         if (levelButtonNew != null)
@@ -298,14 +297,14 @@ public class WorldMap : MonoBehaviour
             if (currentLevelButtonNew != null && currentLevelButtonNew != levelButtonNew)
             {
                 // moving
-                currentLevelButtonNew.AddFriend(item, friendInfo, true, me);
-                levelButtonNew.AddFriend(item, friendInfo, false, me);
+                currentLevelButtonNew.AddFriend(markerPrefab, friendInfo, true, me);
+                levelButtonNew.AddFriend(markerPrefab, friendInfo, false, me);
             }
             else
             {
                 // With no earlier position, or the same level as before, the marker is placed
                 // directly.
-                levelButtonNew.AddFriend(item, friendInfo, true, me);
+                levelButtonNew.AddFriend(markerPrefab, friendInfo, true, me);
             }
         }
         else
