@@ -99,17 +99,17 @@ public class DialogCloud : Script
         mesh.Optimize();
     }
 
-    void SetX(float x, int[] ints)
+    void SetX(float x, int[] vertexIndices)
     {
-        foreach (var index in ints)
+        foreach (var index in vertexIndices)
         {
             Vertextes[index].x = x;
         }
     }
 
-    void SetY(float y, int[] ints)
+    void SetY(float y, int[] vertexIndices)
     {
-        foreach (var index in ints)
+        foreach (var index in vertexIndices)
         {
             Vertextes[index].y = y;
         }
