@@ -245,27 +245,27 @@ class SkirmishHeroAI : AbstractAI
 
 	//=========================================
 
-	float NormalizeImportance(Spell spell, float getDamagedCost, GameResources castCost, Attackable attackable1)
+	float NormalizeImportance(Spell spell, float getDamagedCost, GameResources castCost, Attackable victim)
 	{
 		float normRes = NormResource(castCost);
 		float importance = getDamagedCost/normRes;
 
-		if(attackable1!=null)
+		if(victim!=null)
         {
             // The range is the distance still to close before the target is reachable, not the raw
             // distance.
-            var range = Vector3.Distance(monster.graphTraveler.WorldPosition, attackable1.Position) - spell.config.AttackRange;
+            var range = Vector3.Distance(monster.graphTraveler.WorldPosition, victim.Position) - spell.config.AttackRange;
             if(range>0)
             {
-                float distanceToMove = range/monster.graphTraveler.Speed.GetValue();
+                float secondsToMove = range/monster.graphTraveler.Speed.GetValue();
                 // A target the hero would die before reaching is ruled out entirely.
-                if(distanceToMove>heroWillDieIn)
+                if(secondsToMove>heroWillDieIn)
                 {
                     return float.NegativeInfinity;
                 }
                 // Each second of running costs 50 value. For example, 2 s of walking takes 100
                 // from the damage value.
-                float penalty = distanceToMove*DecreaseCostPerRunSecond;
+                float penalty = secondsToMove*DecreaseCostPerRunSecond;
                 importance = (getDamagedCost - penalty)/normRes;
             }
         }
@@ -480,7 +480,7 @@ class SkirmishHeroAI : AbstractAI
 		return Vector3.Distance(position.GetRealPosition(), attackable.player.DefaultSpawn.position);
 	}
 
-	protected void Log(object s)
+	protected void Log(object message)
 	{
 	}
 
@@ -569,14 +569,14 @@ class SkirmishHeroAI : AbstractAI
 		var cycle = Mathf.Max(spell.config.CooldownDelay, spell.config.GlobalCooldown) + spell.config.CastTime;
 		// The number of shots the current energy can pay for, for example 60 energy at 20 per shot
 		// gives 3.
-		var bestValue = (float)spell.caster.Energy / spell.CastCost[ResourceType.Energy];
+		var affordableShots = (float)spell.caster.Energy / spell.CastCost[ResourceType.Energy];
 
 		if (target != null)
 		{
 			// The configured margin is subtracted from the shots needed to kill. If the kill can
 			// already be paid for, stop saving.
-			var cost = spell.GetNeededShotCountToKill(target) - defaultAttackNeedeShotCalcError;
-			if (cost <= bestValue)
+			var neededShots = spell.GetNeededShotCountToKill(target) - defaultAttackNeedeShotCalcError;
+			if (neededShots <= affordableShots)
 			{
 				return false;
 			}
@@ -586,7 +586,7 @@ class SkirmishHeroAI : AbstractAI
 		if (!float.IsInfinity(heroWillDieIn))
 		{
 			// If the hero will die before it can spend its stored shots, stop saving.
-			if (successionalCasts <= bestValue-1) 
+			if (successionalCasts <= affordableShots-1) 
 				return false;
 		}
 
@@ -806,14 +806,14 @@ class SkirmishHeroAI : AbstractAI
 			if (victim.monster != null)
 			{
 				float value = PlayerClass.NormResource(victim.monster.config.BuyCost);
-				float penalty = 0;
+				float killBonus = 0;
 				// A predicted kill adds a bonus on top of the damage fraction.
 				if (victim.GetPredictedHP() - damage < 0)
 				{
-					penalty = 0.25f;
+					killBonus = 0.25f;
 				}
 
-				sum += friendLevel * value * (damage / victim.MaxHP + penalty);
+				sum += friendLevel * value * (damage / victim.MaxHP + killBonus);
 
 				if (victim.IsHero())
 				{
@@ -826,12 +826,12 @@ class SkirmishHeroAI : AbstractAI
 
 					if (victim.GetPredictedHP() - damage < 0)
 					{
-						penalty = 2f; // hero is really important
+						killBonus = 2f; // hero is really important
 					}
 
 					// Heroes score twice: once as a unit and once at hero value, with a large kill
 					// bonus.
-					sum += friendLevel * GetHeroCost(victim.monster) * (damage / victim.MaxHP + penalty);
+					sum += friendLevel * GetHeroCost(victim.monster) * (damage / victim.MaxHP + killBonus);
 				}
 			}
 
@@ -848,13 +848,13 @@ class SkirmishHeroAI : AbstractAI
 					value /= 2;
 				}
 
-				float penalty = 0;
+				float killBonus = 0;
 				if (victim.GetPredictedHP() - damage < 0)
 				{
-					penalty = 1;
+					killBonus = 1;
 				}
 
-				sum += friendLevel * value * (damage / victim.MaxHP + penalty);
+				sum += friendLevel * value * (damage / victim.MaxHP + killBonus);
 			}
 		}
 
@@ -925,7 +925,7 @@ class SkirmishHeroAI : AbstractAI
 				}
 			}
 
-			var t = new Timer(spell.config.Duration);
+			var flightTimer = new Timer(spell.config.Duration);
 
 			while (spell.caster != null && spell.caster.IsFlying())
 			{
@@ -937,7 +937,7 @@ class SkirmishHeroAI : AbstractAI
 				}
 
 				// While airborne, the search radius shrinks with the flight time left.
-				distance = t.Left() * spell.caster.graphTraveler.GetSpeed();
+				distance = flightTimer.Left() * spell.caster.graphTraveler.GetSpeed();
 
 				float minDistance = float.PositiveInfinity;
 				Attackable bestVictim = null;
@@ -974,9 +974,9 @@ class SkirmishHeroAI : AbstractAI
 
         while (true)
         {
-			bool dying = IsHeroDying();
+			bool heroDying = IsHeroDying();
 
-			if (dying)
+			if (heroDying)
 			{
 				yield return Delay05;
 			}
@@ -990,7 +990,7 @@ class SkirmishHeroAI : AbstractAI
                 continue;
             }
 
-			importance[spell] = dying ? DefaultMinCost : 0.002f;
+			importance[spell] = heroDying ? DefaultMinCost : 0.002f;
 
             walkPlace[spell] = GetSafePlace(grenadeSpell.config.EffectPower*2);
             if (enabled && walkPlace[spell] != null)
@@ -1002,7 +1002,7 @@ class SkirmishHeroAI : AbstractAI
                 lastSafePlace = safePlace;
 
                 var mainBuilding = monster.attackable.player.Enemy.Main;
-				if (!dying && actualCast[spell] && mainBuilding != null)
+				if (!heroDying && actualCast[spell] && mainBuilding != null)
                 {
                     var dist = Vector3.Distance(safePlace, mainBuilding.attackable.Position);
                     // Unless dying, smoke is not cast near the enemy main building.
@@ -1052,9 +1052,9 @@ class SkirmishHeroAI : AbstractAI
                 bool allowed = true;
                 // Reload waits while any other spell is allowed, so it never takes another spell's
                 // turn.
-                foreach (var a in allowedCast)
+                foreach (var entry in allowedCast)
 				{
-                    if (a.Value && a.Key != spell && a.Key.CanCast(false))
+                    if (entry.Value && entry.Key != spell && entry.Key.CanCast(false))
 					{
                         allowed = false;
 						break;
@@ -1096,9 +1096,9 @@ class SkirmishHeroAI : AbstractAI
 				if (distance > 15)
 					continue;
 				bool allowed = true;
-				foreach (var a in allowedCast)
+				foreach (var entry in allowedCast)
 				{
-					if (a.Value && a.Key != spell && a.Key.CanCast(false))
+					if (entry.Value && entry.Key != spell && entry.Key.CanCast(false))
 					{
 						allowed = false; // only one spell at a time
 						break;
@@ -1160,9 +1160,9 @@ class SkirmishHeroAI : AbstractAI
 
 		if (attackable.player.Enemy != null)
 		{
-			foreach (var sk in TiersSetup.GetSpells(attackable.player.Enemy.Race, 1))
+			foreach (var spellKind in TiersSetup.GetSpells(attackable.player.Enemy.Race, 1))
 			{
-				var conf = SpellsSetup.GetSpellConfig(sk);
+				var conf = SpellsSetup.GetSpellConfig(spellKind);
 
 				if (conf.DefaultAttack)
 				{
