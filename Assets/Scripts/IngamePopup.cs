@@ -369,16 +369,16 @@ public class IngamePopup : MonoBehaviour
 		return Is3D;
 	}
 
-	private void StartCameraAnimation(Vector3 v)
+	private void StartCameraAnimation(Vector3 target)
 	{
 		if (enable3DInterface())
 		{
-			float zoomOffset = -780f + v.z;
+			float zoomOffset = -780f + target.z;
 			
-			Debug.Log("Camera animation X from " + GuiBase.GuiCamera3D.transform.localPosition.x + " to " + v.x);
+			Debug.Log("Camera animation X from " + GuiBase.GuiCamera3D.transform.localPosition.x + " to " + target.x);
 			Debug.Log("Camera animation from " + GuiBase.GuiCamera3D.transform.localPosition.z + " to " + zoomOffset);
 			
-			TweenPosition position = TweenPosition.Begin(GuiBase.GuiCamera3D.gameObject, ShowHideTime, new Vector3(v.x, v.y, zoomOffset));
+			TweenPosition position = TweenPosition.Begin(GuiBase.GuiCamera3D.gameObject, ShowHideTime, new Vector3(target.x, target.y, zoomOffset));
 			position.method = UITweener.Method.EaseIn;
 		}
 	}
@@ -396,12 +396,12 @@ public class IngamePopup : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Panels added later under trans1 are shifted by the main panel depth and tracked once so the
+	/// Panels added later under root are shifted by the main panel depth and tracked once so the
 	/// hide fade includes them.
 	/// </summary>
-	public void ApplyDepth(Transform trans1)
+	public void ApplyDepth(Transform root)
 	{
-		foreach(var uiPanel in trans1.GetComponentsInChildren<UIPanel>())
+		foreach(var uiPanel in root.GetComponentsInChildren<UIPanel>())
 		{
 			if (!panels.Contains(uiPanel))
 			{
@@ -457,31 +457,31 @@ public class IngamePopup : MonoBehaviour
 	/// </summary>
 	private void AddUIButtonKeys()
 	{
-		List<GameObject> objList = new List<GameObject>();
+		List<GameObject> buttonObjects = new List<GameObject>();
 
-		foreach(var b in transform.GetComponentsInChildren<UIButton>())
+		foreach(var button in transform.GetComponentsInChildren<UIButton>())
 		{
-			if ((CloseCross == null) || (b.gameObject != CloseCross.gameObject))
+			if ((CloseCross == null) || (button.gameObject != CloseCross.gameObject))
 			{
-				if ((CloseButton == null) || (b.gameObject != CloseButton.gameObject))
+				if ((CloseButton == null) || (button.gameObject != CloseButton.gameObject))
 				{
-					if (!objList.Contains(b.gameObject))
+					if (!buttonObjects.Contains(button.gameObject))
 					{
-						objList.Add(b.gameObject);
+						buttonObjects.Add(button.gameObject);
 					}
 				}
 			}
 		}
 
-		foreach(var b in transform.GetComponentsInChildren<UIImageButton>())
+		foreach(var button in transform.GetComponentsInChildren<UIImageButton>())
 		{
-			if ((CloseCross == null) || (b.gameObject != CloseCross.gameObject))
+			if ((CloseCross == null) || (button.gameObject != CloseCross.gameObject))
 			{
-				if ((CloseButton == null) || (b.gameObject != CloseButton.gameObject))
+				if ((CloseButton == null) || (button.gameObject != CloseButton.gameObject))
 				{
-					if (!objList.Contains(b.gameObject))
+					if (!buttonObjects.Contains(button.gameObject))
 					{
-						objList.Add(b.gameObject);
+						buttonObjects.Add(button.gameObject);
 					}
 				}
 			}
@@ -489,56 +489,56 @@ public class IngamePopup : MonoBehaviour
 		
 		if (CloseButton != null)
 		{
-			objList.Add(CloseButton.gameObject);
+			buttonObjects.Add(CloseButton.gameObject);
 		}
 
 		if (CloseCross != null)
 		{
-			objList.Add(CloseCross.gameObject);
+			buttonObjects.Add(CloseCross.gameObject);
 		}
 
 		GameObject prevButton = null;
 		
-		foreach(GameObject g in objList)
+		foreach(GameObject buttonObject in buttonObjects)
 		{
-			Debug.Log(g.name);
-			UIButtonKeys button = g.GetComponent<UIButtonKeys>() ?? g.AddComponent<UIButtonKeys>();
+			Debug.Log(buttonObject.name);
+			UIButtonKeys button = buttonObject.GetComponent<UIButtonKeys>() ?? buttonObject.AddComponent<UIButtonKeys>();
 			if (prevButton != null)
 			{
-				var prevCrossButton = prevButton.GetComponent<UIButtonKeys>();
+				var prevButtonKeys = prevButton.GetComponent<UIButtonKeys>();
 				// Existing navigation is kept; links are filled only where both directions are
 				// still null.
 				if (button.selectOnRight == null && button.selectOnDown == null)
 				{
-					button.selectOnRight = prevCrossButton;
-					button.selectOnDown = prevCrossButton;
+					button.selectOnRight = prevButtonKeys;
+					button.selectOnDown = prevButtonKeys;
 				}
-				if (prevCrossButton.selectOnLeft == null && prevCrossButton.selectOnUp == null)
+				if (prevButtonKeys.selectOnLeft == null && prevButtonKeys.selectOnUp == null)
 				{
-					prevCrossButton.selectOnLeft = g.GetComponent<UIButtonKeys>();
-					prevCrossButton.selectOnUp = g.GetComponent<UIButtonKeys>();
+					prevButtonKeys.selectOnLeft = buttonObject.GetComponent<UIButtonKeys>();
+					prevButtonKeys.selectOnUp = buttonObject.GetComponent<UIButtonKeys>();
 				}
 			}
-			prevButton = g;
+			prevButton = buttonObject;
 		}
 		
-		foreach(var g in objList)
+		foreach(var buttonObject in buttonObjects)
 		{
-			if (g.collider.enabled)
+			if (buttonObject.collider.enabled)
 			{
-				Debug.Log("Activew: " + g.name);
-				g.GetComponent<UIButtonKeys>().startsSelected = true;
+				Debug.Log("Activew: " + buttonObject.name);
+				buttonObject.GetComponent<UIButtonKeys>().startsSelected = true;
 				// The disable/enable toggle makes UIButtonKeys re-run its enable handling so
 				// startsSelected takes effect.
-				g.GetComponent<UIButtonKeys>().enabled = false;
-				g.GetComponent<UIButtonKeys>().enabled = true;
+				buttonObject.GetComponent<UIButtonKeys>().enabled = false;
+				buttonObject.GetComponent<UIButtonKeys>().enabled = true;
 				if (!NGUITools.GetActive(UICamera.selectedObject))
 				{
-					UICamera.selectedObject = g;
+					UICamera.selectedObject = buttonObject;
 				}
 				else
 				{
-					UICamera.Notify(g, "OnHover", true);
+					UICamera.Notify(buttonObject, "OnHover", true);
 				}
 
 				break;
