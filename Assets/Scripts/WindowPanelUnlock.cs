@@ -111,11 +111,11 @@ public class WindowPanelUnlock : MonoBehaviour
     /// </summary>
     internal void RefreshSkillPoints()
     {
-        var s = Session.sessionPlayer;
-        if (s != null && s.CurrentSkillPoints > 0)
+        var player = Session.sessionPlayer;
+        if (player != null && player.CurrentSkillPoints > 0)
         {
             NGUITools.SetActive(topMenu.freeSkillPoints.gameObject, true);
-            topMenu.freeSkillPoints.text = s.CurrentSkillPoints.ToString();
+            topMenu.freeSkillPoints.text = player.CurrentSkillPoints.ToString();
         }
         else
         {
@@ -389,10 +389,10 @@ public class WindowPanelUnlock : MonoBehaviour
             {
                 if (buildingRole != BuildingRole.None && buildingRole != BuildingRole.Main)
                 {
-                    var bk = BuildingsSetup.GetBuildingKind(Session.sessionPlayer.Race, buildingRole);
-                    var bc = BuildingsSetup.GetBuildingConfig(bk);
+                    var buildingKind = BuildingsSetup.GetBuildingKind(Session.sessionPlayer.Race, buildingRole);
+                    var buildingConfig = BuildingsSetup.GetBuildingConfig(buildingKind);
                     // Roles whose building belongs to another race's unit get no slot.
-                    if (bc.UnitConfig.Race == Session.sessionPlayer.Race)
+                    if (buildingConfig.UnitConfig.Race == Session.sessionPlayer.Race)
                     {
                         BuildingUnlockButton slot =
                             NGUITools.AddChild(BuildScroll.gameObject,
@@ -546,10 +546,10 @@ public class WindowPanelUnlock : MonoBehaviour
         }
         // Every unlock button in the scene recomputes its state, including ones owned by other
         // panels.
-        var all = FindObjectsOfType(typeof (DefaultUnlockButton)) as DefaultUnlockButton[];
-        foreach (var obj in all)
+        var unlockButtons = FindObjectsOfType(typeof (DefaultUnlockButton)) as DefaultUnlockButton[];
+        foreach (var unlockButton in unlockButtons)
         {
-            obj.GetNewState();
+            unlockButton.GetNewState();
         }
     }
 
