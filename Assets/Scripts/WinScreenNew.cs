@@ -129,8 +129,8 @@ public class WinScreenNew : MonoBehaviour
 		// when the panel arrives.
 		EventDelegate.Set(scale.onFinished, delegate
 		{
-			var move2 = TweenPosition.Begin(Logo.gameObject, logo2Nd, logoPos);
-			move2.delay = logoDelay;
+			var logoMove = TweenPosition.Begin(Logo.gameObject, logo2Nd, logoPos);
+			logoMove.delay = logoDelay;
 			
 			var fadeBox = TweenAlpha.Begin(FrontPanel.gameObject, logo2Nd, 1);
 			fadeBox.from = 0;
@@ -230,15 +230,15 @@ public class WinScreenNew : MonoBehaviour
 	/// </summary>
 	public void RandomDataAndAnimation()
 	{
-		SessionPlayer p = Session.GetPlayer();
-		p = GuiTestUtils.CreatePlayer();
-		Session.sessionPlayer = p;
+		SessionPlayer player = Session.GetPlayer();
+		player = GuiTestUtils.CreatePlayer();
+		Session.sessionPlayer = player;
 
-		GameInfo current = p.gameInfo;
+		GameInfo current = player.gameInfo;
 
 		var win = this;
 		win.transform.localPosition = new Vector3(0, 0, -40);
-		win.SetDifficulty(p.DifficultyLevel);
+		win.SetDifficulty(player.DifficultyLevel);
 		win.SetStars(current.RewardStars, current.RewardStarsOld);
 		win.SetBuildings(current.NewBuildings);
 		win.SetUnits(current.NewMonsters);
@@ -256,19 +256,19 @@ public class WinScreenNew : MonoBehaviour
 	   float current = player.CurrentExperience;
 
 	   float previous = player.GetExpForPrevLevel(); 
-	   float next = player.GetExpForNextLevel(); 
+	   float nextLevelExp = player.GetExpForNextLevel(); 
 		
 		float currentLvl = player.CurrentHeroLevel;
 
-		// Clamps previous to current so the slider value is never negative. If next equals
+		// Clamps previous to current so the slider value is never negative. If nextLevelExp equals
 		// previous the division yields infinity or NaN.
 		previous = Mathf.Min(previous, current);
 		
-		float slideValue = (current - previous) / (next - previous);
+		float slideValue = (current - previous) / (nextLevelExp - previous);
 		
 		TweenSliderValue.Begin(ExpSlider.gameObject, 1, slideValue).from = 0;
 		TweenLabelText.Begin(ExpCurrentExp.gameObject, 1, (int)current);
-		ExpNextExp.text = "/ " + next;
+		ExpNextExp.text = "/ " + nextLevelExp;
 		ExpCurrentLevel.text = currentLvl.ToString();
 		ExpNextLevel.text = (currentLvl + 1).ToString();
 	}
@@ -411,9 +411,9 @@ public class WinScreenNew : MonoBehaviour
 		starsCountOld = oldStarsCount;
 	}
 	
-	public void SetDifficulty(DifficultyLevel dlevel)
+	public void SetDifficulty(DifficultyLevel difficulty)
 	{
-		difficultyLevel = dlevel;
+		difficultyLevel = difficulty;
 	}
 
 	public void StartBuildingsAnimation()
