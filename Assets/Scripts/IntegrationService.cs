@@ -300,18 +300,18 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
         }
         www.www.Send
         (
-            r1 =>
+            firstTry =>
             {
-                if (r1.exception != null)
+                if (firstTry.exception != null)
                 {
-                    Debug.Log("Failed to process request to " + request.url + " error:" + r1.exception);
+                    Debug.Log("Failed to process request to " + request.url + " error:" + firstTry.exception);
                     www.www.Send
                     (
-                        r2 =>
+                        retry =>
                         {
-                            if (r2.exception != null)
+                            if (retry.exception != null)
                             {
-                                Debug.Log("Failed to re-process request to " + request.url + " error:" + r2.exception);
+                                Debug.Log("Failed to re-process request to " + request.url + " error:" + retry.exception);
                                 callback(www);
                             }
                             else
@@ -340,20 +340,20 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
         }
         www.www.Send
         (
-            r1 =>
+            firstTry =>
             {
-                if (r1.exception != null)
+                if (firstTry.exception != null)
                 {
                     // On the first failure this flips wwwFallback before the single retry, so the
                     // retry uses the other transport mode.
-                    r1.wwwFallback = !r1.wwwFallback;
+                    firstTry.wwwFallback = !firstTry.wwwFallback;
                     www.www.Send
                     (
-                        r2 =>
+                        retry =>
                         {
-                            if (r2.exception != null)
+                            if (retry.exception != null)
                             {
-                                Debug.Log("Failed to process request to " + request.url + " error:" + r2.exception);
+                                Debug.Log("Failed to process request to " + request.url + " error:" + retry.exception);
                                 failed(www);
                             }
                             else
@@ -379,11 +379,11 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
 
         www.www.Send
         (
-            r1 =>
+            firstTry =>
             {
-                if (r1.exception != null)
+                if (firstTry.exception != null)
                 {
-                    Debug.Log("Failed to process request to " + request.url + " error:" + r1.exception);
+                    Debug.Log("Failed to process request to " + request.url + " error:" + firstTry.exception);
                 }
                 else
                 {
@@ -1859,32 +1859,32 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
             {
                 try
                 {
-                    P p = (P)WWWRequestEncoder.DecodeResponse<P>(request);
-                    if (p != null)
+                    P pingResponse = WWWRequestEncoder.DecodeResponse<P>(request);
+                    if (pingResponse != null)
                     {
-                        if (p.bonuses != null && p.bonuses.Count > 0)
+                        if (pingResponse.bonuses != null && pingResponse.bonuses.Count > 0)
                         {
-                            LoginData.bonuses.AddRange(p.bonuses);
+                            LoginData.bonuses.AddRange(pingResponse.bonuses);
                             ShowGiftsAndBonusesPopup();
                         }
                         // A statistics level of 10 also turns on verbose logging of all HTTP
                         // requests.
-                        if (p.sl != 0)
+                        if (pingResponse.sl != 0)
                         {
-                            GlobalSetup.LevelOfStatistic = p.sl;
-                            if (p.sl == 10)
+                            GlobalSetup.LevelOfStatistic = pingResponse.sl;
+                            if (pingResponse.sl == 10)
                             {
                                 HTTP.Request.LogAllRequests = true;
                                 HTTP.Request.VerboseLogging = true;
                             }
                         }
-                        if (p.gifts != null && p.gifts.Count > 0)
+                        if (pingResponse.gifts != null && pingResponse.gifts.Count > 0)
                         {
-                            AddGifts(p.gifts);
+                            AddGifts(pingResponse.gifts);
                         }
-                        if (p.command != null)
+                        if (pingResponse.command != null)
                         {
-                            p.command.DoCommand();
+                            pingResponse.command.DoCommand();
                         }
                     }
                 }
@@ -2367,9 +2367,9 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
                            delegate
                                {
                                    CampaignConfig campaign = null;
-                                   foreach (var c in CampaignSetup.GetUnlockedByDefaultCampaigns())
+                                   foreach (var defaultCampaign in CampaignSetup.GetUnlockedByDefaultCampaigns())
                                    {
-                                       campaign = c;
+                                       campaign = defaultCampaign;
                                        break;
                                    }
                                    SessionPlayer player = SessionPlayer.CreateDefaultSave(campaign.Campaign);
@@ -2827,10 +2827,10 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
                 listForDelete.Add(info.Value);
             }
         }
-        foreach (FriendInfo friend2 in listForDelete)
+        foreach (FriendInfo staleFriend in listForDelete)
         {
-            Debug.LogWarning("Removing friend:" + friend2.name);
-            ourFriends.Remove(friend2.uid);
+            Debug.LogWarning("Removing friend:" + staleFriend.name);
+            ourFriends.Remove(staleFriend.uid);
         }
         if (friends != null)
         {
@@ -3247,17 +3247,17 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
         {
             ShareUnlock(spell, true);
         }
-        foreach (SpellKind spell2 in TiersSetup.GetSpells(Race.Nature, 4))
+        foreach (SpellKind spell in TiersSetup.GetSpells(Race.Nature, 4))
         {
-            ShareUnlock(spell2, true);
+            ShareUnlock(spell, true);
         }
         foreach (MonsterKind monster in TiersSetup.GetMonsters(Race.Human, 4))
         {
             ShareUnlock(monster, true);
         }
-        foreach (MonsterKind monster2 in TiersSetup.GetMonsters(Race.Nature, 4))
+        foreach (MonsterKind monster in TiersSetup.GetMonsters(Race.Nature, 4))
         {
-            ShareUnlock(monster2, true);
+            ShareUnlock(monster, true);
         }
     }
 
