@@ -166,7 +166,7 @@ public class XmlLabel : MonoBehaviour
                 Debug.Log("Setting depth->Z: " + this.mDepth);
                 // Depth becomes negative local Z. For example, depth 3 gives z = -3, so a higher
                 // depth sits nearer a camera looking along +Z.
-                base.transform.localPosition = new Vector3(base.transform.localPosition.x, base.transform.localPosition.y, (float)(-(float)this.mDepth));
+                base.transform.localPosition = new Vector3(base.transform.localPosition.x, base.transform.localPosition.y, -(float)this.mDepth);
             }
         }
     }
@@ -335,9 +335,9 @@ public class XmlLabel : MonoBehaviour
         {
             // The colour setter rebuilds the mesh data first. SetMeshText then runs again because
             // the alpha is baked into the colour tags and into the text cache key.
-            Color value2 = this.color;
-            value2.a = value;
-            this.color = value2;
+            Color newColor = this.color;
+            newColor.a = value;
+            this.color = newColor;
             if (this.supportEncoding)
             {
                 this.SetMeshText();
@@ -447,33 +447,33 @@ public class XmlLabel : MonoBehaviour
 
     private void ConvertLabelToXml()
     {
-        UILabel component = base.GetComponent<UILabel>();
-        if (component != null)
+        UILabel uiLabel = base.GetComponent<UILabel>();
+        if (uiLabel != null)
         {
-            this.effectStyle = component.effectStyle;
-            this.effectColor = component.effectColor;
-            this.effectDistance = component.effectDistance;
-            this.overflowMethod = component.overflowMethod;
-            this.maxWidth = component.width;
-            this.maxHeight = component.height;
-            this.depth = component.depth;
-            this.supportEncoding = component.supportEncoding;
-            this.symbolStyle = component.symbolStyle;
-            this.pivot = component.pivot;
-            this.color = component.color;
-            this.fontSize = component.fontSize;
-            if (component.fontSize > 0)
+            this.effectStyle = uiLabel.effectStyle;
+            this.effectColor = uiLabel.effectColor;
+            this.effectDistance = uiLabel.effectDistance;
+            this.overflowMethod = uiLabel.overflowMethod;
+            this.maxWidth = uiLabel.width;
+            this.maxHeight = uiLabel.height;
+            this.depth = uiLabel.depth;
+            this.supportEncoding = uiLabel.supportEncoding;
+            this.symbolStyle = uiLabel.symbolStyle;
+            this.pivot = uiLabel.pivot;
+            this.color = uiLabel.color;
+            this.fontSize = uiLabel.fontSize;
+            if (uiLabel.fontSize > 0)
             {
-                this.fontSize = component.fontSize;
+                this.fontSize = uiLabel.fontSize;
             }
             else
             {
-                this.fontSize = component.fontSize;
+                this.fontSize = uiLabel.fontSize;
             }
             // Text already set on this label is kept. Only an empty label takes the UILabel's
             // text.
-            string labelText = component.text;
-            NGUITools.DestroyImmediate(component);
+            string labelText = uiLabel.text;
+            NGUITools.DestroyImmediate(uiLabel);
             if (this.text == string.Empty)
             {
                 this.text = labelText;
@@ -503,16 +503,16 @@ public class XmlLabel : MonoBehaviour
         this.textMesh.lineSpacing = this.lineSpacing;
         // This is the base character size before fontRatio is applied. For example, with fontRatio
         // 0.5 the character size becomes 3.86.
-        float num = 7.72f;
-        this.textMesh.characterSize = num * this.fontRatio;
+        float baseCharacterSize = 7.72f;
+        this.textMesh.characterSize = baseCharacterSize * this.fontRatio;
         this.UpdatePivot();
         this.textMesh.font.material.shader = Shader.Find("Unlit/Text");
-        Material[] array;
+        Material[] materials;
         if (this.supportEncoding)
         {
             // Material index 1 is the atlas material. The quad tags written in ConvertToRich use
             // material=1 for icons.
-            array = new Material[]
+            materials = new Material[]
             {
                 this.textMesh.font.material,
                 this.atlas.GetMaterial()
@@ -520,13 +520,13 @@ public class XmlLabel : MonoBehaviour
         }
         else
         {
-            array = new Material[]
+            materials = new Material[]
             {
                 this.textMesh.font.material
             };
         }
         this.textMesh.renderer.enabled = true;
-        this.textMesh.renderer.materials = array;
+        this.textMesh.renderer.materials = materials;
         this.textMesh.renderer.castShadows = false;
         this.textMesh.renderer.receiveShadows = false;
         this.textMesh.richText = this.supportEncoding;
@@ -534,9 +534,9 @@ public class XmlLabel : MonoBehaviour
         {
             if (this.textMeshShadow == null)
             {
-                GameObject gameObject = new GameObject();
-                gameObject.layer = base.gameObject.layer;
-                this.textMeshShadow = gameObject.AddComponent<TextMesh>();
+                GameObject shadowObject = new GameObject();
+                shadowObject.layer = base.gameObject.layer;
+                this.textMeshShadow = shadowObject.AddComponent<TextMesh>();
                 this.textMeshShadow.name = base.name + "TextMeshShadow";
                 this.textMeshShadow.transform.parent = this.textMesh.transform;
                 this.textMeshShadow.transform.localScale = Vector3.one;
@@ -590,28 +590,28 @@ public class XmlLabel : MonoBehaviour
     private void UpdateOverflow()
     {
         Bounds bounds = this.textMesh.renderer.bounds;
-        float num = bounds.max.x - bounds.min.x;
-        float num2 = bounds.max.y - bounds.min.y;
+        float boundsWidth = bounds.max.x - bounds.min.x;
+        float boundsHeight = bounds.max.y - bounds.min.y;
         // Empty bounds, such as empty text or a hidden renderer, leave the size and fontRatio as
         // they were.
-        if (num > 0f && num2 > 0f)
+        if (boundsWidth > 0f && boundsHeight > 0f)
         {
             // Bounds are in world space. Dividing by the lossy scale converts them to local units.
-            float num3 = 1f / this.textMesh.transform.lossyScale.x;
-            float num4 = 1f / this.textMesh.transform.lossyScale.y;
-            this.currentWidth = num * num3;
-            this.currentHeight = num2 * num4;
+            float inverseScaleX = 1f / this.textMesh.transform.lossyScale.x;
+            float inverseScaleY = 1f / this.textMesh.transform.lossyScale.y;
+            this.currentWidth = boundsWidth * inverseScaleX;
+            this.currentHeight = boundsHeight * inverseScaleY;
             if (this.overflowMethod == UILabel.Overflow.ShrinkContent || this.overflowMethod == UILabel.Overflow.ResizeHeight)
             {
                 // The shrink factor is maxWidth over currentWidth, and ShrinkContent also limits
                 // it by height. For example, with maxWidth 200, width 400 and fontRatio 1, the
                 // ratio becomes 0.5. The ratio is capped at 1, so text never grows.
-                float num5 = (float)this.maxWidth / this.currentWidth;
+                float shrinkRatio = (float)this.maxWidth / this.currentWidth;
                 if (this.overflowMethod != UILabel.Overflow.ResizeHeight)
                 {
-                    num5 = Mathf.Min(num5, (float)this.maxHeight / this.currentHeight);
+                    shrinkRatio = Mathf.Min(shrinkRatio, (float)this.maxHeight / this.currentHeight);
                 }
-                this.fontRatio = Math.Min(1f, this.fontRatio * num5);
+                this.fontRatio = Math.Min(1f, this.fontRatio * shrinkRatio);
             }
             else
             {
@@ -714,52 +714,51 @@ public class XmlLabel : MonoBehaviour
         }
         // Alpha is quantised to a byte. It is both part of the cache key and the alpha written
         // into the colour tags.
-        int num = (int)(this.alpha * 255f);
-        string key = this.text + "_" + num;
-        KeyValuePair<string, string> keyValuePair;
-        if (this.TextCache.TryGetValue(key, out keyValuePair))
+        int alpha255 = (int)(this.alpha * 255f);
+        string key = this.text + "_" + alpha255;
+        KeyValuePair<string, string> cached;
+        if (this.TextCache.TryGetValue(key, out cached))
         {
-            this.converted = keyValuePair.Key;
-            this.convertedStrip = keyValuePair.Value;
+            this.converted = cached.Key;
+            this.convertedStrip = cached.Value;
             return;
         }
         // The icon size follows the font size, the icon coefficient and the current shrink ratio.
         // The cache key ignores fontRatio, so cached icon sizes can come from an earlier ratio.
-        float num2 = this.textMesh.fontSize * this.iconResizeKoef * this.fontRatio;
+        float iconSize = this.textMesh.fontSize * this.iconResizeKoef * this.fontRatio;
         if (this.symbolStyle != NGUIText.SymbolStyle.None)
         {
             StringBuilder stringBuilder = new StringBuilder(this.text.Length * 2);
-            int num3 = 0;
+            int searchStart = 0;
             // The text is scanned for bracketed tokens. Tokens that match a font symbol become
             // atlas quads, other tokens are copied as they stand, and an unmatched '[' copies the
             // rest of the text unchanged.
             for (;;)
             {
-                int num4 = this.text.IndexOf('[', num3);
-                if (num4 == -1)
+                int openIndex = this.text.IndexOf('[', searchStart);
+                if (openIndex == -1)
                 {
-                    stringBuilder.Append(this.text.Substring(num3));
+                    stringBuilder.Append(this.text.Substring(searchStart));
                     break;
                 }
-                stringBuilder.Append(this.text.Substring(num3, num4 - num3));
-                int num5 = this.text.IndexOf(']', num4 + 1);
-                if (num5 == -1)
+                stringBuilder.Append(this.text.Substring(searchStart, openIndex - searchStart));
+                int closeIndex = this.text.IndexOf(']', openIndex + 1);
+                if (closeIndex == -1)
                 {
-                    stringBuilder.Append(this.text.Substring(num4));
+                    stringBuilder.Append(this.text.Substring(openIndex));
                     break;
                 }
-                string text = this.text.Substring(num4, num5 - num4 + 1);
-                BMSymbol symbol = this.atlas.GetSymbol(text);
+                string token = this.text.Substring(openIndex, closeIndex - openIndex + 1);
+                BMSymbol symbol = this.atlas.GetSymbol(token);
                 if (symbol != null)
                 {
-                    string value = this.atlas.GetSpriteDimensionsForQuad(symbol.spriteName, num2, this.symbolStyle);
-                    stringBuilder.Append(value);
+                    stringBuilder.Append(this.atlas.GetSpriteDimensionsForQuad(symbol.spriteName, iconSize, this.symbolStyle));
                 }
                 else
                 {
-                    stringBuilder.Append(text);
+                    stringBuilder.Append(token);
                 }
-                num3 = num5 + 1;
+                searchStart = closeIndex + 1;
             }
             this.converted = stringBuilder.ToString();
         }
@@ -770,10 +769,10 @@ public class XmlLabel : MonoBehaviour
         // The shadow text gets colour codes removed rather than converted, so the shadow keeps its
         // own effect colour. Icon quads remain in it.
         this.convertedStrip = this.converted;
-        foreach (KeyValuePair<string, string> keyValuePair2 in this.replacements)
+        foreach (KeyValuePair<string, string> replacement in this.replacements)
         {
-            this.converted = this.converted.Replace(keyValuePair2.Key, this.ApplyHexAlpha(keyValuePair2.Value, num));
-            this.convertedStrip = this.convertedStrip.Replace(keyValuePair2.Key, string.Empty);
+            this.converted = this.converted.Replace(replacement.Key, this.ApplyHexAlpha(replacement.Value, alpha255));
+            this.convertedStrip = this.convertedStrip.Replace(replacement.Key, string.Empty);
         }
         // The cache is bounded by being cleared completely once it holds more than 20 entries.
         if (this.TextCache.Count > 20)
