@@ -30,10 +30,10 @@ public class XmlAtlas : MonoBehaviour
             }
             if (XmlAtlas._lastAtlas == null)
             {
-                UnityEngine.Object[] array = UnityEngine.Object.FindObjectsOfType(typeof(XmlSprite));
-                for (int i = 0; i < array.Length; i++)
+                UnityEngine.Object[] xmlSprites = UnityEngine.Object.FindObjectsOfType(typeof(XmlSprite));
+                for (int i = 0; i < xmlSprites.Length; i++)
                 {
-                    XmlSprite xmlSprite = (XmlSprite)array[i];
+                    XmlSprite xmlSprite = (XmlSprite)xmlSprites[i];
                     if (xmlSprite.atlas != null)
                     {
                         XmlAtlas._lastAtlas = xmlSprite.atlas;
@@ -42,10 +42,10 @@ public class XmlAtlas : MonoBehaviour
             }
             if (XmlAtlas._lastAtlas == null)
             {
-                UnityEngine.Object[] array = UnityEngine.Object.FindObjectsOfType(typeof(XmlLabel));
-                for (int i = 0; i < array.Length; i++)
+                UnityEngine.Object[] xmlLabels = UnityEngine.Object.FindObjectsOfType(typeof(XmlLabel));
+                for (int i = 0; i < xmlLabels.Length; i++)
                 {
-                    XmlLabel xmlLabel = (XmlLabel)array[i];
+                    XmlLabel xmlLabel = (XmlLabel)xmlLabels[i];
                     if (xmlLabel.atlas != null)
                     {
                         XmlAtlas._lastAtlas = xmlLabel.atlas;
@@ -88,13 +88,13 @@ public class XmlAtlas : MonoBehaviour
     public static string Crop(string spriteName)
     {
         // Only the part after the last '/' is kept. Split always returns at least one element.
-        string[] array = spriteName.Split(new char[]
+        string[] parts = spriteName.Split(new char[]
         {
             '/'
         });
-        if (array.Length > 0)
+        if (parts.Length > 0)
         {
-            spriteName = array[array.Length - 1];
+            spriteName = parts[parts.Length - 1];
         }
         return spriteName;
     }
@@ -108,21 +108,21 @@ public class XmlAtlas : MonoBehaviour
 
     public Vector4 GetSpriteDimensions(string spriteName)
     {
-        UISpriteData uisprite = this.GetSprite(spriteName);
+        UISpriteData sprite = this.GetSprite(spriteName);
         // This returns the sprite's pixel rectangle as x, y, width and height.
-        return new Vector4((float)uisprite.x, (float)uisprite.y, (float)uisprite.width, (float)uisprite.height);
+        return new Vector4((float)sprite.x, (float)sprite.y, (float)sprite.width, (float)sprite.height);
     }
 
     public string[] GetSpriteList()
     {
-        string[] array = new string[this.getNguiAtlas().GetListOfSprites().size];
-        int num = 0;
-        foreach (string text in this.getNguiAtlas().GetListOfSprites())
+        string[] spriteNames = new string[this.getNguiAtlas().GetListOfSprites().size];
+        int index = 0;
+        foreach (string spriteName in this.getNguiAtlas().GetListOfSprites())
         {
-            array[num] = text;
-            num++;
+            spriteNames[index] = spriteName;
+            index++;
         }
-        return array;
+        return spriteNames;
     }
 
     public UIAtlas getNguiAtlas()
@@ -148,9 +148,9 @@ public class XmlAtlas : MonoBehaviour
             UISpriteData sprite = this.getNguiAtlas().GetSprite(spriteName);
             if (sprite != null)
             {
-                UISpriteData uispriteData = new UISpriteData();
-                uispriteData.CopyFrom(sprite);
-                this.sprites.Add(spriteName, uispriteData);
+                UISpriteData spriteCopy = new UISpriteData();
+                spriteCopy.CopyFrom(sprite);
+                this.sprites.Add(spriteName, spriteCopy);
             }
             else
             {
@@ -165,11 +165,11 @@ public class XmlAtlas : MonoBehaviour
     public string GetSpriteDimensionsForQuad(string value, float size, NGUIText.SymbolStyle symbolStyle)
     {
         UISpriteData sprite = this.GetSprite(value);
-        Rect rect = new Rect();
-        rect.Set((float)sprite.x, (float)sprite.y, (float)sprite.width, (float)sprite.height);
+        Rect pixelRect = new Rect();
+        pixelRect.Set((float)sprite.x, (float)sprite.y, (float)sprite.width, (float)sprite.height);
         // The pixel rectangle is converted to normalised UV coordinates of the atlas texture,
         // which the quad tag expects.
-        Rect rect2 = NGUIMath.ConvertToTexCoords(rect, this.GetWidth(), this.GetHeight());
+        Rect uvRect = NGUIMath.ConvertToTexCoords(pixelRect, this.GetWidth(), this.GetHeight());
         if (symbolStyle == NGUIText.SymbolStyle.Uncolored)
         {
             // In Uncolored style the quad is wrapped in a white colour code so that it is not
@@ -180,13 +180,13 @@ public class XmlAtlas : MonoBehaviour
                 "[FFFFFF]<quad material=1 size=\"",
                 size,
                 "\" x=\"",
-                rect2.x,
+                uvRect.x,
                 "\" y=\"",
-                rect2.y,
+                uvRect.y,
                 "\" width=\"",
-                rect2.width,
+                uvRect.width,
                 "\" height=\"",
-                rect2.height,
+                uvRect.height,
                 "\" />[-]"
             });
         }
@@ -195,13 +195,13 @@ public class XmlAtlas : MonoBehaviour
             "<quad material=1 size=\"",
             size,
             "\" x=\"",
-            rect2.x,
+            uvRect.x,
             "\" y=\"",
-            rect2.y,
+            uvRect.y,
             "\" width=\"",
-            rect2.width,
+            uvRect.width,
             "\" height=\"",
-            rect2.height,
+            uvRect.height,
             "\" />"
         });
     }
@@ -220,19 +220,19 @@ public class XmlAtlas : MonoBehaviour
     {
         if (this.symbolMap == null)
         {
-            Dictionary<string, BMSymbol> dictionary = new Dictionary<string, BMSymbol>();
+            Dictionary<string, BMSymbol> map = new Dictionary<string, BMSymbol>();
             foreach (BMSymbol bmsymbol in this.getNguiFont().symbols)
             {
                 // Adding a symbol whose sequence is already present throws. The map is built once
                 // and is not rebuilt if the font's symbols change later.
-                dictionary.Add(bmsymbol.sequence, bmsymbol);
+                map.Add(bmsymbol.sequence, bmsymbol);
             }
-            this.symbolMap = dictionary;
+            this.symbolMap = map;
         }
-        BMSymbol result;
-        if (this.symbolMap.TryGetValue(tag, out result))
+        BMSymbol symbol;
+        if (this.symbolMap.TryGetValue(tag, out symbol))
         {
-            return result;
+            return symbol;
         }
         return null;
     }
