@@ -30,7 +30,7 @@ public class XmlPanel : MonoBehaviour
             {
                 this.mDepth = value;
                 Debug.Log("Setting depth->Z");
-                base.transform.localPosition = new Vector3(base.transform.localPosition.x, base.transform.localPosition.y, (float)(-(float)this.mDepth));
+                base.transform.localPosition = new Vector3(base.transform.localPosition.x, base.transform.localPosition.y, -(float)this.mDepth);
             }
         }
     }
@@ -44,10 +44,9 @@ public class XmlPanel : MonoBehaviour
             if (this._xmlSprites == null || this._xmlSprites.Count == 0 || !this.processed)
             {
                 this._xmlSprites.Clear();
-                XmlSprite[] componentsInChildren = base.gameObject.GetComponentsInChildren<XmlSprite>();
-                foreach (XmlSprite item in componentsInChildren)
+                foreach (XmlSprite xmlSprite in base.gameObject.GetComponentsInChildren<XmlSprite>())
                 {
-                    this._xmlSprites.Add(item);
+                    this._xmlSprites.Add(xmlSprite);
                 }
             }
             return this._xmlSprites;
@@ -61,10 +60,9 @@ public class XmlPanel : MonoBehaviour
             if (this._xmlLabels == null || this._xmlLabels.Count == 0 || !this.processed)
             {
                 this._xmlLabels.Clear();
-                XmlLabel[] componentsInChildren = base.gameObject.GetComponentsInChildren<XmlLabel>();
-                foreach (XmlLabel item in componentsInChildren)
+                foreach (XmlLabel xmlLabel in base.gameObject.GetComponentsInChildren<XmlLabel>())
                 {
-                    this._xmlLabels.Add(item);
+                    this._xmlLabels.Add(xmlLabel);
                 }
             }
             return this._xmlLabels;
@@ -81,17 +79,17 @@ public class XmlPanel : MonoBehaviour
         {
             // Alpha is clamped to the range 0 to 1. A change smaller than 0.0001 is ignored unless
             // processed is false.
-            float num = Mathf.Clamp01(value);
-            if (Math.Abs(this.mAlpha - num) > 0.0001f || !this.processed)
+            float clamped = Mathf.Clamp01(value);
+            if (Math.Abs(this.mAlpha - clamped) > 0.0001f || !this.processed)
             {
-                this.mAlpha = num;
+                this.mAlpha = clamped;
                 foreach (XmlSprite xmlSprite in this.xmlSprites)
                 {
-                    xmlSprite.alpha = num;
+                    xmlSprite.alpha = clamped;
                 }
                 foreach (XmlLabel xmlLabel in this.xmlLabels)
                 {
-                    xmlLabel.alpha = num;
+                    xmlLabel.alpha = clamped;
                 }
             }
         }
