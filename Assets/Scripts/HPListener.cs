@@ -39,30 +39,30 @@ public class HPListener : MonoBehaviour
 		{
 			return;
 		}
-		float num = GuiBase.screenWidth / GuiBase.resizeKoef;
-		float num2 = GuiBase.screenHeight / GuiBase.resizeKoef;
+		float screenWidth = GuiBase.screenWidth / GuiBase.resizeKoef;
+		float screenHeight = GuiBase.screenHeight / GuiBase.resizeKoef;
 		// The upper bound is exclusive, giving one of four rotations. At 90 and 270 degrees the
 		// width and height are swapped so the quad still covers the screen.
 		switch (Random.Range(1, 4 + 1))
 		{
 		case 1:
-			bloodMeshCopy.transform.localPosition = new Vector3(0f, num2 / 2f, -500f);
-			bloodMeshCopy.transform.localScale = new Vector3(num, num2, 1f);
+			bloodMeshCopy.transform.localPosition = new Vector3(0f, screenHeight / 2f, -500f);
+			bloodMeshCopy.transform.localScale = new Vector3(screenWidth, screenHeight, 1f);
 			bloodMeshCopy.transform.eulerAngles = new Vector3(0f, 0f, 0f);
 			break;
 		case 2:
-			bloodMeshCopy.transform.localPosition = new Vector3(0f, num2 / 2f, -500f);
-			bloodMeshCopy.transform.localScale = new Vector3(num2, num, 1f);
+			bloodMeshCopy.transform.localPosition = new Vector3(0f, screenHeight / 2f, -500f);
+			bloodMeshCopy.transform.localScale = new Vector3(screenHeight, screenWidth, 1f);
 			bloodMeshCopy.transform.eulerAngles = new Vector3(0f, 0f, 90f);
 			break;
 		case 3:
-			bloodMeshCopy.transform.localPosition = new Vector3(0f, num2 / 2f, -500f);
-			bloodMeshCopy.transform.localScale = new Vector3(num, num2, 1f);
+			bloodMeshCopy.transform.localPosition = new Vector3(0f, screenHeight / 2f, -500f);
+			bloodMeshCopy.transform.localScale = new Vector3(screenWidth, screenHeight, 1f);
 			bloodMeshCopy.transform.eulerAngles = new Vector3(0f, 0f, 180f);
 			break;
 		case 4:
-			bloodMeshCopy.transform.localPosition = new Vector3(0f, num2 / 2f, -500f);
-			bloodMeshCopy.transform.localScale = new Vector3(num2, num, 1f);
+			bloodMeshCopy.transform.localPosition = new Vector3(0f, screenHeight / 2f, -500f);
+			bloodMeshCopy.transform.localScale = new Vector3(screenHeight, screenWidth, 1f);
 			bloodMeshCopy.transform.eulerAngles = new Vector3(0f, 0f, 270f);
 			break;
 		}
@@ -119,9 +119,9 @@ public class HPListener : MonoBehaviour
 				bloodCount++;
 			}
 			bloodMeshCopy.renderer.material.color = new Color(1f, 1f, 1f, 1f - hpPercent);
-			TweenColor tweenColor2 = TweenColor.Begin(bloodMeshCopy, 0.7f, new Color(1f, 1f, 1f, 0f));
-			tweenColor2.method = UITweener.Method.EaseIn;
-			EventDelegate.Set(tweenColor2.onFinished, delegate
+			TweenColor tweenColor = TweenColor.Begin(bloodMeshCopy, 0.7f, new Color(1f, 1f, 1f, 0f));
+			tweenColor.method = UITweener.Method.EaseIn;
+			EventDelegate.Set(tweenColor.onFinished, delegate
 			{
 				bloodCount = 0;
 			}, true);
