@@ -40,13 +40,13 @@ internal class MeshKey
         this.saveSpriteName = saveSpriteName;
         this.spriteType = spriteType;
         // Fill is stored in steps of 1/200. For example, 0.5 is stored as 100.
-        this.saveFillAmount = Mathf.RoundToInt(saveFillAmount * 200f);
+        this.saveFillAmount = Mathf.RoundToInt(saveFillAmount * FillSteps);
         // Each colour channel is rounded to one of six levels, 0 through 5. For example, 0.45 is
         // rounded to 2.
-        this.r = Mathf.RoundToInt(color.r * 5f);
-        this.g = Mathf.RoundToInt(color.g * 5f);
-        this.b = Mathf.RoundToInt(color.b * 5f);
-        this.a = Mathf.RoundToInt(color.a * 5f);
+        this.r = Mathf.RoundToInt(color.r * ColorSteps);
+        this.g = Mathf.RoundToInt(color.g * ColorSteps);
+        this.b = Mathf.RoundToInt(color.b * ColorSteps);
+        this.a = Mathf.RoundToInt(color.a * ColorSteps);
         this.width = width;
         this.height = height;
         this.pivot = pivot;
@@ -71,18 +71,18 @@ internal class MeshKey
 
     public override int GetHashCode()
     {
-        int num = (this.saveSpriteName != null) ? this.saveSpriteName.GetHashCode() : 0;
-        num = (num * 397 ^ this.spriteType.GetHashCode());
-        num = (num * 397 ^ this.saveFillAmount);
-        num = (num * 397 ^ this.r);
-        num = (num * 397 ^ this.g);
-        num = (num * 397 ^ this.b);
-        num = (num * 397 ^ this.a);
-        num = (num * 397 ^ this.width);
-        num = (num * 397 ^ this.height);
-        num = (num * 397 ^ this.pivot.GetHashCode());
-        num = (num * 397 ^ this.fillDirection.GetHashCode());
-        return num * 397 ^ this.invert.GetHashCode();
+        int hash = (this.saveSpriteName != null) ? this.saveSpriteName.GetHashCode() : 0;
+        hash = (hash * 397 ^ this.spriteType.GetHashCode());
+        hash = (hash * 397 ^ this.saveFillAmount);
+        hash = (hash * 397 ^ this.r);
+        hash = (hash * 397 ^ this.g);
+        hash = (hash * 397 ^ this.b);
+        hash = (hash * 397 ^ this.a);
+        hash = (hash * 397 ^ this.width);
+        hash = (hash * 397 ^ this.height);
+        hash = (hash * 397 ^ this.pivot.GetHashCode());
+        hash = (hash * 397 ^ this.fillDirection.GetHashCode());
+        return hash * 397 ^ this.invert.GetHashCode();
     }
 
     public override string ToString()
