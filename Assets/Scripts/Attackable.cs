@@ -84,12 +84,12 @@ public class Attackable : LivingCreature
 		The.Cells.Add(this);
 		this.IsNetworkOwner = isOwner;
 		this.damageZoneOffset = ((!(this.monster != null)) ? Vector3.zero : new Vector3(0f, this.monster.InternalPrefabConfig.DamageZoneOffset));
-		foreach (Transform transform in base.GetComponentsInChildren<Transform>())
+		foreach (Transform child in base.GetComponentsInChildren<Transform>())
 		{
-			if (transform.tag == "hitTarget")
+			if (child.tag == "hitTarget")
 			{
 				this.damageZoneOffset = Vector3.zero;
-				this.hitTarget = transform.gameObject;
+				this.hitTarget = child.gameObject;
 			}
 		}
 		this.Energy = this.config.InitialEnergy;
@@ -131,24 +131,24 @@ public class Attackable : LivingCreature
 	
 	private int lastAccumulateFrame = int.MaxValue;
 	
-	private DamageEffectPrefab CreateDamageEffect(DamageEffect d)
+	private DamageEffectPrefab CreateDamageEffect(DamageEffect damageEffect)
 	{
-		Transform transform = UnityEngine.Object.Instantiate(PrefabLibrary.GetDamageEffectPrefab(d).transform, this.hitTarget.transform.position, Quaternion.identity) as Transform;
-		transform.position = this.hitTarget.transform.position;
-		transform.parent = base.transform;
-		DamageEffectPrefab component = transform.GetComponent<DamageEffectPrefab>();
-		this.damageEffects.Add(d, component);
-		return component;
+		Transform effectTransform = UnityEngine.Object.Instantiate(PrefabLibrary.GetDamageEffectPrefab(damageEffect).transform, this.hitTarget.transform.position, Quaternion.identity) as Transform;
+		effectTransform.position = this.hitTarget.transform.position;
+		effectTransform.parent = base.transform;
+		DamageEffectPrefab effectPrefab = effectTransform.GetComponent<DamageEffectPrefab>();
+		this.damageEffects.Add(damageEffect, effectPrefab);
+		return effectPrefab;
 	}
 	
 	public static DamageEffect CrossDamageEffect(DamageEffect first, DamageEffect second)
 	{
-		DamageEffect damageEffect = first & second;
-		foreach (DamageEffect damageEffect2 in Enum.GetValues(typeof(DamageEffect)))
+		DamageEffect commonEffects = first & second;
+		foreach (DamageEffect candidate in Enum.GetValues(typeof(DamageEffect)))
 		{
-			if ((damageEffect & damageEffect2) != DamageEffect.None)
+			if ((commonEffects & candidate) != DamageEffect.None)
 			{
-				return damageEffect2;
+				return candidate;
 			}
 		}
 		return DamageEffect.None;
@@ -291,20 +291,20 @@ public class Attackable : LivingCreature
 		{
 			return 0f;
 		}
-		float num = this.negativeAccumulator;
+		float damage = this.negativeAccumulator;
 		this.negativeAccumulator = 0f;
 		this.firstAccumulateTime = null;
 		this.lastAccumulateFrame = int.MaxValue;
-		if (NetworkLogic.IsNetworkGame() && num > 0.0001f)
+		if (NetworkLogic.IsNetworkGame() && damage > 0.0001f)
 		{
 			base.networkView.RPC("ApplyHitRPC", RPCMode.Others, new object[]
 			{
-				num,
+				damage,
 				(int)this.firstAccumulateEffect
 			});
 		}
-		this.ApplyHitRaw(num, this.firstAccumulateEffect);
-		return num;
+		this.ApplyHitRaw(damage, this.firstAccumulateEffect);
+		return damage;
 	}
 	
 	[RPC]
@@ -385,40 +385,40 @@ public class Attackable : LivingCreature
 		return this.HP < this.MaxHP;
 	}
 	
-	internal void AddHP(float h)
+	internal void AddHP(float amount)
 	{
 		if (this.cinematicHp)
 		{
 			return;
 		}
-		if (this.HP + h > this.MaxHP)
+		if (this.HP + amount > this.MaxHP)
 		{
-			h = this.MaxHP - this.HP;
+			amount = this.MaxHP - this.HP;
 		}
-		if (h <= 0f)
+		if (amount <= 0f)
 		{
 			return;
 		}
-		this.positiveNetworkAccumulator += h;
-		this.AddHpRaw(h);
+		this.positiveNetworkAccumulator += amount;
+		this.AddHpRaw(amount);
 	}
 	
 	[RPC]
-	private void AddHpRPC(float h)
+	private void AddHpRPC(float amount)
 	{
-		this.AddHpRaw(h);
+		this.AddHpRaw(amount);
 	}
 	
-	private void AddHpRaw(float h)
+	private void AddHpRaw(float amount)
 	{
-		this.HP = Mathf.Clamp(this.HP + h, 0f, this.MaxHP);
+		this.HP = Mathf.Clamp(this.HP + amount, 0f, this.MaxHP);
 	}
 	
 	private void Update()
 	{
 		base.Update();
 		this.buffs.Update();
-		bool flag = false;
+		bool autoHealing = false;
 		if (this.IsAlive())
 		{
 			The.Cells.Update(this);
@@ -438,10 +438,10 @@ public class Attackable : LivingCreature
 			{
 				if (this.monster == null || this.monster.Group == null)
 				{
-					float num = this.ApplyHit();
-					if (num > 0.5f)
+					float damage = this.ApplyHit();
+					if (damage > 0.5f)
 					{
-						this.SpawnDamageText(num);
+						this.SpawnDamageText(damage);
 					}
 				}
 				else
@@ -459,7 +459,7 @@ public class Attackable : LivingCreature
 			}
 			if (this.IsNetworkOwner)
 			{
-				if (this.positiveNetworkAccumulator > 0.025f || (this.positiveNetworkAccumulator > 0f && this.HpPercent > 0.9999f))
+				if (this.positiveNetworkAccumulator > MaxPositiveAccumulateHP || (this.positiveNetworkAccumulator > 0f && this.HpPercent > 0.9999f))
 				{
 					base.networkView.RPC("AddHpRPC", RPCMode.Others, new object[]
 					{
@@ -473,19 +473,19 @@ public class Attackable : LivingCreature
 				if (this.lastHitTime + this.config.AutoHealDelay < Time.time && this.HpPercent < 1f)
 				{
 					this.AddHP(this.AutoHealSpeed * Time.deltaTime);
-					flag = true;
+					autoHealing = true;
 				}
 				if (this.lastEnergyUseTime + this.config.EnergyRegenDelay < Time.time)
 				{
-					float num2 = Mathf.Clamp(this.config.EnergyMult * (Time.time - this.energyExpStart), 1f, this.config.EnergyMaxMult);
-					float energyPoints = num2 * this.GetEnergyRegenSpeed() * Time.deltaTime;
+					float energyMultiplier = Mathf.Clamp(this.config.EnergyMult * (Time.time - this.energyExpStart), 1f, this.config.EnergyMaxMult);
+					float energyPoints = energyMultiplier * this.GetEnergyRegenSpeed() * Time.deltaTime;
 					this.AddEnergy(energyPoints);
 				}
 			}
 		}
 		if (this.AutohealIndicator != null && (this.building == null || this.building.state != Building.State.Construction))
 		{
-			this.AutohealIndicator.SetActive(flag);
+			this.AutohealIndicator.SetActive(autoHealing);
 		}
 	}
 	
@@ -498,30 +498,30 @@ public class Attackable : LivingCreature
 		return this.config.EnergyRegenSpeed;
 	}
 	
-	public void AddEnergy(float e)
+	public void AddEnergy(float energyPoints)
 	{
-		this.AddEnergyRaw(e);
-		this.networkEnergyAccumulator += e;
+		this.AddEnergyRaw(energyPoints);
+		this.networkEnergyAccumulator += energyPoints;
 	}
 	
-	public void SetEnergy(float e)
+	public void SetEnergy(float energy)
 	{
-		float num = e - this.Energy;
-		this.AddEnergyRaw(num);
-		this.networkEnergyAccumulator += num;
+		float delta = energy - this.Energy;
+		this.AddEnergyRaw(delta);
+		this.networkEnergyAccumulator += delta;
 	}
 	
 	[RPC]
-	private void AddEnergyRPC(float e)
+	private void AddEnergyRPC(float energyPoints)
 	{
-		this.AddEnergyRaw(e);
+		this.AddEnergyRaw(energyPoints);
 	}
 	
 	private void AddEnergyRaw(float addedEnergyPoints)
 	{
-		float num = this.Energy;
+		float previousEnergy = this.Energy;
 		this.Energy = Mathf.Clamp(this.Energy + addedEnergyPoints, 0f, this.config.MaxEnergy);
-		if (Math.Abs(num - this.Energy) > 0.0001f)
+		if (Math.Abs(previousEnergy - this.Energy) > 0.0001f)
 		{
 			this.NotifyEnergyChange();
 		}
@@ -541,17 +541,17 @@ public class Attackable : LivingCreature
 	
 	public Transform InstatiateAndPin(Transform prefab, float duration)
 	{
-		Transform transform = UnityEngine.Object.Instantiate(prefab) as Transform;
-		FollowTarget component = transform.GetComponent<FollowTarget>();
-		if (component == null)
+		Transform instance = UnityEngine.Object.Instantiate(prefab) as Transform;
+		FollowTarget followTarget = instance.GetComponent<FollowTarget>();
+		if (followTarget == null)
 		{
-			component = transform.gameObject.AddComponent<FollowTarget>();
+			followTarget = instance.gameObject.AddComponent<FollowTarget>();
 		}
-		component.target = base.transform;
-		transform.parent = base.transform;
-		this.AddRenderer(transform);
-		UnityEngine.Object.Destroy(transform.gameObject, duration);
-		return transform;
+		followTarget.target = base.transform;
+		instance.parent = base.transform;
+		this.AddRenderer(instance);
+		UnityEngine.Object.Destroy(instance.gameObject, duration);
+		return instance;
 	}
 	
 	public Transform NetworkInstatiateAndPin(string prefabName, float duration)
@@ -604,7 +604,7 @@ public class Attackable : LivingCreature
 	{
 		this.cinematicHp = true;
 		this.MaxHP = hp;
-		this.HP = (float)hp;
+		this.HP = hp;
 	}
 	
 	public void SetMaxHP(float hp)
@@ -692,54 +692,54 @@ public class Attackable : LivingCreature
 		return this.building == null;
 	}
 	
-	public void ConsumeEnergy(int e)
+	public void ConsumeEnergy(int energyPoints)
 	{
-		this.WithdrawEnergyRaw(e);
+		this.WithdrawEnergyRaw(energyPoints);
 		if (this.IsNetworkOwner)
 		{
 			base.networkView.RPC("WithdrawEnergyRPC", RPCMode.Others, new object[]
 			{
-				e
+				energyPoints
 			});
 		}
 	}
 	
-	public void StealEnergyRemoteMonster(int e)
+	public void StealEnergyRemoteMonster(int energyPoints)
 	{
 		if (this.IsNetworkOwner)
 		{
-			this.ConsumeEnergy(e);
+			this.ConsumeEnergy(energyPoints);
 			return;
 		}
-		this.WithdrawEnergyRaw(e);
+		this.WithdrawEnergyRaw(energyPoints);
 		if (NetworkLogic.IsNetworkGame())
 		{
 			base.networkView.RPC("StealEnergyRPC", RPCMode.Others, new object[]
 			{
-				e
+				energyPoints
 			});
 		}
 	}
 	
 	[RPC]
-	public void StealEnergyRPC(int e)
+	public void StealEnergyRPC(int energyPoints)
 	{
-		this.WithdrawEnergyRaw(e);
+		this.WithdrawEnergyRaw(energyPoints);
 	}
 	
 	[RPC]
-	public void WithdrawEnergyRPC(int e)
+	public void WithdrawEnergyRPC(int energyPoints)
 	{
-		this.WithdrawEnergyRaw(e);
+		this.WithdrawEnergyRaw(energyPoints);
 	}
 	
-	public void WithdrawEnergyRaw(int e)
+	public void WithdrawEnergyRaw(int energyPoints)
 	{
-		float num = this.Energy;
-		this.Energy = Mathf.Clamp(this.Energy - (float)e, 0f, this.config.MaxEnergy);
+		float previousEnergy = this.Energy;
+		this.Energy = Mathf.Clamp(this.Energy - (float)energyPoints, 0f, this.config.MaxEnergy);
 		this.lastEnergyUseTime = Time.time;
 		this.energyExpStart = Time.time + this.config.EnergyRegenDelay;
-		if (Math.Abs(num - this.Energy) > 0.0001f)
+		if (Math.Abs(previousEnergy - this.Energy) > 0.0001f)
 		{
 			this.NotifyEnergyChange();
 		}
@@ -767,11 +767,11 @@ public class Attackable : LivingCreature
 	
 	public Transform GetShotEmitter()
 	{
-		foreach (Transform transform in base.GetComponentsInChildren(typeof(Transform)))
+		foreach (Transform child in base.GetComponentsInChildren(typeof(Transform)))
 		{
-			if (transform.tag == "shotEmitter")
+			if (child.tag == "shotEmitter")
 			{
-				return transform;
+				return child;
 			}
 		}
 		return base.transform;
@@ -829,22 +829,22 @@ public class Attackable : LivingCreature
 		}
 		if (The.Players.Local.IsEnemy(this.player) && this.config.DropChance != null)
 		{
-			int num = 0;
-			foreach (KeyValuePair<ResourceType, float> keyValuePair in this.config.DropChance)
+			int dropIndex = 0;
+			foreach (KeyValuePair<ResourceType, float> dropChance in this.config.DropChance)
 			{
 				float dropMultiplier = The.Players.Local.sessionPlayer.GetDropMultiplier();
-				if (UnityEngine.Random.Range(0f, 1f) < keyValuePair.Value * dropMultiplier)
+				if (UnityEngine.Random.Range(0f, 1f) < dropChance.Value * dropMultiplier)
 				{
-					int num2 = 0;
-					if (buyCost.ContainsKey(keyValuePair.Key))
+					int costAmount = 0;
+					if (buyCost.ContainsKey(dropChance.Key))
 					{
-						num2 = buyCost[keyValuePair.Key];
+						costAmount = buyCost[dropChance.Key];
 					}
-					int amount = (int)((float)num2 * this.config.DropPercent[keyValuePair.Key] + this.config.DropAbsolute[keyValuePair.Key]);
+					int amount = (int)((float)costAmount * this.config.DropPercent[dropChance.Key] + this.config.DropAbsolute[dropChance.Key]);
 					if (amount > 0)
 					{
-						The.gameLogic.DropResource(keyValuePair.Key, amount, this.graphTraveler.graphPosition, num);
-						num++;
+						The.gameLogic.DropResource(dropChance.Key, amount, this.graphTraveler.graphPosition, dropIndex);
+						dropIndex++;
 					}
 				}
 			}
