@@ -34,15 +34,15 @@ public class PlayerGraph
             if (e.A.NodeKind == NodeKind.Camera || e.B.NodeKind == NodeKind.Camera)
                 continue;
             edges.Add(e);
-            foreach (Node n in new[] { e.A, e.B })
+            foreach (Node node in new[] { e.A, e.B })
             {
-                if (nodes.Contains(n))
+                if (nodes.Contains(node))
                     continue;
-                nodes.Add(n);
-                if (Left == null || n.position.x < Left.position.x)
-                    Left = n;
-                if (Right == null || n.position.x > Right.position.x)
-                    Right = n;
+                nodes.Add(node);
+                if (Left == null || node.position.x < Left.position.x)
+                    Left = node;
+                if (Right == null || node.position.x > Right.position.x)
+                    Right = node;
             }
         }
         Spawn = side == GraphDirection.Left ? Right : Left;
@@ -62,11 +62,11 @@ public class PlayerGraph
         foreach (Edge e in edges)
         {
             float t = ClosestOnSegment(e.A.position, e.B.position, point);
-            Vector3 p = Vector3.Lerp(e.A.position, e.B.position, t);
-            float d = Vector3.Distance(p, point);
-            if (d < bestDistance)
+            Vector3 onEdge = Vector3.Lerp(e.A.position, e.B.position, t);
+            float distance = Vector3.Distance(onEdge, point);
+            if (distance < bestDistance)
             {
-                bestDistance = d;
+                bestDistance = distance;
                 best = new GraphPosition(e, e.A, t * e.Length);
             }
         }
@@ -88,8 +88,8 @@ public class PlayerGraph
             float tMin, tMax;
             if (SegmentWithinSphere(a, b, center, range, out tMin, out tMax))
                 t = Mathf.Clamp(t, tMin, tMax);
-            Vector3 p = Vector3.Lerp(a, b, t);
-            float toRay = Vector3.Cross(ray.direction, p - ray.origin).magnitude;
+            Vector3 onEdge = Vector3.Lerp(a, b, t);
+            float toRay = Vector3.Cross(ray.direction, onEdge - ray.origin).magnitude;
             result.Add(new KeyValuePair<GraphPosition, float>(new GraphPosition(e, e.A, t * e.Length), toRay));
         }
         result.Sort((x, y) => x.Value.CompareTo(y.Value));
@@ -173,34 +173,34 @@ public class PlayerGraph
         while (open.Count > 0)
         {
             open.Sort((x, y) => cost[x].CompareTo(cost[y]));
-            Node n = open[0];
+            Node node = open[0];
             open.RemoveAt(0);
-            if (n == target)
+            if (node == target)
                 break;
-            foreach (Edge e in n.edges)
+            foreach (Edge e in node.edges)
             {
                 if (!edges.Contains(e))
                     continue;
-                Node m = e.Other(n);
-                float c = cost[n] + e.Length;
+                Node neighbour = e.Other(node);
+                float newCost = cost[node] + e.Length;
                 float old;
-                if (!cost.TryGetValue(m, out old) || c < old)
+                if (!cost.TryGetValue(neighbour, out old) || newCost < old)
                 {
-                    cost[m] = c;
-                    previous[m] = n;
-                    if (!open.Contains(m))
-                        open.Add(m);
+                    cost[neighbour] = newCost;
+                    previous[neighbour] = node;
+                    if (!open.Contains(neighbour))
+                        open.Add(neighbour);
                 }
             }
         }
         List<Node> path = new List<Node>();
         if (!cost.ContainsKey(target))
             return path;
-        for (Node n = target; n != null; )
+        for (Node node = target; node != null; )
         {
-            path.Insert(0, n);
-            Node p;
-            n = previous.TryGetValue(n, out p) ? p : null;
+            path.Insert(0, node);
+            Node prev;
+            node = previous.TryGetValue(node, out prev) ? prev : null;
         }
         return path;
     }
