@@ -30,9 +30,9 @@ public class SmallBuildingInfoPopup : IngamePopup
 	private BuildingConfig buildingConfig;
 	private BuildingLevelConfig buildingCurrentLevelConfig;
 
-	public void SetBuildingKind(BuildingKind buildingKind1)
+	public void SetBuildingKind(BuildingKind newBuildingKind)
 	{
-		this.buildingKind = buildingKind1;
+		this.buildingKind = newBuildingKind;
 		this.UpdatePopupContents();
 	}
 
@@ -110,43 +110,43 @@ public class SmallBuildingInfoPopup : IngamePopup
 	{
 		// Entries are format strings with their Key as pattern and Value as argument.
 		StringBuilder stringBuilder = new StringBuilder(1024);
-		List<KeyValuePair<string, string>> list = null;
+		List<KeyValuePair<string, string>> levelLines = null;
 		if (this.currentLevel > 0 && this.buildingCurrentLevelConfig != null)
 		{
-			list = this.buildingCurrentLevelConfig.ToPopup();
-			list.AddRange(this.buildingCurrentLevelConfig.UnitLevelConfig.ToPopupList());
-			int count = list.Count;
+			levelLines = this.buildingCurrentLevelConfig.ToPopup();
+			levelLines.AddRange(this.buildingCurrentLevelConfig.UnitLevelConfig.ToPopupList());
+			int count = levelLines.Count;
 			for (int i = 0; i < count; i++)
 			{
-				KeyValuePair<string, string> current = list[i];
-				stringBuilder.Append(string.Format(current.Key, current.Value)).Append("\n");
+				KeyValuePair<string, string> line = levelLines[i];
+				stringBuilder.Append(string.Format(line.Key, line.Value)).Append("\n");
 			}
 			stringBuilder.AppendLine();
 		}
-		foreach (SpellConfig current2 in this.buildingConfig.SpellConfig)
+		foreach (SpellConfig spellConfig in this.buildingConfig.SpellConfig)
 		{
-			SpellKind spellKind = current2.SpellKind;
+			SpellKind spellKind = spellConfig.SpellKind;
 			SpellPrefabConfig spellPrefabConfig = PrefabLibrary.GetSpellPrefabConfig(spellKind, true);
-			Spell component = spellPrefabConfig.GetComponent<Spell>();
+			Spell spell = spellPrefabConfig.GetComponent<Spell>();
 			SpellLevelConfig spellLevelConfig = null;
 			if (this.currentLevel > 0)
 			{
 				// Spells get level stats only when a level is known; otherwise the spell is left
 				// out.
-				spellLevelConfig = current2.MakeLevel(new int?(this.currentLevel), null);
+				spellLevelConfig = spellConfig.MakeLevel(new int?(this.currentLevel), null);
 			}
 			if (spellLevelConfig != null)
 			{
-				List<KeyValuePair<string, string>> list2 = component.ToPopup(spellLevelConfig, spellKind);
-				int count2 = list2.Count;
+				List<KeyValuePair<string, string>> spellLines = spell.ToPopup(spellLevelConfig, spellKind);
+				int spellLineCount = spellLines.Count;
 				// A spell with no stat lines gets no yellow heading.
-				if (count2 != 0)
+				if (spellLineCount != 0)
 				{
 					stringBuilder.Append("[ffff00]").Append(Localization.Get(spellKind.ToString())).Append("[-]\n");
-					for (int j = 0; j < count2; j++)
+					for (int j = 0; j < spellLineCount; j++)
 					{
-						KeyValuePair<string, string> current3 = list2[j];
-						stringBuilder.Append(string.Format(current3.Key, current3.Value)).Append("\n");
+						KeyValuePair<string, string> spellLine = spellLines[j];
+						stringBuilder.Append(string.Format(spellLine.Key, spellLine.Value)).Append("\n");
 					}
 					stringBuilder.Append("\n");
 				}
@@ -185,36 +185,36 @@ public class SmallBuildingInfoPopup : IngamePopup
 	{
 		this.dialogTitle.text = newTitle;
 		// Title background is at least 220 wide; example: a 200-wide title gives 200+30+65 = 295.
-		float a = (float)Math.Max(220, this.dialogTitle.width + 30 + 65);
-		this.dialogTitleBack.width = (int)a;
+		float backWidth = (float)Math.Max(220, this.dialogTitle.width + 30 + 65);
+		this.dialogTitleBack.width = (int)backWidth;
 		this.dialogTitleBack.height = 67;
 	}
 
 	private void SetText(string newText, string[] descriptions)
 	{
-		List<string> list = new List<string>();
+		List<string> columns = new List<string>();
 		if (descriptions != null)
 		{
-			foreach (string text in descriptions)
+			foreach (string column in descriptions)
 			{
 				// Empty strings are skipped, so columns share the 630 width only among non-empty
 				// ones: 2 give 315 each.
-				if (text != string.Empty)
+				if (column != string.Empty)
 				{
-					list.Add(text);
+					columns.Add(column);
 				}
 			}
 		}
 		this.description.text = newText;
 		this.description.width = 630;
 		this.description.transform.localPosition = new Vector2(-315f, 47f);
-		if (list.Count > 0)
+		if (columns.Count > 0)
 		{
-			// Widths are set on all three labels, but labels past the list count keep their old
+			// Widths are set on all three labels, but labels past the column count keep their old
 			// text.
-			this.description1.width = 630 / list.Count;
-			this.description2.width = 630 / list.Count;
-			this.description3.width = 630 / list.Count;
+			this.description1.width = 630 / columns.Count;
+			this.description2.width = 630 / columns.Count;
+			this.description3.width = 630 / columns.Count;
 			float y = this.description.transform.localPosition.y;
 			if (newText != string.Empty)
 			{
@@ -225,17 +225,17 @@ public class SmallBuildingInfoPopup : IngamePopup
 			this.description1.transform.localPosition = new Vector2((float)(-315 + this.description1.width * 0), y);
 			this.description2.transform.localPosition = new Vector2((float)(-315 + this.description1.width * 1), y);
 			this.description3.transform.localPosition = new Vector2((float)(-315 + this.description1.width * 2), y);
-			if (list.Count >= 1)
+			if (columns.Count >= 1)
 			{
-				this.description1.text = list[0].Trim();
+				this.description1.text = columns[0].Trim();
 			}
-			if (list.Count >= 2)
+			if (columns.Count >= 2)
 			{
-				this.description2.text = list[1].Trim();
+				this.description2.text = columns[1].Trim();
 			}
-			if (list.Count >= 3)
+			if (columns.Count >= 3)
 			{
-				this.description3.text = list[2].Trim();
+				this.description3.text = columns[2].Trim();
 			}
 		}
 		this.ResizePopup();
@@ -243,27 +243,27 @@ public class SmallBuildingInfoPopup : IngamePopup
 
 	private void ResizePopup()
 	{
-		float num = 0f;
+		float descriptionHeight = 0f;
 		if (this.description.text != string.Empty)
 		{
-			num = (float)this.description.height + 10f;
+			descriptionHeight = (float)this.description.height + 10f;
 		}
-		float num2 = 0f;
-		num2 = Mathf.Max(num2, (float)(this.description1.height + 10));
-		num2 = Mathf.Max(num2, (float)(this.description2.height + 10));
-		num2 = Mathf.Max(num2, (float)(this.description3.height + 10));
+		float columnHeight = 0f;
+		columnHeight = Mathf.Max(columnHeight, (float)(this.description1.height + 10));
+		columnHeight = Mathf.Max(columnHeight, (float)(this.description2.height + 10));
+		columnHeight = Mathf.Max(columnHeight, (float)(this.description3.height + 10));
 		// Height is a 110 header, description, tallest column and 30 bottom margin, capped at
 		// min(screen - 120, 580) and at least 220.
-		float num3 = 110f + num + num2 + 30f;
-		num3 = Mathf.Min(Mathf.Min(GuiBase.screenHeight - 120f, 580f), num3);
-		num3 = Mathf.Max(220f, num3);
+		float backHeight = 110f + descriptionHeight + columnHeight + 30f;
+		backHeight = Mathf.Min(Mathf.Min(GuiBase.screenHeight - 120f, 580f), backHeight);
+		backHeight = Mathf.Max(220f, backHeight);
 		// Clip region is 60 shorter than the background; example: height 300 gives y = 135 - 120 =
 		// 15.
-		float y = 135f - (num3 - 60f) / 2f;
+		float y = 135f - (backHeight - 60f) / 2f;
 		this.descriptionBack.width = 729;
-		this.descriptionBack.height = (int)num3;
+		this.descriptionBack.height = (int)backHeight;
 		this.descriptionBack.transform.localPosition = new Vector2(0f, 0f);
-		this.panelContents.GetComponent<UIPanel>().baseClipRegion = new Vector4(0f, y, 630f, num3 - 60f);
+		this.panelContents.GetComponent<UIPanel>().baseClipRegion = new Vector4(0f, y, 630f, backHeight - 60f);
 		this.panelContents.localPosition = new Vector2(-10f, -y);
 	}
 }
