@@ -125,9 +125,9 @@ public class SkillPickPanel : IngamePopup
 		}
 	}
 
-	public void SetSessionPlayer(SessionPlayer sessionPlayer1)
+	public void SetSessionPlayer(SessionPlayer player)
 	{
-		this.sessionPlayer = sessionPlayer1;
+		this.sessionPlayer = player;
 	}
 
 	internal void DrawSkills()
@@ -136,50 +136,50 @@ public class SkillPickPanel : IngamePopup
 		this.TerminateChildren(null, 0f);
 		this.levelLabel.text = this.sessionPlayer.HeroLevel[this.sessionPlayer.HeroMonster].GetValue().ToString();
 		this.skillLabel.text = this.sessionPlayer.SkillPoints[this.sessionPlayer.HeroMonster].GetValue().ToString();
-		int num = 0;
-		foreach (SkillKind current in this.sessionPlayer.GetSkillsForUpgrade())
+		int buttonCount = 0;
+		foreach (SkillKind skillKind in this.sessionPlayer.GetSkillsForUpgrade())
 		{
-			if (SkillsSetup.ShowInUI(this.sessionPlayer, current))
+			if (SkillsSetup.ShowInUI(this.sessionPlayer, skillKind))
 			{
-				SkillUpgradeButton component = NGUITools.AddChild(this.innerPanel.gameObject, this.skillUpgradeButtonPrefab).GetComponent<SkillUpgradeButton>();
-				component.SetSessionPlayer(this.sessionPlayer);
-				component.SetPanel(this);
-				component.SetPositionIndex(num);
-				component.SetSkillKind(current);
-				this.skillUpgradeButtons.Add(component);
+				SkillUpgradeButton button = NGUITools.AddChild(this.innerPanel.gameObject, this.skillUpgradeButtonPrefab).GetComponent<SkillUpgradeButton>();
+				button.SetSessionPlayer(this.sessionPlayer);
+				button.SetPanel(this);
+				button.SetPositionIndex(buttonCount);
+				button.SetSkillKind(skillKind);
+				this.skillUpgradeButtons.Add(button);
 				// Buttons are created disabled; EnableSkillButtons turns them on after the intro.
-				component.Disable();
-				num++;
+				button.Disable();
+				buttonCount++;
 			}
 		}
 		// With nothing upgradeable the panel closes itself and opens the skill info popup instead.
-		if (num == 0)
+		if (buttonCount == 0)
 		{
 			this.TerminatePopup();
 			// This text is built but never shown; only the info popup opens.
 			StringBuilder stringBuilder = new StringBuilder();
-			foreach (KeyValuePair<SkillKind, SkillConfig> current2 in SkillsSetup.GetSkillsForCampaign(this.sessionPlayer.CurrentCampaign))
+			foreach (KeyValuePair<SkillKind, SkillConfig> skill in SkillsSetup.GetSkillsForCampaign(this.sessionPlayer.CurrentCampaign))
 			{
-				if (SkillsSetup.ShowInUI(this.sessionPlayer, current2.Key))
+				if (SkillsSetup.ShowInUI(this.sessionPlayer, skill.Key))
 				{
-					SkillKind key = current2.Key;
-					int num2 = (int)this.sessionPlayer.CurrentHeroSkillLevel[key];
+					SkillKind key = skill.Key;
+					int skillLevel = (int)this.sessionPlayer.CurrentHeroSkillLevel[key];
 					SkillConfig skillConfig = SkillsSetup.GetSkillConfig(this.sessionPlayer.CurrentCampaign, key);
-					string text = string.Empty;
+					string raceSuffix = string.Empty;
 					if (skillConfig.LocalizeByRace)
 					{
-						text = Session.GetPlayer().Race.ToString();
+						raceSuffix = Session.GetPlayer().Race.ToString();
 					}
 					int maxLevel = skillConfig.MaxLevel;
 					stringBuilder.AppendLine(string.Concat(new object[]
 					{
-						num2,
+						skillLevel,
 						"/",
 						maxLevel,
 						" [00FFFF]",
-						Localization.Get(key + text),
+						Localization.Get(key + raceSuffix),
 						"[-] - ",
-						Localization.Get("HeroStat" + key + text)
+						Localization.Get("HeroStat" + key + raceSuffix)
 					}));
 				}
 			}
@@ -191,9 +191,9 @@ public class SkillPickPanel : IngamePopup
 	{
 		this.levelLabel.text = this.sessionPlayer.HeroLevel[this.sessionPlayer.HeroMonster].GetValue().ToString();
 		this.skillLabel.text = this.sessionPlayer.SkillPoints[this.sessionPlayer.HeroMonster].GetValue().ToString();
-		foreach (SkillUpgradeButton current in this.skillUpgradeButtons)
+		foreach (SkillUpgradeButton button in this.skillUpgradeButtons)
 		{
-			current.SetSkillInfo();
+			button.SetSkillInfo();
 		}
 		// EnableSkillButtons calls DrawSkills, so the buttons refreshed above are rebuilt anyway.
 		this.EnableSkillButtons();
@@ -203,9 +203,9 @@ public class SkillPickPanel : IngamePopup
 	{
 		this.AnimateShareButton();
 		this.DrawSkills();
-		foreach (SkillUpgradeButton current in this.skillUpgradeButtons)
+		foreach (SkillUpgradeButton button in this.skillUpgradeButtons)
 		{
-			current.Enable();
+			button.Enable();
 		}
 	}
 
@@ -214,11 +214,11 @@ public class SkillPickPanel : IngamePopup
 	/// </summary>
 	public void Disable(SkillUpgradeButton pickedUpgradeButton)
 	{
-		foreach (SkillUpgradeButton current in this.skillUpgradeButtons)
+		foreach (SkillUpgradeButton button in this.skillUpgradeButtons)
 		{
-			if (current != pickedUpgradeButton)
+			if (button != pickedUpgradeButton)
 			{
-				current.Disable();
+				button.Disable();
 			}
 		}
 	}
@@ -229,11 +229,11 @@ public class SkillPickPanel : IngamePopup
 	/// </summary>
 	private void TerminateChildren(SkillUpgradeButton pickedUpgradeButton, float hideTime)
 	{
-		foreach (SkillUpgradeButton current in this.skillUpgradeButtons)
+		foreach (SkillUpgradeButton button in this.skillUpgradeButtons)
 		{
-			if (current != pickedUpgradeButton)
+			if (button != pickedUpgradeButton)
 			{
-				current.TerminateDown(hideTime);
+				button.TerminateDown(hideTime);
 			}
 		}
 		this.skillUpgradeButtons.Clear();
