@@ -126,13 +126,13 @@ public class SharpenPopup : IngamePopup
 		SdUtils.PlaySound(this.processSound);
 		this.Artifact2.color = Color.white;
 		// Ruby upgrades animate in 0.5 s instead of the 1.5 s gold time.
-		float num = 1.5f;
+		float duration = TimeToSharpen;
 		if (forRubies)
 		{
-			num = 0.5f;
+			duration = 0.5f;
 		}
-		TweenAlpha.Begin(this.Artifact2.gameObject, num, 1f).from = 0f;
-		TweenSliderValue tweenSliderValue = TweenSliderValue.Begin(this.progress.gameObject, num, 1f, null, null);
+		TweenAlpha.Begin(this.Artifact2.gameObject, duration, 1f).from = 0f;
+		TweenSliderValue tweenSliderValue = TweenSliderValue.Begin(this.progress.gameObject, duration, 1f, null, null);
 		tweenSliderValue.from = 0f;
 		EventDelegate.Set(tweenSliderValue.onFinished, delegate
 		{
