@@ -40,21 +40,21 @@ public static class ObjectPool
         // garbage collection
         var pool = new Dictionary<UnityEngine.Transform, List<UnityEngine.Transform>>(Pool);
 
-        foreach (var combination in pool)
+        foreach (var entry in pool)
         {
-            List<UnityEngine.Transform> list = combination.Value;
-            for (int i = 0; i < list.Count; i++)
+            List<UnityEngine.Transform> pooled = entry.Value;
+            for (int i = 0; i < pooled.Count; i++)
             {
-                if (list[i] == null)
+                if (pooled[i] == null)
                 {
-                    list[i] = list[list.Count - 1];
-                    list.RemoveAt(list.Count - 1);
+                    pooled[i] = pooled[pooled.Count - 1];
+                    pooled.RemoveAt(pooled.Count - 1);
                     instatiateCount--;
                     i--;
                 }
             }
-            if (list.Count == 0)
-                Pool.Remove(combination.Key);
+            if (pooled.Count == 0)
+                Pool.Remove(entry.Key);
         }
 
         if (!UsePool || !Prewarming || KeepBetweenLevels && AlreadyPrewarmed || The.Players == null)
@@ -95,11 +95,11 @@ public static class ObjectPool
     public static void HideAll()
     {
 
-        var objects = new List<Transform>(LiveObjects.Keys);
-        foreach (var obj in objects)
+        var liveObjects = new List<Transform>(LiveObjects.Keys);
+        foreach (var instance in liveObjects)
         {
-            HideObject(obj);
-            NetworkDestroy(obj.gameObject);
+            HideObject(instance);
+            NetworkDestroy(instance.gameObject);
         }
     }
 
@@ -132,18 +132,18 @@ public static class ObjectPool
         Transform result = null;
         if (UsePool && !network)
         {
-            List<Transform> list;
-            if (!Pool.TryGetValue(prefab, out list))
+            List<Transform> pooled;
+            if (!Pool.TryGetValue(prefab, out pooled))
             {
-                list = new List<Transform>();
-                Pool.Add(prefab, list);
+                pooled = new List<Transform>();
+                Pool.Add(prefab, pooled);
             }
 
-            if (!instantPool && list.Count > 0)
+            if (!instantPool && pooled.Count > 0)
             {
-                int index = list.Count - 1;
-                result = list[index];
-                list.RemoveAt(index);
+                int index = pooled.Count - 1;
+                result = pooled[index];
+                pooled.RemoveAt(index);
                 result.transform.position = position;
                 result.transform.rotation = rotation;
 
@@ -176,18 +176,18 @@ public static class ObjectPool
                 renderers.Add(renderer, renderer.enabled);
             }
 
-            var emmiters = new Dictionary<ParticleEmitter, bool>();
-            ParticleEmmiters.Add(result, emmiters);
+            var emitters = new Dictionary<ParticleEmitter, bool>();
+            ParticleEmmiters.Add(result, emitters);
             foreach (var emitter in result.GetComponentsInChildren<ParticleEmitter>(true))
             {
-                emmiters.Add(emitter, emitter.enabled);
+                emitters.Add(emitter, emitter.enabled);
             }
 
             var systems = new Dictionary<ParticleSystem, bool>();
             ParticleSystems.Add(result, systems);
-            foreach (var emitter in result.GetComponentsInChildren<ParticleSystem>(true))
+            foreach (var system in result.GetComponentsInChildren<ParticleSystem>(true))
             {
-                systems.Add(emitter, emitter.isPlaying);
+                systems.Add(system, system.isPlaying);
             }
 
             instatiateCount++;
@@ -223,13 +223,13 @@ public static class ObjectPool
             if (emitter.Key != null)
                 emitter.Key.emit = emitter.Value;
         }
-        foreach (var emitter in ParticleSystems[result])
+        foreach (var system in ParticleSystems[result])
         {
-            if (emitter.Key != null)
-                if (emitter.Value)
-                    emitter.Key.Play();
+            if (system.Key != null)
+                if (system.Value)
+                    system.Key.Play();
                 else
-                    emitter.Key.Stop();
+                    system.Key.Stop();
         }
 
         LiveObjects.Add(result, prefab);
@@ -239,9 +239,9 @@ public static class ObjectPool
     private static void Purge(Transform forTheKing, bool allOfType)
     {
         List<Transform> allTransforms = new List<Transform>();
-        foreach (var item in Pool)
-            foreach (var list in item.Value)
-                allTransforms.Add(list);
+        foreach (var entry in Pool)
+            foreach (var instance in entry.Value)
+                allTransforms.Add(instance);
         if (allTransforms.Count > 0)
         {
             allTransforms.Sort((a, b) => { return (int)(LastUsage[a] - LastUsage[b]); });
@@ -249,10 +249,10 @@ public static class ObjectPool
             if (allOfType)
             {
                 var prefab = Prefabs[allTransforms[0]];
-                var all = new List<Transform>(Pool[prefab]);
-                foreach (var item in all)
+                var instances = new List<Transform>(Pool[prefab]);
+                foreach (var instance in instances)
                 {
-                    RemoveFromPool(prefab, item);
+                    RemoveFromPool(prefab, instance);
                     purged = true;
                 }
             }
@@ -265,32 +265,32 @@ public static class ObjectPool
         }
     }
 
-    private static void HideObject(Transform obj)
+    private static void HideObject(Transform instance)
     {
-        var monster = obj.GetComponent<Monster>();
+        var monster = instance.GetComponent<Monster>();
         if (monster != null)
             monster.DestroyForPool();
-        var hb = obj.GetComponent<HealthBar>();
-        if (hb != null)
+        var healthBar = instance.GetComponent<HealthBar>();
+        if (healthBar != null)
         {
-            hb.SetVisible(false);
+            healthBar.SetVisible(false);
         }
-        foreach (var renderer in VisibleRenderers[obj])
+        foreach (var renderer in VisibleRenderers[instance])
         {
             if (renderer.Key != null)
                 renderer.Key.enabled = false;
         }
-        foreach (var emitter in ParticleEmmiters[obj])
+        foreach (var emitter in ParticleEmmiters[instance])
         {
             if (emitter.Key != null)
                 emitter.Key.emit = false;
         }
-        foreach (var emitter in ParticleSystems[obj])
+        foreach (var system in ParticleSystems[instance])
         {
-            if (emitter.Key != null)
-                emitter.Key.Stop();
+            if (system.Key != null)
+                system.Key.Stop();
         }
-        obj.name = "Pool" + obj.name;
+        instance.name = "Pool" + instance.name;
     }
 
     #endregion
@@ -312,13 +312,13 @@ public static class ObjectPool
         if (LiveObjects.ContainsKey(go.transform))
         {
             var prefab = LiveObjects[go.transform];
-            List<Transform> list;
-            if (!Pool.TryGetValue(prefab, out list))
+            List<Transform> pooled;
+            if (!Pool.TryGetValue(prefab, out pooled))
             {
-                list = new List<Transform>();
-                Pool.Add(prefab, list);
+                pooled = new List<Transform>();
+                Pool.Add(prefab, pooled);
             }
-            list.Add(go.transform);
+            pooled.Add(go.transform);
             LiveObjects.Remove(go.transform);
             HideObject(go.transform);
         }
@@ -332,24 +332,24 @@ public static class ObjectPool
         }
     }
 
-    private static void RemoveFromPool(Transform prefab, Transform transform)
+    private static void RemoveFromPool(Transform prefab, Transform instance)
     {
         instatiateCount--;
-        List<Transform> list = Pool[prefab];
-        list.Remove(transform);
-        if (list.Count == 0)
+        List<Transform> pooled = Pool[prefab];
+        pooled.Remove(instance);
+        if (pooled.Count == 0)
             Pool.Remove(prefab);
-        UnityEngine.Object.Destroy(transform.gameObject);
+        UnityEngine.Object.Destroy(instance.gameObject);
     }
 
     public static void Clear()
     {
-        foreach (var item in new List<KeyValuePair<Transform, List<Transform>>>(Pool))
+        foreach (var entry in new List<KeyValuePair<Transform, List<Transform>>>(Pool))
         {
-            var tmp = new List<Transform>(item.Value);
-            foreach (var tr in tmp)
+            var instances = new List<Transform>(entry.Value);
+            foreach (var instance in instances)
             {
-                RemoveFromPool(item.Key, tr);
+                RemoveFromPool(entry.Key, instance);
             }
         }
     }
