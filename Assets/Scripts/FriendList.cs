@@ -551,20 +551,20 @@ public class FriendList : MonoBehaviour
     /// Clamps the page start and switches each arrow pair's state and collider by whether an edge
     /// is reached.
     /// </summary>
-    void SetSkip(int setSkip)
+    void SetSkip(int newSkip)
     {
         if (!Session.IntegrationServiceExists())
         {
             return;
         }
 
-        setSkip = Mathf.Max(0, setSkip);
-        int max = Session.IntegrationService.GetFriends().Count;
+        newSkip = Mathf.Max(0, newSkip);
+        int friendCount = Session.IntegrationService.GetFriends().Count;
         // With fewer friends than slots this can go negative, e.g. 4 friends and 6 slots gives -2;
         // Resize caps maxItemCount by the friend count to avoid that.
-        setSkip = Mathf.Min(max - maxItemCount, setSkip);
+        newSkip = Mathf.Min(friendCount - maxItemCount, newSkip);
 
-        skip = setSkip;
+        skip = newSkip;
 
         if (skip == 0)
         {
@@ -582,7 +582,7 @@ public class FriendList : MonoBehaviour
         }
 
         // The next arrows turn off exactly at the last full page.
-        if (skip == max - maxItemCount)
+        if (skip == friendCount - maxItemCount)
         {
             nextButton.SetNewState(UIButtonColor.State.Disabled);
             nextBigButton.SetNewState(UIButtonColor.State.Disabled);
@@ -691,25 +691,24 @@ public class FriendList : MonoBehaviour
     {
         friendButtonsList = new List<FriendButton>();
 
-        for (int x = 0; x < maxItemCount; x++)
+        for (int friendIndex = 0; friendIndex < maxItemCount; friendIndex++)
         {
-            AddFriendButton(x);
+            AddFriendButton(friendIndex);
         }
     }
 
     /// <summary>
-    /// x is the friend index; the slot is x - skip, so the tile lands at its place on the current
-    /// page.
+    /// The slot is friendIndex - skip, so the tile lands at its place on the current page.
     /// </summary>
-    private void AddFriendButton(int x, int skip = 0)
+    private void AddFriendButton(int friendIndex, int skip = 0)
     {
         FriendButton friend = NGUITools.AddChild(
             existingFriendsPanel, extistingFriendButtonPrefab.gameObject).GetComponent<FriendButton>();
 
-        SetPosition(friend, x - skip);
+        SetPosition(friend, friendIndex - skip);
 
-        // Throws if x is not below the friend count; callers check that first.
-        friend.SetFriendInfo(Session.IntegrationService.GetFriends()[x]);
+        // Throws if friendIndex is not below the friend count; callers check that first.
+        friend.SetFriendInfo(Session.IntegrationService.GetFriends()[friendIndex]);
 
         friendButtonsList.Add(friend);
     }
@@ -717,12 +716,12 @@ public class FriendList : MonoBehaviour
     /// <summary>
     /// Stores the slot on the tile as well so the tile knows where it sits in the row.
     /// </summary>
-    private void SetPosition(FriendButton friend, int x)
+    private void SetPosition(FriendButton friend, int slot)
     {
-        friend.transform.localPosition = new Vector3(paddingX + x * spacing, paddingY, -1);
+        friend.transform.localPosition = new Vector3(paddingX + slot * spacing, paddingY, -1);
         
         friend.friendList = this;
-        friend.slotNumber = x;
+        friend.slotNumber = slot;
     }
 
     public void Resize()
