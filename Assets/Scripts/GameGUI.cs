@@ -71,15 +71,15 @@ public class GameGUI : Script
     internal bool GetShowBuildingsAndUpgradesButton()
     {
         bool show = false;
-        foreach (BuildingSpawn b in The.gameLogic.buildingSpawns)
+        foreach (BuildingSpawn spawn in The.gameLogic.buildingSpawns)
         {
-            Building building = b.building;
+            Building building = spawn.building;
             if (building != null && building.attackable.player == The.Players.Local && building.IsAllowedToUpgrade())
             {
                 show = true;
                 break;
             }
-            if (building != null && b.IsAllowedToBuid(The.Players.Local))
+            if (building != null && spawn.IsAllowedToBuid(The.Players.Local))
             {
                 show = true;
                 break;
@@ -223,9 +223,9 @@ public class GameGUI : Script
             hpListener.Resize();
         }
 
-        foreach (SmallBuildPanel b in smallBuildPanels)
+        foreach (SmallBuildPanel panel in smallBuildPanels)
         {
-            b.SetPanelPositionAndSize();
+            panel.SetPanelPositionAndSize();
         }
     }
     /// <summary>
@@ -234,9 +234,9 @@ public class GameGUI : Script
     public void HideGameGUI()
     {
         BottomPanel.GetInstance().HideGameGUI();
-        foreach (SmallBuildPanel b in smallBuildPanels)
+        foreach (SmallBuildPanel panel in smallBuildPanels)
         {
-            b.DisablePanel();
+            panel.DisablePanel();
         }
         // Saving the status only when it is not already RemovedGameGui means that hiding twice
         // keeps the real status from before, rather than storing RemovedGameGui.
@@ -260,9 +260,9 @@ public class GameGUI : Script
             return;
             
         BottomPanel.GetInstance().ShowGameGUI();
-        foreach (SmallBuildPanel b in smallBuildPanels)
+        foreach (SmallBuildPanel panel in smallBuildPanels)
         {
-            b.EnablePanel();
+            panel.EnablePanel();
         }
         // The saved status is used once and then cleared to Null. A second show without a hide
         // falls through to the branches below.
@@ -292,16 +292,16 @@ public class GameGUI : Script
     /// </summary>
     internal Slot GetBuildingSlotForBuildingKind(BuildingRole buildingRole)
     {
-        Slot slor = null;
-        foreach (BuildingSpawn b in The.gameLogic.buildingSpawns)
+        Slot slot = null;
+        foreach (BuildingSpawn spawn in The.gameLogic.buildingSpawns)
         {
-            if (b.slot.Enabled && b.IsAllowedToBuid(The.Players.Local) && b.IsAllowedToBuidNow(buildingRole, The.Players.Local)
-                    && The.Players.Local.Vision.IsVisible(b.transform.position))
+            if (spawn.slot.Enabled && spawn.IsAllowedToBuid(The.Players.Local) && spawn.IsAllowedToBuidNow(buildingRole, The.Players.Local)
+                    && The.Players.Local.Vision.IsVisible(spawn.transform.position))
             {
-                slor = b.slot;
+                slot = spawn.slot;
             }
         }
-        return slor;
+        return slot;
     }
 
     void Update()
@@ -341,14 +341,14 @@ public class GameGUI : Script
         }
     }
 
-    internal Vector3 WorldToScreenPoint(Vector3 vector3)
+    internal Vector3 WorldToScreenPoint(Vector3 worldPoint)
     {
-        return The.camera.WorldToScreenPoint(vector3) * The.ui.CameraScale;
+        return The.camera.WorldToScreenPoint(worldPoint) * The.ui.CameraScale;
     }
 
-    internal Vector3 ScreenToWorldPoint(Vector3 vector3)
+    internal Vector3 ScreenToWorldPoint(Vector3 screenPoint)
     {
-        return The.camera.ScreenToWorldPoint(vector3);
+        return The.camera.ScreenToWorldPoint(screenPoint);
     }
 
     internal void GoToClosestAny(Transform closestBuilding = null)
@@ -373,10 +373,10 @@ public class GameGUI : Script
             The.ui.closestBuildingOrSlotLeft = null;
             The.ui.closestBuildingOrSlotRight = null;
             The.ui.firstBuildingOrSlot = null;
-            foreach (BuildingSpawn b in The.gameLogic.buildingSpawns)
+            foreach (BuildingSpawn spawn in The.gameLogic.buildingSpawns)
             {
-                Building building = b.building;
-                if (building != null && building.buildingRole != BuildingRole.Main && building.attackable.player == The.Players.Local && The.Players.Local.Vision.IsVisible(b.slot.transform.position))
+                Building building = spawn.building;
+                if (building != null && building.buildingRole != BuildingRole.Main && building.attackable.player == The.Players.Local && The.Players.Local.Vision.IsVisible(spawn.slot.transform.position))
                 {
                     Vector3 screenPos = WorldToScreenPoint(building.transform.position + building.healthBar.attackable.config.HealthBarOffset);
                     // The y axis is flipped from the bottom-origin screen space into top-origin
@@ -423,26 +423,26 @@ public class GameGUI : Script
                     }
                 }
 
-                if (building == null && b.slot.CanBuildOnSlotAny())
+                if (building == null && spawn.slot.CanBuildOnSlotAny())
                 {
-                    Vector3 screenPos = WorldToScreenPoint(b.transform.position);
+                    Vector3 screenPos = WorldToScreenPoint(spawn.transform.position);
                     screenPos.y = GuiBase.screenHeight - screenPos.y;
-                    if (The.ui.CurrentSelectedBuilding != b.transform)
+                    if (The.ui.CurrentSelectedBuilding != spawn.transform)
                 {
                         if (screenPos.x > GuiBase.ScreenWidthDiv2Float)
                         {
-                            if (The.ui.closestBuildingOrSlotRight == null || The.ui.closestBuildingOrSlotRight.position.x > b.transform.position.x)
+                            if (The.ui.closestBuildingOrSlotRight == null || The.ui.closestBuildingOrSlotRight.position.x > spawn.transform.position.x)
                             {
                                 // The comparison uses the spawn position but stores the slot
                                 // transform. GoToClosestAny then focuses on the slot.
-                                The.ui.closestBuildingOrSlotRight = b.slot.transform;
+                                The.ui.closestBuildingOrSlotRight = spawn.slot.transform;
                             }
                         }
                         if (screenPos.x < GuiBase.ScreenWidthDiv2Float)
                         {
-                            if (The.ui.closestBuildingOrSlotLeft == null || The.ui.closestBuildingOrSlotLeft.position.x < b.transform.position.x)
+                            if (The.ui.closestBuildingOrSlotLeft == null || The.ui.closestBuildingOrSlotLeft.position.x < spawn.transform.position.x)
                             {
-                                The.ui.closestBuildingOrSlotLeft = b.slot.transform;
+                                The.ui.closestBuildingOrSlotLeft = spawn.slot.transform;
                             }
                         }
 
@@ -451,15 +451,15 @@ public class GameGUI : Script
                         switch (The.Players.Local.DefaultDirection)
                         {
                             case GraphDirection.Right:
-                                if (The.ui.firstBuildingOrSlot == null || The.ui.firstBuildingOrSlot.position.x > b.transform.position.x)
+                                if (The.ui.firstBuildingOrSlot == null || The.ui.firstBuildingOrSlot.position.x > spawn.transform.position.x)
                                 {
-                                    The.ui.firstBuildingOrSlot = b.slot.transform;
+                                    The.ui.firstBuildingOrSlot = spawn.slot.transform;
                                 }
                                 break;
                             case GraphDirection.Left:
-                                if (The.ui.firstBuildingOrSlot == null || The.ui.firstBuildingOrSlot.position.x < b.transform.position.x)
+                                if (The.ui.firstBuildingOrSlot == null || The.ui.firstBuildingOrSlot.position.x < spawn.transform.position.x)
                                 {
-                                    The.ui.firstBuildingOrSlot = b.slot.transform;
+                                    The.ui.firstBuildingOrSlot = spawn.slot.transform;
                                 }
                                 break;
                         }
@@ -518,13 +518,13 @@ public class GameGUI : Script
     public void NotifyResourcesGathered()
     {
         BottomPanel.GetInstance().NotifyResourcesGathered();
-        foreach (SmallUpgradeButton b in smallUpgradeButtons)
+        foreach (SmallUpgradeButton button in smallUpgradeButtons)
         {
-            b.NotifyResourcesGathered();
+            button.NotifyResourcesGathered();
         }
-        foreach (SmallBuildPanel b in smallBuildPanels)
+        foreach (SmallBuildPanel panel in smallBuildPanels)
         {
-            b.NotifyResourcesGathered();
+            panel.NotifyResourcesGathered();
         }
         DrawResources();
     }
@@ -594,11 +594,11 @@ public class GameGUI : Script
 
     public void AnimateSpawnButton(BuildingSpawn buildingSpawn, BuildingRole role, bool show, bool blocker)
     {
-        foreach (SmallBuildPanel p in smallBuildPanels)
+        foreach (SmallBuildPanel panel in smallBuildPanels)
         {
-            if (p.BuildingSpawn == buildingSpawn)
+            if (panel.BuildingSpawn == buildingSpawn)
             {
-                TutorialAnimateObject(show, new Vector3(0, 0, 180), p.GetSmallBuildButton(role).gameObject, Vector3.zero, blocker);
+                TutorialAnimateObject(show, new Vector3(0, 0, 180), panel.GetSmallBuildButton(role).gameObject, Vector3.zero, blocker);
                 return;
             }
         }
@@ -607,11 +607,11 @@ public class GameGUI : Script
 
     public void AnimateSpawnDestroyButton(BuildingSpawn buildingSpawn, bool show, bool blocker)
     {
-        foreach (SmallBuildPanel p in smallBuildPanels)
+        foreach (SmallBuildPanel panel in smallBuildPanels)
         {
-            if (p.BuildingSpawn == buildingSpawn)
+            if (panel.BuildingSpawn == buildingSpawn)
             {
-                TutorialAnimateObject(show, new Vector3(0, 0, 180), p.destroyButton.gameObject, Vector3.zero, blocker);
+                TutorialAnimateObject(show, new Vector3(0, 0, 180), panel.destroyButton.gameObject, Vector3.zero, blocker);
                 return;
             }
         }
@@ -624,11 +624,11 @@ public class GameGUI : Script
     /// </summary>
     public void AnimateUpgradeIcon(BuildingSpawn spawn, bool start, bool blocker = false)
     {
-        foreach (SmallUpgradeButton b in smallUpgradeButtons)
+        foreach (SmallUpgradeButton button in smallUpgradeButtons)
         {
-            if (b.buildingSpawn == spawn)
+            if (button.buildingSpawn == spawn)
             {
-                TutorialAnimateObject(start, new Vector3(0, 0, 180), b.gameObject, Vector2.zero, blocker);
+                TutorialAnimateObject(start, new Vector3(0, 0, 180), button.gameObject, Vector2.zero, blocker);
                 if (start)
                 {
                     return;
@@ -697,13 +697,13 @@ public class GameGUI : Script
             if (animateObject != null)
             {
                 bool removed = false;
-                foreach (TutorialAnimateObject k in AnimatedObjects)
+                foreach (TutorialAnimateObject entry in AnimatedObjects)
                 {
-                    if (k.animateObject == animateObject)
+                    if (entry.animateObject == animateObject)
                     {
                         // Removing inside the foreach is allowed only because the loop breaks
                         // right after, before the enumerator advances again.
-                        AnimatedObjects.Remove(k);
+                        AnimatedObjects.Remove(entry);
                         removed = true;
                         break;
                     }
@@ -840,29 +840,29 @@ public class GameGUI : Script
         {
             return;
         }
-        Transform temp = NGUITools.AddChild(GuiBase.PopupPanelNoResize, priceCostPrefab.gameObject).transform;
-        temp.FindChild("Label").GetComponent<TweenPosition>().to = new Vector3(24, directionY, -20);
-        StringBuilder s = new StringBuilder(128);
+        Transform pricePopup = NGUITools.AddChild(GuiBase.PopupPanelNoResize, priceCostPrefab.gameObject).transform;
+        pricePopup.FindChild("Label").GetComponent<TweenPosition>().to = new Vector3(24, directionY, -20);
+        StringBuilder lines = new StringBuilder(128);
         int started = 0;
-        foreach (var r in cost)
+        foreach (var resource in cost)
         {
-            if (r.Value != 0 && r.Key != ResourceType.Energy)
+            if (resource.Value != 0 && resource.Key != ResourceType.Energy)
             {
-                s.AppendLine("-" + r.Value + " [" +r.Key.ToString().ToLower()+ "]");
+                lines.AppendLine("-" + resource.Value + " [" +resource.Key.ToString().ToLower()+ "]");
                 started++;
             }
         }
-        temp.FindChild("Label").GetComponent<UILabel>().text = s.ToString();
-        TweenAlpha.Begin(temp.gameObject, 3, 0).from = 1;
+        pricePopup.FindChild("Label").GetComponent<UILabel>().text = lines.ToString();
+        TweenAlpha.Begin(pricePopup.gameObject, 3, 0).from = 1;
 
         // A zero vector means "no position", so a popup asked for at the world origin keeps its
         // prefab position.
         if (position != default(Vector3))
         {
-            temp.position = position;
+            pricePopup.position = position;
         }
         
-        Destroy(temp.gameObject, 3);
+        Destroy(pricePopup.gameObject, 3);
     }
 
     public SmallUpgradeButton CreateBuildingSlotButton(BuildingSpawn buildingSpawn)
@@ -945,9 +945,9 @@ public class GameGUI : Script
 
     public void UpdateSmallBuildPanels()
     {
-        foreach (SmallBuildPanel p in smallBuildPanels)
+        foreach (SmallBuildPanel panel in smallBuildPanels)
         {
-            p.DrawButtons();
+            panel.DrawButtons();
         }
     }
 
