@@ -426,11 +426,11 @@ public class Attackable : LivingCreature
 			{
 				this.predictionErrorReported = true;
 				Debug.LogWarning(">>>>>>>>>>>>>>>>>> Prediction failed for " + base.name);
-				foreach (KeyValuePair<Attackable, float> keyValuePair in this.predictions)
+				foreach (KeyValuePair<Attackable, float> prediction in this.predictions)
 				{
-					if (keyValuePair.Key != null)
+					if (prediction.Key != null)
 					{
-						Debug.LogWarning(keyValuePair.Key + " = " + keyValuePair.Value);
+						Debug.LogWarning(prediction.Key + " = " + prediction.Value);
 					}
 				}
 			}
