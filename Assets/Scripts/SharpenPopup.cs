@@ -34,14 +34,14 @@ public class SharpenPopup : IngamePopup
 	private Action onProcessDoneAction;
 	private const float TimeToSharpen = 1.5f;
 
-	internal void SetArtifact(Artifact item)
+	internal void SetArtifact(Artifact newArtifact)
 	{
-		if (item != null)
+		if (newArtifact != null)
 		{
-			this.artifact = item;
+			this.artifact = newArtifact;
 			this.currentSlot = this.artifact.CurrentStandartItemSlot;
-			this.artifactKind = item.ArtifactKind;
-			this.artifactsConfig = item.Config;
+			this.artifactKind = newArtifact.ArtifactKind;
+			this.artifactsConfig = newArtifact.Config;
 			this.nextLevel = (int)this.artifact.Level + 1;
 			// Past the cap, nextLevel falls back to the current level (or the cap if higher), so
 			// nextLevel <= Level marks "cannot upgrade" everywhere below.
