@@ -169,10 +169,10 @@ public class SessionPlayer
 		result.Key = (int)source.GetLong("Key");
 		result.CurrentCampaign = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(source.GetString("CurrentCampaign")));
 		result.ArtifactSerialGenerator = (int)source.GetLong("ArtifactSerialGenerator");
-		JsonObject obj1 = source.GetObject("Gold");
-		if(obj1!=null){
+		JsonObject goldJson = source.GetObject("Gold");
+		if(goldJson!=null){
 			result.Gold = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj1)
+			foreach (KeyValuePair<string, JSONValue> entry in goldJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -181,10 +181,10 @@ public class SessionPlayer
 				result.Gold.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj2 = source.GetObject("UnlockedCampaigns");
-		if(obj2!=null){
+		JsonObject unlockedCampaignsJson = source.GetObject("UnlockedCampaigns");
+		if(unlockedCampaignsJson!=null){
 			result.UnlockedCampaigns = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj2)
+			foreach (KeyValuePair<string, JSONValue> entry in unlockedCampaignsJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -193,10 +193,10 @@ public class SessionPlayer
 				result.UnlockedCampaigns.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj3 = source.GetObject("StartedCampaigns");
-		if(obj3!=null){
+		JsonObject startedCampaignsJson = source.GetObject("StartedCampaigns");
+		if(startedCampaignsJson!=null){
 			result.StartedCampaigns = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj3)
+			foreach (KeyValuePair<string, JSONValue> entry in startedCampaignsJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -205,10 +205,10 @@ public class SessionPlayer
 				result.StartedCampaigns.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj4 = source.GetObject("CompletedCampaigns");
-		if(obj4!=null){
+		JsonObject completedCampaignsJson = source.GetObject("CompletedCampaigns");
+		if(completedCampaignsJson!=null){
 			result.CompletedCampaigns = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj4)
+			foreach (KeyValuePair<string, JSONValue> entry in completedCampaignsJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -217,10 +217,10 @@ public class SessionPlayer
 				result.CompletedCampaigns.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj5 = source.GetObject("EndlessUnlocked");
-		if(obj5!=null){
+		JsonObject endlessUnlockedJson = source.GetObject("EndlessUnlocked");
+		if(endlessUnlockedJson!=null){
 			result.EndlessUnlocked = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj5)
+			foreach (KeyValuePair<string, JSONValue> entry in endlessUnlockedJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -229,10 +229,10 @@ public class SessionPlayer
 				result.EndlessUnlocked.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj6 = source.GetObject("CompletedEndlessCount");
-		if(obj6!=null){
+		JsonObject completedEndlessCountJson = source.GetObject("CompletedEndlessCount");
+		if(completedEndlessCountJson!=null){
 			result.CompletedEndlessCount = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj6)
+			foreach (KeyValuePair<string, JSONValue> entry in completedEndlessCountJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -241,10 +241,10 @@ public class SessionPlayer
 				result.CompletedEndlessCount.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj7 = source.GetObject("FinalScreenShowed");
-		if(obj7!=null){
+		JsonObject finalScreenShowedJson = source.GetObject("FinalScreenShowed");
+		if(finalScreenShowedJson!=null){
 			result.FinalScreenShowed = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj7)
+			foreach (KeyValuePair<string, JSONValue> entry in finalScreenShowedJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -253,10 +253,10 @@ public class SessionPlayer
 				result.FinalScreenShowed.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj8 = source.GetObject("StarsBought");
-		if(obj8!=null){
+		JsonObject starsBoughtJson = source.GetObject("StarsBought");
+		if(starsBoughtJson!=null){
 			result.StarsBought = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj8)
+			foreach (KeyValuePair<string, JSONValue> entry in starsBoughtJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -265,10 +265,10 @@ public class SessionPlayer
 				result.StarsBought.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj9 = source.GetObject("ConsumedRubies");
-		if(obj9!=null){
+		JsonObject consumedRubiesJson = source.GetObject("ConsumedRubies");
+		if(consumedRubiesJson!=null){
 			result.ConsumedRubies = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj9)
+			foreach (KeyValuePair<string, JSONValue> entry in consumedRubiesJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -277,10 +277,10 @@ public class SessionPlayer
 				result.ConsumedRubies.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj10 = source.GetObject("CompletedLevels");
-		if(obj10!=null){
+		JsonObject completedLevelsJson = source.GetObject("CompletedLevels");
+		if(completedLevelsJson!=null){
 			result.CompletedLevels = new Dictionary<string, global::DifficultyLevel>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj10)
+			foreach (KeyValuePair<string, JSONValue> entry in completedLevelsJson)
 			{
 				String dictKey = entry.Key;
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -289,10 +289,10 @@ public class SessionPlayer
 				result.CompletedLevels.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj11 = source.GetObject("CompletedLevelsByDifficulty");
-		if(obj11!=null){
+		JsonObject completedLevelsByDifficultyJson = source.GetObject("CompletedLevelsByDifficulty");
+		if(completedLevelsByDifficultyJson!=null){
 			result.CompletedLevelsByDifficulty = new Dictionary<string, Dictionary<global::DifficultyLevel, pint>>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj11)
+			foreach (KeyValuePair<string, JSONValue> entry in completedLevelsByDifficultyJson)
 			{
 				String dictKey = entry.Key;
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -309,10 +309,10 @@ public class SessionPlayer
 				result.CompletedLevelsByDifficulty.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj12 = source.GetObject("UnlockedLevels");
-		if(obj12!=null){
+		JsonObject unlockedLevelsJson = source.GetObject("UnlockedLevels");
+		if(unlockedLevelsJson!=null){
 			result.UnlockedLevels = new Dictionary<string, global::pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj12)
+			foreach (KeyValuePair<string, JSONValue> entry in unlockedLevelsJson)
 			{
 				String dictKey = entry.Key;
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -321,10 +321,10 @@ public class SessionPlayer
 				result.UnlockedLevels.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj13 = source.GetObject("WinGoldByLevel");
-		if(obj13!=null){
+		JsonObject winGoldByLevelJson = source.GetObject("WinGoldByLevel");
+		if(winGoldByLevelJson!=null){
 			result.WinGoldByLevel = new Dictionary<string, global::pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj13)
+			foreach (KeyValuePair<string, JSONValue> entry in winGoldByLevelJson)
 			{
 				String dictKey = entry.Key;
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -333,10 +333,10 @@ public class SessionPlayer
 				result.WinGoldByLevel.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj14 = source.GetObject("WinExpByLevel");
-		if(obj14!=null){
+		JsonObject winExpByLevelJson = source.GetObject("WinExpByLevel");
+		if(winExpByLevelJson!=null){
 			result.WinExpByLevel = new Dictionary<string, global::pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj14)
+			foreach (KeyValuePair<string, JSONValue> entry in winExpByLevelJson)
 			{
 				String dictKey = entry.Key;
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -345,10 +345,10 @@ public class SessionPlayer
 				result.WinExpByLevel.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj15 = source.GetObject("SessionProgress");
-		if(obj15!=null){
+		JsonObject sessionProgressJson = source.GetObject("SessionProgress");
+		if(sessionProgressJson!=null){
 			result.SessionProgress = new Dictionary<global::CampaignGroup, global::SessionProgress>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj15)
+			foreach (KeyValuePair<string, JSONValue> entry in sessionProgressJson)
 			{
 				CampaignGroup dictKey = (global::CampaignGroup)(int)Enum.Parse(typeof(global::CampaignGroup), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -358,10 +358,10 @@ public class SessionPlayer
 			}
 		}
 		result.BonusGold = (pint.Parse(source.GetObject("BonusGold")));
-		JsonObject obj16 = source.GetObject("ShowedOffers");
-		if(obj16!=null){
+		JsonObject showedOffersJson = source.GetObject("ShowedOffers");
+		if(showedOffersJson!=null){
 			result.ShowedOffers = new Dictionary<global::OfferEvent, System.Collections.Generic.List<int>>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj16)
+			foreach (KeyValuePair<string, JSONValue> entry in showedOffersJson)
 			{
 				OfferEvent dictKey = (global::OfferEvent)(int)Enum.Parse(typeof(global::OfferEvent), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -398,178 +398,178 @@ public class SessionPlayer
 		json.Add("CurrentCampaign", Utils.EncodeNonAsciiCharacters(CurrentCampaign.ToString()));
 		json.Add("ArtifactSerialGenerator",ArtifactSerialGenerator);
 		if(Gold!=null){
-			JsonObject obj1 = new JsonObject();
+			JsonObject goldJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in Gold)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj1.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				goldJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("Gold", obj1);
+			json.Add("Gold", goldJson);
 		}
 		if(UnlockedCampaigns!=null){
-			JsonObject obj2 = new JsonObject();
+			JsonObject unlockedCampaignsJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in UnlockedCampaigns)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj2.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				unlockedCampaignsJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("UnlockedCampaigns", obj2);
+			json.Add("UnlockedCampaigns", unlockedCampaignsJson);
 		}
 		if(StartedCampaigns!=null){
-			JsonObject obj3 = new JsonObject();
+			JsonObject startedCampaignsJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in StartedCampaigns)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj3.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				startedCampaignsJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("StartedCampaigns", obj3);
+			json.Add("StartedCampaigns", startedCampaignsJson);
 		}
 		if(CompletedCampaigns!=null){
-			JsonObject obj4 = new JsonObject();
+			JsonObject completedCampaignsJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in CompletedCampaigns)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj4.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				completedCampaignsJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("CompletedCampaigns", obj4);
+			json.Add("CompletedCampaigns", completedCampaignsJson);
 		}
 		if(EndlessUnlocked!=null){
-			JsonObject obj5 = new JsonObject();
+			JsonObject endlessUnlockedJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in EndlessUnlocked)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj5.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				endlessUnlockedJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("EndlessUnlocked", obj5);
+			json.Add("EndlessUnlocked", endlessUnlockedJson);
 		}
 		if(CompletedEndlessCount!=null){
-			JsonObject obj6 = new JsonObject();
+			JsonObject completedEndlessCountJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in CompletedEndlessCount)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj6.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				completedEndlessCountJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("CompletedEndlessCount", obj6);
+			json.Add("CompletedEndlessCount", completedEndlessCountJson);
 		}
 		if(FinalScreenShowed!=null){
-			JsonObject obj7 = new JsonObject();
+			JsonObject finalScreenShowedJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in FinalScreenShowed)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj7.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				finalScreenShowedJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("FinalScreenShowed", obj7);
+			json.Add("FinalScreenShowed", finalScreenShowedJson);
 		}
 		if(StarsBought!=null){
-			JsonObject obj8 = new JsonObject();
+			JsonObject starsBoughtJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in StarsBought)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj8.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				starsBoughtJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("StarsBought", obj8);
+			json.Add("StarsBought", starsBoughtJson);
 		}
 		if(ConsumedRubies!=null){
-			JsonObject obj9 = new JsonObject();
+			JsonObject consumedRubiesJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in ConsumedRubies)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj9.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				consumedRubiesJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("ConsumedRubies", obj9);
+			json.Add("ConsumedRubies", consumedRubiesJson);
 		}
 		if(CompletedLevels!=null){
-			JsonObject obj10 = new JsonObject();
+			JsonObject completedLevelsJson = new JsonObject();
 			foreach (KeyValuePair<String, DifficultyLevel> entry in CompletedLevels)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj10.Add(entry.Key.ToString(), entry.Value.ToString());
+				completedLevelsJson.Add(entry.Key.ToString(), entry.Value.ToString());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("CompletedLevels", obj10);
+			json.Add("CompletedLevels", completedLevelsJson);
 		}
 		if(CompletedLevelsByDifficulty!=null){
-			JsonObject obj11 = new JsonObject();
+			JsonObject completedLevelsByDifficultyJson = new JsonObject();
 			foreach (KeyValuePair<String, Dictionary<DifficultyLevel, pint>> entry in 
 			         CompletedLevelsByDifficulty)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				JsonObject sub_obj11 = new JsonObject();
+				JsonObject byDifficultyJson = new JsonObject();
 				foreach (KeyValuePair<DifficultyLevel, pint> sub_entry in entry.Value)
 				{
 					JsonHelper.PushMemberName(sub_entry.Key.ToString());
-					sub_obj11.Add(sub_entry.Key.ToString(), sub_entry.Value.GetForSave());
+					byDifficultyJson.Add(sub_entry.Key.ToString(), sub_entry.Value.GetForSave());
 					JsonHelper.PopMemberName();
 				}
-				obj11.Add(entry.Key.ToString(), sub_obj11);
+				completedLevelsByDifficultyJson.Add(entry.Key.ToString(), byDifficultyJson);
 				JsonHelper.PopMemberName();
 			}
-			json.Add("CompletedLevelsByDifficulty", obj11);
+			json.Add("CompletedLevelsByDifficulty", completedLevelsByDifficultyJson);
 		}
 		if(UnlockedLevels!=null){
-			JsonObject obj12 = new JsonObject();
+			JsonObject unlockedLevelsJson = new JsonObject();
 			foreach (KeyValuePair<String, pint> entry in UnlockedLevels)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj12.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				unlockedLevelsJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("UnlockedLevels", obj12);
+			json.Add("UnlockedLevels", unlockedLevelsJson);
 		}
 		if(WinGoldByLevel!=null){
-			JsonObject obj13 = new JsonObject();
+			JsonObject winGoldByLevelJson = new JsonObject();
 			foreach (KeyValuePair<String, pint> entry in WinGoldByLevel)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj13.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				winGoldByLevelJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("WinGoldByLevel", obj13);
+			json.Add("WinGoldByLevel", winGoldByLevelJson);
 		}
 		if(WinExpByLevel!=null){
-			JsonObject obj14 = new JsonObject();
+			JsonObject winExpByLevelJson = new JsonObject();
 			foreach (KeyValuePair<String, pint> entry in WinExpByLevel)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj14.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				winExpByLevelJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("WinExpByLevel", obj14);
+			json.Add("WinExpByLevel", winExpByLevelJson);
 		}
 		if(this.SessionProgress!=null){
-			JsonObject obj15 = new JsonObject();
+			JsonObject sessionProgressJson = new JsonObject();
 			foreach (KeyValuePair<CampaignGroup, SessionProgress> entry in this.SessionProgress)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj15.Add(entry.Key.ToString(), entry.Value.SerializeJson());
+				sessionProgressJson.Add(entry.Key.ToString(), entry.Value.SerializeJson());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("SessionProgress", obj15);
+			json.Add("SessionProgress", sessionProgressJson);
 		}
 		json.Add("BonusGold",BonusGold.GetForSave());
 		if(ShowedOffers!=null){
-			JsonObject obj16 = new JsonObject();
+			JsonObject showedOffersJson = new JsonObject();
 			foreach (KeyValuePair<OfferEvent, List<int>> entry in ShowedOffers)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				JSONArray sub_obj16 = new JSONArray();
+				JSONArray offerMasksJson = new JSONArray();
 				foreach (int sub_entry in entry.Value)
 				{
-					sub_obj16.Add(sub_entry);
+					offerMasksJson.Add(sub_entry);
 				}
-				obj16.Add(entry.Key.ToString(), sub_obj16);
+				showedOffersJson.Add(entry.Key.ToString(), offerMasksJson);
 				JsonHelper.PopMemberName();
 			}
-			json.Add("ShowedOffers", obj16);
+			json.Add("ShowedOffers", showedOffersJson);
 		}
 
 		return json;
