@@ -1764,25 +1764,25 @@ public class SessionPlayer
 		{
 			SetBackpackSize(3);
 		}
-		HashSet<int> hashSet = new HashSet<int>();
+		HashSet<int> placedSerials = new HashSet<int>();
 		// The slot map is copied so that UnequipArtifact and the list assignments below can change
 		// the hero's map while it is being iterated.
-		Dictionary<ArtifactSlot, List<int>> dictionary =
+		Dictionary<ArtifactSlot, List<int>> slotMap =
 			new Dictionary<ArtifactSlot, List<int>>(EquippedArtifacts[HeroMonster]);
-		foreach (KeyValuePair<ArtifactSlot, List<int>> keyValuePair2 in dictionary)
+		foreach (KeyValuePair<ArtifactSlot, List<int>> slotEntry in slotMap)
 		{
-			for (int i = 0; i < keyValuePair2.Value.Count; i++)
+			for (int i = 0; i < slotEntry.Value.Count; i++)
 			{
-				int num = keyValuePair2.Value[i];
-				if (num > 0)
+				int serial = slotEntry.Value[i];
+				if (serial > 0)
 				{
 					Artifact artifact;
-					if (Artifacts.TryGetValue(num, out artifact))
+					if (Artifacts.TryGetValue(serial, out artifact))
 					{
-						hashSet.Add(num);
-						artifact.slot = keyValuePair2.Key;
+						placedSerials.Add(serial);
+						artifact.slot = slotEntry.Key;
 						artifact.positionInSlot = i;
-						if (keyValuePair2.Key != ArtifactSlot.None && keyValuePair2.Key != artifact.Config.Slot)
+						if (slotEntry.Key != ArtifactSlot.None && slotEntry.Key != artifact.Config.Slot)
 						{
 							Debug.Log(">>>>>>>>>>>>>> UNEQUIP WRONG SLOT " + artifact);
 							UnequipArtifact(artifact, true);
@@ -1790,53 +1790,53 @@ public class SessionPlayer
 					}
 					else
 					{
-						Debug.LogError("Removing missing artifact " + num);
+						Debug.LogError("Removing missing artifact " + serial);
 						// A serial with no matching artifact is set to 0, which marks the slot as
 						// empty.
-						keyValuePair2.Value[i] = 0;
+						slotEntry.Value[i] = 0;
 					}
 				}
 			}
 			// A gear slot list is cut or padded to ArtifactsSetup.SlotCount. Artifacts past that
 			// count are first moved to the backpack so they are not lost.
-			if (keyValuePair2.Key != ArtifactSlot.None &&
-			    keyValuePair2.Value.Count != ArtifactsSetup.SlotCount[keyValuePair2.Key])
+			if (slotEntry.Key != ArtifactSlot.None &&
+			    slotEntry.Value.Count != ArtifactsSetup.SlotCount[slotEntry.Key])
 			{
-				for (int j = ArtifactsSetup.SlotCount[keyValuePair2.Key]; j < keyValuePair2.Value.Count; j++)
+				for (int j = ArtifactsSetup.SlotCount[slotEntry.Key]; j < slotEntry.Value.Count; j++)
 				{
-					int num2 = keyValuePair2.Value[j];
-					Artifact artifact2;
-					if (Artifacts.TryGetValue(num2, out artifact2))
+					int extraSerial = slotEntry.Value[j];
+					Artifact extraArtifact;
+					if (Artifacts.TryGetValue(extraSerial, out extraArtifact))
 					{
-						Debug.Log(">>>>>>>>>>>>>> UNEQUIP RESIZE " + artifact2);
-						UnequipArtifact(artifact2, true);
+						Debug.Log(">>>>>>>>>>>>>> UNEQUIP RESIZE " + extraArtifact);
+						UnequipArtifact(extraArtifact, true);
 					}
 				}
 				Debug.Log(string.Concat(new object[]
 				                        {
-				                        	">>>>>>>>>>>>>> RESIZE ", keyValuePair2.Key, " from ", keyValuePair2.Value.Count,
-				                        	" to ", ArtifactsSetup.SlotCount[keyValuePair2.Key]
+				                        	">>>>>>>>>>>>>> RESIZE ", slotEntry.Key, " from ", slotEntry.Value.Count,
+				                        	" to ", ArtifactsSetup.SlotCount[slotEntry.Key]
 				                        }));
-				List<int> list = keyValuePair2.Value;
-				int num3 = ArtifactsSetup.SlotCount[keyValuePair2.Key];
-				while (list.Count < num3)
+				List<int> list = slotEntry.Value;
+				int slotCount = ArtifactsSetup.SlotCount[slotEntry.Key];
+				while (list.Count < slotCount)
 				{
 					list.Add(0);
 				}
-				while (list.Count > num3)
+				while (list.Count > slotCount)
 				{
 					list.RemoveAt(list.Count - 1);
 				}
-				EquippedArtifacts[HeroMonster][keyValuePair2.Key] = list;
+				EquippedArtifacts[HeroMonster][slotEntry.Key] = list;
 			}
 		}
 		// Owned artifacts that are in no slot and fit the race are placed in the backpack. The
 		// move is forced, so the backpack may grow past BackpackSize.
-		foreach (KeyValuePair<int, Artifact> keyValuePair3 in Artifacts)
+		foreach (KeyValuePair<int, Artifact> ownedEntry in Artifacts)
 		{
-			if (!hashSet.Contains(keyValuePair3.Key) && IsArtifactsFitsRace(keyValuePair3.Value))
+			if (!placedSerials.Contains(ownedEntry.Key) && IsArtifactsFitsRace(ownedEntry.Value))
 			{
-				MoveArtifactToBackpack(keyValuePair3.Value, true);
+				MoveArtifactToBackpack(ownedEntry.Value, true);
 			}
 		}
 		if (!SkillPoints.ContainsKey(HeroMonster))
