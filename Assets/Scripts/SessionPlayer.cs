@@ -2131,7 +2131,7 @@ public class SessionPlayer
 	{
 		// The next backup index is the last one plus one; with no key stored the default of -1
 		// makes the first backup index 0.
-		int num = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1) + 1;
+		int backupIndex = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1) + 1;
 		bool dangerToOverLoadPlayerPrefs = false;
 		// Old backups are trimmed before the new one is written, leaving room for it within the
 		// limit.
@@ -2140,11 +2140,11 @@ public class SessionPlayer
 		{
 			try
 			{
-				string suffix = GetSaveSuffix(num);
+				string suffix = GetSaveSuffix(backupIndex);
 				SaveToPrefsRaw(profileName, saveText, hash, suffix);
 				// The last index is written only after the data has been stored, so a failed write
 				// never points the range at a slot that is missing.
-				PlayerPrefs.SetInt(BackupLastIndex(RWMode.Write), num);
+				PlayerPrefs.SetInt(BackupLastIndex(RWMode.Write), backupIndex);
 				PlayerPrefs.Save();
 				break;
 			}
@@ -2158,15 +2158,15 @@ public class SessionPlayer
 
 	private static bool PurgeOneBackup()
 	{
-		int num = PlayerPrefs.GetInt(BackupFirstIndex(RWMode.Read), 0);
-		int num2 = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1);
+		int firstIndex = PlayerPrefs.GetInt(BackupFirstIndex(RWMode.Read), 0);
+		int lastIndex = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1);
 		// Returns false when the range is empty (first > last), which ends the retry loops in
 		// SaveToPrefs and SaveBackupToPrefs.
-		if (num <= num2)
+		if (firstIndex <= lastIndex)
 		{
-			string suffix = GetSaveSuffix(num);
+			string suffix = GetSaveSuffix(firstIndex);
 			DeletePrefsRaw(suffix);
-			PlayerPrefs.SetInt(BackupFirstIndex(RWMode.Write), num + 1);
+			PlayerPrefs.SetInt(BackupFirstIndex(RWMode.Write), firstIndex + 1);
 			PlayerPrefs.Save();
 			return true;
 		}
@@ -2175,26 +2175,26 @@ public class SessionPlayer
 
 	private static void PurgeBackups()
 	{
-		int num = PlayerPrefs.GetInt(BackupFirstIndex(RWMode.Read), 0);
-		int num2 = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1);
+		int firstIndex = PlayerPrefs.GetInt(BackupFirstIndex(RWMode.Read), 0);
+		int lastIndex = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1);
 		// Keeps the range first..last to at most BackupCountLimit - 1 entries, so with the new one
 		// there are at most BackupCountLimit; for example, first 0 and last 15 delete 0 to 6.
-		while (num2 - num + 1 >= BackupCountLimit)
+		while (lastIndex - firstIndex + 1 >= BackupCountLimit)
 		{
-			string suffix = GetSaveSuffix(num);
+			string suffix = GetSaveSuffix(firstIndex);
 			DeletePrefsRaw(suffix);
-			num++;
+			firstIndex++;
 		}
-		PlayerPrefs.SetInt(BackupFirstIndex(RWMode.Write), num);
+		PlayerPrefs.SetInt(BackupFirstIndex(RWMode.Write), firstIndex);
 		PlayerPrefs.Save();
 	}
 
 	public static List<string> GetSaveBackups()
 	{
 		List<string> list = new List<string>();
-		int num = PlayerPrefs.GetInt(BackupFirstIndex(RWMode.Read), 0);
-		int num2 = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1);
-		for (int i = num; i <= num2; i++)
+		int firstIndex = PlayerPrefs.GetInt(BackupFirstIndex(RWMode.Read), 0);
+		int lastIndex = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1);
+		for (int i = firstIndex; i <= lastIndex; i++)
 		{
 			list.Add(GetSaveSuffix(i));
 		}
@@ -2268,10 +2268,10 @@ public class SessionPlayer
 		{
 			throw;
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
-			Session.LogError(ex2.ToString());
-			throw new InvalidSaveException("CorruptedSaveFile", "Inner exception: " + ex2);
+			Session.LogError(ex.ToString());
+			throw new InvalidSaveException("CorruptedSaveFile", "Inner exception: " + ex);
 		}
 	}
 
@@ -2309,22 +2309,22 @@ public class SessionPlayer
 
 	public static SessionPlayer LoadProgressFromBytes(string needHash, byte[] data)
 	{
-		string data2 = Encryption.AutoDecryptJson(data);
-		if (data2==null)
+		string decryptedData = Encryption.AutoDecryptJson(data);
+		if (decryptedData==null)
 		{
 			return null;
 		}
-		return LoadDecryptedProgressData(needHash, data2);
+		return LoadDecryptedProgressData(needHash, decryptedData);
 	}
 
 	public static SessionPlayer LoadProgressFromData(string needHash, string data)
 	{
-		string data2 = Encryption.AutoDecryptJson(data);
-		if (data2==null)
+		string decryptedData = Encryption.AutoDecryptJson(data);
+		if (decryptedData==null)
 		{
 			return null;
 		}
-		return LoadDecryptedProgressData(needHash, data2);
+		return LoadDecryptedProgressData(needHash, decryptedData);
 	}
 
 	public static SessionPlayer LoadDecryptedProgressData(string needHash, string decryptedSaveData)
