@@ -2456,15 +2456,15 @@ public class SessionPlayer
 			T key = a.Key;
 			if (FitsRace(key, Race) && FitsReq(key))
 			{
-				int unlockedLevel2 = GetUnlockedLevel(key);
-				int num = a.Value.GetIntValue(unlockedLevel.Index);
-				if (unlockedLevel2 < num)
+				int currentLevel = GetUnlockedLevel(key);
+				int minLevelValue = a.Value.GetIntValue(unlockedLevel.Index);
+				if (currentLevel < minLevelValue)
 				{
-					UpgradeRaw(key, num);
-					Debug.Log("Auto upgrading:" + key + " " + num);
+					UpgradeRaw(key, minLevelValue);
+					Debug.Log("Auto upgrading:" + key + " " + minLevelValue);
 					if (info != null)
 					{
-						info.Add(key, num);
+						info.Add(key, minLevelValue);
 					}
 				}
 			}
@@ -2697,15 +2697,15 @@ public class SessionPlayer
 
 	public int GetCompletedLevelsCount(Campaign campaign)
 	{
-		int num = 0;
+		int completedCount = 0;
 		foreach (LevelConfig level in CampaignSetup.Campaigns[campaign].Levels)
 		{
 			if (IsLevelCompleted(level.GetLevelName()))
 			{
-				num++;
+				completedCount++;
 			}
 		}
-		return num;
+		return completedCount;
 	}
 
 	public bool AllLevelsCompleted()
@@ -2787,12 +2787,12 @@ public class SessionPlayer
 	private void CheckUnlockRaw(Campaign campaign)
 	{
 		CampaignConfig campaignConfig = CampaignSetup.Campaigns[campaign];
-		bool flag = true;
+		bool requirementsCompleted = true;
 		foreach (Campaign req in campaignConfig.Requirements)
 		{
-			flag = (flag && IsCampaignCompleted(req));
+			requirementsCompleted = (requirementsCompleted && IsCampaignCompleted(req));
 		}
-		if (flag)
+		if (requirementsCompleted)
 		{
 			UnlockedCampaigns[campaign] = 1;
 		}
@@ -2894,17 +2894,17 @@ public class SessionPlayer
 		float skillValue = GetSkillValue(SkillKind.Wisdom);
 		// For example, 100 exp at Wisdom 1.3 from a hero at 1.2 gives 130 total, 20 from the hero
 		// skill and 10 from artifacts.
-		int num = Mathf.RoundToInt((float) exp * skillValue);
-		int num2 = (skillValueFromHero < 1.0001f) ? 0 : Mathf.RoundToInt((float) exp * (skillValueFromHero - 1f));
-		int num3 = (skillModifierFromArtifacts < 0.0001f) ? 0 : num - num2 - exp;
-		gameInfo.AddExpByArtifact += num3;
-		gameInfo.AddExpByHeroSkill += num2;
-		gameInfo.TotalAddedExp += num;
+		int totalExp = Mathf.RoundToInt((float) exp * skillValue);
+		int expByHeroSkill = (skillValueFromHero < 1.0001f) ? 0 : Mathf.RoundToInt((float) exp * (skillValueFromHero - 1f));
+		int expByArtifacts = (skillModifierFromArtifacts < 0.0001f) ? 0 : totalExp - expByHeroSkill - exp;
+		gameInfo.AddExpByArtifact += expByArtifacts;
+		gameInfo.AddExpByHeroSkill += expByHeroSkill;
+		gameInfo.TotalAddedExp += totalExp;
 		if (forKill)
 		{
 			gameInfo.ExpForKillsWithoutBonusses += exp;
 		}
-		Experience[HeroMonster] = Experience[HeroMonster] + num;
+		Experience[HeroMonster] = Experience[HeroMonster] + totalExp;
 		if (!IsHeroAtMaxLevel())
 		{
 			if (The.Players.Local.Hero != null)
@@ -2941,9 +2941,9 @@ public class SessionPlayer
 	{
 		if (this.expListener != null)
 		{
-			float num = (float) GetExpForNextLevel();
-			float num2 = GetExpForPrevLevel();
-			this.expListener.UpdateData((float) CurrentExperience, num2, num, CurrentHeroLevel, CurrentSkillPoints);
+			float expForNextLevel = (float) GetExpForNextLevel();
+			float expForPrevLevel = GetExpForPrevLevel();
+			this.expListener.UpdateData((float) CurrentExperience, expForPrevLevel, expForNextLevel, CurrentHeroLevel, CurrentSkillPoints);
 		}
 	}
 
@@ -3015,14 +3015,14 @@ public class SessionPlayer
 		{
 			return 0f;
 		}
-		float num = ExpSetup.ExpForLevel.GetValue(CurrentHeroLevel, null);
-		int num2 = 0;
-		while (num > this.CurrentExperience && num > 0f && num2 < 10)
+		float expForLevel = ExpSetup.ExpForLevel.GetValue(CurrentHeroLevel, null);
+		int levelsBack = 0;
+		while (expForLevel > this.CurrentExperience && expForLevel > 0f && levelsBack < 10)
 		{
-			num2++;
-			num = ExpSetup.ExpForLevel.GetValue(CurrentHeroLevel - num2, null);
+			levelsBack++;
+			expForLevel = ExpSetup.ExpForLevel.GetValue(CurrentHeroLevel - levelsBack, null);
 		}
-		return num;
+		return expForLevel;
 	}
 
 	public void SetRace(Race race)
