@@ -2608,15 +2608,15 @@ public class SessionPlayer
 		gameInfo.lastWinExpOnce = AddWinExpOnce();
 		gameInfo.RewardStarsOld = GetEarnedStarsForLevel(Session.CurrentLevel);
 		CompleteLevel(Session.CurrentLevel);
-		bool flag = true;
+		bool previousLevelCompleted = true;
 		// Unlocks each level up to the first one that is not completed, including that one.
 		foreach (LevelConfig level in Session.CurrentCampaignConfig.Levels)
 		{
-			if (flag)
+			if (previousLevelCompleted)
 			{
 				UnlockLevel(level);
 			}
-			flag = IsLevelCompleted(level.GetLevelName());
+			previousLevelCompleted = IsLevelCompleted(level.GetLevelName());
 		}
 		gameInfo.RewardStars = GetEarnedStarsForLevel(Session.CurrentLevel) - gameInfo.RewardStarsOld;
 	}
@@ -3181,37 +3181,37 @@ public class SessionPlayer
 		Debug.Log("PackBackpack");
 		if (BackpackSize < Backpack.Count)
 		{
-			int num = 0;
+			int packedCount = 0;
 			for (int i = 0; i < Backpack.Count; i++)
 			{
 				if (Backpack[i] != 0)
 				{
-					if (i != num)
+					if (i != packedCount)
 					{
 						Artifact artifact = GetArtifact(Backpack[i]);
 						// A forced move, because the target index may be at the edge of
 						// BackpackSize.
-						MoveArtifactToSlotPos(artifact, ArtifactSlot.None, num, true);
-						Debug.Log("Resizing backpak: moving " + i + " -> " + num);
+						MoveArtifactToSlotPos(artifact, ArtifactSlot.None, packedCount, true);
+						Debug.Log("Resizing backpak: moving " + i + " -> " + packedCount);
 					}
-					num++;
+					packedCount++;
 				}
 			}
-			if (num < Backpack.Count)
+			if (packedCount < Backpack.Count)
 			{
 				int oldCount = Backpack.Count;
 				List<int> list = Backpack;
-				int num2 = Mathf.Max(BackpackSize, num);
-				while (list.Count < num2)
+				int newCount = Mathf.Max(BackpackSize, packedCount);
+				while (list.Count < newCount)
 				{
 					list.Add(0);
 				}
-				while (list.Count > num2)
+				while (list.Count > newCount)
 				{
 					list.RemoveAt(list.Count - 1);
 				}
 				EquippedArtifacts[HeroMonster][ArtifactSlot.None] = list;
-				Debug.Log("Resized backpak " + oldCount + " -> " + num2);
+				Debug.Log("Resized backpak " + oldCount + " -> " + newCount);
 			}
 		}
 	}
@@ -3264,7 +3264,7 @@ public class SessionPlayer
 	/// </summary>
 	public void CheckBrokenArtifacts()
 	{
-		bool flag = false;
+		bool anyBroken = false;
 		// The equipped artifacts are copied to a list because unequipping changes the slot lists
 		// that are being read.
 		foreach (Artifact artifact in new List<Artifact>(GetEquippedArtifacts()))
@@ -3278,11 +3278,11 @@ public class SessionPlayer
 				UnequipArtifact(artifact, true);
 				ApplySkills();
 				Debug.Log("Artifact is broken:" + artifact);
-				flag = true;
+				anyBroken = true;
 			}
 			artifact.DurabilityChecked();
 		}
-		if (flag)
+		if (anyBroken)
 		{
 			BottomPanel.GetInstance().ShowRepairButton();
 		}
@@ -3314,8 +3314,8 @@ public class SessionPlayer
 		// Probability is the artifact's base chance plus the UpgradeChance skill. For example, 0.5
 		// + 0.1 means a roll of Random.value below 0.6 succeeds.
 		float upgradeProbability = GetArtifactUpgradeProbability(artifact);
-		float num = Random.value;
-		if (num < upgradeProbability)
+		float roll = Random.value;
+		if (roll < upgradeProbability)
 		{
 			UpgradeArtifactRaw(artifact);
 			StatisticCollector.ReportSuccessfulUpgrade(artifact.ArtifactKind, artifact.Level.GetValue());
@@ -3429,23 +3429,23 @@ public class SessionPlayer
 	public string GetDescription()
 	{
 		int completedLevelsCount = GetCompletedLevelsCount(CurrentCampaign);
-		int num = 0;
+		int spellLevelSum = 0;
 		foreach (KeyValuePair<SpellKind, pint> keyValuePair in HeroSpellLevel)
 		{
-			num += keyValuePair.Value;
+			spellLevelSum += keyValuePair.Value;
 		}
-		int num2 = 0;
-		foreach (KeyValuePair<MonsterKind, pint> keyValuePair2 in MonsterLevel)
+		int monsterLevelSum = 0;
+		foreach (KeyValuePair<MonsterKind, pint> monsterEntry in MonsterLevel)
 		{
-			num2 += keyValuePair2.Value;
+			monsterLevelSum += monsterEntry.Value;
 		}
-		int num3 = 0;
-		Dictionary<SkillKind, pint> dictionary;
-		if (HeroSkillLevel.TryGetValue(HeroMonster, out dictionary))
+		int heroSkillLevelSum = 0;
+		Dictionary<SkillKind, pint> heroSkills;
+		if (HeroSkillLevel.TryGetValue(HeroMonster, out heroSkills))
 		{
-			foreach (KeyValuePair<SkillKind, pint> keyValuePair3 in dictionary)
+			foreach (KeyValuePair<SkillKind, pint> heroSkillEntry in heroSkills)
 			{
-				num3 += keyValuePair3.Value;
+				heroSkillLevelSum += heroSkillEntry.Value;
 			}
 		}
 		return string.Format("Completed: {1} ({0}) {2} ${3}{6} Upgrades: {4} Hero: {5} lvl", new object[]
@@ -3459,12 +3459,12 @@ public class SessionPlayer
 		                                                                                      		: Gold[
 		                                                                                      			CurrentCampaign].
 		                                                                                      			ToString(),
-		                                                                                      	num + num2,
+		                                                                                      	spellLevelSum + monsterLevelSum,
 		                                                                                      	(!HeroSkillLevel.
 		                                                                                      	  	ContainsKey(
 		                                                                                      	  		HeroMonster))
 		                                                                                      		? "?"
-		                                                                                      		: num3.ToString(),
+		                                                                                      		: heroSkillLevelSum.ToString(),
 		                                                                                      	(BonusGold > 0)
 		                                                                                      		? ("+" + BonusGold)
 		                                                                                      		: string.Empty
@@ -3486,32 +3486,32 @@ public class SessionPlayer
 		stringBuilder.Append(";");
 		stringBuilder.Append(string.Join(",", GetStarsByCampaign().ToArray()));
 		stringBuilder.Append(";");
-		int num = 0;
+		int spellLevelSum = 0;
 		foreach (KeyValuePair<SpellKind, pint> keyValuePair in HeroSpellLevel)
 		{
-			num += keyValuePair.Value;
+			spellLevelSum += keyValuePair.Value;
 		}
-		Utils.AppendSemicolon(stringBuilder, num.ToString());
-		int num2 = 0;
-		foreach (KeyValuePair<MonsterKind, pint> keyValuePair2 in MonsterLevel)
+		Utils.AppendSemicolon(stringBuilder, spellLevelSum.ToString());
+		int monsterLevelSum = 0;
+		foreach (KeyValuePair<MonsterKind, pint> monsterEntry in MonsterLevel)
 		{
-			num2 += keyValuePair2.Value;
+			monsterLevelSum += monsterEntry.Value;
 		}
-		Utils.AppendSemicolon(stringBuilder, num2.ToString());
-		int num3 = 0;
-		foreach (KeyValuePair<BuildingKind, pint> keyValuePair3 in BuildingLevel)
+		Utils.AppendSemicolon(stringBuilder, monsterLevelSum.ToString());
+		int buildingLevelSum = 0;
+		foreach (KeyValuePair<BuildingKind, pint> buildingEntry in BuildingLevel)
 		{
-			num3 += keyValuePair3.Value;
+			buildingLevelSum += buildingEntry.Value;
 		}
-		Utils.AppendSemicolon(stringBuilder, num3.ToString());
-		bool flag = true;
+		Utils.AppendSemicolon(stringBuilder, buildingLevelSum.ToString());
+		bool isFirst = true;
 		foreach (Campaign value in PackedUnlockedCampaigns())
 		{
-			if (!flag)
+			if (!isFirst)
 			{
 				stringBuilder.Append(",");
 			}
-			flag = false;
+			isFirst = false;
 			stringBuilder.Append(value);
 		}
 		return stringBuilder.ToString();
@@ -3543,15 +3543,15 @@ public class SessionPlayer
 		List<string> list = new List<string>();
 		foreach (Campaign campaign in PackedUnlockedCampaigns())
 		{
-			int num = 0;
+			int completedCount = 0;
 			foreach (LevelConfig level in CampaignSetup.Campaigns[campaign].Levels)
 			{
 				if (IsLevelCompleted(level.GetLevelName()))
 				{
-					num++;
+					completedCount++;
 				}
 			}
-			list.Add(num.ToString());
+			list.Add(completedCount.ToString());
 		}
 		return list;
 	}
@@ -3577,10 +3577,10 @@ public class SessionPlayer
 			if (CampaignSetup.Campaigns.ContainsKey(key))
 			{
 				InitialProgress initialHumanPlayer = CampaignSetup.Campaigns[key].InitialHumanPlayer;
-				pint pint;
-				if (initialHumanPlayer != null && HeroLevel.TryGetValue(initialHumanPlayer.HeroMonster, out pint))
+				pint heroLevel;
+				if (initialHumanPlayer != null && HeroLevel.TryGetValue(initialHumanPlayer.HeroMonster, out heroLevel))
 				{
-					list.Add(pint.ToString());
+					list.Add(heroLevel.ToString());
 				}
 			}
 		}
@@ -3592,7 +3592,7 @@ public class SessionPlayer
 		List<string> list = new List<string>();
 		foreach (Campaign campaign in PackedUnlockedCampaigns())
 		{
-			int num = 0;
+			int spellLevelSum = 0;
 			InitialProgress initialHumanPlayer = CampaignSetup.Campaigns[campaign].InitialHumanPlayer;
 			if (initialHumanPlayer != null)
 			{
@@ -3601,10 +3601,10 @@ public class SessionPlayer
 				{
 					if (race == SpellsSetup.GetSpellConfig(keyValuePair.Key).Race)
 					{
-						num += keyValuePair.Value;
+						spellLevelSum += keyValuePair.Value;
 					}
 				}
-				list.Add(num.ToString());
+				list.Add(spellLevelSum.ToString());
 			}
 		}
 		return list;
@@ -3615,7 +3615,7 @@ public class SessionPlayer
 		List<string> list = new List<string>();
 		foreach (Campaign campaign in PackedUnlockedCampaigns())
 		{
-			int num = 0;
+			int unitLevelSum = 0;
 			InitialProgress initialHumanPlayer = CampaignSetup.Campaigns[campaign].InitialHumanPlayer;
 			if (initialHumanPlayer != null)
 			{
@@ -3624,10 +3624,10 @@ public class SessionPlayer
 				{
 					if (race == MonstersSetup.GetMonsterConfig(keyValuePair.Key).UnitConfig.Race)
 					{
-						num += keyValuePair.Value;
+						unitLevelSum += keyValuePair.Value;
 					}
 				}
-				list.Add(num.ToString());
+				list.Add(unitLevelSum.ToString());
 			}
 		}
 		return list;
@@ -3662,11 +3662,11 @@ public class SessionPlayer
 	/// </summary>
 	public int GetEarnedStars(Campaign campaign)
 	{
-		int num = 0;
-		pint pint;
-		if (CompletedEndlessCount.TryGetValue(campaign, out pint))
+		int stars = 0;
+		pint endlessCount;
+		if (CompletedEndlessCount.TryGetValue(campaign, out endlessCount))
 		{
-			num += pint * StarsPerEndlessMission;
+			stars += endlessCount * StarsPerEndlessMission;
 		}
 		foreach (LevelConfig level in CampaignSetup.Campaigns[campaign].Levels)
 		{
@@ -3675,21 +3675,21 @@ public class SessionPlayer
 				switch (CompletedLevels[level.GetLevelName()])
 				{
 				case DifficultyLevel.Easy:
-					num++;
+					stars++;
 					break;
 				case DifficultyLevel.Normal:
-					num += 2;
+					stars += 2;
 					break;
 				case DifficultyLevel.Hard:
-					num += 3;
+					stars += 3;
 					break;
 				case DifficultyLevel.Insane:
-					num += 4;
+					stars += 4;
 					break;
 				}
 			}
 		}
-		return num;
+		return stars;
 	}
 
 	public int GetTotalStars(Campaign campaign)
@@ -3730,8 +3730,8 @@ public class SessionPlayer
 
 	public void AssignBoughtStars(int amount)
 	{
-		int num = AssignStars(amount);
-		StarsBought[CurrentCampaign] += num;
+		int leftoverStars = AssignStars(amount);
+		StarsBought[CurrentCampaign] += leftoverStars;
 		Session.IntegrationService.OnRubiesChanged();
 	}
 
