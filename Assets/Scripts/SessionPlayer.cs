@@ -3835,57 +3835,57 @@ public class SessionPlayer
 	/// </summary>
 	private void RollSkillsForUpgrade()
 	{
-		List<SkillKind> list = new List<SkillKind>();
+		List<SkillKind> skills = new List<SkillKind>();
 		foreach (KeyValuePair<SkillKind, nfloat> keyValuePair in ExpSetup.MandatorySkillsForLevelup)
 		{
 			int? intValue = keyValuePair.Value.GetIntValue(CurrentHeroLevel);
 			if (intValue != null && CanUpgradeSkill(keyValuePair.Key))
 			{
-				list.Add(keyValuePair.Key);
+				skills.Add(keyValuePair.Key);
 			}
 		}
-		while (list.Count < 3)
+		while (skills.Count < 3)
 		{
-			Dictionary<SkillKind, float> dictionary = new Dictionary<SkillKind, float>();
-			float num = 0f;
-			foreach (KeyValuePair<SkillKind, lfloat> keyValuePair2 in SkillsSetup.SkillsWeightForLevelup)
+			Dictionary<SkillKind, float> candidateWeights = new Dictionary<SkillKind, float>();
+			float totalWeight = 0f;
+			foreach (KeyValuePair<SkillKind, lfloat> weightEntry in SkillsSetup.SkillsWeightForLevelup)
 			{
-				if (SkillsSetup.GetSkillsForCampaign(CurrentCampaign).ContainsKey(keyValuePair2.Key) &&
-				    CanUpgradeSkill(keyValuePair2.Key) && !list.Contains(keyValuePair2.Key))
+				if (SkillsSetup.GetSkillsForCampaign(CurrentCampaign).ContainsKey(weightEntry.Key) &&
+				    CanUpgradeSkill(weightEntry.Key) && !skills.Contains(weightEntry.Key))
 				{
-					float num2 = keyValuePair2.Value.GetValue(CurrentHeroLevel);
-					num += num2;
-					dictionary.Add(keyValuePair2.Key, num2);
+					float weight = weightEntry.Value.GetValue(CurrentHeroLevel);
+					totalWeight += weight;
+					candidateWeights.Add(weightEntry.Key, weight);
 				}
 			}
-			if (dictionary.Count == 0)
+			if (candidateWeights.Count == 0)
 			{
 				break;
 			}
 			// Weighted pick: a random value in [0, total) is reduced by each weight in turn until
 			// it falls inside one. For example, with weights 1 and 3 and a value of 2.5, the
 			// second skill is chosen.
-			float num3 = Random.Range(0f, num);
-			foreach (KeyValuePair<SkillKind, float> keyValuePair3 in dictionary)
+			float pick = Random.Range(0f, totalWeight);
+			foreach (KeyValuePair<SkillKind, float> candidate in candidateWeights)
 			{
-				if (num3 < keyValuePair3.Value)
+				if (pick < candidate.Value)
 				{
-					list.Add(keyValuePair3.Key);
+					skills.Add(candidate.Key);
 					break;
 				}
-				num3 -= keyValuePair3.Value;
+				pick -= candidate.Value;
 			}
 		}
-		if (list.Count > 3)
+		if (skills.Count > 3)
 		{
-			list.RemoveRange(3, list.Count - 3);
+			skills.RemoveRange(3, skills.Count - 3);
 		}
-		List<int> list2 = new List<int>(list.Count);
-		foreach (SkillKind skillKind in list)
+		List<int> skillIds = new List<int>(skills.Count);
+		foreach (SkillKind skillKind in skills)
 		{
-			list2.Add((int) skillKind);
+			skillIds.Add((int) skillKind);
 		}
-		SessionProgress[CurrentCampaignGroup].SkillsForUpgrade[HeroMonster] = list2;
+		SessionProgress[CurrentCampaignGroup].SkillsForUpgrade[HeroMonster] = skillIds;
 	}
 
 	public float GetDropMultiplier()
@@ -3909,8 +3909,8 @@ public class SessionPlayer
 	/// </summary>
 	public bool CanDropArtifact(ArtifactKind artifact)
 	{
-		int num;
-		return ArtifactCount == null || !ArtifactCount.TryGetValue(artifact, out num) || num <= 0;
+		int count;
+		return ArtifactCount == null || !ArtifactCount.TryGetValue(artifact, out count) || count <= 0;
 	}
 
 	/// <summary>
@@ -4099,21 +4099,21 @@ public class SessionPlayer
 	public static SaveNiceDescription GetDescriptionFromText(string descr)
 	{
 		SaveNiceDescription saveNiceDescription = new SaveNiceDescription();
-		string[] array = descr.Split(new[]
+		string[] fields = descr.Split(new[]
 		                             {
 		                             	';'
 		                             });
-		if ((array.Length) > 0)
+		if ((fields.Length) > 0)
 		{
-			saveNiceDescription.DateTime = array[0];
+			saveNiceDescription.DateTime = fields[0];
 		}
 		else
 		{
 			saveNiceDescription.DateTime = descr.Substring(0, 17);
 		}
-		if ((array.Length) > 1)
+		if ((fields.Length) > 1)
 		{
-			saveNiceDescription.Device = array[1];
+			saveNiceDescription.Device = fields[1];
 		}
 		return saveNiceDescription;
 	}
@@ -4179,17 +4179,17 @@ public class SessionPlayer
 
 	public float GetSkillModifierFromArtifacts(SkillKind skill)
 	{
-		float num = 0f;
+		float modifier = 0f;
 		foreach (Artifact artifact in GetWorkingArtifacts())
 		{
 			Dictionary<SkillKind, lfloat> addSkills = artifact.Config.AddSkills;
 			lfloat addSkill;
 			if (addSkills != null && addSkills.TryGetValue(skill, out addSkill))
 			{
-				num += addSkill.GetValue((int) artifact.Level, null);
+				modifier += addSkill.GetValue((int) artifact.Level, null);
 			}
 		}
-		return num;
+		return modifier;
 	}
 
 	/// <summary>
@@ -4221,9 +4221,9 @@ public class SessionPlayer
 		{
 			return false;
 		}
-		int num = (int) id;
+		int offerIndex = (int) id;
 		// Each id is one bit: word id/32, bit id%32. For example, id 5 is bit 5 of word 0.
-		return (ShowedOffers[offerEvent][num / 32] & 1 << num % 32) != 0;
+		return (ShowedOffers[offerEvent][offerIndex / 32] & 1 << offerIndex % 32) != 0;
 	}
 
 	public void CancelShowOffer(OfferEvent offerEvent, OfferId id)
@@ -4232,8 +4232,8 @@ public class SessionPlayer
 		{
 			return;
 		}
-		int num = (int) id;
-		ShowedOffers[offerEvent][num / 32] &= ~(1 << (num % 32 & 31));
+		int offerIndex = (int) id;
+		ShowedOffers[offerEvent][offerIndex / 32] &= ~(1 << (offerIndex % 32 & 31));
 	}
 
 	public void SetOfferShown(OfferEvent offerEvent, OfferId id)
@@ -4242,8 +4242,8 @@ public class SessionPlayer
 		{
 			return;
 		}
-		int num = (int) id;
-		ShowedOffers[offerEvent][num / 32] |= 1 << (num % 32 & 31);
+		int offerIndex = (int) id;
+		ShowedOffers[offerEvent][offerIndex / 32] |= 1 << (offerIndex % 32 & 31);
 	}
 
 	public Dictionary<SkillKind, float> GetActualSkillValues()
@@ -4350,48 +4350,48 @@ public class SessionPlayer
 	/// </summary>
 	public bool SwitchArtifactSlots(ArtifactItemSlot firstSlot, ArtifactItemSlot secondSlot)
 	{
-		ArtifactSlot artifactSlot = firstSlot.artifactSlot;
-		int artifactSlotPos = firstSlot.artifactSlotPos;
-		ArtifactSlot artifactSlot2 = secondSlot.artifactSlot;
-		int artifactSlotPos2 = secondSlot.artifactSlotPos;
-		Artifact artifactInSlot = GetArtifactInSlot(artifactSlot2, artifactSlotPos2);
-		Artifact artifactInSlot2 = GetArtifactInSlot(artifactSlot, artifactSlotPos);
-		bool flag = false;
-		if (artifactSlot == artifactSlot2
-		    || artifactInSlot2 != null && artifactSlot == ArtifactSlot.None && artifactSlot2 == artifactInSlot2.GetWorkingSlot()
-		    || artifactInSlot != null && artifactSlot2 == ArtifactSlot.None && artifactSlot == artifactInSlot.GetWorkingSlot()
-		    || artifactInSlot2 != null && artifactInSlot == null && artifactSlot2 == ArtifactSlot.None
-		    || artifactInSlot != null && artifactInSlot2 == null && artifactSlot == ArtifactSlot.None
-		    || artifactInSlot2 != null && artifactInSlot == null && artifactSlot2 == artifactInSlot2.GetWorkingSlot()
-		    || artifactInSlot != null && artifactInSlot2 == null && artifactSlot == artifactInSlot.GetWorkingSlot())
+		ArtifactSlot firstArtifactSlot = firstSlot.artifactSlot;
+		int firstSlotPos = firstSlot.artifactSlotPos;
+		ArtifactSlot secondArtifactSlot = secondSlot.artifactSlot;
+		int secondSlotPos = secondSlot.artifactSlotPos;
+		Artifact artifactInSecondSlot = GetArtifactInSlot(secondArtifactSlot, secondSlotPos);
+		Artifact artifactInFirstSlot = GetArtifactInSlot(firstArtifactSlot, firstSlotPos);
+		bool swapped = false;
+		if (firstArtifactSlot == secondArtifactSlot
+		    || artifactInFirstSlot != null && firstArtifactSlot == ArtifactSlot.None && secondArtifactSlot == artifactInFirstSlot.GetWorkingSlot()
+		    || artifactInSecondSlot != null && secondArtifactSlot == ArtifactSlot.None && firstArtifactSlot == artifactInSecondSlot.GetWorkingSlot()
+		    || artifactInFirstSlot != null && artifactInSecondSlot == null && secondArtifactSlot == ArtifactSlot.None
+		    || artifactInSecondSlot != null && artifactInFirstSlot == null && firstArtifactSlot == ArtifactSlot.None
+		    || artifactInFirstSlot != null && artifactInSecondSlot == null && secondArtifactSlot == artifactInFirstSlot.GetWorkingSlot()
+		    || artifactInSecondSlot != null && artifactInFirstSlot == null && firstArtifactSlot == artifactInSecondSlot.GetWorkingSlot())
 		{
 			// Both positions are cleared before either move, so neither move finds its target
 			// taken by the other artifact.
-			if (artifactInSlot != null)
+			if (artifactInSecondSlot != null)
 			{
-				ClearPositionForArtifact(artifactInSlot, false);
+				ClearPositionForArtifact(artifactInSecondSlot, false);
 			}
-			if (artifactInSlot2 != null)
+			if (artifactInFirstSlot != null)
 			{
-				ClearPositionForArtifact(artifactInSlot2, false);
+				ClearPositionForArtifact(artifactInFirstSlot, false);
 			}
 			
-			if (MoveArtifactToSlotPos(artifactInSlot2, artifactSlot2, artifactSlotPos2, false, false))
+			if (MoveArtifactToSlotPos(artifactInFirstSlot, secondArtifactSlot, secondSlotPos, false, false))
 			{
-				if (artifactInSlot != null)
+				if (artifactInSecondSlot != null)
 				{
-					if (MoveArtifactToSlotPos(artifactInSlot, artifactSlot, artifactSlotPos, false))
+					if (MoveArtifactToSlotPos(artifactInSecondSlot, firstArtifactSlot, firstSlotPos, false))
 					{
 						Debug.Log("Exchange was succesfullll!");
-						flag = true;
+						swapped = true;
 					}
 					else
 					{
 						Debug.LogWarning("Exchange was unsuccesfullll #1!");
-						if (MoveArtifactToSlot(artifactInSlot, artifactSlot, true))
+						if (MoveArtifactToSlot(artifactInSecondSlot, firstArtifactSlot, true))
 						{
 							Debug.Log ("Exchange was succesfullll!");
-							flag = true;
+							swapped = true;
 						} else {
 							Debug.LogWarning("Exchange was unsuccesfullll #2!");
 						}
@@ -4400,7 +4400,7 @@ public class SessionPlayer
 				else
 				{
 					Debug.Log("Exchange was succesfullll4!");
-					flag = true;
+					swapped = true;
 				}
 			}
 			else
@@ -4410,18 +4410,18 @@ public class SessionPlayer
 			
 			// If the swap fails, the artifacts are written back directly to their starting
 			// positions without further checks.
-			if (!flag)
+			if (!swapped)
 			{
-				SetArtifactAtSlot(artifactSlot, artifactSlotPos, artifactInSlot2);
-				SetArtifactAtSlot(artifactSlot2, artifactSlotPos2, artifactInSlot);
+				SetArtifactAtSlot(firstArtifactSlot, firstSlotPos, artifactInFirstSlot);
+				SetArtifactAtSlot(secondArtifactSlot, secondSlotPos, artifactInSecondSlot);
 				Debug.LogWarning("Nichego ne poluchilosj, vernuli arti na svoi mesta!");
 			}
 		}
 		else
 		{
-			Debug.Log("Slots not match:" + artifactSlot + artifactSlot2);
+			Debug.Log("Slots not match:" + firstArtifactSlot + secondArtifactSlot);
 		}
-		return flag;
+		return swapped;
 	}
 
 	public void OnGameStart()
