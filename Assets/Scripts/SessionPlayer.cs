@@ -3788,13 +3788,12 @@ public class SessionPlayer
 			Debug.LogError("No such skill " + skillKind + " for campaign: " + CurrentCampaign);
 			return 0f;
 		}
-		lfloat value = skillConfig.Value;
-		int lv = lvl;
-		DifficultyLevel? dl = new DifficultyLevel?(DifficultyLevel.None);
-		lfloat skillConfig2 = skillConfig.ValueByHeroLevel;
-		int value2 = CurrentHeroLevel;
-		DifficultyLevel? dl2 = new DifficultyLevel?(DifficultyLevel.None);
-		return value.GetValue(lv, dl) + skillConfig2.GetValue(value2, dl2);
+		lfloat valueBySkillLevel = skillConfig.Value;
+		DifficultyLevel? skillLevelDifficulty = new DifficultyLevel?(DifficultyLevel.None);
+		lfloat valueByHeroLevel = skillConfig.ValueByHeroLevel;
+		int heroLevel = CurrentHeroLevel;
+		DifficultyLevel? heroLevelDifficulty = new DifficultyLevel?(DifficultyLevel.None);
+		return valueBySkillLevel.GetValue(lvl, skillLevelDifficulty) + valueByHeroLevel.GetValue(heroLevel, heroLevelDifficulty);
 	}
 
 	public string GetSkillValueFromHeroVisual(SkillKind skillKind)
@@ -4262,11 +4261,7 @@ public class SessionPlayer
 				{
 					if (dictionary.ContainsKey(keyValuePair.Key))
 					{
-						Dictionary<SkillKind, float> dictionary2 = dictionary;
-						SkillKind key;
-						SkillKind skillKind = key = keyValuePair.Key;
-						float num = dictionary2[key];
-						dictionary2[skillKind] = num + keyValuePair.Value.GetValue((int) artifact.Level, null);
+						dictionary[keyValuePair.Key] += keyValuePair.Value.GetValue((int) artifact.Level, null);
 					}
 				}
 			}
