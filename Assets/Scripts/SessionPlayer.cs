@@ -1757,7 +1757,7 @@ public class SessionPlayer
 		CheckSlots();
 		if (!SessionProgress[CurrentCampaignGroup].BackpackSize.ContainsKey(HeroMonster))
 		{
-			SessionProgress[CurrentCampaignGroup].BackpackSize.Add(HeroMonster, 3);
+			SessionProgress[CurrentCampaignGroup].BackpackSize.Add(HeroMonster, DefaultBackpackSize);
 		}
 		// The backpack never has fewer than 3 slots, the same value as DefaultBackpackSize.
 		if (BackpackSize < 3)
