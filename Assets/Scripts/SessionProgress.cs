@@ -218,20 +218,20 @@ public class SessionProgress
 					{
 						var artifactSlot = (ArtifactSlot)Enum.Parse(typeof(ArtifactSlot), pair.Key.DecodeEncodedNonAsciiCharacters());
 						JsonHelper.PushMemberName(artifactSlot.ToString());
-						var list = new List<int>();
-						foreach (var item2 in pair.Value.Array)
+						var artifactKeys = new List<int>();
+						foreach (var artifactKeyJson in pair.Value.Array)
 						{
 							JsonHelper.PushMemberName(artifactSlot.ToString());
 							// Stored as a JSON long and narrowed to int; values outside the int
 							// range wrap silently.
-							int val = (int)item2.Long;
+							int artifactKey = (int)artifactKeyJson.Long;
 							JsonHelper.PopMemberName();
-							list.Add(val);
+							artifactKeys.Add(artifactKey);
 
 						}
 
 						JsonHelper.PopMemberName();
-						value.Add(artifactSlot, list);
+						value.Add(artifactSlot, artifactKeys);
 					}
 					JsonHelper.PopMemberName();
 					result.EquippedArtifacts.Add(key, value);
@@ -247,17 +247,17 @@ public class SessionProgress
 				{
 					var key = (MonsterKind)Enum.Parse(typeof(MonsterKind), item.Key.DecodeEncodedNonAsciiCharacters());
 					JsonHelper.PushMemberName(key.ToString());
-					var list = new List<int>();
-					foreach (var item2 in item.Value.Array)
+					var skillKinds = new List<int>();
+					foreach (var skillKindJson in item.Value.Array)
 					{
 						JsonHelper.PushMemberName(key.ToString());
-						int s1 = (int)item2.Long;
+						int skillKind = (int)skillKindJson.Long;
 						JsonHelper.PopMemberName();
-						list.Add(s1);
+						skillKinds.Add(skillKind);
 					}
 
 					JsonHelper.PopMemberName();
-					result.SkillsForUpgrade.Add(key, list);
+					result.SkillsForUpgrade.Add(key, skillKinds);
 				}
 			}
 		}
@@ -402,11 +402,11 @@ public class SessionProgress
 		if (EquippedArtifacts != null)
 		{
 			var container = new JsonObject();
-			foreach (var ititem in EquippedArtifacts)
+			foreach (var heroEntry in EquippedArtifacts)
 			{
-				JsonHelper.PushMemberName(ititem.Key.ToString());
+				JsonHelper.PushMemberName(heroEntry.Key.ToString());
 				var subContainer = new JsonObject();
-				foreach (var subItem in ititem.Value)
+				foreach (var subItem in heroEntry.Value)
 				{
 					JsonHelper.PushMemberName(subItem.Key.ToString());
 					var arr = new JSONArray();
@@ -415,7 +415,7 @@ public class SessionProgress
 					subContainer.Add(subItem.Key.ToString(), arr);
 					JsonHelper.PopMemberName();
 				}
-				container.Add(ititem.Key.ToString(), subContainer);
+				container.Add(heroEntry.Key.ToString(), subContainer);
 				JsonHelper.PopMemberName();
 			}
 			result.Add("EquippedArtifacts", container);
@@ -423,13 +423,13 @@ public class SessionProgress
 		if (SkillsForUpgrade != null)
 		{
 			var container = new JsonObject();
-			foreach (var ititem in SkillsForUpgrade)
+			foreach (var heroEntry in SkillsForUpgrade)
 			{
-				JsonHelper.PushMemberName(ititem.Key.ToString());
+				JsonHelper.PushMemberName(heroEntry.Key.ToString());
 				var arr = new JSONArray();
-				foreach (var item in ititem.Value)
+				foreach (var item in heroEntry.Value)
 					arr.Add((long)item);
-				container.Add(ititem.Key.ToString(), arr);
+				container.Add(heroEntry.Key.ToString(), arr);
 				JsonHelper.PopMemberName();
 			}
 			result.Add("SkillsForUpgrade", container);
