@@ -1120,11 +1120,11 @@ public class SessionPlayer
 		}
 		if (EquippedArtifacts != null)
 		{
-			Dictionary<ArtifactSlot, List<int>> dictionary;
-			if (EquippedArtifacts.TryGetValue(HeroMonster, out dictionary))
+			Dictionary<ArtifactSlot, List<int>> heroSlots;
+			if (EquippedArtifacts.TryGetValue(HeroMonster, out heroSlots))
 			{
 				List<int> list;
-				if (dictionary.TryGetValue(slot, out list))
+				if (heroSlots.TryGetValue(slot, out list))
 				{
 					if (artifactSlotPosition >= 0)
 					{
@@ -1140,7 +1140,7 @@ public class SessionPlayer
 								{
 									list.Add(0);
 								}
-								dictionary[slot] = list;
+								heroSlots[slot] = list;
 								ArtifactItemSlots.SetBackpackSize(list.Count);
 							}
 							else
@@ -1278,11 +1278,11 @@ public class SessionPlayer
 		}
 		if (EquippedArtifacts.Count > 0)
 		{
-			Dictionary<ArtifactSlot, List<int>> dictionary;
-			if (EquippedArtifacts.TryGetValue(HeroMonster, out dictionary))
+			Dictionary<ArtifactSlot, List<int>> heroSlots;
+			if (EquippedArtifacts.TryGetValue(HeroMonster, out heroSlots))
 			{
 				List<int> list;
-				if (dictionary.TryGetValue(slot, out list))
+				if (heroSlots.TryGetValue(slot, out list))
 				{
 					if (list.Count > slotPos)
 					{
@@ -1917,17 +1917,17 @@ public class SessionPlayer
 		{
 			EquippedArtifacts.Add(HeroMonster, new Dictionary<ArtifactSlot, List<int>>());
 		}
-		Dictionary<ArtifactSlot, List<int>> dictionary = EquippedArtifacts[HeroMonster];
+		Dictionary<ArtifactSlot, List<int>> heroSlots = EquippedArtifacts[HeroMonster];
 		foreach (KeyValuePair<ArtifactSlot, int> keyValuePair in ArtifactsSetup.SlotCount)
 		{
-			if (!dictionary.ContainsKey(keyValuePair.Key))
+			if (!heroSlots.ContainsKey(keyValuePair.Key))
 			{
 				List<int> list = new List<int>(keyValuePair.Value);
 				while (list.Count < keyValuePair.Value)
 				{
 					list.Add(0);
 				}
-				dictionary.Add(keyValuePair.Key, list);
+				heroSlots.Add(keyValuePair.Key, list);
 			}
 		}
 	}
@@ -1966,16 +1966,16 @@ public class SessionPlayer
 	/// </summary>
 	private void PortSkill(MonsterKind monsterKind, SkillKind oldSKill, SkillKind newSKill)
 	{
-		Dictionary<SkillKind, pint> dictionary;
-		if (HeroSkillLevel.TryGetValue(monsterKind, out dictionary) && 
-		    dictionary.ContainsKey(oldSKill))
+		Dictionary<SkillKind, pint> heroSkills;
+		if (HeroSkillLevel.TryGetValue(monsterKind, out heroSkills) && 
+		    heroSkills.ContainsKey(oldSKill))
 		{
-			if (!dictionary.ContainsKey(newSKill) ||
-			    dictionary[newSKill] == 0 && dictionary[oldSKill] > 0)
+			if (!heroSkills.ContainsKey(newSKill) ||
+			    heroSkills[newSKill] == 0 && heroSkills[oldSKill] > 0)
 			{
-				Debug.Log("Migrated SkillKind." + oldSKill + " (" + dictionary[oldSKill] + ") to " + newSKill + " for " + monsterKind);
-				dictionary[newSKill] = dictionary[oldSKill];
-				dictionary[oldSKill] = 0;
+				Debug.Log("Migrated SkillKind." + oldSKill + " (" + heroSkills[oldSKill] + ") to " + newSKill + " for " + monsterKind);
+				heroSkills[newSKill] = heroSkills[oldSKill];
+				heroSkills[oldSKill] = 0;
 			}
 		}
 	}
@@ -2871,13 +2871,13 @@ public class SessionPlayer
 		else
 		{
 			PortSkills();
-			Dictionary<SkillKind, pint> dictionary = HeroSkillLevel[HeroMonster];
+			Dictionary<SkillKind, pint> heroSkills = HeroSkillLevel[HeroMonster];
 			foreach (SkillKind skillKind in Enum.GetValues(typeof(SkillKind)))
 			{
-				if (!dictionary.ContainsKey(skillKind))
+				if (!heroSkills.ContainsKey(skillKind))
 				{
 					Debug.Log("Add skill " + skillKind + " to " + HeroMonster);
-					dictionary.Add(skillKind, ExpSetup.InitialSkillLevel);
+					heroSkills.Add(skillKind, ExpSetup.InitialSkillLevel);
 				}
 			}
 		}
@@ -4165,10 +4165,10 @@ public class SessionPlayer
 	private int GetWinCount(LevelConfig level)
 	{
 		int count = 0;
-		Dictionary<DifficultyLevel, pint> dictionary;
-		if (CompletedLevelsByDifficulty.TryGetValue(level.GetLevelName(), out dictionary))
+		Dictionary<DifficultyLevel, pint> winsByDifficulty;
+		if (CompletedLevelsByDifficulty.TryGetValue(level.GetLevelName(), out winsByDifficulty))
 		{
-			foreach (var pair in dictionary)
+			foreach (var pair in winsByDifficulty)
 			{
 				count += pair.Value;
 			}
@@ -4247,10 +4247,10 @@ public class SessionPlayer
 
 	public Dictionary<SkillKind, float> GetActualSkillValues()
 	{
-		Dictionary<SkillKind, float> dictionary = new Dictionary<SkillKind, float>();
+		Dictionary<SkillKind, float> skillValues = new Dictionary<SkillKind, float>();
 		foreach (KeyValuePair<SkillKind, SkillConfig> kv in SkillsSetup.GetSkillsForCampaign(CurrentCampaign))
 		{
-			dictionary.Add(kv.Key, this.GetSkillValueFromHero(kv.Key, 0));
+			skillValues.Add(kv.Key, this.GetSkillValueFromHero(kv.Key, 0));
 		}
 		foreach (Artifact artifact in GetWorkingArtifacts())
 		{
@@ -4259,14 +4259,14 @@ public class SessionPlayer
 			{
 				foreach (KeyValuePair<SkillKind, lfloat> keyValuePair in addSkills)
 				{
-					if (dictionary.ContainsKey(keyValuePair.Key))
+					if (skillValues.ContainsKey(keyValuePair.Key))
 					{
-						dictionary[keyValuePair.Key] += keyValuePair.Value.GetValue((int) artifact.Level, null);
+						skillValues[keyValuePair.Key] += keyValuePair.Value.GetValue((int) artifact.Level, null);
 					}
 				}
 			}
 		}
-		return dictionary;
+		return skillValues;
 	}
 
 	public MonsterLevelConfig GetHeroConfigRaw()
