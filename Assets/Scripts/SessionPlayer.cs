@@ -169,10 +169,10 @@ public class SessionPlayer
 		result.Key = (int)source.GetLong("Key");
 		result.CurrentCampaign = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(source.GetString("CurrentCampaign")));
 		result.ArtifactSerialGenerator = (int)source.GetLong("ArtifactSerialGenerator");
-		JsonObject obj1 = source.GetObject("Gold");
-		if(obj1!=null){
+		JsonObject goldJson = source.GetObject("Gold");
+		if(goldJson!=null){
 			result.Gold = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj1)
+			foreach (KeyValuePair<string, JSONValue> entry in goldJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -181,10 +181,10 @@ public class SessionPlayer
 				result.Gold.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj2 = source.GetObject("UnlockedCampaigns");
-		if(obj2!=null){
+		JsonObject unlockedCampaignsJson = source.GetObject("UnlockedCampaigns");
+		if(unlockedCampaignsJson!=null){
 			result.UnlockedCampaigns = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj2)
+			foreach (KeyValuePair<string, JSONValue> entry in unlockedCampaignsJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -193,10 +193,10 @@ public class SessionPlayer
 				result.UnlockedCampaigns.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj3 = source.GetObject("StartedCampaigns");
-		if(obj3!=null){
+		JsonObject startedCampaignsJson = source.GetObject("StartedCampaigns");
+		if(startedCampaignsJson!=null){
 			result.StartedCampaigns = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj3)
+			foreach (KeyValuePair<string, JSONValue> entry in startedCampaignsJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -205,10 +205,10 @@ public class SessionPlayer
 				result.StartedCampaigns.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj4 = source.GetObject("CompletedCampaigns");
-		if(obj4!=null){
+		JsonObject completedCampaignsJson = source.GetObject("CompletedCampaigns");
+		if(completedCampaignsJson!=null){
 			result.CompletedCampaigns = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj4)
+			foreach (KeyValuePair<string, JSONValue> entry in completedCampaignsJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -217,10 +217,10 @@ public class SessionPlayer
 				result.CompletedCampaigns.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj5 = source.GetObject("EndlessUnlocked");
-		if(obj5!=null){
+		JsonObject endlessUnlockedJson = source.GetObject("EndlessUnlocked");
+		if(endlessUnlockedJson!=null){
 			result.EndlessUnlocked = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj5)
+			foreach (KeyValuePair<string, JSONValue> entry in endlessUnlockedJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -229,10 +229,10 @@ public class SessionPlayer
 				result.EndlessUnlocked.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj6 = source.GetObject("CompletedEndlessCount");
-		if(obj6!=null){
+		JsonObject completedEndlessCountJson = source.GetObject("CompletedEndlessCount");
+		if(completedEndlessCountJson!=null){
 			result.CompletedEndlessCount = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj6)
+			foreach (KeyValuePair<string, JSONValue> entry in completedEndlessCountJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -241,10 +241,10 @@ public class SessionPlayer
 				result.CompletedEndlessCount.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj7 = source.GetObject("FinalScreenShowed");
-		if(obj7!=null){
+		JsonObject finalScreenShowedJson = source.GetObject("FinalScreenShowed");
+		if(finalScreenShowedJson!=null){
 			result.FinalScreenShowed = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj7)
+			foreach (KeyValuePair<string, JSONValue> entry in finalScreenShowedJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -253,10 +253,10 @@ public class SessionPlayer
 				result.FinalScreenShowed.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj8 = source.GetObject("StarsBought");
-		if(obj8!=null){
+		JsonObject starsBoughtJson = source.GetObject("StarsBought");
+		if(starsBoughtJson!=null){
 			result.StarsBought = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj8)
+			foreach (KeyValuePair<string, JSONValue> entry in starsBoughtJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -265,10 +265,10 @@ public class SessionPlayer
 				result.StarsBought.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj9 = source.GetObject("ConsumedRubies");
-		if(obj9!=null){
+		JsonObject consumedRubiesJson = source.GetObject("ConsumedRubies");
+		if(consumedRubiesJson!=null){
 			result.ConsumedRubies = new Dictionary<global::Campaign, pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj9)
+			foreach (KeyValuePair<string, JSONValue> entry in consumedRubiesJson)
 			{
 				Campaign dictKey = (global::Campaign)(int)Enum.Parse(typeof(global::Campaign), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -277,10 +277,10 @@ public class SessionPlayer
 				result.ConsumedRubies.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj10 = source.GetObject("CompletedLevels");
-		if(obj10!=null){
+		JsonObject completedLevelsJson = source.GetObject("CompletedLevels");
+		if(completedLevelsJson!=null){
 			result.CompletedLevels = new Dictionary<string, global::DifficultyLevel>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj10)
+			foreach (KeyValuePair<string, JSONValue> entry in completedLevelsJson)
 			{
 				String dictKey = entry.Key;
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -289,10 +289,10 @@ public class SessionPlayer
 				result.CompletedLevels.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj11 = source.GetObject("CompletedLevelsByDifficulty");
-		if(obj11!=null){
+		JsonObject completedLevelsByDifficultyJson = source.GetObject("CompletedLevelsByDifficulty");
+		if(completedLevelsByDifficultyJson!=null){
 			result.CompletedLevelsByDifficulty = new Dictionary<string, Dictionary<global::DifficultyLevel, pint>>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj11)
+			foreach (KeyValuePair<string, JSONValue> entry in completedLevelsByDifficultyJson)
 			{
 				String dictKey = entry.Key;
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -309,10 +309,10 @@ public class SessionPlayer
 				result.CompletedLevelsByDifficulty.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj12 = source.GetObject("UnlockedLevels");
-		if(obj12!=null){
+		JsonObject unlockedLevelsJson = source.GetObject("UnlockedLevels");
+		if(unlockedLevelsJson!=null){
 			result.UnlockedLevels = new Dictionary<string, global::pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj12)
+			foreach (KeyValuePair<string, JSONValue> entry in unlockedLevelsJson)
 			{
 				String dictKey = entry.Key;
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -321,10 +321,10 @@ public class SessionPlayer
 				result.UnlockedLevels.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj13 = source.GetObject("WinGoldByLevel");
-		if(obj13!=null){
+		JsonObject winGoldByLevelJson = source.GetObject("WinGoldByLevel");
+		if(winGoldByLevelJson!=null){
 			result.WinGoldByLevel = new Dictionary<string, global::pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj13)
+			foreach (KeyValuePair<string, JSONValue> entry in winGoldByLevelJson)
 			{
 				String dictKey = entry.Key;
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -333,10 +333,10 @@ public class SessionPlayer
 				result.WinGoldByLevel.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj14 = source.GetObject("WinExpByLevel");
-		if(obj14!=null){
+		JsonObject winExpByLevelJson = source.GetObject("WinExpByLevel");
+		if(winExpByLevelJson!=null){
 			result.WinExpByLevel = new Dictionary<string, global::pint>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj14)
+			foreach (KeyValuePair<string, JSONValue> entry in winExpByLevelJson)
 			{
 				String dictKey = entry.Key;
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -345,10 +345,10 @@ public class SessionPlayer
 				result.WinExpByLevel.Add(dictKey, dictValue);
 			}
 		}
-		JsonObject obj15 = source.GetObject("SessionProgress");
-		if(obj15!=null){
+		JsonObject sessionProgressJson = source.GetObject("SessionProgress");
+		if(sessionProgressJson!=null){
 			result.SessionProgress = new Dictionary<global::CampaignGroup, global::SessionProgress>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj15)
+			foreach (KeyValuePair<string, JSONValue> entry in sessionProgressJson)
 			{
 				CampaignGroup dictKey = (global::CampaignGroup)(int)Enum.Parse(typeof(global::CampaignGroup), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -358,10 +358,10 @@ public class SessionPlayer
 			}
 		}
 		result.BonusGold = (pint.Parse(source.GetObject("BonusGold")));
-		JsonObject obj16 = source.GetObject("ShowedOffers");
-		if(obj16!=null){
+		JsonObject showedOffersJson = source.GetObject("ShowedOffers");
+		if(showedOffersJson!=null){
 			result.ShowedOffers = new Dictionary<global::OfferEvent, System.Collections.Generic.List<int>>();
-			foreach (KeyValuePair<string, JSONValue> entry in obj16)
+			foreach (KeyValuePair<string, JSONValue> entry in showedOffersJson)
 			{
 				OfferEvent dictKey = (global::OfferEvent)(int)Enum.Parse(typeof(global::OfferEvent), Utils.DecodeEncodedNonAsciiCharacters(entry.Key));
 				JsonHelper.PushMemberName(dictKey.ToString());
@@ -398,178 +398,178 @@ public class SessionPlayer
 		json.Add("CurrentCampaign", Utils.EncodeNonAsciiCharacters(CurrentCampaign.ToString()));
 		json.Add("ArtifactSerialGenerator",ArtifactSerialGenerator);
 		if(Gold!=null){
-			JsonObject obj1 = new JsonObject();
+			JsonObject goldJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in Gold)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj1.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				goldJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("Gold", obj1);
+			json.Add("Gold", goldJson);
 		}
 		if(UnlockedCampaigns!=null){
-			JsonObject obj2 = new JsonObject();
+			JsonObject unlockedCampaignsJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in UnlockedCampaigns)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj2.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				unlockedCampaignsJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("UnlockedCampaigns", obj2);
+			json.Add("UnlockedCampaigns", unlockedCampaignsJson);
 		}
 		if(StartedCampaigns!=null){
-			JsonObject obj3 = new JsonObject();
+			JsonObject startedCampaignsJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in StartedCampaigns)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj3.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				startedCampaignsJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("StartedCampaigns", obj3);
+			json.Add("StartedCampaigns", startedCampaignsJson);
 		}
 		if(CompletedCampaigns!=null){
-			JsonObject obj4 = new JsonObject();
+			JsonObject completedCampaignsJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in CompletedCampaigns)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj4.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				completedCampaignsJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("CompletedCampaigns", obj4);
+			json.Add("CompletedCampaigns", completedCampaignsJson);
 		}
 		if(EndlessUnlocked!=null){
-			JsonObject obj5 = new JsonObject();
+			JsonObject endlessUnlockedJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in EndlessUnlocked)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj5.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				endlessUnlockedJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("EndlessUnlocked", obj5);
+			json.Add("EndlessUnlocked", endlessUnlockedJson);
 		}
 		if(CompletedEndlessCount!=null){
-			JsonObject obj6 = new JsonObject();
+			JsonObject completedEndlessCountJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in CompletedEndlessCount)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj6.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				completedEndlessCountJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("CompletedEndlessCount", obj6);
+			json.Add("CompletedEndlessCount", completedEndlessCountJson);
 		}
 		if(FinalScreenShowed!=null){
-			JsonObject obj7 = new JsonObject();
+			JsonObject finalScreenShowedJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in FinalScreenShowed)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj7.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				finalScreenShowedJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("FinalScreenShowed", obj7);
+			json.Add("FinalScreenShowed", finalScreenShowedJson);
 		}
 		if(StarsBought!=null){
-			JsonObject obj8 = new JsonObject();
+			JsonObject starsBoughtJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in StarsBought)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj8.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				starsBoughtJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("StarsBought", obj8);
+			json.Add("StarsBought", starsBoughtJson);
 		}
 		if(ConsumedRubies!=null){
-			JsonObject obj9 = new JsonObject();
+			JsonObject consumedRubiesJson = new JsonObject();
 			foreach (KeyValuePair<Campaign, pint> entry in ConsumedRubies)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj9.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				consumedRubiesJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("ConsumedRubies", obj9);
+			json.Add("ConsumedRubies", consumedRubiesJson);
 		}
 		if(CompletedLevels!=null){
-			JsonObject obj10 = new JsonObject();
+			JsonObject completedLevelsJson = new JsonObject();
 			foreach (KeyValuePair<String, DifficultyLevel> entry in CompletedLevels)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj10.Add(entry.Key.ToString(), entry.Value.ToString());
+				completedLevelsJson.Add(entry.Key.ToString(), entry.Value.ToString());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("CompletedLevels", obj10);
+			json.Add("CompletedLevels", completedLevelsJson);
 		}
 		if(CompletedLevelsByDifficulty!=null){
-			JsonObject obj11 = new JsonObject();
+			JsonObject completedLevelsByDifficultyJson = new JsonObject();
 			foreach (KeyValuePair<String, Dictionary<DifficultyLevel, pint>> entry in 
 			         CompletedLevelsByDifficulty)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				JsonObject sub_obj11 = new JsonObject();
+				JsonObject byDifficultyJson = new JsonObject();
 				foreach (KeyValuePair<DifficultyLevel, pint> sub_entry in entry.Value)
 				{
 					JsonHelper.PushMemberName(sub_entry.Key.ToString());
-					sub_obj11.Add(sub_entry.Key.ToString(), sub_entry.Value.GetForSave());
+					byDifficultyJson.Add(sub_entry.Key.ToString(), sub_entry.Value.GetForSave());
 					JsonHelper.PopMemberName();
 				}
-				obj11.Add(entry.Key.ToString(), sub_obj11);
+				completedLevelsByDifficultyJson.Add(entry.Key.ToString(), byDifficultyJson);
 				JsonHelper.PopMemberName();
 			}
-			json.Add("CompletedLevelsByDifficulty", obj11);
+			json.Add("CompletedLevelsByDifficulty", completedLevelsByDifficultyJson);
 		}
 		if(UnlockedLevels!=null){
-			JsonObject obj12 = new JsonObject();
+			JsonObject unlockedLevelsJson = new JsonObject();
 			foreach (KeyValuePair<String, pint> entry in UnlockedLevels)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj12.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				unlockedLevelsJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("UnlockedLevels", obj12);
+			json.Add("UnlockedLevels", unlockedLevelsJson);
 		}
 		if(WinGoldByLevel!=null){
-			JsonObject obj13 = new JsonObject();
+			JsonObject winGoldByLevelJson = new JsonObject();
 			foreach (KeyValuePair<String, pint> entry in WinGoldByLevel)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj13.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				winGoldByLevelJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("WinGoldByLevel", obj13);
+			json.Add("WinGoldByLevel", winGoldByLevelJson);
 		}
 		if(WinExpByLevel!=null){
-			JsonObject obj14 = new JsonObject();
+			JsonObject winExpByLevelJson = new JsonObject();
 			foreach (KeyValuePair<String, pint> entry in WinExpByLevel)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj14.Add(entry.Key.ToString(), entry.Value.GetForSave());
+				winExpByLevelJson.Add(entry.Key.ToString(), entry.Value.GetForSave());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("WinExpByLevel", obj14);
+			json.Add("WinExpByLevel", winExpByLevelJson);
 		}
 		if(this.SessionProgress!=null){
-			JsonObject obj15 = new JsonObject();
+			JsonObject sessionProgressJson = new JsonObject();
 			foreach (KeyValuePair<CampaignGroup, SessionProgress> entry in this.SessionProgress)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				obj15.Add(entry.Key.ToString(), entry.Value.SerializeJson());
+				sessionProgressJson.Add(entry.Key.ToString(), entry.Value.SerializeJson());
 				JsonHelper.PopMemberName();
 			}
-			json.Add("SessionProgress", obj15);
+			json.Add("SessionProgress", sessionProgressJson);
 		}
 		json.Add("BonusGold",BonusGold.GetForSave());
 		if(ShowedOffers!=null){
-			JsonObject obj16 = new JsonObject();
+			JsonObject showedOffersJson = new JsonObject();
 			foreach (KeyValuePair<OfferEvent, List<int>> entry in ShowedOffers)
 			{
 				JsonHelper.PushMemberName(entry.Key.ToString());
-				JSONArray sub_obj16 = new JSONArray();
+				JSONArray offerMasksJson = new JSONArray();
 				foreach (int sub_entry in entry.Value)
 				{
-					sub_obj16.Add(sub_entry);
+					offerMasksJson.Add(sub_entry);
 				}
-				obj16.Add(entry.Key.ToString(), sub_obj16);
+				showedOffersJson.Add(entry.Key.ToString(), offerMasksJson);
 				JsonHelper.PopMemberName();
 			}
-			json.Add("ShowedOffers", obj16);
+			json.Add("ShowedOffers", showedOffersJson);
 		}
 
 		return json;
@@ -1120,11 +1120,11 @@ public class SessionPlayer
 		}
 		if (EquippedArtifacts != null)
 		{
-			Dictionary<ArtifactSlot, List<int>> dictionary;
-			if (EquippedArtifacts.TryGetValue(HeroMonster, out dictionary))
+			Dictionary<ArtifactSlot, List<int>> heroSlots;
+			if (EquippedArtifacts.TryGetValue(HeroMonster, out heroSlots))
 			{
 				List<int> list;
-				if (dictionary.TryGetValue(slot, out list))
+				if (heroSlots.TryGetValue(slot, out list))
 				{
 					if (artifactSlotPosition >= 0)
 					{
@@ -1140,7 +1140,7 @@ public class SessionPlayer
 								{
 									list.Add(0);
 								}
-								dictionary[slot] = list;
+								heroSlots[slot] = list;
 								ArtifactItemSlots.SetBackpackSize(list.Count);
 							}
 							else
@@ -1278,11 +1278,11 @@ public class SessionPlayer
 		}
 		if (EquippedArtifacts.Count > 0)
 		{
-			Dictionary<ArtifactSlot, List<int>> dictionary;
-			if (EquippedArtifacts.TryGetValue(HeroMonster, out dictionary))
+			Dictionary<ArtifactSlot, List<int>> heroSlots;
+			if (EquippedArtifacts.TryGetValue(HeroMonster, out heroSlots))
 			{
 				List<int> list;
-				if (dictionary.TryGetValue(slot, out list))
+				if (heroSlots.TryGetValue(slot, out list))
 				{
 					if (list.Count > slotPos)
 					{
@@ -1757,32 +1757,32 @@ public class SessionPlayer
 		CheckSlots();
 		if (!SessionProgress[CurrentCampaignGroup].BackpackSize.ContainsKey(HeroMonster))
 		{
-			SessionProgress[CurrentCampaignGroup].BackpackSize.Add(HeroMonster, 3);
+			SessionProgress[CurrentCampaignGroup].BackpackSize.Add(HeroMonster, DefaultBackpackSize);
 		}
 		// The backpack never has fewer than 3 slots, the same value as DefaultBackpackSize.
 		if (BackpackSize < 3)
 		{
 			SetBackpackSize(3);
 		}
-		HashSet<int> hashSet = new HashSet<int>();
+		HashSet<int> placedSerials = new HashSet<int>();
 		// The slot map is copied so that UnequipArtifact and the list assignments below can change
 		// the hero's map while it is being iterated.
-		Dictionary<ArtifactSlot, List<int>> dictionary =
+		Dictionary<ArtifactSlot, List<int>> slotMap =
 			new Dictionary<ArtifactSlot, List<int>>(EquippedArtifacts[HeroMonster]);
-		foreach (KeyValuePair<ArtifactSlot, List<int>> keyValuePair2 in dictionary)
+		foreach (KeyValuePair<ArtifactSlot, List<int>> slotEntry in slotMap)
 		{
-			for (int i = 0; i < keyValuePair2.Value.Count; i++)
+			for (int i = 0; i < slotEntry.Value.Count; i++)
 			{
-				int num = keyValuePair2.Value[i];
-				if (num > 0)
+				int serial = slotEntry.Value[i];
+				if (serial > 0)
 				{
 					Artifact artifact;
-					if (Artifacts.TryGetValue(num, out artifact))
+					if (Artifacts.TryGetValue(serial, out artifact))
 					{
-						hashSet.Add(num);
-						artifact.slot = keyValuePair2.Key;
+						placedSerials.Add(serial);
+						artifact.slot = slotEntry.Key;
 						artifact.positionInSlot = i;
-						if (keyValuePair2.Key != ArtifactSlot.None && keyValuePair2.Key != artifact.Config.Slot)
+						if (slotEntry.Key != ArtifactSlot.None && slotEntry.Key != artifact.Config.Slot)
 						{
 							Debug.Log(">>>>>>>>>>>>>> UNEQUIP WRONG SLOT " + artifact);
 							UnequipArtifact(artifact, true);
@@ -1790,53 +1790,53 @@ public class SessionPlayer
 					}
 					else
 					{
-						Debug.LogError("Removing missing artifact " + num);
+						Debug.LogError("Removing missing artifact " + serial);
 						// A serial with no matching artifact is set to 0, which marks the slot as
 						// empty.
-						keyValuePair2.Value[i] = 0;
+						slotEntry.Value[i] = 0;
 					}
 				}
 			}
 			// A gear slot list is cut or padded to ArtifactsSetup.SlotCount. Artifacts past that
 			// count are first moved to the backpack so they are not lost.
-			if (keyValuePair2.Key != ArtifactSlot.None &&
-			    keyValuePair2.Value.Count != ArtifactsSetup.SlotCount[keyValuePair2.Key])
+			if (slotEntry.Key != ArtifactSlot.None &&
+			    slotEntry.Value.Count != ArtifactsSetup.SlotCount[slotEntry.Key])
 			{
-				for (int j = ArtifactsSetup.SlotCount[keyValuePair2.Key]; j < keyValuePair2.Value.Count; j++)
+				for (int j = ArtifactsSetup.SlotCount[slotEntry.Key]; j < slotEntry.Value.Count; j++)
 				{
-					int num2 = keyValuePair2.Value[j];
-					Artifact artifact2;
-					if (Artifacts.TryGetValue(num2, out artifact2))
+					int extraSerial = slotEntry.Value[j];
+					Artifact extraArtifact;
+					if (Artifacts.TryGetValue(extraSerial, out extraArtifact))
 					{
-						Debug.Log(">>>>>>>>>>>>>> UNEQUIP RESIZE " + artifact2);
-						UnequipArtifact(artifact2, true);
+						Debug.Log(">>>>>>>>>>>>>> UNEQUIP RESIZE " + extraArtifact);
+						UnequipArtifact(extraArtifact, true);
 					}
 				}
 				Debug.Log(string.Concat(new object[]
 				                        {
-				                        	">>>>>>>>>>>>>> RESIZE ", keyValuePair2.Key, " from ", keyValuePair2.Value.Count,
-				                        	" to ", ArtifactsSetup.SlotCount[keyValuePair2.Key]
+				                        	">>>>>>>>>>>>>> RESIZE ", slotEntry.Key, " from ", slotEntry.Value.Count,
+				                        	" to ", ArtifactsSetup.SlotCount[slotEntry.Key]
 				                        }));
-				List<int> list = keyValuePair2.Value;
-				int num3 = ArtifactsSetup.SlotCount[keyValuePair2.Key];
-				while (list.Count < num3)
+				List<int> list = slotEntry.Value;
+				int slotCount = ArtifactsSetup.SlotCount[slotEntry.Key];
+				while (list.Count < slotCount)
 				{
 					list.Add(0);
 				}
-				while (list.Count > num3)
+				while (list.Count > slotCount)
 				{
 					list.RemoveAt(list.Count - 1);
 				}
-				EquippedArtifacts[HeroMonster][keyValuePair2.Key] = list;
+				EquippedArtifacts[HeroMonster][slotEntry.Key] = list;
 			}
 		}
 		// Owned artifacts that are in no slot and fit the race are placed in the backpack. The
 		// move is forced, so the backpack may grow past BackpackSize.
-		foreach (KeyValuePair<int, Artifact> keyValuePair3 in Artifacts)
+		foreach (KeyValuePair<int, Artifact> ownedEntry in Artifacts)
 		{
-			if (!hashSet.Contains(keyValuePair3.Key) && IsArtifactsFitsRace(keyValuePair3.Value))
+			if (!placedSerials.Contains(ownedEntry.Key) && IsArtifactsFitsRace(ownedEntry.Value))
 			{
-				MoveArtifactToBackpack(keyValuePair3.Value, true);
+				MoveArtifactToBackpack(ownedEntry.Value, true);
 			}
 		}
 		if (!SkillPoints.ContainsKey(HeroMonster))
@@ -1917,17 +1917,17 @@ public class SessionPlayer
 		{
 			EquippedArtifacts.Add(HeroMonster, new Dictionary<ArtifactSlot, List<int>>());
 		}
-		Dictionary<ArtifactSlot, List<int>> dictionary = EquippedArtifacts[HeroMonster];
+		Dictionary<ArtifactSlot, List<int>> heroSlots = EquippedArtifacts[HeroMonster];
 		foreach (KeyValuePair<ArtifactSlot, int> keyValuePair in ArtifactsSetup.SlotCount)
 		{
-			if (!dictionary.ContainsKey(keyValuePair.Key))
+			if (!heroSlots.ContainsKey(keyValuePair.Key))
 			{
 				List<int> list = new List<int>(keyValuePair.Value);
 				while (list.Count < keyValuePair.Value)
 				{
 					list.Add(0);
 				}
-				dictionary.Add(keyValuePair.Key, list);
+				heroSlots.Add(keyValuePair.Key, list);
 			}
 		}
 	}
@@ -1966,16 +1966,16 @@ public class SessionPlayer
 	/// </summary>
 	private void PortSkill(MonsterKind monsterKind, SkillKind oldSKill, SkillKind newSKill)
 	{
-		Dictionary<SkillKind, pint> dictionary;
-		if (HeroSkillLevel.TryGetValue(monsterKind, out dictionary) && 
-		    dictionary.ContainsKey(oldSKill))
+		Dictionary<SkillKind, pint> heroSkills;
+		if (HeroSkillLevel.TryGetValue(monsterKind, out heroSkills) && 
+		    heroSkills.ContainsKey(oldSKill))
 		{
-			if (!dictionary.ContainsKey(newSKill) ||
-			    dictionary[newSKill] == 0 && dictionary[oldSKill] > 0)
+			if (!heroSkills.ContainsKey(newSKill) ||
+			    heroSkills[newSKill] == 0 && heroSkills[oldSKill] > 0)
 			{
-				Debug.Log("Migrated SkillKind." + oldSKill + " (" + dictionary[oldSKill] + ") to " + newSKill + " for " + monsterKind);
-				dictionary[newSKill] = dictionary[oldSKill];
-				dictionary[oldSKill] = 0;
+				Debug.Log("Migrated SkillKind." + oldSKill + " (" + heroSkills[oldSKill] + ") to " + newSKill + " for " + monsterKind);
+				heroSkills[newSKill] = heroSkills[oldSKill];
+				heroSkills[oldSKill] = 0;
 			}
 		}
 	}
@@ -2131,7 +2131,7 @@ public class SessionPlayer
 	{
 		// The next backup index is the last one plus one; with no key stored the default of -1
 		// makes the first backup index 0.
-		int num = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1) + 1;
+		int backupIndex = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1) + 1;
 		bool dangerToOverLoadPlayerPrefs = false;
 		// Old backups are trimmed before the new one is written, leaving room for it within the
 		// limit.
@@ -2140,11 +2140,11 @@ public class SessionPlayer
 		{
 			try
 			{
-				string suffix = GetSaveSuffix(num);
+				string suffix = GetSaveSuffix(backupIndex);
 				SaveToPrefsRaw(profileName, saveText, hash, suffix);
 				// The last index is written only after the data has been stored, so a failed write
 				// never points the range at a slot that is missing.
-				PlayerPrefs.SetInt(BackupLastIndex(RWMode.Write), num);
+				PlayerPrefs.SetInt(BackupLastIndex(RWMode.Write), backupIndex);
 				PlayerPrefs.Save();
 				break;
 			}
@@ -2158,15 +2158,15 @@ public class SessionPlayer
 
 	private static bool PurgeOneBackup()
 	{
-		int num = PlayerPrefs.GetInt(BackupFirstIndex(RWMode.Read), 0);
-		int num2 = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1);
+		int firstIndex = PlayerPrefs.GetInt(BackupFirstIndex(RWMode.Read), 0);
+		int lastIndex = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1);
 		// Returns false when the range is empty (first > last), which ends the retry loops in
 		// SaveToPrefs and SaveBackupToPrefs.
-		if (num <= num2)
+		if (firstIndex <= lastIndex)
 		{
-			string suffix = GetSaveSuffix(num);
+			string suffix = GetSaveSuffix(firstIndex);
 			DeletePrefsRaw(suffix);
-			PlayerPrefs.SetInt(BackupFirstIndex(RWMode.Write), num + 1);
+			PlayerPrefs.SetInt(BackupFirstIndex(RWMode.Write), firstIndex + 1);
 			PlayerPrefs.Save();
 			return true;
 		}
@@ -2175,26 +2175,26 @@ public class SessionPlayer
 
 	private static void PurgeBackups()
 	{
-		int num = PlayerPrefs.GetInt(BackupFirstIndex(RWMode.Read), 0);
-		int num2 = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1);
+		int firstIndex = PlayerPrefs.GetInt(BackupFirstIndex(RWMode.Read), 0);
+		int lastIndex = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1);
 		// Keeps the range first..last to at most BackupCountLimit - 1 entries, so with the new one
 		// there are at most BackupCountLimit; for example, first 0 and last 15 delete 0 to 6.
-		while (num2 - num + 1 >= BackupCountLimit)
+		while (lastIndex - firstIndex + 1 >= BackupCountLimit)
 		{
-			string suffix = GetSaveSuffix(num);
+			string suffix = GetSaveSuffix(firstIndex);
 			DeletePrefsRaw(suffix);
-			num++;
+			firstIndex++;
 		}
-		PlayerPrefs.SetInt(BackupFirstIndex(RWMode.Write), num);
+		PlayerPrefs.SetInt(BackupFirstIndex(RWMode.Write), firstIndex);
 		PlayerPrefs.Save();
 	}
 
 	public static List<string> GetSaveBackups()
 	{
 		List<string> list = new List<string>();
-		int num = PlayerPrefs.GetInt(BackupFirstIndex(RWMode.Read), 0);
-		int num2 = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1);
-		for (int i = num; i <= num2; i++)
+		int firstIndex = PlayerPrefs.GetInt(BackupFirstIndex(RWMode.Read), 0);
+		int lastIndex = PlayerPrefs.GetInt(BackupLastIndex(RWMode.Read), -1);
+		for (int i = firstIndex; i <= lastIndex; i++)
 		{
 			list.Add(GetSaveSuffix(i));
 		}
@@ -2268,10 +2268,10 @@ public class SessionPlayer
 		{
 			throw;
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
-			Session.LogError(ex2.ToString());
-			throw new InvalidSaveException("CorruptedSaveFile", "Inner exception: " + ex2);
+			Session.LogError(ex.ToString());
+			throw new InvalidSaveException("CorruptedSaveFile", "Inner exception: " + ex);
 		}
 	}
 
@@ -2309,22 +2309,22 @@ public class SessionPlayer
 
 	public static SessionPlayer LoadProgressFromBytes(string needHash, byte[] data)
 	{
-		string data2 = Encryption.AutoDecryptJson(data);
-		if (data2==null)
+		string decryptedData = Encryption.AutoDecryptJson(data);
+		if (decryptedData==null)
 		{
 			return null;
 		}
-		return LoadDecryptedProgressData(needHash, data2);
+		return LoadDecryptedProgressData(needHash, decryptedData);
 	}
 
 	public static SessionPlayer LoadProgressFromData(string needHash, string data)
 	{
-		string data2 = Encryption.AutoDecryptJson(data);
-		if (data2==null)
+		string decryptedData = Encryption.AutoDecryptJson(data);
+		if (decryptedData==null)
 		{
 			return null;
 		}
-		return LoadDecryptedProgressData(needHash, data2);
+		return LoadDecryptedProgressData(needHash, decryptedData);
 	}
 
 	public static SessionPlayer LoadDecryptedProgressData(string needHash, string decryptedSaveData)
@@ -2456,15 +2456,15 @@ public class SessionPlayer
 			T key = a.Key;
 			if (FitsRace(key, Race) && FitsReq(key))
 			{
-				int unlockedLevel2 = GetUnlockedLevel(key);
-				int num = a.Value.GetIntValue(unlockedLevel.Index);
-				if (unlockedLevel2 < num)
+				int currentLevel = GetUnlockedLevel(key);
+				int minLevelValue = a.Value.GetIntValue(unlockedLevel.Index);
+				if (currentLevel < minLevelValue)
 				{
-					UpgradeRaw(key, num);
-					Debug.Log("Auto upgrading:" + key + " " + num);
+					UpgradeRaw(key, minLevelValue);
+					Debug.Log("Auto upgrading:" + key + " " + minLevelValue);
 					if (info != null)
 					{
-						info.Add(key, num);
+						info.Add(key, minLevelValue);
 					}
 				}
 			}
@@ -2608,15 +2608,15 @@ public class SessionPlayer
 		gameInfo.lastWinExpOnce = AddWinExpOnce();
 		gameInfo.RewardStarsOld = GetEarnedStarsForLevel(Session.CurrentLevel);
 		CompleteLevel(Session.CurrentLevel);
-		bool flag = true;
+		bool previousLevelCompleted = true;
 		// Unlocks each level up to the first one that is not completed, including that one.
 		foreach (LevelConfig level in Session.CurrentCampaignConfig.Levels)
 		{
-			if (flag)
+			if (previousLevelCompleted)
 			{
 				UnlockLevel(level);
 			}
-			flag = IsLevelCompleted(level.GetLevelName());
+			previousLevelCompleted = IsLevelCompleted(level.GetLevelName());
 		}
 		gameInfo.RewardStars = GetEarnedStarsForLevel(Session.CurrentLevel) - gameInfo.RewardStarsOld;
 	}
@@ -2697,15 +2697,15 @@ public class SessionPlayer
 
 	public int GetCompletedLevelsCount(Campaign campaign)
 	{
-		int num = 0;
+		int completedCount = 0;
 		foreach (LevelConfig level in CampaignSetup.Campaigns[campaign].Levels)
 		{
 			if (IsLevelCompleted(level.GetLevelName()))
 			{
-				num++;
+				completedCount++;
 			}
 		}
-		return num;
+		return completedCount;
 	}
 
 	public bool AllLevelsCompleted()
@@ -2787,12 +2787,12 @@ public class SessionPlayer
 	private void CheckUnlockRaw(Campaign campaign)
 	{
 		CampaignConfig campaignConfig = CampaignSetup.Campaigns[campaign];
-		bool flag = true;
+		bool requirementsCompleted = true;
 		foreach (Campaign req in campaignConfig.Requirements)
 		{
-			flag = (flag && IsCampaignCompleted(req));
+			requirementsCompleted = (requirementsCompleted && IsCampaignCompleted(req));
 		}
-		if (flag)
+		if (requirementsCompleted)
 		{
 			UnlockedCampaigns[campaign] = 1;
 		}
@@ -2871,13 +2871,13 @@ public class SessionPlayer
 		else
 		{
 			PortSkills();
-			Dictionary<SkillKind, pint> dictionary = HeroSkillLevel[HeroMonster];
+			Dictionary<SkillKind, pint> heroSkills = HeroSkillLevel[HeroMonster];
 			foreach (SkillKind skillKind in Enum.GetValues(typeof(SkillKind)))
 			{
-				if (!dictionary.ContainsKey(skillKind))
+				if (!heroSkills.ContainsKey(skillKind))
 				{
 					Debug.Log("Add skill " + skillKind + " to " + HeroMonster);
-					dictionary.Add(skillKind, ExpSetup.InitialSkillLevel);
+					heroSkills.Add(skillKind, ExpSetup.InitialSkillLevel);
 				}
 			}
 		}
@@ -2894,17 +2894,17 @@ public class SessionPlayer
 		float skillValue = GetSkillValue(SkillKind.Wisdom);
 		// For example, 100 exp at Wisdom 1.3 from a hero at 1.2 gives 130 total, 20 from the hero
 		// skill and 10 from artifacts.
-		int num = Mathf.RoundToInt((float) exp * skillValue);
-		int num2 = (skillValueFromHero < 1.0001f) ? 0 : Mathf.RoundToInt((float) exp * (skillValueFromHero - 1f));
-		int num3 = (skillModifierFromArtifacts < 0.0001f) ? 0 : num - num2 - exp;
-		gameInfo.AddExpByArtifact += num3;
-		gameInfo.AddExpByHeroSkill += num2;
-		gameInfo.TotalAddedExp += num;
+		int totalExp = Mathf.RoundToInt((float) exp * skillValue);
+		int expByHeroSkill = (skillValueFromHero < 1.0001f) ? 0 : Mathf.RoundToInt((float) exp * (skillValueFromHero - 1f));
+		int expByArtifacts = (skillModifierFromArtifacts < 0.0001f) ? 0 : totalExp - expByHeroSkill - exp;
+		gameInfo.AddExpByArtifact += expByArtifacts;
+		gameInfo.AddExpByHeroSkill += expByHeroSkill;
+		gameInfo.TotalAddedExp += totalExp;
 		if (forKill)
 		{
 			gameInfo.ExpForKillsWithoutBonusses += exp;
 		}
-		Experience[HeroMonster] = Experience[HeroMonster] + num;
+		Experience[HeroMonster] = Experience[HeroMonster] + totalExp;
 		if (!IsHeroAtMaxLevel())
 		{
 			if (The.Players.Local.Hero != null)
@@ -2941,9 +2941,9 @@ public class SessionPlayer
 	{
 		if (this.expListener != null)
 		{
-			float num = (float) GetExpForNextLevel();
-			float num2 = GetExpForPrevLevel();
-			this.expListener.UpdateData((float) CurrentExperience, num2, num, CurrentHeroLevel, CurrentSkillPoints);
+			float expForNextLevel = (float) GetExpForNextLevel();
+			float expForPrevLevel = GetExpForPrevLevel();
+			this.expListener.UpdateData((float) CurrentExperience, expForPrevLevel, expForNextLevel, CurrentHeroLevel, CurrentSkillPoints);
 		}
 	}
 
@@ -3015,14 +3015,14 @@ public class SessionPlayer
 		{
 			return 0f;
 		}
-		float num = ExpSetup.ExpForLevel.GetValue(CurrentHeroLevel, null);
-		int num2 = 0;
-		while (num > this.CurrentExperience && num > 0f && num2 < 10)
+		float expForLevel = ExpSetup.ExpForLevel.GetValue(CurrentHeroLevel, null);
+		int levelsBack = 0;
+		while (expForLevel > this.CurrentExperience && expForLevel > 0f && levelsBack < 10)
 		{
-			num2++;
-			num = ExpSetup.ExpForLevel.GetValue(CurrentHeroLevel - num2, null);
+			levelsBack++;
+			expForLevel = ExpSetup.ExpForLevel.GetValue(CurrentHeroLevel - levelsBack, null);
 		}
-		return num;
+		return expForLevel;
 	}
 
 	public void SetRace(Race race)
@@ -3181,37 +3181,37 @@ public class SessionPlayer
 		Debug.Log("PackBackpack");
 		if (BackpackSize < Backpack.Count)
 		{
-			int num = 0;
+			int packedCount = 0;
 			for (int i = 0; i < Backpack.Count; i++)
 			{
 				if (Backpack[i] != 0)
 				{
-					if (i != num)
+					if (i != packedCount)
 					{
 						Artifact artifact = GetArtifact(Backpack[i]);
 						// A forced move, because the target index may be at the edge of
 						// BackpackSize.
-						MoveArtifactToSlotPos(artifact, ArtifactSlot.None, num, true);
-						Debug.Log("Resizing backpak: moving " + i + " -> " + num);
+						MoveArtifactToSlotPos(artifact, ArtifactSlot.None, packedCount, true);
+						Debug.Log("Resizing backpak: moving " + i + " -> " + packedCount);
 					}
-					num++;
+					packedCount++;
 				}
 			}
-			if (num < Backpack.Count)
+			if (packedCount < Backpack.Count)
 			{
 				int oldCount = Backpack.Count;
 				List<int> list = Backpack;
-				int num2 = Mathf.Max(BackpackSize, num);
-				while (list.Count < num2)
+				int newCount = Mathf.Max(BackpackSize, packedCount);
+				while (list.Count < newCount)
 				{
 					list.Add(0);
 				}
-				while (list.Count > num2)
+				while (list.Count > newCount)
 				{
 					list.RemoveAt(list.Count - 1);
 				}
 				EquippedArtifacts[HeroMonster][ArtifactSlot.None] = list;
-				Debug.Log("Resized backpak " + oldCount + " -> " + num2);
+				Debug.Log("Resized backpak " + oldCount + " -> " + newCount);
 			}
 		}
 	}
@@ -3264,7 +3264,7 @@ public class SessionPlayer
 	/// </summary>
 	public void CheckBrokenArtifacts()
 	{
-		bool flag = false;
+		bool anyBroken = false;
 		// The equipped artifacts are copied to a list because unequipping changes the slot lists
 		// that are being read.
 		foreach (Artifact artifact in new List<Artifact>(GetEquippedArtifacts()))
@@ -3278,11 +3278,11 @@ public class SessionPlayer
 				UnequipArtifact(artifact, true);
 				ApplySkills();
 				Debug.Log("Artifact is broken:" + artifact);
-				flag = true;
+				anyBroken = true;
 			}
 			artifact.DurabilityChecked();
 		}
-		if (flag)
+		if (anyBroken)
 		{
 			BottomPanel.GetInstance().ShowRepairButton();
 		}
@@ -3314,8 +3314,8 @@ public class SessionPlayer
 		// Probability is the artifact's base chance plus the UpgradeChance skill. For example, 0.5
 		// + 0.1 means a roll of Random.value below 0.6 succeeds.
 		float upgradeProbability = GetArtifactUpgradeProbability(artifact);
-		float num = Random.value;
-		if (num < upgradeProbability)
+		float roll = Random.value;
+		if (roll < upgradeProbability)
 		{
 			UpgradeArtifactRaw(artifact);
 			StatisticCollector.ReportSuccessfulUpgrade(artifact.ArtifactKind, artifact.Level.GetValue());
@@ -3429,23 +3429,23 @@ public class SessionPlayer
 	public string GetDescription()
 	{
 		int completedLevelsCount = GetCompletedLevelsCount(CurrentCampaign);
-		int num = 0;
+		int spellLevelSum = 0;
 		foreach (KeyValuePair<SpellKind, pint> keyValuePair in HeroSpellLevel)
 		{
-			num += keyValuePair.Value;
+			spellLevelSum += keyValuePair.Value;
 		}
-		int num2 = 0;
-		foreach (KeyValuePair<MonsterKind, pint> keyValuePair2 in MonsterLevel)
+		int monsterLevelSum = 0;
+		foreach (KeyValuePair<MonsterKind, pint> monsterEntry in MonsterLevel)
 		{
-			num2 += keyValuePair2.Value;
+			monsterLevelSum += monsterEntry.Value;
 		}
-		int num3 = 0;
-		Dictionary<SkillKind, pint> dictionary;
-		if (HeroSkillLevel.TryGetValue(HeroMonster, out dictionary))
+		int heroSkillLevelSum = 0;
+		Dictionary<SkillKind, pint> heroSkills;
+		if (HeroSkillLevel.TryGetValue(HeroMonster, out heroSkills))
 		{
-			foreach (KeyValuePair<SkillKind, pint> keyValuePair3 in dictionary)
+			foreach (KeyValuePair<SkillKind, pint> heroSkillEntry in heroSkills)
 			{
-				num3 += keyValuePair3.Value;
+				heroSkillLevelSum += heroSkillEntry.Value;
 			}
 		}
 		return string.Format("Completed: {1} ({0}) {2} ${3}{6} Upgrades: {4} Hero: {5} lvl", new object[]
@@ -3459,12 +3459,12 @@ public class SessionPlayer
 		                                                                                      		: Gold[
 		                                                                                      			CurrentCampaign].
 		                                                                                      			ToString(),
-		                                                                                      	num + num2,
+		                                                                                      	spellLevelSum + monsterLevelSum,
 		                                                                                      	(!HeroSkillLevel.
 		                                                                                      	  	ContainsKey(
 		                                                                                      	  		HeroMonster))
 		                                                                                      		? "?"
-		                                                                                      		: num3.ToString(),
+		                                                                                      		: heroSkillLevelSum.ToString(),
 		                                                                                      	(BonusGold > 0)
 		                                                                                      		? ("+" + BonusGold)
 		                                                                                      		: string.Empty
@@ -3486,32 +3486,32 @@ public class SessionPlayer
 		stringBuilder.Append(";");
 		stringBuilder.Append(string.Join(",", GetStarsByCampaign().ToArray()));
 		stringBuilder.Append(";");
-		int num = 0;
+		int spellLevelSum = 0;
 		foreach (KeyValuePair<SpellKind, pint> keyValuePair in HeroSpellLevel)
 		{
-			num += keyValuePair.Value;
+			spellLevelSum += keyValuePair.Value;
 		}
-		Utils.AppendSemicolon(stringBuilder, num.ToString());
-		int num2 = 0;
-		foreach (KeyValuePair<MonsterKind, pint> keyValuePair2 in MonsterLevel)
+		Utils.AppendSemicolon(stringBuilder, spellLevelSum.ToString());
+		int monsterLevelSum = 0;
+		foreach (KeyValuePair<MonsterKind, pint> monsterEntry in MonsterLevel)
 		{
-			num2 += keyValuePair2.Value;
+			monsterLevelSum += monsterEntry.Value;
 		}
-		Utils.AppendSemicolon(stringBuilder, num2.ToString());
-		int num3 = 0;
-		foreach (KeyValuePair<BuildingKind, pint> keyValuePair3 in BuildingLevel)
+		Utils.AppendSemicolon(stringBuilder, monsterLevelSum.ToString());
+		int buildingLevelSum = 0;
+		foreach (KeyValuePair<BuildingKind, pint> buildingEntry in BuildingLevel)
 		{
-			num3 += keyValuePair3.Value;
+			buildingLevelSum += buildingEntry.Value;
 		}
-		Utils.AppendSemicolon(stringBuilder, num3.ToString());
-		bool flag = true;
+		Utils.AppendSemicolon(stringBuilder, buildingLevelSum.ToString());
+		bool isFirst = true;
 		foreach (Campaign value in PackedUnlockedCampaigns())
 		{
-			if (!flag)
+			if (!isFirst)
 			{
 				stringBuilder.Append(",");
 			}
-			flag = false;
+			isFirst = false;
 			stringBuilder.Append(value);
 		}
 		return stringBuilder.ToString();
@@ -3543,15 +3543,15 @@ public class SessionPlayer
 		List<string> list = new List<string>();
 		foreach (Campaign campaign in PackedUnlockedCampaigns())
 		{
-			int num = 0;
+			int completedCount = 0;
 			foreach (LevelConfig level in CampaignSetup.Campaigns[campaign].Levels)
 			{
 				if (IsLevelCompleted(level.GetLevelName()))
 				{
-					num++;
+					completedCount++;
 				}
 			}
-			list.Add(num.ToString());
+			list.Add(completedCount.ToString());
 		}
 		return list;
 	}
@@ -3577,10 +3577,10 @@ public class SessionPlayer
 			if (CampaignSetup.Campaigns.ContainsKey(key))
 			{
 				InitialProgress initialHumanPlayer = CampaignSetup.Campaigns[key].InitialHumanPlayer;
-				pint pint;
-				if (initialHumanPlayer != null && HeroLevel.TryGetValue(initialHumanPlayer.HeroMonster, out pint))
+				pint heroLevel;
+				if (initialHumanPlayer != null && HeroLevel.TryGetValue(initialHumanPlayer.HeroMonster, out heroLevel))
 				{
-					list.Add(pint.ToString());
+					list.Add(heroLevel.ToString());
 				}
 			}
 		}
@@ -3592,7 +3592,7 @@ public class SessionPlayer
 		List<string> list = new List<string>();
 		foreach (Campaign campaign in PackedUnlockedCampaigns())
 		{
-			int num = 0;
+			int spellLevelSum = 0;
 			InitialProgress initialHumanPlayer = CampaignSetup.Campaigns[campaign].InitialHumanPlayer;
 			if (initialHumanPlayer != null)
 			{
@@ -3601,10 +3601,10 @@ public class SessionPlayer
 				{
 					if (race == SpellsSetup.GetSpellConfig(keyValuePair.Key).Race)
 					{
-						num += keyValuePair.Value;
+						spellLevelSum += keyValuePair.Value;
 					}
 				}
-				list.Add(num.ToString());
+				list.Add(spellLevelSum.ToString());
 			}
 		}
 		return list;
@@ -3615,7 +3615,7 @@ public class SessionPlayer
 		List<string> list = new List<string>();
 		foreach (Campaign campaign in PackedUnlockedCampaigns())
 		{
-			int num = 0;
+			int unitLevelSum = 0;
 			InitialProgress initialHumanPlayer = CampaignSetup.Campaigns[campaign].InitialHumanPlayer;
 			if (initialHumanPlayer != null)
 			{
@@ -3624,10 +3624,10 @@ public class SessionPlayer
 				{
 					if (race == MonstersSetup.GetMonsterConfig(keyValuePair.Key).UnitConfig.Race)
 					{
-						num += keyValuePair.Value;
+						unitLevelSum += keyValuePair.Value;
 					}
 				}
-				list.Add(num.ToString());
+				list.Add(unitLevelSum.ToString());
 			}
 		}
 		return list;
@@ -3662,11 +3662,11 @@ public class SessionPlayer
 	/// </summary>
 	public int GetEarnedStars(Campaign campaign)
 	{
-		int num = 0;
-		pint pint;
-		if (CompletedEndlessCount.TryGetValue(campaign, out pint))
+		int stars = 0;
+		pint endlessCount;
+		if (CompletedEndlessCount.TryGetValue(campaign, out endlessCount))
 		{
-			num += pint * StarsPerEndlessMission;
+			stars += endlessCount * StarsPerEndlessMission;
 		}
 		foreach (LevelConfig level in CampaignSetup.Campaigns[campaign].Levels)
 		{
@@ -3675,21 +3675,21 @@ public class SessionPlayer
 				switch (CompletedLevels[level.GetLevelName()])
 				{
 				case DifficultyLevel.Easy:
-					num++;
+					stars++;
 					break;
 				case DifficultyLevel.Normal:
-					num += 2;
+					stars += 2;
 					break;
 				case DifficultyLevel.Hard:
-					num += 3;
+					stars += 3;
 					break;
 				case DifficultyLevel.Insane:
-					num += 4;
+					stars += 4;
 					break;
 				}
 			}
 		}
-		return num;
+		return stars;
 	}
 
 	public int GetTotalStars(Campaign campaign)
@@ -3730,8 +3730,8 @@ public class SessionPlayer
 
 	public void AssignBoughtStars(int amount)
 	{
-		int num = AssignStars(amount);
-		StarsBought[CurrentCampaign] += num;
+		int leftoverStars = AssignStars(amount);
+		StarsBought[CurrentCampaign] += leftoverStars;
 		Session.IntegrationService.OnRubiesChanged();
 	}
 
@@ -3788,13 +3788,12 @@ public class SessionPlayer
 			Debug.LogError("No such skill " + skillKind + " for campaign: " + CurrentCampaign);
 			return 0f;
 		}
-		lfloat value = skillConfig.Value;
-		int lv = lvl;
-		DifficultyLevel? dl = new DifficultyLevel?(DifficultyLevel.None);
-		lfloat skillConfig2 = skillConfig.ValueByHeroLevel;
-		int value2 = CurrentHeroLevel;
-		DifficultyLevel? dl2 = new DifficultyLevel?(DifficultyLevel.None);
-		return value.GetValue(lv, dl) + skillConfig2.GetValue(value2, dl2);
+		lfloat valueBySkillLevel = skillConfig.Value;
+		DifficultyLevel? skillLevelDifficulty = new DifficultyLevel?(DifficultyLevel.None);
+		lfloat valueByHeroLevel = skillConfig.ValueByHeroLevel;
+		int heroLevel = CurrentHeroLevel;
+		DifficultyLevel? heroLevelDifficulty = new DifficultyLevel?(DifficultyLevel.None);
+		return valueBySkillLevel.GetValue(lvl, skillLevelDifficulty) + valueByHeroLevel.GetValue(heroLevel, heroLevelDifficulty);
 	}
 
 	public string GetSkillValueFromHeroVisual(SkillKind skillKind)
@@ -3835,57 +3834,57 @@ public class SessionPlayer
 	/// </summary>
 	private void RollSkillsForUpgrade()
 	{
-		List<SkillKind> list = new List<SkillKind>();
+		List<SkillKind> skills = new List<SkillKind>();
 		foreach (KeyValuePair<SkillKind, nfloat> keyValuePair in ExpSetup.MandatorySkillsForLevelup)
 		{
 			int? intValue = keyValuePair.Value.GetIntValue(CurrentHeroLevel);
 			if (intValue != null && CanUpgradeSkill(keyValuePair.Key))
 			{
-				list.Add(keyValuePair.Key);
+				skills.Add(keyValuePair.Key);
 			}
 		}
-		while (list.Count < 3)
+		while (skills.Count < 3)
 		{
-			Dictionary<SkillKind, float> dictionary = new Dictionary<SkillKind, float>();
-			float num = 0f;
-			foreach (KeyValuePair<SkillKind, lfloat> keyValuePair2 in SkillsSetup.SkillsWeightForLevelup)
+			Dictionary<SkillKind, float> candidateWeights = new Dictionary<SkillKind, float>();
+			float totalWeight = 0f;
+			foreach (KeyValuePair<SkillKind, lfloat> weightEntry in SkillsSetup.SkillsWeightForLevelup)
 			{
-				if (SkillsSetup.GetSkillsForCampaign(CurrentCampaign).ContainsKey(keyValuePair2.Key) &&
-				    CanUpgradeSkill(keyValuePair2.Key) && !list.Contains(keyValuePair2.Key))
+				if (SkillsSetup.GetSkillsForCampaign(CurrentCampaign).ContainsKey(weightEntry.Key) &&
+				    CanUpgradeSkill(weightEntry.Key) && !skills.Contains(weightEntry.Key))
 				{
-					float num2 = keyValuePair2.Value.GetValue(CurrentHeroLevel);
-					num += num2;
-					dictionary.Add(keyValuePair2.Key, num2);
+					float weight = weightEntry.Value.GetValue(CurrentHeroLevel);
+					totalWeight += weight;
+					candidateWeights.Add(weightEntry.Key, weight);
 				}
 			}
-			if (dictionary.Count == 0)
+			if (candidateWeights.Count == 0)
 			{
 				break;
 			}
 			// Weighted pick: a random value in [0, total) is reduced by each weight in turn until
 			// it falls inside one. For example, with weights 1 and 3 and a value of 2.5, the
 			// second skill is chosen.
-			float num3 = Random.Range(0f, num);
-			foreach (KeyValuePair<SkillKind, float> keyValuePair3 in dictionary)
+			float pick = Random.Range(0f, totalWeight);
+			foreach (KeyValuePair<SkillKind, float> candidate in candidateWeights)
 			{
-				if (num3 < keyValuePair3.Value)
+				if (pick < candidate.Value)
 				{
-					list.Add(keyValuePair3.Key);
+					skills.Add(candidate.Key);
 					break;
 				}
-				num3 -= keyValuePair3.Value;
+				pick -= candidate.Value;
 			}
 		}
-		if (list.Count > 3)
+		if (skills.Count > 3)
 		{
-			list.RemoveRange(3, list.Count - 3);
+			skills.RemoveRange(3, skills.Count - 3);
 		}
-		List<int> list2 = new List<int>(list.Count);
-		foreach (SkillKind skillKind in list)
+		List<int> skillIds = new List<int>(skills.Count);
+		foreach (SkillKind skillKind in skills)
 		{
-			list2.Add((int) skillKind);
+			skillIds.Add((int) skillKind);
 		}
-		SessionProgress[CurrentCampaignGroup].SkillsForUpgrade[HeroMonster] = list2;
+		SessionProgress[CurrentCampaignGroup].SkillsForUpgrade[HeroMonster] = skillIds;
 	}
 
 	public float GetDropMultiplier()
@@ -3909,8 +3908,8 @@ public class SessionPlayer
 	/// </summary>
 	public bool CanDropArtifact(ArtifactKind artifact)
 	{
-		int num;
-		return ArtifactCount == null || !ArtifactCount.TryGetValue(artifact, out num) || num <= 0;
+		int count;
+		return ArtifactCount == null || !ArtifactCount.TryGetValue(artifact, out count) || count <= 0;
 	}
 
 	/// <summary>
@@ -4099,21 +4098,21 @@ public class SessionPlayer
 	public static SaveNiceDescription GetDescriptionFromText(string descr)
 	{
 		SaveNiceDescription saveNiceDescription = new SaveNiceDescription();
-		string[] array = descr.Split(new[]
+		string[] fields = descr.Split(new[]
 		                             {
 		                             	';'
 		                             });
-		if ((array.Length) > 0)
+		if ((fields.Length) > 0)
 		{
-			saveNiceDescription.DateTime = array[0];
+			saveNiceDescription.DateTime = fields[0];
 		}
 		else
 		{
 			saveNiceDescription.DateTime = descr.Substring(0, 17);
 		}
-		if ((array.Length) > 1)
+		if ((fields.Length) > 1)
 		{
-			saveNiceDescription.Device = array[1];
+			saveNiceDescription.Device = fields[1];
 		}
 		return saveNiceDescription;
 	}
@@ -4166,10 +4165,10 @@ public class SessionPlayer
 	private int GetWinCount(LevelConfig level)
 	{
 		int count = 0;
-		Dictionary<DifficultyLevel, pint> dictionary;
-		if (CompletedLevelsByDifficulty.TryGetValue(level.GetLevelName(), out dictionary))
+		Dictionary<DifficultyLevel, pint> winsByDifficulty;
+		if (CompletedLevelsByDifficulty.TryGetValue(level.GetLevelName(), out winsByDifficulty))
 		{
-			foreach (var pair in dictionary)
+			foreach (var pair in winsByDifficulty)
 			{
 				count += pair.Value;
 			}
@@ -4179,17 +4178,17 @@ public class SessionPlayer
 
 	public float GetSkillModifierFromArtifacts(SkillKind skill)
 	{
-		float num = 0f;
+		float modifier = 0f;
 		foreach (Artifact artifact in GetWorkingArtifacts())
 		{
 			Dictionary<SkillKind, lfloat> addSkills = artifact.Config.AddSkills;
 			lfloat addSkill;
 			if (addSkills != null && addSkills.TryGetValue(skill, out addSkill))
 			{
-				num += addSkill.GetValue((int) artifact.Level, null);
+				modifier += addSkill.GetValue((int) artifact.Level, null);
 			}
 		}
-		return num;
+		return modifier;
 	}
 
 	/// <summary>
@@ -4221,9 +4220,9 @@ public class SessionPlayer
 		{
 			return false;
 		}
-		int num = (int) id;
+		int offerIndex = (int) id;
 		// Each id is one bit: word id/32, bit id%32. For example, id 5 is bit 5 of word 0.
-		return (ShowedOffers[offerEvent][num / 32] & 1 << num % 32) != 0;
+		return (ShowedOffers[offerEvent][offerIndex / 32] & 1 << offerIndex % 32) != 0;
 	}
 
 	public void CancelShowOffer(OfferEvent offerEvent, OfferId id)
@@ -4232,8 +4231,8 @@ public class SessionPlayer
 		{
 			return;
 		}
-		int num = (int) id;
-		ShowedOffers[offerEvent][num / 32] &= ~(1 << (num % 32 & 31));
+		int offerIndex = (int) id;
+		ShowedOffers[offerEvent][offerIndex / 32] &= ~(1 << (offerIndex % 32 & 31));
 	}
 
 	public void SetOfferShown(OfferEvent offerEvent, OfferId id)
@@ -4242,16 +4241,16 @@ public class SessionPlayer
 		{
 			return;
 		}
-		int num = (int) id;
-		ShowedOffers[offerEvent][num / 32] |= 1 << (num % 32 & 31);
+		int offerIndex = (int) id;
+		ShowedOffers[offerEvent][offerIndex / 32] |= 1 << (offerIndex % 32 & 31);
 	}
 
 	public Dictionary<SkillKind, float> GetActualSkillValues()
 	{
-		Dictionary<SkillKind, float> dictionary = new Dictionary<SkillKind, float>();
+		Dictionary<SkillKind, float> skillValues = new Dictionary<SkillKind, float>();
 		foreach (KeyValuePair<SkillKind, SkillConfig> kv in SkillsSetup.GetSkillsForCampaign(CurrentCampaign))
 		{
-			dictionary.Add(kv.Key, this.GetSkillValueFromHero(kv.Key, 0));
+			skillValues.Add(kv.Key, this.GetSkillValueFromHero(kv.Key, 0));
 		}
 		foreach (Artifact artifact in GetWorkingArtifacts())
 		{
@@ -4260,18 +4259,14 @@ public class SessionPlayer
 			{
 				foreach (KeyValuePair<SkillKind, lfloat> keyValuePair in addSkills)
 				{
-					if (dictionary.ContainsKey(keyValuePair.Key))
+					if (skillValues.ContainsKey(keyValuePair.Key))
 					{
-						Dictionary<SkillKind, float> dictionary2 = dictionary;
-						SkillKind key;
-						SkillKind skillKind = key = keyValuePair.Key;
-						float num = dictionary2[key];
-						dictionary2[skillKind] = num + keyValuePair.Value.GetValue((int) artifact.Level, null);
+						skillValues[keyValuePair.Key] += keyValuePair.Value.GetValue((int) artifact.Level, null);
 					}
 				}
 			}
 		}
-		return dictionary;
+		return skillValues;
 	}
 
 	public MonsterLevelConfig GetHeroConfigRaw()
@@ -4350,48 +4345,48 @@ public class SessionPlayer
 	/// </summary>
 	public bool SwitchArtifactSlots(ArtifactItemSlot firstSlot, ArtifactItemSlot secondSlot)
 	{
-		ArtifactSlot artifactSlot = firstSlot.artifactSlot;
-		int artifactSlotPos = firstSlot.artifactSlotPos;
-		ArtifactSlot artifactSlot2 = secondSlot.artifactSlot;
-		int artifactSlotPos2 = secondSlot.artifactSlotPos;
-		Artifact artifactInSlot = GetArtifactInSlot(artifactSlot2, artifactSlotPos2);
-		Artifact artifactInSlot2 = GetArtifactInSlot(artifactSlot, artifactSlotPos);
-		bool flag = false;
-		if (artifactSlot == artifactSlot2
-		    || artifactInSlot2 != null && artifactSlot == ArtifactSlot.None && artifactSlot2 == artifactInSlot2.GetWorkingSlot()
-		    || artifactInSlot != null && artifactSlot2 == ArtifactSlot.None && artifactSlot == artifactInSlot.GetWorkingSlot()
-		    || artifactInSlot2 != null && artifactInSlot == null && artifactSlot2 == ArtifactSlot.None
-		    || artifactInSlot != null && artifactInSlot2 == null && artifactSlot == ArtifactSlot.None
-		    || artifactInSlot2 != null && artifactInSlot == null && artifactSlot2 == artifactInSlot2.GetWorkingSlot()
-		    || artifactInSlot != null && artifactInSlot2 == null && artifactSlot == artifactInSlot.GetWorkingSlot())
+		ArtifactSlot firstArtifactSlot = firstSlot.artifactSlot;
+		int firstSlotPos = firstSlot.artifactSlotPos;
+		ArtifactSlot secondArtifactSlot = secondSlot.artifactSlot;
+		int secondSlotPos = secondSlot.artifactSlotPos;
+		Artifact artifactInSecondSlot = GetArtifactInSlot(secondArtifactSlot, secondSlotPos);
+		Artifact artifactInFirstSlot = GetArtifactInSlot(firstArtifactSlot, firstSlotPos);
+		bool swapped = false;
+		if (firstArtifactSlot == secondArtifactSlot
+		    || artifactInFirstSlot != null && firstArtifactSlot == ArtifactSlot.None && secondArtifactSlot == artifactInFirstSlot.GetWorkingSlot()
+		    || artifactInSecondSlot != null && secondArtifactSlot == ArtifactSlot.None && firstArtifactSlot == artifactInSecondSlot.GetWorkingSlot()
+		    || artifactInFirstSlot != null && artifactInSecondSlot == null && secondArtifactSlot == ArtifactSlot.None
+		    || artifactInSecondSlot != null && artifactInFirstSlot == null && firstArtifactSlot == ArtifactSlot.None
+		    || artifactInFirstSlot != null && artifactInSecondSlot == null && secondArtifactSlot == artifactInFirstSlot.GetWorkingSlot()
+		    || artifactInSecondSlot != null && artifactInFirstSlot == null && firstArtifactSlot == artifactInSecondSlot.GetWorkingSlot())
 		{
 			// Both positions are cleared before either move, so neither move finds its target
 			// taken by the other artifact.
-			if (artifactInSlot != null)
+			if (artifactInSecondSlot != null)
 			{
-				ClearPositionForArtifact(artifactInSlot, false);
+				ClearPositionForArtifact(artifactInSecondSlot, false);
 			}
-			if (artifactInSlot2 != null)
+			if (artifactInFirstSlot != null)
 			{
-				ClearPositionForArtifact(artifactInSlot2, false);
+				ClearPositionForArtifact(artifactInFirstSlot, false);
 			}
 			
-			if (MoveArtifactToSlotPos(artifactInSlot2, artifactSlot2, artifactSlotPos2, false, false))
+			if (MoveArtifactToSlotPos(artifactInFirstSlot, secondArtifactSlot, secondSlotPos, false, false))
 			{
-				if (artifactInSlot != null)
+				if (artifactInSecondSlot != null)
 				{
-					if (MoveArtifactToSlotPos(artifactInSlot, artifactSlot, artifactSlotPos, false))
+					if (MoveArtifactToSlotPos(artifactInSecondSlot, firstArtifactSlot, firstSlotPos, false))
 					{
 						Debug.Log("Exchange was succesfullll!");
-						flag = true;
+						swapped = true;
 					}
 					else
 					{
 						Debug.LogWarning("Exchange was unsuccesfullll #1!");
-						if (MoveArtifactToSlot(artifactInSlot, artifactSlot, true))
+						if (MoveArtifactToSlot(artifactInSecondSlot, firstArtifactSlot, true))
 						{
 							Debug.Log ("Exchange was succesfullll!");
-							flag = true;
+							swapped = true;
 						} else {
 							Debug.LogWarning("Exchange was unsuccesfullll #2!");
 						}
@@ -4400,7 +4395,7 @@ public class SessionPlayer
 				else
 				{
 					Debug.Log("Exchange was succesfullll4!");
-					flag = true;
+					swapped = true;
 				}
 			}
 			else
@@ -4410,18 +4405,18 @@ public class SessionPlayer
 			
 			// If the swap fails, the artifacts are written back directly to their starting
 			// positions without further checks.
-			if (!flag)
+			if (!swapped)
 			{
-				SetArtifactAtSlot(artifactSlot, artifactSlotPos, artifactInSlot2);
-				SetArtifactAtSlot(artifactSlot2, artifactSlotPos2, artifactInSlot);
+				SetArtifactAtSlot(firstArtifactSlot, firstSlotPos, artifactInFirstSlot);
+				SetArtifactAtSlot(secondArtifactSlot, secondSlotPos, artifactInSecondSlot);
 				Debug.LogWarning("Nichego ne poluchilosj, vernuli arti na svoi mesta!");
 			}
 		}
 		else
 		{
-			Debug.Log("Slots not match:" + artifactSlot + artifactSlot2);
+			Debug.Log("Slots not match:" + firstArtifactSlot + secondArtifactSlot);
 		}
-		return flag;
+		return swapped;
 	}
 
 	public void OnGameStart()
