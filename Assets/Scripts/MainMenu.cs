@@ -694,13 +694,13 @@ public class MainMenu : Script, IntegrationCallback
                 GUILayout.BeginVertical();
 
                 // The backup list is read again on every GUI frame.
-                var Buckups = SessionPlayer.GetSaveBackups();
+                var backups = SessionPlayer.GetSaveBackups();
 
-                foreach (var buckup in Buckups)
+                foreach (var backup in backups)
                 {
-                    var preview = SessionPlayer.SaveFileName(buckup, SessionPlayer.RWMode.Read);
-                    var info = PlayerPrefs.GetString(preview);
-                    var name = buckup;
+                    var saveKey = SessionPlayer.SaveFileName(backup, SessionPlayer.RWMode.Read);
+                    var info = PlayerPrefs.GetString(saveKey);
+                    var name = backup;
                     if (GUILayout.Button(info))
                     {
                         // A restored backup takes effect, and then the menu returns to Main.
@@ -853,11 +853,11 @@ public class MainMenu : Script, IntegrationCallback
 
         if (bigButton)
         {
-            button = this.buttonPanel.AddButton();
+            button = this.buttonPanel.AddBigButton();
         }
         else
         {
-            button = this.buttonPanel.AddBigButton();
+            button = this.buttonPanel.AddButton();
         }
 
         var sprite = button.GetComponent<UIButton>().tweenTarget.GetComponent<UISprite>();
@@ -1221,13 +1221,13 @@ public class MainMenu : Script, IntegrationCallback
     /// <summary>
     /// Registers the error.
     /// </summary>
-    /// <param name="s">The s.</param>
+    /// <param name="message">The message.</param>
     /// <param name="newState">The new state.</param>
-    private void RegisterError(string s, MainMenu.MainMenuState newState)
+    private void RegisterError(string message, MainMenu.MainMenuState newState)
     {
         this.registrationFailed = true;
-        this.registrationError = s;
-        Session.LogWarning(s);
+        this.registrationError = message;
+        Session.LogWarning(message);
         this.SetState(newState);
     }
 
@@ -1546,8 +1546,8 @@ public class MainMenu : Script, IntegrationCallback
         
         // At most one friend list exists. Calling this again is a no-op.
         if (FriendList.GetInstance() != null) { return;}
-        var friensList = NGUITools.AddChild(GuiBase.PanelCenter, this.friendListPrefab.gameObject).GetComponent<FriendList>();
-        friensList.SetPreChat();
+        var friendList = NGUITools.AddChild(GuiBase.PanelCenter, this.friendListPrefab.gameObject).GetComponent<FriendList>();
+        friendList.SetPreChat();
     }
 
     /// <summary>

@@ -96,17 +96,15 @@ public class MainMenuButtonPanel : MonoBehaviour
 		}
 	}
 
-	public Transform AddButton()
-	{
-		GameObject childGo = NGUITools.AddChild(movingPanel, bigButtonPrefab.gameObject);
-		Transform tranButton = childGo.transform;
-		return tranButton;
-	}
-
 	public Transform AddBigButton()
 	{
+		GameObject childGo = NGUITools.AddChild(movingPanel, bigButtonPrefab.gameObject);
+		return childGo.transform;
+	}
+
+	public Transform AddButton()
+	{
 		GameObject childGo = NGUITools.AddChild(movingPanel, buttonPrefab.gameObject);
-		Transform tranButton = childGo.transform;
-		return tranButton;
+		return childGo.transform;
 	}
 }
