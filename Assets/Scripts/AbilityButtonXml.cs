@@ -53,9 +53,9 @@ using UnityEngine;
 
         private UIButtonScale uiButtonScale;
 
-        #region Lapka
-        private bool lapkaSet;
-        #endregion lapka
+        #region Process indicator
+        private bool processIndicatorShown;
+        #endregion Process indicator
        
         #region Must change during gameplay
         public SpellKind spellKind;
@@ -327,7 +327,7 @@ using UnityEngine;
 		public void AssignSpell(Spell theSpell)
 		{
 			this.spell = theSpell;
-			this.spell.listener = (ISpellListener)this;
+			this.spell.listener = this;
 			
             this.Cost = spell.CastCost;
             this.SetState(theSpell.spellState);
@@ -582,8 +582,8 @@ using UnityEngine;
                     y = -12;
                     sizeY = 115;
                 }
-                ((BoxCollider)transform.GetComponent<BoxCollider>()).center = new Vector3(x, y, 0);
-                ((BoxCollider)transform.GetComponent<BoxCollider>()).size = new Vector3(sizeX, sizeY, 0);
+                transform.GetComponent<BoxCollider>().center = new Vector3(x, y, 0);
+                transform.GetComponent<BoxCollider>().size = new Vector3(sizeX, sizeY, 0);
             }
             else
             {
@@ -603,8 +603,8 @@ using UnityEngine;
                     y = -12;
                     sizeY = 115;
                 }
-                ((BoxCollider)transform.GetComponent<BoxCollider>()).center = new Vector3(x, y, 0);
-                ((BoxCollider)transform.GetComponent<BoxCollider>()).size = new Vector3(sizeX, sizeY, 0);
+                transform.GetComponent<BoxCollider>().center = new Vector3(x, y, 0);
+                transform.GetComponent<BoxCollider>().size = new Vector3(sizeX, sizeY, 0);
             }
         }
         #endregion UI methods
@@ -668,7 +668,7 @@ using UnityEngine;
                             break;
                     }
                     Label.text = Cost[costElement.Key].ToString();
-                    perfectResourceImage.transform.localPosition = (Vector2)(new Vector2(0, CostCounter * 19));
+                    perfectResourceImage.transform.localPosition = new Vector2(0, CostCounter * 19);
                     NGUITools.SetActive(perfectResourceImage.gameObject, true);
                     CostCounter++;
                 }
@@ -788,9 +788,9 @@ using UnityEngine;
         #region Change gui methods
 		public void ShowSpellInProcess()
 		{
-			if( SpellProcessIndicator != null && IsLapkaNeeded() )
+			if( SpellProcessIndicator != null && IsProcessIndicatorNeeded() )
 			{
-				lapkaSet = true;
+				processIndicatorShown = true;
 				NGUITools.SetActive(SpellProcessIndicator, true);
 				BottomPanel.GetInstance().Bake();
 			}
@@ -798,20 +798,20 @@ using UnityEngine;
 
 		/// <summary>
 		/// The indicator is shown only for casts longer than 0.15s or for spells that need touch
-		/// input. HideSpellInProcess acts only if lapkaSet records that it was shown.
+		/// input. HideSpellInProcess acts only if processIndicatorShown records that it was shown.
 		/// </summary>
-		private bool IsLapkaNeeded()
+		private bool IsProcessIndicatorNeeded()
 		{
 			return this.spell.CastTime > 0.15f || this.spell.RequiresTouchInput != TouchInputKind.None;
 		}
 
 		public void HideSpellInProcess()
 		{
-			if( SpellProcessIndicator != null && lapkaSet )
+			if( SpellProcessIndicator != null && processIndicatorShown )
 			{
                 NGUITools.SetActive(SpellProcessIndicator, false);
 				BottomPanel.GetInstance().Bake();
-				lapkaSet = false;
+				processIndicatorShown = false;
 			}
 		}
 
