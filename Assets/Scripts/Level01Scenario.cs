@@ -290,7 +290,7 @@ internal class Level01Scenario:Tutorial
         The.Players.HumanAlly.UnlockSpellForScene(SpellKind.JetPack, 1);
         The.Players.HumanAlly.ResearchSpell(SpellKind.JetPack, false);
         Spell jetpackspell = allyhero.SpellContainer.Get(SpellKind.JetPack);
-        Spell reloadhambasysy = allyhero.SpellContainer.Get(SpellKind.SteamReload);
+        Spell reloadSpell = allyhero.SpellContainer.Get(SpellKind.SteamReload);
 
         jetpackspell.Cast(allyhero.attackable);
         jetpackspell.AllowAction();
@@ -298,8 +298,8 @@ internal class Level01Scenario:Tutorial
         ShowDialog(new DialogConfig(allyhero, "hum_mis_01_prelud_02_garoff", 2.5f, session:"prelude"));
         yield return new WaitForSeconds(1f);
 
-        reloadhambasysy.Cast(allyhero.attackable);
-        reloadhambasysy.AllowAction();
+        reloadSpell.Cast(allyhero.attackable);
+        reloadSpell.AllowAction();
 
         Debug.Log("WaitForHeroAppearsAt(HeroSpawn, 6)");
         // Polls the distance every frame; the hero must come within 6 units of HeroSpawn before
