@@ -58,18 +58,18 @@ public class GameListPopup : IngamePopup
 		foreach (KeyValuePair<string, GameListTableRow> row in rows)
 		{
 			bool found = false;
-			HostData foundHostdData = null;
+			HostData foundHostData = null;
 			foreach (HostData hostData in data)
 			{
 				if (hostData.guid == row.Key)
 				{
-					foundHostdData = hostData;
+					foundHostData = hostData;
 					found = true;
 					break;
 				}
 			}
 			// A host with an empty comment is shown disabled, just like one that has gone.
-			if (!found || foundHostdData.comment == string.Empty)
+			if (!found || foundHostData.comment == string.Empty)
 			{
 				row.Value.Disable();
 			}
@@ -79,7 +79,7 @@ public class GameListPopup : IngamePopup
 				// enabled keep their first data.
 				if (!row.Value.IsEnabled())
 				{
-					row.Value.SetHostData(foundHostdData, this);
+					row.Value.SetHostData(foundHostData, this);
 					row.Value.Enable();
 				}
 			}
