@@ -23,9 +23,9 @@ public class TextureLoader : MonoBehaviour {
         // The alpha image goes into the material's _AlphaTex slot, separate from the main texture.
         if ((component.material.GetTexture("_AlphaTex") == null) && (AlphaTexture != null))
         {
-            Texture2D texture2d2 = new Texture2D(Width, Height);
-            texture2d2.LoadImage(AlphaTexture.bytes);
-            component.material.SetTexture("_AlphaTex", texture2d2);
+            Texture2D alphaTexture2d = new Texture2D(Width, Height);
+            alphaTexture2d.LoadImage(AlphaTexture.bytes);
+            component.material.SetTexture("_AlphaTex", alphaTexture2d);
         }
     }
 }
