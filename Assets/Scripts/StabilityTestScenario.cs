@@ -45,7 +45,7 @@ public class StabilityTestScenario : NativeScenario
         for (int i = 0; i < 10; i++)
         {
             Add(unit);
-            DisplyaUnitCount(unit.ToString());
+            DisplayUnitCount(unit.ToString());
             if (i == 0)
             {
                 Debug.Log("TestUnit " + unit + " " + (Time.realtimeSinceStartup - started));
@@ -85,7 +85,7 @@ public class StabilityTestScenario : NativeScenario
         }
     }
 
-    private static void DisplyaUnitCount(string s)
+    private static void DisplayUnitCount(string s)
     {
         // This set is never filled, so the count after the slash is always 0.
         var monsters = new HashSet<MonsterKind>();
