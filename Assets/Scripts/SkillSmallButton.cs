@@ -87,29 +87,29 @@ public class SkillSmallButton : MonoBehaviour {
 	string GetSkillValueText() {
 		float skillValueInc = sessionPlayer.GetSkillModifierFromArtifacts(skillKind);
 		string skillValueRaw = sessionPlayer.GetSkillValueFromHeroVisual(skillKind);
-		string skillValueInc2;
+		string skillValueIncText;
 		switch(skillKind) {
 			case SkillKind.Luck:
 			case SkillKind.Wisdom:
 				// Luck and Wisdom show the item bonus as a percent, 0.25 becomes "25%"; a bare
 				// "+0%" base is dropped so only the bonus shows.
 				if (skillValueInc > 0.0001f) {
-					skillValueInc2 = String.Format("{0:0}%", skillValueInc * 100);
+					skillValueIncText = String.Format("{0:0}%", skillValueInc * 100);
 					if (skillValueRaw == "+0%") {
 						skillValueRaw = string.Empty;
 					}
 				} else {
-					skillValueInc2 = string.Empty;
+					skillValueIncText = string.Empty;
 				}
 				break;
 			default:
 				// Other skills show up to two decimals, 1.5 stays "1.5".
-				skillValueInc2 = String.Format("{0:0.##}", skillValueInc);
+				skillValueIncText = String.Format("{0:0.##}", skillValueInc);
 				break;
 		}
 		// Bonuses at or below 0.0001 count as none and only the base value is shown.
 		if (skillValueInc > 0.0001f) {
-			return (String.Format("{0} [ff7777]+{1}[-]", skillValueRaw, skillValueInc2));
+			return (String.Format("{0} [ff7777]+{1}[-]", skillValueRaw, skillValueIncText));
 			} else {
 			return (String.Format("{0}", skillValueRaw));
 		}
