@@ -265,18 +265,18 @@ public static class UIUtils
         }
         else
         {
-            XmlLabel label2 = button.GetComponent<XmlLabel>();
-            if (label2 == null)
+            XmlLabel xmlLabel = button.GetComponent<XmlLabel>();
+            if (xmlLabel == null)
             {
-                label2 = button.GetComponentInChildren<XmlLabel>();
+                xmlLabel = button.GetComponentInChildren<XmlLabel>();
             }
-            if (label2 != null)
+            if (xmlLabel != null)
             {
-                if ((label2.GetComponent<UILocalize>() != null))
+                if ((xmlLabel.GetComponent<UILocalize>() != null))
                 {
-                    UnityEngine.Object.Destroy(label2.GetComponent<UILocalize>());
+                    UnityEngine.Object.Destroy(xmlLabel.GetComponent<UILocalize>());
                 }
-                UILocalize localize = label2.gameObject.AddComponent<UILocalize>();
+                UILocalize localize = xmlLabel.gameObject.AddComponent<UILocalize>();
                 localize.key = key;
                 localize.Localize();
             }
@@ -426,8 +426,8 @@ public static class UIUtils
         Localization.language = language;
         try
         {
-            Language l2 = (Language) ((Language) Enum.Parse(typeof (Language), language));
-            Session.SetLanguage(l2);
+            Language parsedLanguage = (Language) Enum.Parse(typeof (Language), language);
+            Session.SetLanguage(parsedLanguage);
         }
         catch (Exception e)
         {
