@@ -21,9 +21,9 @@ public class SmallBuildingPopup : DefaultSmallPopup
         }
     }
 
-    public void SetBuildingKind(BuildingKind buildingKind1)
+    public void SetBuildingKind(BuildingKind newBuildingKind)
     {
-        buildingKind = buildingKind1;
+        buildingKind = newBuildingKind;
         // The role is what UpgradeBuilding takes, and it is resolved once per kind.
         buildingRole = BuildingsSetup.GetBuildingRole(buildingKind);
         UpdatePopupContents();
