@@ -60,7 +60,7 @@ public class InviteFriendsPopup : IngamePopup {
 	}
 
 	private void AddFriendButton ( int x, FriendInfo friendInfo ) {
-		FriendButton newButton = (FriendButton)NGUITools.AddChild(existingFriendsPanel, extistingFriendButtonPrefab.gameObject).GetComponent<FriendButton>();
+		FriendButton newButton = NGUITools.AddChild(existingFriendsPanel, extistingFriendButtonPrefab.gameObject).GetComponent<FriendButton>();
 		SetPosition(newButton, x);
 
 		newButton.CheckboxCallback( CheckboxCallback );
