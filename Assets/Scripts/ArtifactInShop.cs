@@ -73,8 +73,7 @@ public class ArtifactInShop
 
 	public int GetPrice()
 	{
-		var p = Config.GetArtifactBuyPrice(GetArtifactLevel());
-		return p;
+		return Config.GetArtifactBuyPrice(GetArtifactLevel());
 	}
 
 	public ArtifactSlot GetWorkingSlot()

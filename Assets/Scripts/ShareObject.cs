@@ -384,8 +384,7 @@ public class ShareObject
         {
             sb.Append("&item=" + itemType);
         }
-        var res = sb.ToString();
-        return res;
+        return sb.ToString();
     }
 
     public string GetOgUrl()
