@@ -531,7 +531,7 @@ internal class BenchmarkScenario : NativeScenario
             first = false;
         }
 
-        var s = sb.ToString();
+        var fpsList = sb.ToString();
 
         sb = new StringBuilder();
         first = true;
@@ -559,7 +559,7 @@ internal class BenchmarkScenario : NativeScenario
 
         var details = sb.ToString();
 
-        var mark1 = GetMark();
+        var overallMark = GetMark();
 
         // Only the tab-separated fps list goes in the request; names and lag details are shown in
         // the dialog alone.
@@ -568,8 +568,8 @@ internal class BenchmarkScenario : NativeScenario
             "?description=" + WWW.EscapeURL(description) +
             "&device=" + WWW.EscapeURL(device) +
             "&platform=" + WWW.EscapeURL(platform) +
-            "&result=" + WWW.EscapeURL(s) + 
-            "&mark=" + mark1;
+            "&result=" + WWW.EscapeURL(fpsList) + 
+            "&mark=" + overallMark;
         Debug.Log(uri);
         var www = new WWW(uri);
         yield return www;
@@ -579,7 +579,7 @@ internal class BenchmarkScenario : NativeScenario
             ShowDialog(new DialogConfig(
                 hero,
                 (string.IsNullOrEmpty(www.text) ? "No internet - can't send results!\n" : www.text + "\n") +
-                "Mark: " + mark1 + "\n"
+                "Mark: " + overallMark + "\n"
                 + "DeviceName: " + device.Substring(0, Math.Min(device.Length, 25)) + "\n"
                 + "Platform: " + platform + "\n"
                 + "Description: " + description.Substring(0, Math.Min(description.Length, 25)) + "\n"
