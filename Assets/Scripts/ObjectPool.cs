@@ -47,6 +47,7 @@ public static class ObjectPool
             {
                 if (pooled[i] == null)
                 {
+                    Forget(pooled[i]);
                     pooled[i] = pooled[pooled.Count - 1];
                     pooled.RemoveAt(pooled.Count - 1);
                     instatiateCount--;
@@ -55,6 +56,16 @@ public static class ObjectPool
             }
             if (pooled.Count == 0)
                 Pool.Remove(entry.Key);
+        }
+        // Live instances the level load destroyed leave the pool's count and maps too.
+        foreach (var instance in new List<UnityEngine.Transform>(LiveObjects.Keys))
+        {
+            if (instance == null)
+            {
+                LiveObjects.Remove(instance);
+                Forget(instance);
+                instatiateCount--;
+            }
         }
 
         if (!UsePool || !Prewarming || KeepBetweenLevels && AlreadyPrewarmed || The.Players == null)
@@ -80,12 +91,15 @@ public static class ObjectPool
                 UnitPrefabConfig prefabConfig = PrefabLibrary.GetMonsterPrefabConfig(kind, false);
                 if (prefabConfig != null)
                 {
+                    // A purge while this kind is prewarmed ends its prewarming, not the next kind's.
+                    purged = false;
                     while (!Pool.ContainsKey(prefabConfig.transform) || Pool[prefabConfig.transform].Count < config.InitialPollSize)
                     {
                         Transform result = InstantiateInternal(prefabConfig.transform, Vector3.zero, Quaternion.identity, false, true);
-                        if (result == null || purged) break;
+                        if (result == null) break;
                         result.GetComponent<Animator>().enabled = false;
                         NetworkDestroy(result.gameObject);
+                        if (purged) break;
                     }
                 }
             }
@@ -339,7 +353,17 @@ public static class ObjectPool
         pooled.Remove(instance);
         if (pooled.Count == 0)
             Pool.Remove(prefab);
+        Forget(instance);
         UnityEngine.Object.Destroy(instance.gameObject);
+    }
+
+    private static void Forget(Transform instance)
+    {
+        Prefabs.Remove(instance);
+        VisibleRenderers.Remove(instance);
+        ParticleEmmiters.Remove(instance);
+        ParticleSystems.Remove(instance);
+        LastUsage.Remove(instance);
     }
 
     public static void Clear()

@@ -88,4 +88,17 @@ public class MatchTests : IDisposable
         Assert.False(Building.IsAlive(main));
         Assert.False(player.IsLevelCompleted(level.GetLevelName()));
     }
+
+    // The next match after a long one: the units the pool made ready for it are all put away
+    // hidden, none stands idle at the lane's start.
+    [Fact]
+    public void TheNextMatchStartsWithNoUnitLeftStandingByThePool()
+    {
+        Engine.Run(120f);
+        Session.LoadLevel(CampaignSetup.Campaigns[Campaign.HumanCampaign].Levels[13]);
+        Assert.True(Engine.RunUntil(() => The.gameLogic != null && The.gameLogic.GameStarted, 10f));
+
+        foreach (Attackable unit in UnityEngine.Object.FindObjectsOfType<Attackable>())
+            Assert.False(unit.IsAlive() && !unit.name.StartsWith("Pool") && unit.player == null, unit.name + " stands idle");
+    }
 }
