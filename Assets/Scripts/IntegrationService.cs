@@ -2250,6 +2250,7 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
                     PlayerPrefs.DeleteKey("password");
                     break;
             }
+            onFail(e.ToString());
         }
         catch (Exception e)
         {
@@ -2324,6 +2325,10 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
                 {
                     Debug.Log("No saves on server: " + error);
                     Session.ShowMessageBox(error.ToString());
+                }
+                else
+                {
+                    onSuccess();
                 }
             }
             catch (Exception ex)

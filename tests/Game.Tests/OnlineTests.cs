@@ -1,7 +1,7 @@
 // ONLINE: the game's online services against the lobby stand-in (stubs/Server, started here on a
 // loopback port of the system's choice), through IntegrationService as the platform loader starts
 // it with the default build's store (Soomla): sign-in, a save uploaded and read back on a new
-// install, a gift sent and received, a store purchase refused as unpaid.
+// install, a gift sent and received, a store purchase refused as unpaid, registration and logout.
 using System;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
@@ -189,5 +189,35 @@ public class OnlineTests : IDisposable
         Assert.Equal(bought, service.Get(WealthType.RUBIES));
         SignInAs(GlobalSetup.DeviceID);
         Assert.Equal(bought, service.Get(WealthType.RUBIES));
+    }
+
+    // A login another player holds is refused, and the register menu is told so.
+    [Fact]
+    public void RegisteringALoginAnotherPlayerHoldsFails()
+    {
+        bool registered = false;
+        string failure = null;
+        SignInAs("first");
+        service.Register("same@example.com", "secret", () => registered = true, s => failure = s);
+        Assert.True(Engine.RunUntil(() => registered, 10f), "not registered");
+        GameStatics.NewInstall();
+        SignInAs("second");
+        service.Register("same@example.com", "secret", () => { }, s => failure = s);
+        Assert.True(Engine.RunUntil(() => failure != null, 10f), "no failure");
+        Assert.Contains("LoginExists", failure);
+    }
+
+    // Signing out of an account that never saved starts a default profile and keeps it on the lobby.
+    [Fact]
+    public void LogoutKeepsANewDefaultProfileOnTheLobby()
+    {
+        SignInAs("leaver");
+        service.Logout();
+        Engine.Run(2f);
+
+        GameStatics.NewInstall();
+        Session.Save = null;
+        SignInAs("leaver");
+        Assert.NotNull(Session.Save);
     }
 }
