@@ -1089,9 +1089,10 @@ public class UI : Script
 
     public void SetCameraScale(float scale)
     {
-        // Returns early on an unchanged scale. Otherwise the old render texture and its UI quad
-        // are released before new ones are made.
-        if (CameraScale == scale)
+        // Returns early on an unchanged scale with no render texture, where there is nothing to
+        // re-apply. Otherwise the old render texture and its UI quad are released before new ones
+        // are made.
+        if (CameraScale == scale && RenderTexture == null)
         {
             return;
         }
@@ -1116,13 +1117,16 @@ public class UI : Script
             RenderTexture = new RenderTexture((int)(Screen.width / scale), (int)(Screen.height / scale), 24);
             RenderTexture.name = "RenderTexture";
             The.camera.targetTexture = RenderTexture;
-            cameraFX.targetTexture = RenderTexture;
+            if (cameraFX != null)
+            {
+                cameraFX.targetTexture = RenderTexture;
+            }
             halfCameraTexture = NGUITools.AddChild<UITexture>(GuiBase.GuiCamera.gameObject);
             halfCameraTexture.mainTexture = RenderTexture;
             halfCameraTexture.transform.localPosition = new Vector2(0, 0);
             halfCameraTexture.transform.localScale = new Vector2(Screen.width, Screen.height);
             // During cinematics the FX camera draws straight to the screen.
-            if (The.gameLogic.gui.cinematic.cinematicEnabled)
+            if (cameraFX != null && The.gameLogic.gui.cinematic.cinematicEnabled)
             {
                 cameraFX.targetTexture = null;
             }
