@@ -1333,8 +1333,8 @@ public class MainMenu : Script, IntegrationCallback
     private void SaveQuality()
     {
         QualityDetection.SetAutotuneQuality(this.autodetectQuality);
-        // The grid index is passed as chosen, with the autotune flag saved first.
-        QualityDetection.SetQuality(this.selectedQualityButton);
+        // The grid index is mapped back to its quality level, with the autotune flag saved first.
+        QualityDetection.SetQuality((int) this.qualityLevels[this.selectedQualityButton]);
     }
 
     /// <summary>
