@@ -1716,7 +1716,7 @@ public class SessionPlayer
 			}
 		}
 		CampaignConfig campaignConfig = CampaignSetup.Campaigns[CurrentCampaign];
-		CurrentCampaignGroup = campaignConfig.CampaignGroup;
+		CheckCampaign(CurrentCampaign);
 		CheckGold();
 		if (campaignConfig.InitialHumanPlayer != null)
 		{
