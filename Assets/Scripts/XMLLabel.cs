@@ -495,8 +495,13 @@ public class XmlLabel : MonoBehaviour
         else
         {
             // Without an atlas there is no icon material, so rich text and the second material
-            // slot are turned off.
+            // slot are turned off; a text mesh with no font of its own has nothing to draw.
             this.supportEncoding = false;
+            if (this.textMesh.font == null)
+            {
+                Debug.LogWarning("textMesh has no font!");
+                return;
+            }
         }
         this.textMesh.color = this.color;
         this.textMesh.fontSize = this.fontSize;
